@@ -1,0 +1,615 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using System;
+using UnityEngine.UI;
+
+public class options : MonoBehaviour
+{
+    public static KeyCode moveLeft = KeyCode.A;
+     public static KeyCode moveRight = KeyCode.D;
+     public static KeyCode moveUp = KeyCode.W;
+     public static KeyCode moveDown = KeyCode.S;
+     public static KeyCode secondarymoveLeft = KeyCode.LeftArrow;
+     public static KeyCode secondarymoveRight = KeyCode.RightArrow;
+     public static KeyCode secondarymoveUp = KeyCode.UpArrow;
+     public static KeyCode secondarymoveDown = KeyCode.DownArrow;
+     public static KeyCode zoom = KeyCode.Z;
+     public static KeyCode downLayer = KeyCode.Period;
+     public static KeyCode upLayer = KeyCode.Comma;
+     public static KeyCode secondarydownLayer = KeyCode.Greater;
+     public static KeyCode secondaryupLayer = KeyCode.Less;
+     public static KeyCode homeKey = KeyCode.H;
+     public static KeyCode pause = KeyCode.Space;
+     public static KeyCode speedup = KeyCode.Equals;
+     public static KeyCode slowdown = KeyCode.Minus;
+     public static KeyCode buildkey = KeyCode.B;
+     public static KeyCode salvagekey = KeyCode.V;
+     public static KeyCode cancelkey = KeyCode.X;
+     public static KeyCode rotateKey = KeyCode.R;
+     public static KeyCode toggleTradeAirlock = KeyCode.T;
+
+    public static float masterVolume = 0.5f;
+    public static float soundVolume = 0.5f;
+    public static float musicVolume = 0.5f;
+    public static float UIScale = 1f;
+
+    public static bool inSettings = false;
+
+    public static float cameraSensitivity = 0.4f;
+    public static Vector2Int resolution = new Vector2Int(2464, 1536);
+    public static int resolutionSetting = 1;
+    public static bool fullscreen = false;
+    public static bool simplerPathfinding = false;
+
+    public IEnumerator resolutionTimer;
+    public GameObject timerMenu;
+    public Text timer;
+    public InputField customHeight, customWidth;
+
+    int changingKeyID;
+    bool detectingKeyPress = false;
+    public GameObject waitingForKeyPress;
+
+    public Transform[] scaleButtons;
+    public Transform scaleMarker;
+    public GameObject visualMenu, audioMenu, generalMenu, keybindingMenu;
+    public Text[] keycodeText;
+    public GameObject menu;
+    public static options self;
+    [HideInInspector]
+    public GameObject backMenu;
+    public CanvasScaler CScaler;
+     
+    public Transform camSlider, camSliderL, camSliderR;
+    public Transform volumeL, volumeR;
+    public Transform masterSlider, soundSlider, musicSlider;
+    public Text camSensitivityText, masterText, soundText, musicText;
+    bool draggingCamSlider = false;
+    bool dragMaster = false;
+    bool dragSound = false;
+    bool dragMusic = false;
+
+    public Transform[] resButtons;
+    public Transform resMarker;
+    public GameObject fullscreenMarker;
+    public GameObject pathfindingMarker;
+
+    private void Awake()
+    {
+        self = this;
+
+        // Loading must happen before any UI sync below, since every marker and label reads the
+        // static fields.
+        dataController.loadOptionsData();
+
+        // Reapplies the loaded scale to the canvas and moves its marker.
+        changeUIScale(UIScale);
+        setResolutionOptions();
+        fullscreenMarker.SetActive(fullscreen);
+
+        setResMarkerPos();
+
+        // Maps sensitivity back to a 0..1 fraction of the slider track, the inverse of the drag
+        // formula in Update. The default 0.4 gives 0.4/0.5+0.1 = 0.9, so the handle starts at 90%
+        // of the track.
+        float sizzz = (cameraSensitivity / 0.5f) + 0.1f;
+        Vector3 camSlideP = camSlider.position;
+        camSlideP.x = camSliderL.position.x + ((camSliderR.position.x - camSliderL.position.x) * sizzz);
+        camSlider.position = camSlideP;
+        // Shows sensitivity/0.5 + 0.2 as a percentage. This differs from the +0.1 used for the
+        // handle, so the default 0.4 reads 100% here while the drag code would show 110% at the
+        // same spot.
+        camSensitivityText.text = (int)((cameraSensitivity / 0.5f + 0.2f) * 100f) + "%";
+
+
+
+        sizzz = masterVolume;
+        camSlideP = masterSlider.position;
+        camSlideP.x = volumeL.position.x + ((volumeR.position.x - volumeL.position.x) * sizzz);
+        masterSlider.position = camSlideP;
+        masterText.text = (int)(masterVolume * 100f) + "%";
+
+        sizzz = musicVolume;
+        camSlideP = musicSlider.position;
+        camSlideP.x = volumeL.position.x + ((volumeR.position.x - volumeL.position.x) * sizzz);
+        musicSlider.position = camSlideP;
+        musicText.text = (int)(musicVolume * 100f) + "%";
+
+        sizzz = soundVolume;
+        camSlideP = soundSlider.position;
+        camSlideP.x = volumeL.position.x + ((volumeR.position.x - volumeL.position.x) * sizzz);
+        soundSlider.position = camSlideP;
+        soundText.text = (int)(soundVolume * 100f) + "%";
+
+        setKeytexts();
+        // Passing false only refreshes the marker from the loaded value without flipping it.
+        toggleSimplePathfinding(toggle: false);
+    }
+
+    public void setCustomResolution()
+    {
+        if (resolutionSetting == 3)
+        {
+            resolutionTimer = null;
+            // Creates a fresh enumerator each time so confirmResolution can stop exactly the
+            // countdown started here. A second call replaces the stored reference, and the older
+            // countdown keeps running.
+            resolutionTimer = resolutionTimeout();
+            StartCoroutine(resolutionTimer);
+            setResolutionOptions();
+        }
+    }
+
+    public void confirmResolution()
+    {
+        // Stops the countdown before it can reset resolutionSetting to 1. This relies on
+        // resolutionTimer having been set by setCustomResolution.
+        StopCoroutine(resolutionTimer);
+        timerMenu.SetActive(false);
+        setResolutionOptions();
+    }
+
+    IEnumerator resolutionTimeout()
+    {
+        timerMenu.SetActive(true);
+        timer.text = "5";
+        // Counts 4, 3, 2, 1, 0, -1 after the initial "5", so six one-second waits pass before
+        // reverting. The last label shown is "-1".
+        for (int i = 4; i > -2; i--)
+        {
+            yield return new WaitForSeconds(1);
+            timer.text = i.ToString();
+        }
+        timerMenu.SetActive(false);
+        // Falls back to preset 1 when the countdown is not confirmed. setResolutionOptions then
+        // applies 2464x1536.
+        resolutionSetting = 1;
+        setResolutionOptions();
+    }
+
+    void setKeytexts()
+    {
+        keycodeText[0].text = moveLeft.ToString();
+        keycodeText[1].text = moveRight.ToString();
+        keycodeText[2].text = moveUp.ToString();
+        keycodeText[3].text = moveDown.ToString();
+        keycodeText[4].text = secondarymoveLeft.ToString();
+        keycodeText[5].text = secondarymoveRight.ToString();
+        keycodeText[6].text = secondarymoveUp.ToString();
+        keycodeText[7].text = secondarymoveDown.ToString();
+        keycodeText[8].text = zoom.ToString();
+        keycodeText[9].text = downLayer.ToString();
+        keycodeText[10].text = upLayer.ToString();
+        keycodeText[11].text = secondarydownLayer.ToString();
+        keycodeText[12].text = secondaryupLayer.ToString();
+        keycodeText[13].text = homeKey.ToString();
+        keycodeText[14].text = pause.ToString();
+        keycodeText[15].text = speedup.ToString();
+        keycodeText[16].text = slowdown.ToString();
+        keycodeText[17].text = buildkey.ToString();
+        keycodeText[18].text = salvagekey.ToString();
+        keycodeText[19].text = cancelkey.ToString();
+        keycodeText[20].text = rotateKey.ToString();
+        keycodeText[21].text = toggleTradeAirlock.ToString();
+    }
+
+    void Update()
+    {
+        if (detectingKeyPress)
+        {
+            // Scans every KeyCode each frame while waiting. The first held key sets the binding,
+            // but later held keys in the same loop call changeKey again, so the last one in enum
+            // order wins.
+            foreach (KeyCode kcode in Enum.GetValues(typeof(KeyCode))) 
+            {
+                if (Input.GetKey(kcode))
+                {
+                    changeKey(kcode);
+                    detectingKeyPress = false;
+                    waitingForKeyPress.SetActive(false);
+                }
+            }
+        }
+        if (draggingCamSlider)
+        {
+            Vector3 slidePotPos = camSlider.position;
+            // Clamps the handle to the track so zzz stays within 0..100.
+            if (Input.mousePosition.x > camSliderR.position.x)
+            {
+                slidePotPos.x = camSliderR.position.x;
+            } 
+            else
+            {
+                if (Input.mousePosition.x < camSliderL.position.x)
+                {
+                    slidePotPos.x = camSliderL.position.x;
+                } else
+                {
+                    slidePotPos.x = Input.mousePosition.x;
+                }
+            }
+            
+            // zzz is the handle's distance from the right end as a percent of the track, from 0 at
+            // the right to 100 at the left.
+            float zzz = (camSliderR.position.x - slidePotPos.x) / ((camSliderR.position.x - camSliderL.position.x)/100f);
+            camSlider.position = slidePotPos;
+
+            // Sensitivity runs from 0.5*1.1 = 0.55 at the right end down to 0.5*0.1 = 0.05 at the
+            // left end. At the midpoint (zzz = 50) it is 0.3.
+            cameraSensitivity = 0.5f*(1.1f - zzz*0.01f);
+
+            camSensitivityText.text = (int)((1.1f - zzz*0.01f) * 100f) + "%";
+
+        } else if (dragMaster)
+        {
+            Vector3 sliderPos = masterSlider.position;
+            if (Input.mousePosition.x > volumeR.position.x)
+            {
+                // Clamps the handle to the track ends so the volume stays within 0..1.
+                sliderPos.x = volumeR.position.x;
+            }
+            else if (Input.mousePosition.x < volumeL.position.x)
+            {
+                sliderPos.x = volumeL.position.x;
+            }
+            else
+            {
+                sliderPos.x = Input.mousePosition.x;
+            }
+
+            // zzz is the percent of the track from the left end, so the volume runs from 0 to 1
+            // left to right. At the midpoint it is 0.5 and reads 50%.
+            float zzz = (sliderPos.x - volumeL.position.x) / ((volumeR.position.x - volumeL.position.x) / 100f);
+            masterSlider.position = sliderPos;
+
+            masterVolume = zzz * 0.01f;
+            // The audio handler is reached through slot 3 of UIHandler's prefab list. It re-reads
+            // the static volumes, so the volume field must be set before this call.
+            UIHandler.self.UIPrefabs[3].GetComponent<AudioHandler>().UpdateVolume();
+            masterText.text = ((int)zzz) + "%";
+
+        } else if (dragMusic)
+        {
+            Vector3 sliderPos = musicSlider.position;
+            if (Input.mousePosition.x > volumeR.position.x)
+            {
+                sliderPos.x = volumeR.position.x;
+            }
+            else if (Input.mousePosition.x < volumeL.position.x)
+            {
+                sliderPos.x = volumeL.position.x;
+            }
+            else
+            {
+                sliderPos.x = Input.mousePosition.x;
+            }
+
+            float zzz = (sliderPos.x - volumeL.position.x) / ((volumeR.position.x - volumeL.position.x) / 100f);
+            musicSlider.position = sliderPos;
+
+            musicVolume = zzz * 0.01f;
+            UIHandler.self.UIPrefabs[3].GetComponent<AudioHandler>().UpdateVolume();
+            musicText.text = (int)zzz + "%";
+
+        } else if (dragSound)
+        {
+            Vector3 sliderPos = soundSlider.position;
+            if (Input.mousePosition.x > volumeR.position.x)
+            {
+                sliderPos.x = volumeR.position.x;
+            }
+            else if (Input.mousePosition.x < volumeL.position.x)
+            {
+                sliderPos.x = volumeL.position.x;
+            }
+            else
+            {
+                sliderPos.x = Input.mousePosition.x;
+            }
+
+            float zzz = (sliderPos.x - volumeL.position.x) / ((volumeR.position.x - volumeL.position.x) / 100f);
+            soundSlider.position = sliderPos;
+
+            soundVolume = zzz * 0.01f;
+            UIHandler.self.UIPrefabs[3].GetComponent<AudioHandler>().UpdateVolume();
+            soundText.text = (int)zzz + "%";
+
+        }
+    }
+
+    public void changeOptionsMenu(int num)
+    {
+        visualMenu.SetActive(false);
+        audioMenu.SetActive(false);
+        generalMenu.SetActive(false);
+        keybindingMenu.SetActive(false);
+
+        switch (num)
+        {
+            case 0:
+                visualMenu.SetActive(true);
+                break;
+            case 1:
+                audioMenu.SetActive(true);
+                break;
+            case 2:
+                generalMenu.SetActive(true);
+                break;
+            case 3:
+                keybindingMenu.SetActive(true);
+                break;
+        }
+    }
+
+    void setResMarkerPos()
+    {
+        // resButtons must have an entry for each resolutionSetting from 0 to 3.
+        resMarker.position = resButtons[resolutionSetting].position;
+    }
+
+    void setResolutionOptions()
+    {
+        changeResolution(resolutionSetting);
+    }
+
+    public void toggleSimplePathfinding(bool toggle = true)
+    {
+        if (toggle)
+        {
+            simplerPathfinding = !simplerPathfinding;
+        }
+        
+        if (simplerPathfinding)
+        {
+            pathfindingMarker.SetActive(true);
+        } else
+        {
+            pathfindingMarker.SetActive(false);
+        }
+    }
+
+    public void changeResolution(int num)
+    {
+        // The setting is stored before branching, so a value outside 0..3 keeps the previous
+        // resolution. setResMarkerPos then indexes resButtons with that value.
+        resolutionSetting = num;
+        if (num == 0)
+        {
+            resolution = new Vector2Int(2730, 1536);
+        } else if (num == 1)
+        {
+            resolution = new Vector2Int(2464, 1536);
+        } else if (num == 2)
+        {
+            resolution = new Vector2Int(3690, 2304);
+        } else if (num == 3)
+        {
+            int rows, cols;
+            // If either field does not parse, TryParse leaves that dimension as 0, and a 0 is
+            // passed to Screen.SetResolution.
+            Int32.TryParse(customWidth.text, out cols);
+            Int32.TryParse(customHeight.text, out rows);
+            resolution = new Vector2Int(cols, rows);
+        }
+        setResMarkerPos();
+        // Both presets and custom sizes go through here with the current fullscreen flag.
+        // toggleFullscreen reuses the same resolution.
+        Screen.SetResolution(resolution.x, resolution.y, fullscreen);
+    }
+
+    public void toggleFullscreen()
+    {
+        fullscreen = !fullscreen;
+        fullscreenMarker.SetActive(fullscreen);
+        Screen.SetResolution(resolution.x, resolution.y, fullscreen);
+    }
+
+    public void camSliderDown()
+    {
+        draggingCamSlider = true;
+    }
+
+    public void camSliderUp()
+    {
+        draggingCamSlider = false;
+    }
+
+    public void volumeDown(int num)
+    {
+        if (num == 0)
+        {
+            dragMaster = true;
+        }
+        else if (num == 1)
+        {
+            dragSound = true;
+        }
+        else if (num == 2)
+        {
+            dragMusic = true;
+        }
+    }
+    public void volumeUp(int num)
+    {
+        if (num == 0)
+        {
+            dragMaster = false;
+        } else if (num == 1)
+        {
+            dragSound = false;
+        } else if (num == 2)
+        {
+            dragMusic = false;
+        }
+    }
+
+    public void cancelOptions()
+    {
+        // Leaves without saving. Changes already applied to the static fields stay in effect for
+        // this session.
+        toggleMenu(backMenu);
+    }
+
+    public void confirmOptions()
+    {
+        // Saves before closing so the stored record matches what is in effect.
+        dataController.saveOptionsData();
+        toggleMenu(backMenu);
+    }
+
+    public void changeUIScale(float num)
+    {
+        UIScale = num;
+        CScaler.scaleFactor = UIScale;
+        // Exact float matches only. A scale not in this list changes the canvas but leaves the
+        // marker where it was.
+        if (UIScale == 0.75f)
+        {
+            scaleMarker.position = scaleButtons[0].position;
+        }
+        else if (UIScale == 1f)
+        {
+            scaleMarker.position = scaleButtons[1].position;
+        }
+        else if (UIScale == 1.25f)
+        {
+            scaleMarker.position = scaleButtons[2].position;
+        }
+        else if (UIScale == 1.5f)
+        {
+            scaleMarker.position = scaleButtons[3].position;
+        }
+        else if (UIScale == 2f)
+        {
+            scaleMarker.position = scaleButtons[4].position;
+        }
+        else if (UIScale == 3f)
+        {
+            scaleMarker.position = scaleButtons[5].position;
+        }
+    }
+
+    public void toggleMenu(GameObject backToMenu)
+    {
+        backMenu = backToMenu;
+        // Flips the settings menu and sets the return menu to the opposite state, so exactly one
+        // of the two is visible. inSettings follows the settings menu.
+        menu.SetActive(!menu.activeSelf);
+        backMenu.SetActive(!menu.activeSelf);
+        inSettings = menu.activeSelf;
+    }
+
+    public void rebindKey(int num)
+    {
+        // The id must match both changeKey's switch and the keycodeText index. Both run from 0 to
+        // 21 in the same order.
+        changingKeyID = num;
+        detectingKeyPress = true;
+        waitingForKeyPress.SetActive(true);
+    }
+
+    void changeKey(KeyCode key)
+    {
+        switch (changingKeyID)
+        {
+            case 0:
+                moveLeft = key;
+                break;
+            case 1:
+                moveRight = key;
+                break;
+            case 2:
+                moveUp = key;
+                break;
+            case 3:
+                moveDown = key;
+                break;
+            case 4:
+                secondarymoveLeft = key;
+                break;
+            case 5:
+                secondarymoveRight = key;
+                break;
+            case 6:
+                secondarymoveUp = key;
+                break;
+            case 7:
+                secondarymoveDown = key;
+                break;
+            case 8:
+                zoom = key;
+                break;
+            case 9:
+                downLayer = key;
+                break;
+            case 10:
+                upLayer = key;
+                break;
+            case 11:
+                secondarydownLayer = key;
+                break;
+            case 12:
+                secondaryupLayer = key;
+                break;
+            case 13:
+                homeKey = key;
+                break;
+            case 14:
+                pause = key;
+                break;
+            case 15:
+                speedup = key;
+                break;
+            case 16:
+                slowdown = key;
+                break;
+            case 17:
+                buildkey = key;
+                break;
+            case 18:
+                salvagekey = key;
+                break;
+            case 19:
+                cancelkey = key;
+                break;
+            case 20:
+                rotateKey = key;
+                break;
+            case 21:
+                toggleTradeAirlock = key;
+                break;
+        }
+        // An id outside 0..21 changes no binding but still indexes keycodeText.
+        keycodeText[changingKeyID].text = key.ToString();
+    }
+
+    public void resetDefaultBindings()
+    {
+        moveLeft = KeyCode.A;
+        moveRight = KeyCode.D;
+        moveUp = KeyCode.W;
+        moveDown = KeyCode.S;
+        secondarymoveLeft = KeyCode.LeftArrow;
+        secondarymoveRight = KeyCode.RightArrow;
+        secondarymoveUp = KeyCode.UpArrow;
+        secondarymoveDown = KeyCode.DownArrow;
+        zoom = KeyCode.Z;
+        downLayer = KeyCode.Period;
+        upLayer = KeyCode.Comma;
+        secondarydownLayer = KeyCode.Greater;
+        secondaryupLayer = KeyCode.Less;
+        homeKey = KeyCode.H;
+        pause = KeyCode.Space;
+        speedup = KeyCode.Equals;
+        slowdown = KeyCode.Minus;
+        buildkey = KeyCode.B;
+        salvagekey = KeyCode.V;
+        cancelkey = KeyCode.X;
+        rotateKey = KeyCode.R;
+        toggleTradeAirlock = KeyCode.T;
+
+        setKeytexts();
+    }
+
+}

@@ -1,0 +1,54 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+using UnityEngine.Networking;
+
+public class player: NetworkBehaviour
+{
+    public static player self;
+    public static bool waitingToLoad;
+    public static bool receiving;
+
+    void Awake()
+    {
+        player.self = this;
+    }
+
+    void Update()
+    {
+        if (Input.GetKeyDown(KeyCode.Mouse0))
+        {
+            if (!isLocalPlayer) return;
+            CmdTryMouseDown(playerBuilder.self.p, playerBuilder.self.placingType, playerBuilder.self.placingNumber);
+        }
+    }
+
+    public void setSpeed(float spd)
+    {
+        CmdChangeSpeed(spd);
+    }
+
+    [ClientRpc]
+    void RpcTryMouseDown(cord pos, int type, int num)
+    {
+        playerBuilder.self.tryMouseDown(pos, type, num, -1);
+    }
+
+    [Command]
+    void CmdTryMouseDown(cord pos, int type, int num)
+    {
+        RpcTryMouseDown(pos, type, num);
+    }
+
+    [Command]
+    void CmdChangeSpeed(float spd)
+    {
+        RpcChangeSpeed(spd);
+    }
+
+    [ClientRpc]
+    void RpcChangeSpeed(float spd)
+    {
+        builderUI.self.setSpeed(spd);
+    }
+}

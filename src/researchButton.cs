@@ -1,0 +1,110 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+public class researchButton : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
+{
+	public string title;
+	public string description;
+	public researchButton[] requiredTechs;
+	public int id;
+	public Image img;
+	public Button btn;
+
+	/// <summary>
+	/// Static registry of every button that has woken; it is never cleared here, so a scene reload
+	/// adds buttons again.
+	/// </summary>
+	public static List<researchButton> allButtons = new List<researchButton>();
+
+	private void Awake() 
+	{
+		allButtons.Add(this);
+		updateAppearance();
+	}
+	
+	public void clickToResearch()
+	{
+		// Needs one research point and every required tech unlocked; this check runs before the
+		// tutorial gate.
+		if (!canUnlock())
+			return;
+
+		if (tutorial.doingTutorial)
+		{
+			// During the tutorial only id 3 can be bought.
+			if (id != 3) //only research worker 1
+				return;
+
+			if (tutorial.progress == 55)
+			{
+				tutorial.self.addProgressDelayed(55);
+				builderUI.self.toggleResearchMenu();
+			}
+		} 
+
+		// The cost is always exactly one point, matching the minimum canUnlock checks.
+		builderUI.researchPoints--;
+		builderUI.research[id] = true;
+		builderUI.self.setResearchPage();
+	}
+
+	private bool canUnlock()
+	{
+		bool go = true;
+		if (builderUI.researchPoints < 1)
+		{
+			go = false;
+		}
+		else
+		{
+			for (int q = 0; q < requiredTechs.Length; q++)
+			{
+				if (!builderUI.research[requiredTechs[q].id])
+				{
+					go = false;
+					break;
+				}
+			}
+		}
+		return go;
+	}
+
+	public void OnPointerEnter(PointerEventData eventData)
+	{
+		builderUI.onUI = true;
+		builderUI.self.showResearchInfo(title, description);
+	}
+	
+	public void OnPointerExit(PointerEventData eventData)
+	{
+		builderUI.onUI = false;
+		builderUI.self.hideResearchInfo();
+	}
+
+	public void updateAppearance()
+	{
+		// Researched techs show white and stay clickable; locked ones are black and clickable only
+		// when affordable.
+		if (builderUI.research[id])
+		{
+			img.color = Color.white;
+			btn.interactable = true;
+		}
+		else
+		{
+			bool cUnlock = canUnlock();
+			if (cUnlock)
+			{
+				img.color = Color.black;
+				btn.interactable = true;
+			}
+			else
+			{
+				img.color = Color.black;
+				btn.interactable = false;
+			}
+		}
+	}
+}

@@ -29,6 +29,7 @@ public class NetworkCommands : NetworkBehaviour {
 		if(!isServer){
 			Debug.Log("received and loading gamedata");
 			dataController.data = JsonUtility.FromJson<gameData>(data);
+			player.receiving = false;
 			playerBuilder.self.startLoadSequence();
 		} else {
 			Debug.Log("not syncing, i am the server");

@@ -25,11 +25,11 @@ public class NetworkController : NetworkManager {
 
 	public static NetworkManager networkManager;
 
-	void Awake() {
+	void Start() {
 		networkManager = this;
 	}
 
-	void RetrieveServers(){
+	public void RetrieveServers(){
 		// Requests the first page of up to 6 matches with no name filter.
 		networkManager.matchMaker.ListMatches(0, 6, string.Empty, true, 0, 0, ShowServers);
 	}
@@ -52,9 +52,10 @@ public class NetworkController : NetworkManager {
 			if(i < lines.Count) {
 				lines[i].gameObject.SetActive(true);
 			} else {
-				GameObject newLine =  Instantiate(ServerLinePrefab, transform.position, Quaternion.identity);
+				GameObject newLine =  Instantiate(ServerLinePrefab, viewport);
 				lines.Add(newLine.GetComponent<NetworkServerLine>());
 			}
+			lines[i].GetComponent<RectTransform>().anchoredPosition = new Vector2(0, viewHeight / 2 - lineHeight * (i + 0.5f));
 			
 			// Row 0 gets the odd colour, then colours alternate.
 			lines[i].Populate(matches[i], (i%2 == 0) ? odd : even);
@@ -99,10 +100,7 @@ public class NetworkController : NetworkManager {
 
 			MatchInfo hostInfo = matchInfo;
 
-			NetworkServer.Listen(hostInfo, 9000);
-			StartHost(hostInfo);
-
-			ServerChangeScene("singleplayer");
+			StartClient(hostInfo);
 
 		} else {
 			Debug.Log("OH NO!!! - match failed to create");

@@ -29,7 +29,7 @@ public class bugReporter : MonoBehaviour
 
     private string from = "debugging@reports.example";
     private string password = "SMTP_PASSWORD_PLACEHOLDER";
-    private string smtp = "mail.reports.example";
+    public string smtp;
     private string to = "bugs@reports.example";
     private string email = string.Empty;
     private string filepath = string.Empty;
@@ -159,7 +159,7 @@ public class bugReporter : MonoBehaviour
                               "Graphics Device Version: " + SystemInfo.graphicsDeviceVersion + "<br/>" +
                               "Graphics Memory Size: " + MBtoGB(SystemInfo.graphicsMemorySize) + "<br/>" +
                               "Graphics Shader Level: " + ShaderLevel(SystemInfo.graphicsShaderLevel) + "<br/>" +
-                              "Maximum Texture Size: " + MBtoGB(SystemInfo.maxTextureSize) + "<br/>"+
+                              "Maximum Texture Size: " + SystemInfo.maxTextureSize + "px<br/>"+
                               "Operating System: " + SystemInfo.operatingSystem + "<br/>"+
                               "Processor Type: " + SystemInfo.processorType + "<br/>"+
                               "Processor Count: " + SystemInfo.processorCount + "<br/>"+

@@ -132,7 +132,7 @@ public class meeple : MonoBehaviour {
     }
     anim.Play("meepleSE"+skin);
     if (indoors == false) {
-      anim.Play("meepleFlyIdleSE"+skin);
+      anim.Play("meepleFlyidleSE");
     }
 
     // Resume a job that was assigned before this object started.
@@ -977,7 +977,7 @@ public class meeple : MonoBehaviour {
         if (jobs[currentJob].newCellType == 0) {
           // Recipes have 16 resource slots, and the refund is their summed count.
           for(int i = 0; i < 16; i++) {
-            reclaimTotal += builderUI.tileRecipes[reclaim, i];
+            reclaimTotal += builderUI.tileRecipes[playerBuilder.cellID[pos.z, pos.x, pos.y], i];
           }
         } else if (jobs[currentJob].newCellType == 1) {
           for(int i = 0; i < 16; i++) {
@@ -987,7 +987,9 @@ public class meeple : MonoBehaviour {
 
         if (inventory.storage+reclaimTotal > inventory.maxStorage) {
           jobs[currentJob].progress++;
+          jobs[currentJob].assigned--;
           suspendTask(currentJob);
+          currentJob = -1;
           findSomethingToDo();
           runTimeLog.self.log("task cancelled: storage full", p);
           return;
@@ -1014,7 +1016,9 @@ public class meeple : MonoBehaviour {
       if (inventory.storage >= inventory.maxStorage) {
         runTimeLog.self.log("refinery task delayed: storage full", p);
         jobs[currentJob].progress += 1;
+        jobs[currentJob].assigned--;
         suspendTask(currentJob);
+        currentJob = -1;
         findSomethingToDo();
       } else {
         // Tutorial step 19 advances after ten refined items.
@@ -1039,7 +1043,9 @@ public class meeple : MonoBehaviour {
       if (inventory.storage >= inventory.maxStorage) {
         runTimeLog.self.log("Laboratory task delayed: storage full", p);
         jobs[currentJob].progress += 1;
+        jobs[currentJob].assigned--;
         suspendTask(currentJob);
+        currentJob = -1;
         findSomethingToDo();
       } else {
         inventory.editItem(jobs[currentJob].newCell, 1);
@@ -1176,8 +1182,8 @@ public class meeple : MonoBehaviour {
             }
 
             if (seatInRooms.Count > 0) {
-              int random = seatInRooms[UnityEngine.Random.Range(0, seatInRooms.Count-1)];
-              cord posm = new cord(playerBuilder.rooms[random][UnityEngine.Random.Range(0, playerBuilder.rooms[random].Count-1)], 0, 0, 0);
+              int random = seatInRooms[UnityEngine.Random.Range(0, seatInRooms.Count)];
+              cord posm = new cord(playerBuilder.rooms[random][UnityEngine.Random.Range(0, playerBuilder.rooms[random].Count)], 0, 0, 0);
               bool viable = false;
               if (builderUI.walkableTiles.Contains(playerBuilder.cellID[posm.z, posm.x, posm.y])) {
                 // Only an empty cell or one holding item 21 counts as a standing spot.
@@ -1195,7 +1201,7 @@ public class meeple : MonoBehaviour {
                   }
                 }
                 if (goodB.Count > 0) {
-                  posm = new cord(playerBuilder.rooms[random][goodB[UnityEngine.Random.Range(0, goodB.Count-1)]], 0, 0, 0);
+                  posm = new cord(playerBuilder.rooms[random][goodB[UnityEngine.Random.Range(0, goodB.Count)]], 0, 0, 0);
                 }
               }
               cord[] emptyPath = new cord[0];
@@ -1321,7 +1327,7 @@ public class meeple : MonoBehaviour {
         if (possibleTiles.Count > 0) {
           // demandCell persists across calls, so repeated calls keep walking toward the same spot
           // until it is reached.
-          demandCell = possibleTiles[UnityEngine.Random.Range(0, possibleTiles.Count-1)];
+          demandCell = possibleTiles[UnityEngine.Random.Range(0, possibleTiles.Count)];
         } else {
           performingTask = false;
           yield break;
@@ -1395,12 +1401,10 @@ public class meeple : MonoBehaviour {
           }
 
           int rotat = UnityEngine.Random.Range(0, 4);
-          int itemid = options[UnityEngine.Random.Range(0, options.Count-1)];
-          // cells and items are filled by the same call, so canBuild receives identical arrays for
-          // both.
-          int[] cells = playerBuilder.self.GetAdjacentCellIDs(p.x, p.y, p.z);
-          int[] items = playerBuilder.self.GetAdjacentCellIDs(p.x, p.y, p.z);
-          bool check = furniture.canBuild(items, cells, itemid, rotat);
+          int itemid = options.Count > 0 ? options[UnityEngine.Random.Range(0, options.Count)] : -1;
+          int[] cells = playerBuilder.self.GetAdjacentCellIDs(there.x, there.y, there.z);
+          int[] items = playerBuilder.self.GetAdjacentItemIDs(there.x, there.y, there.z);
+          bool check = itemid != -1 && furniture.canBuild(items, cells, itemid, rotat);
           if (!check) {
             List<int> goods = new List<int>();
             options.Remove(itemid);
@@ -1410,7 +1414,7 @@ public class meeple : MonoBehaviour {
               }
             }
             if (goods.Count > 0) {
-              itemid = goods[UnityEngine.Random.Range(0, goods.Count-1)];
+              itemid = goods[UnityEngine.Random.Range(0, goods.Count)];
             } else {
               itemid = -1;
             }
@@ -2213,10 +2217,9 @@ public class meeple : MonoBehaviour {
             };
             emptyPath = pathfinding.getPath(p, targs, true, false);
             if (emptyPath.Length == 0) {
-              // i = 1 followed by the loop increment restarts the scan at index 2 while dist is
-              // reset. The removed entry shifts later candidates down.
-              i = 1;
-              dist = cord.distance(sp[0], p);
+              // i = -1 restarts the scan at index 0 once the unreachable entry is removed.
+              i = -1;
+              dist = int.MaxValue;
               sp.RemoveAt(chosen);
               chosen = 0;
             }
@@ -2291,8 +2294,8 @@ public class meeple : MonoBehaviour {
           if (indoors) {
             emptyPath = pathfinding.getPath(p, sp[chosen], true, false);
             if (emptyPath.Length == 0) {
-              i = 1;
-              dist = cord.distance(sp[0], p);
+              i = -1;
+              dist = int.MaxValue;
               sp.RemoveAt(chosen);
               chosen = 0;
             }
@@ -2424,8 +2427,8 @@ public class meeple : MonoBehaviour {
                   emptyPath = pathfinding.getPath(p, sp[chosen], true, false);
                 }
                 if (emptyPath.Length == 0) {
-                  i = 1;
-                  dist = cord.distance(sp[0], p);
+                  i = -1;
+                  dist = int.MaxValue;
                   sp.RemoveAt(chosen);
                   chosen = 0;
                 }
@@ -2549,8 +2552,8 @@ public class meeple : MonoBehaviour {
         if (i == sp.Count - 1) {
           emptyPath = pathfinding.getPath(p, sp[chosen], true, false);
           if (emptyPath.Length == 0) {
-            i = 1;
-            dist = cord.distance(sp[0], p);
+            i = -1;
+            dist = int.MaxValue;
             sp.RemoveAt(chosen);
             chosen = 0;
           }

@@ -91,16 +91,14 @@ public class options : MonoBehaviour
         setResMarkerPos();
 
         // Maps sensitivity back to a 0..1 fraction of the slider track, the inverse of the drag
-        // formula in Update. The default 0.4 gives 0.4/0.5+0.1 = 0.9, so the handle starts at 90%
+        // formula in Update. The default 0.4 gives 0.4/0.5-0.1 = 0.7, so the handle starts at 70%
         // of the track.
-        float sizzz = (cameraSensitivity / 0.5f) + 0.1f;
+        float sizzz = (cameraSensitivity / 0.5f) - 0.1f;
         Vector3 camSlideP = camSlider.position;
         camSlideP.x = camSliderL.position.x + ((camSliderR.position.x - camSliderL.position.x) * sizzz);
         camSlider.position = camSlideP;
-        // Shows sensitivity/0.5 + 0.2 as a percentage. This differs from the +0.1 used for the
-        // handle, so the default 0.4 reads 100% here while the drag code would show 110% at the
-        // same spot.
-        camSensitivityText.text = (int)((cameraSensitivity / 0.5f + 0.2f) * 100f) + "%";
+        // Shows sensitivity/0.5 as a percentage like the drag code; the default 0.4 reads 80%.
+        camSensitivityText.text = (int)((cameraSensitivity / 0.5f) * 100f) + "%";
 
 
 

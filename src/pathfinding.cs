@@ -921,14 +921,13 @@ public class pathfinding : MonoBehaviour {
 
 			int smallestDistanceCordIndex = -1;
 			// Greedy pick of the first candidate that is passable and not yet on the route, with
-			// no backtracking. Vertical candidates get the same walkable or flyable test as
-			// horizontal ones, with no ladder test.
+			// no backtracking. Indoors, vertical candidates must also be climbable.
 			for(int i=0; i<possibleCords.Length; i++)
 			{
 				bool canContinue = checkCellFlyable(possibleCords[i]);
 				if(indoors)
 				{
-					canContinue = checkCellWalkable(possibleCords[i]);
+					canContinue = checkCellWalkable(possibleCords[i]) && (possibleCords[i].z == currentPosition.z || checkCellClimable(currentPosition, possibleCords[i]));
 				}
 
 				if(canContinue)

@@ -6,12 +6,17 @@ using UnityEngine.Networking;
 public class player: NetworkBehaviour
 {
     public static player self;
-    public static bool waitingToLoad;
     public static bool receiving;
 
     void Awake()
     {
         player.self = this;
+    }
+
+    void Start()
+    {
+        // On the server, the player of a client that has joined gets the station.
+        if (isServer && !isLocalPlayer) NetworkCommands.self.CmdSyncGameData();
     }
 
     void Update()

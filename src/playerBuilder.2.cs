@@ -797,7 +797,7 @@ public partial class playerBuilder : MonoBehaviour
                 {
                     if (meeple.jobs[i].role == 6 && cord.same(meeple.jobs[i].pos, new cord(num1, num2, num3)))
                     {
-                        meeple.jobs.RemoveAt(i);
+                        meeple.cancelTask(i);
                         break;
                     }
                 }
@@ -805,6 +805,7 @@ public partial class playerBuilder : MonoBehaviour
             if (builderUI.shieldGenerator.Contains(itemID[num3,num1,num2]))
             {
                 shieldGenerators.Remove(new cord(num1, num2, num3));
+                shieldPowerMax = shieldGenerators.Count * 100;
             }
             playerBuilder.stationValue -= builderUI.itemStatusValue[itemID[num3, num1, num2]];
             if (itemID[num3,num1,num2]==14 || itemID[num3,num1,num2]==15)
@@ -853,7 +854,7 @@ public partial class playerBuilder : MonoBehaviour
                     desks.Remove(c);
                 }
             }
-            if (itemID[num3,num1,num2]==26 || itemID[num3,num1,num2]==17)
+            if (itemID[num3,num1,num2]==26 || itemID[num3,num1,num2]==27)
             {
                 cord c = new cord(num1, num2, num3);
                 for (int i=0;i<builderUI.researchers.Count;i++)

@@ -254,8 +254,7 @@ public partial class playerBuilder : MonoBehaviour {
 		bool dNE = sides[8];
         bool uSW = sides[9];
 		int tileSpriteID = 0;
-        // The first matching branch wins, so the order of tests matters. In the dNE group the test
-        // for 119 repeats the one for 116 and can never be reached.
+        // The first matching branch wins, so the order of tests matters.
         if (dNE)
         {
             // With a cell above, the sprite comes from left, up, SE and NW only, giving IDs 100 to
@@ -272,7 +271,7 @@ public partial class playerBuilder : MonoBehaviour {
             {
                 tileSpriteID = 118;
             }
-            else if (up && left && !SE && !NW && !down)
+            else if (up && left && SE && NW && !down)
             {
                 tileSpriteID = 119;
             }

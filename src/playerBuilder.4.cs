@@ -244,7 +244,7 @@ public partial class playerBuilder : MonoBehaviour {
     /// <summary>
     /// Item IDs in the same 0 to 9 layout. Off-grid slots stay 0, the same as "no item".
     /// </summary>
-    int[] GetAdjacentItemIDs (int num1, int num2, int num3) {
+    public int[] GetAdjacentItemIDs (int num1, int num2, int num3) {
         int[] n = new int[10];
         if (num1 >= 0 && num1 < itemID.GetLength(1) && num2 >= 0 && num2 < itemID.GetLength(2) && num3 >= 0 && num3 < itemID.GetLength(0)) {
             if (num1 > 0) {

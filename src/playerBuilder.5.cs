@@ -1108,6 +1108,8 @@ public partial class playerBuilder : MonoBehaviour
         // scanned, so cells outside that square get no room.
         rooms.Clear();
         roomOxygen.Clear();
+        roomIsRecreational.Clear();
+        roomIsBreached.Clear();
         rooms.Add(new List<cord>());
         roomOxygen.Add(0);
         roomIsRecreational.Add(false);

@@ -181,6 +181,7 @@ public partial class playerBuilder : MonoBehaviour {
     void hideCircuit(int num)
     {
         hoveringOnCircuit = -1;
+        currentCircuit = 0;
         for (int i = 0; i < circuits[num].Count; i++)
         {
             cord c = new cord(circuits[num][i], 0, 0, 0);
@@ -204,6 +205,7 @@ public partial class playerBuilder : MonoBehaviour {
     void hideHighCircuit(int num)
     {
         hoveringOnHighCircuit = -1;
+        currentHighCircuit = 0;
         for (int i = 0; i < highCircuits[num].Count; i++)
         {
             cord c = new cord(highCircuits[num][i], 0, 0, 0);
@@ -218,6 +220,7 @@ public partial class playerBuilder : MonoBehaviour {
     void hideFuelLine(int num)
     {
         hoveringOnFuelLine = -1;
+        currentFuelLine = 0;
         for (int i = 0; i < fuelLines[num].Count; i++)
         {
             cord c = new cord(fuelLines[num][i], 0, 0, 0);
@@ -1085,6 +1088,7 @@ public partial class playerBuilder : MonoBehaviour {
             if (highCircuitPower[highCircuitID[pos.z, pos.x, pos.y]] > 0 && shieldPower < shieldPowerMax)//circuit has some power and the shields are not full
             {
                 highCircuitPower[highCircuitID[pos.z, pos.x, pos.y]]--;
+                shieldPower++;
                 // Tutorial step 61 advances only when the shields actually draw power.
                 if(tutorial.doingTutorial && tutorial.progress == 61)
                 {

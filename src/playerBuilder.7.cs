@@ -92,6 +92,7 @@ public partial class playerBuilder : MonoBehaviour
 
 		desks.Clear();
 		beds.Clear();
+		privateBed.Clear();
 		airlocks.Clear();
 		tradeDock.Clear();
 		seating.Clear();
@@ -363,7 +364,7 @@ public partial class playerBuilder : MonoBehaviour
 	/// Rolls against chance percent (0 to 99 &lt; chance); a chance of 0 never breaks a tile, and
 	/// 100 always breaks a non-empty one.
 	/// </summary>
-	public IEnumerator crackTile(int i, int j, int k, int chance)
+	public IEnumerator destroyCell(int i, int j, int k, int chance)
 	{
 		int dizzis = UnityEngine.Random.Range(0,100);
 		if (dizzis < chance && cellID[k, i, j] > 0)
@@ -393,7 +394,7 @@ public partial class playerBuilder : MonoBehaviour
 			}
 			
 			cord tempCord = new cord(i, j, k);
-			for (int c = 0; c < meeple.meeps.Count; c++)
+			for (int c = meeple.meeps.Count - 1; c >= 0; c--)
 			{
 				// Crew on or next to the broken tile, diagonals included, are flung out if
 				// unsuited; suited crew just count as outdoors.
@@ -414,12 +415,11 @@ public partial class playerBuilder : MonoBehaviour
 			{
 				for (int c = 0; c < meeple.jobs.Count; c++)
 				{
-					// The job is read again after cancelTask, which assumes cancelTask does not
-					// remove it from the list.
+					// cancelTask removes the job, so the overlay is refreshed on this cell itself.
 					if (cord.same(meeple.jobs[c].pos, tempCord))
 					{
 						meeple.cancelTask(c);
-						updateJobCell(meeple.jobs[c].pos.x, meeple.jobs[c].pos.y, meeple.jobs[c].pos.z, false);
+						updateJobCell(i, j, k, false);
 						break;
 					}
 				}

@@ -20,6 +20,7 @@ public partial class playerBuilder : MonoBehaviour {
     public static RuntimeAnimatorController[] anims;
     public static RuntimeAnimatorController bulkheadWired;
     public Sprite normalSelector, workSelector, workSelectorItem, salvageSelector, cancelSelector;
+    public Color assignedColor, idleColor, suspendedColor;
 
     GameObject roomInfo, powerInfo, shieldInfo, fuelInfo, highPowerInfo, rotateInfo;
     Text roomOxygentxt, roomPowertxt, shieldInfotxt, fuelInfotxt, highPowertxt;
@@ -52,6 +53,7 @@ public partial class playerBuilder : MonoBehaviour {
     int camTick;
     IEnumerator camBlend;
     float camBlendInc;
+    Vector3 lastMousePos;
 
     public bool loading = true;
     bool buildable;
@@ -104,7 +106,7 @@ public partial class playerBuilder : MonoBehaviour {
     }
 
     public void startLoadSequence() {
-        StartCoroutine(loadGameData());
+        StartCoroutine(readGameSave(System.DateTime.Now));
     }
 
     /// <summary>
@@ -135,7 +137,7 @@ public partial class playerBuilder : MonoBehaviour {
     /// </summary>
     IEnumerator meteorDoom() {
         if (rooms.Count > 0) {
-            int selectedRoom = Random.Range(0, rooms.Count-1);
+            int selectedRoom = Random.Range(0, rooms.Count);
             // If the chosen room has no cells, pick again from the rooms that do. If none have
             // cells, the check below skips the strike.
             if (rooms[selectedRoom].Count == 0) {
@@ -146,117 +148,23 @@ public partial class playerBuilder : MonoBehaviour {
                     }
                 }
                 if (roomSpots.Count > 0) {
-                    selectedRoom = roomSpots[Random.Range(0, roomSpots.Count-1)];
+                    selectedRoom = roomSpots[Random.Range(0, roomSpots.Count)];
                 }
             }
             if (rooms[selectedRoom].Count > 0) {
-                int selectedCell = Random.Range(0, rooms[selectedRoom].Count-1);
+                int selectedCell = Random.Range(0, rooms[selectedRoom].Count);
                 // The integer Random.Range excludes its upper bound, so size and effect are each 0
                 // to 3.
                 int size = Random.Range(0, 4);
                 int effect = Random.Range(0, 4);
-                // The spawn cord reuses the fourth and fifth cord slots to carry size and effect
-                // to spawnMeteor.
-                cord spot = new cord(rooms[selectedRoom][selectedCell], size, effect, 0);
+                // The spawn cord is a copy of the chosen cell, where the meteor lands.
+                cord spot = new cord(rooms[selectedRoom][selectedCell], 0, 0, 0);
                 builderUI.self.spawnMeteor(spot);
             }
         }
         yield return new WaitForSeconds(Random.Range(0.5f, 2.5f));
         if (meteorShower) {
             StartCoroutine(meteorDoom());
-        }
-    }
-
-    /// <summary>
-    /// Rebuilds the saved base from scratch behind the loading screen. Each stage waits for the one
-    /// before, because later stages read the grids the earlier ones fill.
-    /// </summary>
-    IEnumerator loadGameData() {
-        if (System.DateTime.Compare(System.DateTime.Now, QuestionsUI.self.nextQ) >= 0) {
-            yield return StartCoroutine(QuestionsUI.self.postQuestion());
-        }
-        StartCoroutine(player.self.pullSystem());
-        StartCoroutine(player.self.pullRank());
-        // remove all cells
-        yield return StartCoroutine(setAllCells(0));
-
-        // comission cells
-        string[] cells = player.self.baseCells.Split(';');
-        int[] reList;
-        for (int i=0; i<cells.Length; i++) {
-            if (cells[i] != "") {
-                string[] chunk = cells[i].Split('-');
-                // Saved cell records are '-'-separated: chunk[1] is the layer (the first itemID
-                // index), chunk[0] the type, chunk[4] the extra value. chunk[2] and chunk[3] are
-                // the two grid coordinates. Every field must parse as an int or int.Parse throws
-                // and loading halts.
-                cord curp = new cord(int.Parse(chunk[2]), int.Parse(chunk[3]), int.Parse(chunk[1]), int.Parse(chunk[0]), false, int.Parse(chunk[4]));
-                yield return StartCoroutine(addJob(curp, 0, 0, 0, false, 1f));
-
-                // Recipe data comes in groups of four. The first value offsets chunk[3] and the
-                // second offsets chunk[2], marking extra cells that belong to this piece.
-                reList = system.self.getRecipes(1, System.Convert.ToInt32(chunk[0]));
-                for (int a = 0; a < reList.Length; a += 4) {
-                    // Sub-cells are placed only inside the 16..47 build area and only where no
-                    // item sits yet. Offsets that reach past the edge are dropped instead of
-                    // indexing out of the build area.
-                    if (int.Parse(chunk[3])+reList[a] >= 16 && int.Parse(chunk[3])+reList[a] < 48
-                        && int.Parse(chunk[2])+reList[a+1] >= 16 && int.Parse(chunk[2])+reList[a+1] < 48 && itemID[int.Parse(chunk[1]), (int.Parse(chunk[3])+reList[a]), (int.Parse(chunk[2])+reList[a+1])] == 0) {
-                        cord subp = new cord(int.Parse(chunk[2])+reList[a+1], int.Parse(chunk[3])+reList[a], int.Parse(chunk[1]));
-                        yield return StartCoroutine(addJob(subp, cells[i], 1, 1, false, 1f));
-                    }
-                }
-
-                // Yielding once per record spreads a large base over several frames, so the
-                // loading screen keeps updating.
-                yield return null;
-            }
-        }
-        // wait for all changes to be implimented
-        yield return new WaitWhile(() => pendingCellAmount() > 0);
-
-        // commission items
-        string[] items = player.self.baseItems.Split(';');
-        for (int i=0; i<items.Length; i++) {
-            if (items[i] != "") {
-                string[] chunk = items[i].Split('-');
-                cord curp = new cord(int.Parse(chunk[2]), int.Parse(chunk[3]), int.Parse(chunk[1]), int.Parse(chunk[0]), false, int.Parse(chunk[4]));
-                yield return StartCoroutine(addJob(curp, 0, 1, 0, false, 1f));
-                yield return null;
-            }
-        }
-
-        // load spawns
-        if (player.self.stationValue == 4) {
-            yield return StartCoroutine(spawnStartingShips());
-        }
-        
-        yield return StartCoroutine(spawnStartingMeeple());
-        yield return StartCoroutine(loadStartingMarket());
-
-        // Room building runs only after the job queue has drained, so it sees the final layout.
-        yield return new WaitWhile(() => jobsInQueue() > 0);
-        yield return null;
-
-        // Two passes of buildRoomSingle: first with updateAllRooms off, then with it on. Each pass
-        // waits for the previous one to finish because they share the building flag.
-        updateAllRooms = false;
-        StartCoroutine(buildRoomSingle());
-        yield return new WaitWhile(() => building == true);
-        yield return null;
-
-        updateAllRooms = true;
-        StartCoroutine(buildRoomSingle());
-        yield return new WaitWhile(() => building == true || updateAllRooms == true);
-        yield return null;
-        // Loading and the loading screen are cleared only at the very end, since Update ignores
-        // input while loading is true.
-        buildCells = false;
-
-        loading = false;
-        loadingScreen.SetActive(false);
-        if (tutorial.doingTutorial) {
-            tutorial.self.resetTutorial();
         }
     }
 
@@ -298,10 +206,10 @@ public partial class playerBuilder : MonoBehaviour {
                 }
             }
             // camera
+            if (camFollow && camFollowID >= meeple.meeps.Count) {
+                camFollow = false;
+            }
             if (camFollow && camFollowID < meeple.meeps.Count) {
-                if (camFollowID >= meeple.meeps.Count) {
-                    camFollow = false;
-                }
                 if (meeple.meeps[camFollowID].p.z != p.z) {
                     setLayer(meeple.meeps[camFollowID].p.z);
                 }
@@ -658,7 +566,7 @@ public partial class playerBuilder : MonoBehaviour {
                 // spawn meeple for testing
                 if (!jobTasking) {
                     if (Input.GetKeyDown(KeyCode.Alpha0)) {
-                        builderUI.self.meteorDoom();
+                        StartCoroutine(meteorDoom());
                     }
                     if (Input.GetKeyDown(KeyCode.Alpha1) && // miner
                         p.x >= 16 && p.x < 48 && p.y >= 16 && p.y < 48 && cellID[p.z, p.x, p.y] > 0) {

@@ -66,10 +66,8 @@ public class runTimeLog : MonoBehaviour
 		
 		lines[shownLines].txt.text = msg;
 		lineCord[shownLines] = new cord(-1,-1,-1);
-		// Height already includes UIScale and is scaled again here, so content size grows with the
-		// square of the scale.
 		height = lines[shownLines].txt.rectTransform.rect.height * options.UIScale;
-		Vector2 pos2 = new Vector2(content.rect.width, height*(lines.Count+1)*options.UIScale);
+		Vector2 pos2 = new Vector2(content.rect.width, height*(lines.Count+1));
 		content.sizeDelta = pos2;
 
 		alignLogs();
@@ -97,7 +95,6 @@ public class runTimeLog : MonoBehaviour
 		// keep (-1,-1,-1).
 		lineCord[shownLines] = new cord(newcord, 0, 0, 0);
 		height = lines[shownLines].txt.rectTransform.rect.height * options.UIScale;
-		// Unlike the plain overload, height is not scaled a second time here.
 		Vector2 pos3 = new Vector2(content.rect.width, height*(lines.Count+1));
 		content.sizeDelta = pos3;
 

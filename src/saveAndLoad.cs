@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
-using ProtoTurtle.BitmapDrawing;
 using Prototype.NetworkLobby;
 
 /// <summary>
@@ -46,7 +45,7 @@ public class saveAndLoad : MonoBehaviour {
 	/// <summary>
 	/// Slot name without the "[MSSAVE]" prefix, taken from a clicked slot or typed into saveField.
 	/// </summary>
-	private string selectedSlot;
+	private string selectedSlot = "";
 	/// <summary>
 	/// Full paths from the last slot listing; select and delete match against these, not a fresh
 	/// directory scan.
@@ -258,6 +257,7 @@ public class saveAndLoad : MonoBehaviour {
 				// kept under the scroll content.
 				newSlot.transform.SetParent (loadSlotlist, true);
 				newSlot.GetComponent<Text> ().text = splitter [1];
+				newSlot.GetComponent<saveSlot> ().loadSlot = true;
 			}
 		}
 	}

@@ -8,6 +8,7 @@ public class saveSlot : MonoBehaviour {
 	/// </summary>
 	public static saveSlot selected;
 	public Text txt;
+	public bool loadSlot;
 	private Color hover = new Color(1f, 0.6f, 0f, 1f);
 	private Color select = new Color(1f, 0.2f, 0f, 1f);
 	private Color32 normal = Color.white;
@@ -32,9 +33,11 @@ public class saveSlot : MonoBehaviour {
 		}
 		txt.color = select;
 		selected = this;
-		saveAndLoad.self.selectSaveSlot(txt.text);
+		if(loadSlot) saveAndLoad.self.selectSlot(txt.text);
+		else saveAndLoad.self.selectSaveSlot(txt.text);
 	}
 	public void deleteSlot(){
-		saveAndLoad.self.deleteSaveSlot(txt.text);
+		if(loadSlot) saveAndLoad.self.deleteLoadSlot(txt.text);
+		else saveAndLoad.self.deleteSaveSlot(txt.text);
 	}
 }

@@ -133,6 +133,11 @@ public class titleUI : NetworkBehaviour {
 		hideMenus();
 		NewServerMenu.SetActive(true);
 	}
+	public void showServerList() {
+		hideMenus();
+		serverListMenu.SetActive(true);
+		((NetworkController)NetworkManager.singleton).RetrieveServers();
+	}
 
 
 
@@ -176,12 +181,11 @@ public class titleUI : NetworkBehaviour {
         if (success)
         {
             Debug.Log("match successfully joined");
-            // Raises player.waitingToLoad before host start and scene change.
-            player.waitingToLoad = true;
+            // Raises player.receiving before the client starts and loads the server's scene, so
+            // the station waits for the server's data.
+            player.receiving = true;
             Debug.Log("waiting to load");
-            NetworkServer.Listen(matchInfo, 9000);
-            NetworkManager.singleton.StartHost(matchInfo);
-            NetworkManager.singleton.ServerChangeScene("singleplayer");
+            NetworkManager.singleton.StartClient(matchInfo);
         }
         else
         {

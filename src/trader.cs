@@ -66,10 +66,10 @@ public class trader : MonoBehaviour {
         }
 
         // Strip cells run from -3 to +3 along the airlock's wall axis, each shifted one cell
-        // outward by mult; cells[4] is shifted a second step outward.
+        // outward by mult.
         cord[] cells = new cord[7];
         cells[0] = new cord(pos.x + mult * ydir, pos.y + mult * xdir, pos.z);
-        cells[4] = new cord(pos.x + ydir + mult * ydir, pos.y + xdir + mult * xdir, pos.z);
+        cells[4] = new cord(pos.x + xdir + mult * ydir, pos.y + ydir + mult * xdir, pos.z);
         cells[1] = new cord(pos.x - xdir + mult * ydir, pos.y - ydir + mult * xdir, pos.z);
         cells[2] = new cord(pos.x - 2 * xdir + mult * ydir, pos.y - 2 * ydir + mult * xdir, pos.z);
         cells[3] = new cord(pos.x - 3 * xdir + mult * ydir, pos.y - 3 * ydir + mult * xdir, pos.z);
@@ -127,7 +127,7 @@ public class trader : MonoBehaviour {
 
         cord[] cells = new cord[7];
         cells[0] = new cord(pos.x + mult * ydir, pos.y + mult * xdir, pos.z);
-        cells[4] = new cord(pos.x + ydir + mult * ydir, pos.y + xdir + mult * xdir, pos.z);
+        cells[4] = new cord(pos.x + xdir + mult * ydir, pos.y + ydir + mult * xdir, pos.z);
         cells[1] = new cord(pos.x - xdir + mult * ydir, pos.y - ydir + mult * xdir, pos.z);
         cells[2] = new cord(pos.x - 2 * xdir + mult * ydir, pos.y - 2 * ydir + mult * xdir, pos.z);
         cells[3] = new cord(pos.x - 3 * xdir + mult * ydir, pos.y - 3 * ydir + mult * xdir, pos.z);
@@ -372,8 +372,8 @@ public class trader : MonoBehaviour {
         ships[selShip].res = new int[16];
         for (int i = 0; i < 16; i++)
         {
-            // Reads index i * (loadID + 1), not loadID * 16 + i.
-            ships[selShip].res[i] = dataController.data.shipResources[i * (loadID + 1)];
+            // Each ship saved 16 resources after those of the ships before it.
+            ships[selShip].res[i] = dataController.data.shipResources[loadID * 16 + i];
         }
 
         // Recruits of all ships are saved in one flat list, so this ship's entries begin after the
@@ -427,12 +427,14 @@ public class trader : MonoBehaviour {
             }
             else if (ships[selShip].progress == 800)
             {
-                // Reward and rank check also run for a reloaded ship that docks again, even if it
-                // had already docked before the save.
-                builderUI.self.showCreditIcon(pos);
-                builderUI.credits = builderUI.credits + 50;
-                builderUI.renown = builderUI.renown + 1;
-                rankCheck(ships[selShip]);
+                // A reloaded ship saved at step 800 or later was paid when it first docked.
+                if (bonusRange < 800)
+                {
+                    builderUI.self.showCreditIcon(pos);
+                    builderUI.credits = builderUI.credits + 50;
+                    builderUI.renown = builderUI.renown + 1;
+                    rankCheck(ships[selShip]);
+                }
 
                 if (tutorial.doingTutorial)
                 {
@@ -840,11 +842,11 @@ public class trader : MonoBehaviour {
                 ensigns++;
             }
         }
-        int rank = 0;
+        int rank = builderUI.ranks.Length;
         for (int i = 0; i < builderUI.ranks.Length; i++)
         {
             // Rank is the index of the first threshold above renown; renown at or past every
-            // threshold leaves rank 0, so no officer is spawned.
+            // threshold gives the top rank, ranks.Length.
             if (builderUI.renown < builderUI.ranks[i])
             {
                 rank = i;

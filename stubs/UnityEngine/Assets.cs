@@ -1,0 +1,107 @@
+// Stand-in for the Unity engine: assets (Texture2D with real pixels, Sprite, AudioClip, RuntimeAnimatorController) and Resources.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+	// pixels are kept bottom row first, as Unity does; PNG rows go top down
+	public class Texture2D : Object
+	{
+		Color32[] pixels;
+		public int width { get; private set; }
+		public int height { get; private set; }
+
+		public Texture2D(int width, int height)
+		{
+			this.width = width;
+			this.height = height;
+			pixels = new Color32[width * height];
+		}
+
+		public bool LoadImage(byte[] data)
+		{
+			StbImageSharp.ImageResult img;
+			try { img = StbImageSharp.ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha); }
+			catch (Exception) { return false; }
+			width = img.Width;
+			height = img.Height;
+			pixels = new Color32[width * height];
+			for (int y = 0; y < height; y++)
+				for (int x = 0; x < width; x++)
+				{
+					int i = ((height - 1 - y) * width + x) * 4;
+					pixels[y * width + x] = new Color32(img.Data[i], img.Data[i + 1], img.Data[i + 2], img.Data[i + 3]);
+				}
+			return true;
+		}
+
+		public byte[] EncodeToPNG()
+		{
+			var data = new byte[width * height * 4];
+			for (int y = 0; y < height; y++)
+				for (int x = 0; x < width; x++)
+				{
+					var c = pixels[y * width + x];
+					int i = ((height - 1 - y) * width + x) * 4;
+					data[i] = c.r; data[i + 1] = c.g; data[i + 2] = c.b; data[i + 3] = c.a;
+				}
+			using (var ms = new MemoryStream())
+			{
+				new StbImageWriteSharp.ImageWriter().WritePng(data, width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, ms);
+				return ms.ToArray();
+			}
+		}
+	}
+
+	public class Sprite : Object
+	{
+		internal Texture2D texture;
+		internal Rect rect;
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+		{
+			return new Sprite { texture = texture, rect = rect, name = texture.name };
+		}
+	}
+
+	public class AudioClip : Object { }
+	public class RuntimeAnimatorController : Object { }
+
+	// Unity's Resources folder: Resources/<path>.<ext> beside the program
+	public static class Resources
+	{
+		static Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+
+		static string File(string path, string ext) { return Path.Combine(AppContext.BaseDirectory, "Resources", path + ext); }
+
+		public static Object Load(string path) { return Load<Object>(path); }
+		public static T Load<T>(string path) where T : Object
+		{
+			if (loaded.TryGetValue(path, out var hit)) return hit as T;
+			Object o = null;
+			if (System.IO.File.Exists(File(path, ".wav"))) o = new AudioClip();
+			else if (System.IO.File.Exists(File(path, ".controller"))) o = new RuntimeAnimatorController();
+			else return null;
+			o.name = Path.GetFileName(path);
+			loaded[path] = o;
+			return o as T;
+		}
+
+		// a sheet is cut into square cells as tall as the image, left to right
+		public static T[] LoadAll<T>(string path) where T : Object
+		{
+			var file = File(path, ".png");
+			if (!System.IO.File.Exists(file)) return new T[0];
+			var tex = new Texture2D(1, 1) { name = Path.GetFileName(path) };
+			tex.LoadImage(System.IO.File.ReadAllBytes(file));
+			var cells = new List<T>();
+			for (int i = 0; i < tex.width / tex.height; i++)
+			{
+				var s = Sprite.Create(tex, new Rect(i * tex.height, 0, tex.height, tex.height), new Vector2(0.5f, 0.5f));
+				s.name = tex.name + "_" + i;
+				cells.Add(s as T);
+			}
+			return cells.ToArray();
+		}
+	}
+}

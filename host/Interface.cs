@@ -23,7 +23,9 @@ public static partial class Scenes
 		GameObject grid = Obj("Grid", null);
 		grid.AddComponent<SpriteRenderer>();
 		b.grid = grid;
+		// cell (31,31) of the layer in view is at the camera's height on loading (playerBuilder.readGameSave)
 		b.firstCellOrigin = Obj("FirstCellOrigin", null).transform;
+		b.firstCellOrigin.position = new Vector3(0, -5, 0);
 
 		// hover readouts, shown at the pointer
 		b.xyzText = Label("CursorCell", group, "", 60, 680);

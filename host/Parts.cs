@@ -12,14 +12,14 @@ public static partial class Scenes
 		"Speed up", "Slow down", "Build", "Salvage", "Cancel", "Rotate", "Trade airlock" };
 
 	/// <summary>
-	/// The options object and its menu (inactive until opened). Screen-space positions: the sliders
-	/// follow the mouse's x between their two ends.
+	/// The options object and its menu (inactive until opened). The menu's positions are screen
+	/// positions: a grabbed slider follows the mouse's x from 400 (left end) to 800 (right end).
 	/// </summary>
 	static options Options(Transform canvas, CanvasScaler scaler)
 	{
-		options o = Obj("Options", canvas).AddComponent<options>();
+		options o = Obj("OptionsManager", canvas).AddComponent<options>();
 		o.CScaler = scaler;
-		GameObject menu = Panel("OptionsMenu", canvas, false, 640, 400);
+		GameObject menu = Panel("OptionsMenu", canvas, false);
 		o.menu = menu;
 		Btn("VisualTab", menu.transform, "Visual", () => o.changeOptionsMenu(0), 300, 700);
 		Btn("AudioTab", menu.transform, "Audio", () => o.changeOptionsMenu(1), 500, 700);

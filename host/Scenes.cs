@@ -54,7 +54,7 @@ public static partial class Scenes
 			case "wait":
 				float seconds;
 				if (!float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) return "usage: wait SECONDS";
-				Engine.Run(seconds);
+				Wait(seconds);
 				return "";
 			case "type":
 				string[] nt = rest.Split(new[] { ' ' }, 2);
@@ -70,6 +70,20 @@ public static partial class Scenes
 				return null;
 		}
 		return Help;
+	}
+
+	/// <summary>
+	/// Runs frames for that much game time; while the game is paused (time scale 0, as when a save
+	/// loads) a frame counts as one frame step, so the wait still ends.
+	/// </summary>
+	static void Wait(float seconds)
+	{
+		float left = seconds;
+		do
+		{
+			Engine.Frame();
+			left -= Time.timeScale > 0 ? Time.deltaTime : Engine.FrameStep;
+		} while (left > 1e-4f);
 	}
 
 	/// <summary>

@@ -197,8 +197,8 @@ public static partial class Scenes
 		GameObject oops = Panel("Oops", menu.transform, false, 0, -180);
 		bugs.oops = oops;
 		Label("OopsText", oops.transform, "The report could not be sent.");
-		// The mail server is a setting: the environment variable SMTP_HOST.
-		// (set here once bugReporter has the field for it)
+		// The mail server is a setting: the environment variable SMTP_HOST, else this machine.
+		bugs.smtp = Environment.GetEnvironmentVariable("SMTP_HOST") ?? "localhost";
 		return bugs;
 	}
 
@@ -208,7 +208,7 @@ public static partial class Scenes
 	/// </summary>
 	static void Tutorial(Transform canvas)
 	{
-		tutorial tut = Obj("Tutorial", canvas).AddComponent<tutorial>();
+		tutorial tut = Obj("TutorialManager", canvas).AddComponent<tutorial>();
 		tut.titleScreen = false;
 		const int steps = 64;
 		int[] byGame = { 4, 5, 10, 14, 19, 21, 24, 25, 27, 28, 36, 42, 46, 55, 61 };

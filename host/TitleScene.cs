@@ -35,7 +35,7 @@ public static partial class Scenes
 		saveAndLoad s = SaveAndLoad(c, loadScreen, false);
 		ui.UIPrefabs = new GameObject[] { canvas, o.gameObject, s.gameObject, audio };
 
-		tutorial tut = Obj("Tutorial", null).AddComponent<tutorial>();
+		tutorial tut = Obj("TutorialManager", null).AddComponent<tutorial>();
 		tut.titleScreen = true;
 		tut.popups = new GameObject[0];
 		tut.optional = new GameObject[0];
@@ -99,7 +99,8 @@ public static partial class Scenes
 		GameObject multi = Panel("MultiplayerMenu", c, false, 640, 400);
 		title.multiplayerMenu = multi;
 		Btn("HostGame", multi.transform, "Host a game", title.showHostMenu, 0, 100);
-		Btn("DirectIP", multi.transform, "Direct IP", title.showIP, 0, 60);
+		Btn("ServerList", multi.transform, "Join a game", title.showServerList, 0, 60);
+		Btn("DirectIP", multi.transform, "Direct IP", title.showIP, 0, 20);
 		Btn("MultiplayerBack", multi.transform, "Back", title.showGameTypesMenu, 0, -20);
 
 		GameObject hosting = Panel("HostingMenu", c, false, 640, 400);

@@ -35,12 +35,6 @@ public class MailServer : IDisposable
         Folder = folder;
         Directory.CreateDirectory(folder);
         certificate = MakeCertificate(host);
-        using (X509Store store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
-        {
-            store.Open(OpenFlags.ReadWrite);
-            store.Add(certificate);
-        }
-
         var options = new SmtpServer.SmtpServerOptionsBuilder()
             .ServerName(host)
             .Endpoint(e => e.Endpoint(new IPEndPoint(IPAddress.Loopback, port)).Certificate(certificate).AllowUnsecureAuthentication(false))
@@ -51,6 +45,11 @@ public class MailServer : IDisposable
         running = new SmtpServer.SmtpServer(options, services).StartAsync(stop.Token);
         if (running.IsFaulted)
             running.GetAwaiter().GetResult();
+        using (X509Store store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
+        {
+            store.Open(OpenFlags.ReadWrite);
+            store.Add(certificate);
+        }
     }
 
     static X509Certificate2 MakeCertificate(string host)

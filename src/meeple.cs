@@ -3466,6 +3466,10 @@ public class meeple : MonoBehaviour {
           oxygen--;
           ox = true;
         }
+      } else {
+        // With air at or above 10 per cell, each unsuited crew member still consumes 1 air per
+        // second.
+        playerBuilder.roomOxygen[roomid]--;
       }
 
       if (ox == true) {
@@ -3490,10 +3494,6 @@ public class meeple : MonoBehaviour {
           die();
           runTimeLog.self.log(meepName+" died of asphyxiation", p);
         }
-      } else {
-        // With air at or above 10 per cell, each unsuited crew member still consumes 1 air per
-        // second.
-        playerBuilder.roomOxygen[roomid]--;
       }
     } else {
       // A suit supplies full oxygen, so room air is neither drawn nor checked.

@@ -12,9 +12,10 @@ namespace UnityEngine
 	public enum KeyCode
 	{
 		Tab = 9, Space = 32, Comma = 44, Minus = 45, Period = 46, Slash = 47,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7,
+		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
 		Less = 60, Equals = 61, Greater = 62,
-		A = 97, B = 98, D = 100, H = 104, O = 111, P = 112, R = 114, S = 115, T = 116, U = 117, V = 118, W = 119, X = 120, Z = 122,
+		// every letter, so that a key binding can take any of them
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
 		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
 		RightShift = 303, LeftShift = 304,
 		Mouse0 = 323, Mouse1 = 324, Mouse2 = 325

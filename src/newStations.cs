@@ -68,9 +68,9 @@ public static class newStations
 	static int[] crewRoles = { 2, 1, 2, 3, 6 };
 
 	/// <summary>
-	/// A one-deck station on layer 15 around (33,33): a floor of w by h, an airlock in the middle of
-	/// the south wall with suits beside it, life support, a power cell, a food unit, a container, a
-	/// bed for each of the crew, and minerals by richness.
+	/// A one-deck station on layer 15 around (33,33): a floor of w by h, an airlock chamber off the
+	/// middle of the south wall with suits beside its bulkhead, life support, a power cell, a food
+	/// unit, a container, a bed for each of the crew, and minerals by richness.
 	/// </summary>
 	static gameData station(int w, int h, int crew, int richness)
 	{
@@ -81,9 +81,14 @@ public static class newStations
 		int y1 = y0 + h - 1;
 		int size = deck(d, x0, y0, x1, y1, 15);
 
-		// The outer part faces out (-y) once turned half round, as a placed one is.
-		item(d, 33, y0, 15, 2, 3);
-		item(d, 33, y0 - 1, 15, 3, 1);
+		// The airlock has its own chamber beyond the south wall, behind a bulkhead, so that using it
+		// vents only the chamber, whose room also holds the bulkhead. The outer part faces out (-y)
+		// once turned half round, as a placed one is.
+		int chamber = deck(d, 33, y0 - 2, 33, y0 - 2, 15) + 1;
+		cell(d, 33, y0 - 1, 15, 1);
+		item(d, 33, y0 - 1, 15, 1, 1);
+		item(d, 33, y0 - 2, 15, 2, 3);
+		item(d, 33, y0 - 3, 15, 3, 1);
 		item(d, 34, y0, 15, 7, 0);
 		item(d, x0, y0 + 1, 15, 13, 0);
 		item(d, x0, y0 + 2, 15, 20, 0);
@@ -96,6 +101,7 @@ public static class newStations
 		}
 		d.roomOxygen.Add(0);
 		d.roomOxygen.Add(size * 10);
+		d.roomOxygen.Add(chamber * 10);
 
 		d.inventory[0] = 20 * richness;
 		d.inventory[1] = 15 * richness;

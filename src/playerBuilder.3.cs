@@ -196,7 +196,7 @@ public partial class playerBuilder : MonoBehaviour {
 		}
 		// if its a bulkhead trigger osmosis to test the room atmosphere
         if (itemID[num3, num1, num2] == 1) {
-			
+			SoundLibrary.self.DoorOpen();
             // Rotations 0 and 2 face along x, so the two rooms lie at x+1 and x-1; rotations 1 and
             // 3 check along y instead.
             if (direction == 0 || direction == 2) 									// check direction

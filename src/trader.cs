@@ -84,7 +84,7 @@ public class trader : MonoBehaviour {
                 {
                     // No bounds check, so an airlock within a cell or level of the grid edge makes
                     // this index leave the array.
-                    if (playerBuilder.cellID[cells[z].z + i, cells[z].x + j * ydir, cells[z].y + j * xdir] != 0)
+                    if (playerBuilder.cellID[cells[z].z + i, cells[z].x + j * xdir, cells[z].y + j * ydir] != 0)
                     {
                         return false;
                     }
@@ -140,10 +140,10 @@ public class trader : MonoBehaviour {
             {
                 for (int z = 0; z < 7; z++)
                 {
-                    if (playerBuilder.cellID[cells[z].z + i, cells[z].x + j * ydir, cells[z].y + j * xdir] != 0)
+                    if (playerBuilder.cellID[cells[z].z + i, cells[z].x + j * xdir, cells[z].y + j * ydir] != 0)
                     {
                         // Returned cords use (x, y, z) order, while cellID is indexed [z, x, y].
-                        blocked.Add(new cord(cells[z].x + j * ydir, cells[z].y + j * xdir, cells[z].z + i));
+                        blocked.Add(new cord(cells[z].x + j * xdir, cells[z].y + j * ydir, cells[z].z + i));
                     }
                 }
             }

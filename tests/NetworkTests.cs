@@ -16,16 +16,7 @@ public class NetworkTests : IDisposable
 {
 	public NetworkTests()
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "net-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
-		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dir);
-		Engine.Reset();
-		player.receiving = false;
-		dataController.resetCurrentGameData();
-		meeple.jobs.Clear();
-		Scenes.Register();
-		SceneManager.LoadScene("title");
-		Engine.Frame();
+		Play.Title();
 	}
 
 	public void Dispose()

@@ -52,4 +52,48 @@ public static class Play
 			Engine.Frame();
 		}
 	}
+
+	/// <summary>
+	/// Points the mouse at the cell of the layer in view, as the screen shows it.
+	/// </summary>
+	public static void Point(int x, int y)
+	{
+		Vector3 w = playerBuilder.getCellPosition(x, y, playerBuilder.self.p.z);
+		Camera cam = Camera.main;
+		float unit = 2 * cam.orthographicSize / Screen.height;
+		Vector3 c = cam.transform.position;
+		Input.SetMousePosition(new Vector3((w.x - c.x) / unit + Screen.width / 2f, (w.y - c.y) / unit + Screen.height / 2f, 0));
+		Engine.Frame();
+		Assert.True(playerBuilder.self.p.x == x && playerBuilder.self.p.y == y, "pointer missed the cell");
+	}
+
+	/// <summary>
+	/// Clicks the cell with the tool in hand.
+	/// </summary>
+	public static void ClickCell(int x, int y)
+	{
+		Point(x, y);
+		Input.PressMouse(0);
+		Engine.Frame();
+	}
+
+	/// <summary>
+	/// Picks a tool from the build menu, turns it, and clicks the cell with it.
+	/// </summary>
+	public static void Place(string tool, int x, int y, int turns = 0)
+	{
+		Click(tool);
+		for (int i = 0; i < turns; i++) Scenes.Command("key R");
+		ClickCell(x, y);
+	}
+
+	/// <summary>
+	/// The developer's sandbox (right shift and slash): tools act at once and the number keys work.
+	/// </summary>
+	public static void Sandbox()
+	{
+		Input.HoldKey(KeyCode.RightShift, true);
+		Scenes.Command("key Slash");
+		Input.HoldKey(KeyCode.RightShift, false);
+	}
 }

@@ -21,8 +21,8 @@ namespace UnityEngine
 
 		public bool LoadImage(byte[] data)
 		{
-			StbImageSharp.ImageResult img;
-			try { img = StbImageSharp.ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha); }
+			BigGustave.Png img;
+			try { img = BigGustave.Png.Open(data); }
 			catch (Exception) { return false; }
 			width = img.Width;
 			height = img.Height;
@@ -30,25 +30,24 @@ namespace UnityEngine
 			for (int y = 0; y < height; y++)
 				for (int x = 0; x < width; x++)
 				{
-					int i = ((height - 1 - y) * width + x) * 4;
-					pixels[y * width + x] = new Color32(img.Data[i], img.Data[i + 1], img.Data[i + 2], img.Data[i + 3]);
+					var p = img.GetPixel(x, height - 1 - y);
+					pixels[y * width + x] = new Color32(p.R, p.G, p.B, p.A);
 				}
 			return true;
 		}
 
 		public byte[] EncodeToPNG()
 		{
-			var data = new byte[width * height * 4];
+			var png = BigGustave.PngBuilder.Create(width, height, true);
 			for (int y = 0; y < height; y++)
 				for (int x = 0; x < width; x++)
 				{
 					var c = pixels[y * width + x];
-					int i = ((height - 1 - y) * width + x) * 4;
-					data[i] = c.r; data[i + 1] = c.g; data[i + 2] = c.b; data[i + 3] = c.a;
+					png.SetPixel(new BigGustave.Pixel(c.r, c.g, c.b, c.a, false), x, height - 1 - y);
 				}
 			using (var ms = new MemoryStream())
 			{
-				new StbImageWriteSharp.ImageWriter().WritePng(data, width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, ms);
+				png.Save(ms);
 				return ms.ToArray();
 			}
 		}

@@ -1,0 +1,145 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Events in a running station, driven as a player drives them: loading a save, meteor strikes,
+/// shields, trading with a docked ship and refinery requests.
+/// </summary>
+public class StationEventsTests
+{
+	const int Z = 15;
+
+	/// <summary>
+	/// The cells that the meteors now in the air are falling onto (the loaded game starts paused, so
+	/// they hang where they appear, a twentieth of the way down).
+	/// </summary>
+	static List<cord> MeteorTargets()
+	{
+		List<cord> cells = Enumerable.Range(0, 64 * 64).Select(n => new cord(n / 64, n % 64, Z)).ToList();
+		return Engine.SceneObjects().Where(g => g.name == "Meteor(Clone)").Select(g =>
+		{
+			Vector3 target = g.transform.position + new Vector3(8, -8, 0) * 0.95f;
+			return cells.First(c => Vector2.Distance(playerBuilder.getCellPosition(c.x, c.y, c.z), target) < 0.01f);
+		}).ToList();
+	}
+
+	[Fact]
+	public void SavedStationLoadsFromTheTitle()
+	{
+		Play.NewGame();
+		Play.Sandbox();
+		Play.Place("Bed", 33, 33);
+		Assert.Equal(6, playerBuilder.itemID[Z, 33, 33]);
+		int credits = builderUI.credits;
+		string[] crew = meeple.meeps.Select(m => m.meepName).ToArray();
+		Play.Click("Menu");
+		Play.Click("Save");
+		Assert.Equal("", Scenes.Command("type SaveName Mine"));
+		Play.Click("SaveGame");
+		Play.Place("Bed", 33, 33);
+		Scenes.Command("key H");
+		Assert.Equal(0, playerBuilder.itemID[Z, 33, 33]);
+		Assert.NotEqual(credits, builderUI.credits);
+
+		Play.Click("Menu");
+		Play.Click("QuitToTitle");
+		Play.Click("Play");
+		Play.Click("Singleplayer");
+		Play.Click("LoadGameMenu");
+		Play.Click("Mine");
+		Play.Click("LoadGame");
+		Play.Until(() => playerBuilder.self != null && !playerBuilder.self.loading);
+
+		Assert.Equal(6, playerBuilder.itemID[Z, 33, 33]);
+		Assert.Equal(credits, builderUI.credits);
+		Assert.Equal(crew, meeple.meeps.Select(m => m.meepName));
+	}
+
+	[Fact]
+	public void MeteorBreaksTheRoomCellItFallsOnAndVentsTheRoom()
+	{
+		Play.NewGame();
+		Play.Sandbox();
+		Scenes.Command("key Alpha0");
+		cord hit = Assert.Single(MeteorTargets());
+		int room = playerBuilder.roomID[hit.z, hit.x, hit.y];
+		Assert.NotEqual(0, room);
+		List<cord> cells = new List<cord>(playerBuilder.rooms[room]);
+		Assert.True(playerBuilder.roomOxygen[room] > 0);
+
+		Play.Click("Speed1");
+		Play.Until(() => playerBuilder.cellID[hit.z, hit.x, hit.y] == 0, 2);
+		Engine.Run(1);
+		// what is left of the room, if anything, has lost its air
+		var left = cells.Where(c => playerBuilder.cellID[c.z, c.x, c.y] != 0).GroupBy(c => playerBuilder.roomID[c.z, c.x, c.y]).OrderByDescending(g => g.Count());
+		Assert.All(left.Take(1), g =>
+		{
+			Assert.True(playerBuilder.roomIsBreached[g.Key]);
+			Assert.Equal(0, playerBuilder.roomOxygen[g.Key]);
+		});
+
+		// every meteor of a shower falls on a room cell
+		Play.Click("Pause");
+		for (int i = 0; i < 10; i++) Scenes.Command("key Alpha0");
+		Assert.All(MeteorTargets(), c => Assert.Contains(playerBuilder.rooms, r => r.Contains(c)));
+	}
+
+	[Fact]
+	public void ShieldGeneratorOnAPoweredHighCircuitChargesTheShields()
+	{
+		Play.NewGame();
+		Play.Click("Speed3");
+		Play.Sandbox();
+		// a transformer against the hull's circuit feeds the generator's high circuit
+		Play.Place("Transformer", 28, 33);
+		Play.Place("ShieldGenerator", 29, 33, 1);
+		Assert.Equal(33, playerBuilder.itemID[Z, 30, 34]);
+		Assert.Equal(0, playerBuilder.shieldPower);
+		Engine.Run(30);
+		Assert.InRange(playerBuilder.shieldPower, 1, playerBuilder.shieldPowerMax);
+	}
+
+	[Fact]
+	public void BuyingFromADockedShipMovesAResourceAndItsPrice()
+	{
+		Play.NewGame();
+		Play.Click("Speed3");
+		cord airlock = playerBuilder.airlocks[0];
+		Play.Point(airlock.x, airlock.y);
+		Scenes.Command("key T");
+		Play.Until(() => trader.ships.Count > 0 && trader.ships[0].canTrade, 200);
+		tradeShip ship = trader.ships[0];
+		Engine.Click(ship.gameObject);
+		Engine.Frame();
+		int ore = inventory.inv[0], stock = ship.res[0], credits = builderUI.credits, shipCredits = ship.credits;
+
+		Play.Click("Buy0");
+		Assert.Equal(ore + 1, inventory.inv[0]);
+		Assert.Equal(stock - 1, ship.res[0]);
+		Assert.Equal(credits - builderUI.resourcePrices[0], builderUI.credits);
+		Assert.Equal(shipCredits + builderUI.resourcePrices[0], ship.credits);
+		Play.Click("CloseTrade");
+		Assert.False(tradeShip.trading);
+	}
+
+	[Fact]
+	public void RefineryRequestBecomesAProductInTheInventory()
+	{
+		Play.NewGame();
+		Play.Click("Speed3");
+		Play.Sandbox();
+		// against the hull, so on its circuit; the refiner works it
+		Play.Place("Refinery", 28, 32, 2);
+		Assert.Equal(15, playerBuilder.itemID[Z, 29, 32]);
+		int ore = inventory.inv[0];
+		Play.Click("RefineryMenuButton");
+		Play.Click("Request4");
+		Assert.Equal(ore - builderUI.mineralRecipes[4, 0], inventory.inv[0]);
+
+		Play.Until(() => inventory.inv[4] == 1, 60);
+		Assert.Equal(0, builderUI.refineryRequest[4]);
+		Assert.Equal(0, builderUI.assignedRequests[4]);
+	}
+}

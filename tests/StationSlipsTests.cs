@@ -1,0 +1,152 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Slips that gave wrong results in a running station: tile sprites, removing items, breaches,
+/// rooms after a save, the power readout, meteors and camera follow, and the light path.
+/// </summary>
+public class StationSlipsTests
+{
+	/// <summary>
+	/// Places (type 0 tile, 1 item) or salvages (2) as a crew member finishing the job does.
+	/// </summary>
+	static void Build(int newCellType, int newCell, params cord[] at)
+	{
+		foreach (cord c in at) playerBuilder.self.changeCell(new job(c, 0, 0, newCell, newCellType, 0));
+	}
+
+	[Fact]
+	public void SpriteJoinsFloorsOnAllFourSidesWithAFloorAbove()
+	{
+		Play.NewGame();
+		// up, left, SE and NW neighbours and the cell above, nothing at down; the middle is built last
+		Build(0, 1, new cord(31, 30, 5), new cord(30, 31, 5), new cord(30, 29, 5), new cord(29, 30, 5), new cord(30, 30, 6), new cord(30, 30, 5));
+		Assert.Same(sprites.tilesheet[1, 119], playerBuilder.tileRens[5, 30, 30].sprite);
+	}
+
+	[Fact]
+	public void RemovingALabAPlantingBayAndAShieldGeneratorUndoesWhatPlacingThemDid()
+	{
+		Play.NewGame();
+		cord lab = new cord(20, 20, 5), bay = new cord(26, 20, 5), gen1 = new cord(32, 20, 5), gen2 = new cord(38, 20, 5);
+		Build(1, 26, lab);
+		Assert.Contains(builderUI.researchers, c => playerBuilder.itemID[c.z, c.x, c.y] == 27);
+		Build(2, 0, lab);
+		Assert.Empty(builderUI.researchers);
+
+		meeple.jobs.Clear();
+		Build(1, 23, bay);
+		job other = new job(new cord(26, 26, 5), 0, 10, 1, 1, 0);
+		meeple.jobs.Add(other);
+		meeple.meeps[0].currentJob = 1;
+		Build(2, 0, bay);
+		Assert.Equal(0, meeple.meeps[0].currentJob);
+		Assert.Same(other, Assert.Single(meeple.jobs));
+
+		Build(1, 30, gen1, gen2);
+		Build(2, 0, gen1);
+		Assert.Equal(100, playerBuilder.shieldPowerMax);
+	}
+
+	[Fact]
+	public void BreachFlingsEveryUnsuitedCrewMemberBesideItAndBreaksATileWithAJob()
+	{
+		Play.NewGame();
+		List<string> logged = new List<string>();
+		Engine.Logged += logged.Add;
+		try
+		{
+			cord tile = meeple.meeps[0].p;
+			meeple.meeps[1].p = new cord(tile, 1, 0, 0);
+			meeple.jobs.Clear();
+			meeple.jobs.Add(new job(tile, 0, 10, 1, 1, 0));
+			playerBuilder.self.meteorHit(tile);
+
+			Assert.DoesNotContain(meeple.meeps, m => cord.sameOrAdjacentOrDiagonal(m.p, tile));
+			Assert.Equal(0, playerBuilder.cellID[tile.z, tile.x, tile.y]);
+			Assert.Empty(meeple.jobs);
+			Assert.DoesNotContain(logged, l => l.Contains("Exception"));
+		}
+		finally { Engine.Logged -= logged.Add; }
+	}
+
+	[Fact]
+	public void RoomFlagsMatchTheRoomsAfterASaveAndALoad()
+	{
+		Play.NewGame();
+		Play.Click("Menu");
+		Play.Click("Save");
+		Assert.Equal("", Scenes.Command("type SaveName Slips"));
+		Play.Click("SaveGame");
+		Assert.Equal(playerBuilder.rooms.Count, playerBuilder.roomIsBreached.Count);
+		playerBuilder before = playerBuilder.self;
+		Play.Click("Menu");
+		Play.Click("Load");
+		Play.Click("Slips");
+		Play.Click("LoadGame");
+		Play.Click("ConfirmLoad");
+		Play.Until(() => playerBuilder.self != before && !playerBuilder.self.loading);
+
+		Assert.True(playerBuilder.rooms.Count > 1);
+		Assert.Equal(playerBuilder.rooms.Count, playerBuilder.roomIsBreached.Count);
+		Assert.Equal(playerBuilder.rooms.Count, playerBuilder.roomIsRecreational.Count);
+	}
+
+	[Fact]
+	public void PowerReadoutComesBackOverTheSameCircuitAfterATool()
+	{
+		Play.NewGame();
+		playerBuilder pb = playerBuilder.self;
+		cord wire = Enumerable.Range(0, 64 * 64).Select(n => new cord(n / 64, n % 64, pb.p.z)).First(c => playerBuilder.circuitID[c.z, c.x, c.y] != 0);
+		Vector3 w = playerBuilder.getCellPosition(wire.x, wire.y, wire.z);
+		Camera cam = Camera.main;
+		float unit = 2 * cam.orthographicSize / Screen.height;
+		Assert.Equal("", Scenes.Command("mouse " + ((w.x - cam.transform.position.x) / unit + Screen.width / 2f) + " " + ((w.y - cam.transform.position.y) / unit + Screen.height / 2f)));
+		Engine.Frame();
+		Assert.True(cord.same(wire, pb.p));
+		GameObject powerInfo = builderUI.self.powerInfo;
+		Assert.True(powerInfo.activeSelf);
+
+		Play.Click("Floor");
+		Engine.Frame();
+		Assert.False(powerInfo.activeSelf);
+		Play.Click("StopPlacing");
+		Engine.Frame();
+		Assert.True(powerInfo.activeSelf);
+	}
+
+	[Fact]
+	public void MeteorsReachTheLastCellOfTheLastRoomAndFollowStopsWhenTheCrewMemberIsGone()
+	{
+		Play.NewGame();
+		playerBuilder pb = playerBuilder.self;
+		pb.camFollow = true;
+		pb.camFollowID = meeple.meeps.Count;
+		Engine.Frame();
+		Assert.False(pb.camFollow);
+
+		Build(0, 1, new cord(30, 30, 5), new cord(30, 31, 5));
+		List<cord> room = playerBuilder.rooms[playerBuilder.rooms.Count - 1];
+		Assert.Equal(2, room.Count);
+		Vector3 target = playerBuilder.getCellPosition(room[1].x, room[1].y, room[1].z) - new Vector3(0, 0, 0.1f);
+		Vector3 first = Vector3.Lerp(target + new Vector3(-8, 8, 0), target, 1 / 20f);
+		// paused, meteors hang where they appear; the sandbox key drops one a press
+		builderUI.self.setSpeed(0);
+		pb.toggleJobTasking();
+		for (int i = 0; i < 100; i++) Scenes.Command("key Alpha0");
+		Assert.Contains(Engine.SceneObjects(), g => g.name == "Meteor(Clone)" && Vector2.Distance(g.transform.position, first) < 0.001f);
+	}
+
+	[Fact]
+	public void LightPathClimbsBetweenLayersOnlyThroughClimbableTiles()
+	{
+		dataController.resetCurrentGameData();
+		cord low = new cord(20, 20, 3), high = new cord(20, 20, 4);
+		playerBuilder.cellID[3, 20, 20] = playerBuilder.cellID[4, 20, 20] = 1;
+		Assert.Empty(pathfinding.getLightPath(low, high, true));
+		playerBuilder.cellID[3, 20, 20] = playerBuilder.cellID[4, 20, 20] = 2;
+		Assert.NotEmpty(pathfinding.getLightPath(low, high, true));
+	}
+}

@@ -48,10 +48,10 @@ public static partial class Scenes
 		b.cursorInfo = Label("CursorInfo", canvas, "", 0, 0, false);
 
 		b.speedText = Label("Speed", group, "", 640, 700);
-		Btn("Pause", group, "||", () => b.setSpeed(0), 560, 670);
-		Btn("Speed1", group, "x1", () => b.setSpeed(1), 600, 670);
-		Btn("Speed2", group, "x2", () => b.setSpeed(2), 640, 670);
-		Btn("Speed3", group, "x3", () => b.setSpeed(3), 680, 670);
+		Btn("Pause", group, "||", () => Speed(b, 0), 560, 670);
+		Btn("Speed1", group, "x1", () => Speed(b, 1), 600, 670);
+		Btn("Speed2", group, "x2", () => Speed(b, 2), 640, 670);
+		Btn("Speed3", group, "x3", () => Speed(b, 3), 680, 670);
 		b.creditsText = Label("Credits", group, "", 800, 700);
 		b.renownText = Label("Renown", group, "", 900, 700);
 
@@ -177,6 +177,15 @@ public static partial class Scenes
 	/// <summary>
 	/// A panel with one Text, hidden until the game shows it.
 	/// </summary>
+	/// <summary>
+	/// In a match the speed goes through the local player to every player; alone, straight to the game.
+	/// </summary>
+	static void Speed(builderUI b, float speed)
+	{
+		if (player.self != null) player.self.setSpeed(speed);
+		else b.setSpeed(speed);
+	}
+
 	static GameObject Readout(string name, Transform parent, out Text text)
 	{
 		GameObject g = Panel(name, parent, false);

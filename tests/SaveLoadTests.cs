@@ -1,0 +1,164 @@
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// A new game's station and terrain, a saved station loaded again, and the options file.
+/// </summary>
+public class SaveLoadTests
+{
+	static void Loaded(playerBuilder before)
+	{
+		Play.Until(() => playerBuilder.self != null && playerBuilder.self != before && !playerBuilder.self.loading);
+		Engine.Run(0.1f);
+	}
+
+	static int[] Differ(int[,,] a, int[,,] b)
+	{
+		return Enumerable.Range(0, a.Length).Where(i => a[i / 4096, i / 64 % 64, i % 64] != b[i / 4096, i / 64 % 64, i % 64]).Take(5).ToArray();
+	}
+
+	static string[] Crew()
+	{
+		return meeple.meeps.Select(m => m.meepName + m.role + new Vector3Int(m.p.x, m.p.y, m.p.z) + m.happiness + string.Join("/", m.moodReasons.Where(r => r != ""))).ToArray();
+	}
+
+	static string Ship()
+	{
+		tradeShip s = Assert.Single(trader.ships, t => t.gameObject.activeSelf);
+		return new Vector3Int(s.airlock.x, s.airlock.y, s.airlock.z) + " " + s.credits + " " + string.Join(",", s.res) + " " + string.Join(",", s.meepName);
+	}
+
+	static void Point(cord c)
+	{
+		Vector3 w = playerBuilder.getCellPosition(c.x, c.y, c.z);
+		Camera cam = Camera.main;
+		float unit = 2 * cam.orthographicSize / Screen.height;
+		Vector3 o = cam.transform.position;
+		Assert.Equal("", Scenes.Command(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", (w.x - o.x) / unit + Screen.width / 2f, (w.y - o.y) / unit + Screen.height / 2f)));
+		Assert.Equal(c, playerBuilder.self.p);
+	}
+
+	[Fact]
+	public void NewGameLoadsTheChosenStationWithTheChosenResourcesAndItsTerrainAndNothingOfTheLastOne()
+	{
+		Play.NewGame();
+		gameData last = newStations.stations[2];
+		gameData station = newStations.stations[1];
+		Play.Click("Menu");
+		Play.Click("QuitToTitle");
+		Play.Click("Play");
+		Play.Click("Singleplayer");
+		Play.Click("NewGame");
+		Play.Click("Station1");
+		Play.Click("Resources0");
+		Play.Click("StartGame");
+		Loaded(null);
+
+		var cells = Enumerable.Range(0, station.cellID.Count).Select(i => new cord(station.cellxcord[i], station.cellycord[i], station.cellzcord[i])).ToList();
+		for (int i = 0; i < cells.Count; i++) Assert.Equal(station.cellID[i], playerBuilder.cellID[cells[i].z, cells[i].x, cells[i].y]);
+		for (int i = 0; i < last.cellID.Count; i++)
+		{
+			cord c = new cord(last.cellxcord[i], last.cellycord[i], last.cellzcord[i]);
+			if (!cells.Contains(c)) Assert.Equal(0, playerBuilder.cellID[c.z, c.x, c.y]);
+		}
+		Assert.Equal(station.meepName, meeple.meeps.Select(m => m.meepName));
+		Assert.Equal(newStations.stations[0].inventory.Take(16), inventory.inv.Take(16));
+		// the terrain: a vein (or scrap on it) begins in each of the twelve windows at the map's edges
+		int[] w = { 5, 5, 53, 53, 5, 53, 53, 5, 21, 5, 37, 5, 21, 53, 37, 53, 5, 21, 5, 37, 53, 21, 53, 37 };
+		for (int k = 0; k < w.Length; k += 2)
+		{
+			Assert.Contains(Enumerable.Range(0, 5 * 5 * 8), i => playerBuilder.cellID[14 + i / 25, w[k] + i % 5, w[k + 1] + i / 5 % 5] != 0);
+		}
+	}
+
+	[Fact]
+	public void StationSavedChangedAndLoadedComesBackAsSaved()
+	{
+		Play.NewGame();
+		cord airlock = playerBuilder.airlocks[0];
+		Point(airlock);
+		Scenes.Command("key T");
+		Assert.True(playerBuilder.tradeDock[0]);
+		// a ship on its way, and a mood reason
+		trader.self.forceNewtrader();
+		meeple.meeps[1].mood(-5, "Hungry");
+		Play.Click("Speed1");
+		Scenes.Command("wait 3");
+		Scenes.Command("key Space");
+		Assert.Equal(0, Time.timeScale);
+
+		int[,,] cellIDs = (int[,,])playerBuilder.cellID.Clone(), items = (int[,,])playerBuilder.itemID.Clone();
+		string[] meeps = Crew();
+		int[] inv = (int[])inventory.inv.Clone();
+		int credits = builderUI.credits;
+		string ship = Ship();
+		Play.Click("Menu");
+		Play.Click("Save");
+		Assert.Equal("", Scenes.Command("type SaveName Keep"));
+		Play.Click("SaveGame");
+		Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "[MSSAVE]Keep")));
+
+		// changes after the save, all undone by the load
+		Scenes.Command("key Space");
+		playerBuilder.self.changeCell(new job(new cord(2, 2, 0), 0, 0, 4, 0, 0));
+		inventory.inv[0] += 9;
+		builderUI.credits += 100;
+		meeple.meeps[0].mood(-3, "Tired");
+		Scenes.Command("wait 5");
+
+		playerBuilder before = playerBuilder.self;
+		Play.Click("Menu");
+		Play.Click("Load");
+		Play.Click("Keep");
+		Play.Click("LoadGame");
+		Play.Click("ConfirmLoad");
+		Loaded(before);
+
+		Assert.Empty(Differ(cellIDs, playerBuilder.cellID));
+		Assert.Empty(Differ(items, playerBuilder.itemID));
+		Assert.Equal(meeps, Crew());
+		Assert.Equal(inv, inventory.inv);
+		Assert.Equal(credits, builderUI.credits);
+		Assert.True(playerBuilder.tradeDock[playerBuilder.airlocks.IndexOf(airlock)]);
+		Assert.Equal(ship, Ship());
+	}
+
+	[Fact]
+	public void WithoutAnOptionsFileTheDefaultsStandAndAKeptCustomResolutionReturnsAtTheNextStart()
+	{
+		var fields = typeof(options).GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => !f.IsLiteral && f.FieldType != typeof(options)).ToArray();
+		object[] defaults = fields.Select(f => f.GetValue(null)).ToArray();
+		try
+		{
+			Play.Title();
+			Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "options")));
+			Assert.Equal(defaults, fields.Select(f => f.GetValue(null)));
+
+			Play.Click("Options");
+			Play.Click("VisualTab");
+			Play.Click("Resolution3");
+			Scenes.Command("type CustomWidth 1000");
+			Scenes.Command("type CustomHeight 700");
+			Play.Click("ApplyResolution");
+			Play.Click("ConfirmResolution");
+			Play.Click("OptionsConfirm");
+			// the next start begins from the defaults, then reads the file
+			options.resolutionSetting = 1;
+			SceneManager.LoadScene("title");
+			Engine.Frame();
+			Assert.Equal(3, options.resolutionSetting);
+			Assert.Equal("1000", options.self.customWidth.text);
+			Assert.Equal(new Vector2Int(1000, 700), new Vector2Int(Screen.width, Screen.height));
+		}
+		finally
+		{
+			for (int i = 0; i < fields.Length; i++) fields[i].SetValue(null, defaults[i]);
+			Screen.SetResolution(options.resolution.x, options.resolution.y, options.fullscreen);
+		}
+	}
+}

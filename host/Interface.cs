@@ -1,3 +1,4 @@
+// The start, standing in for the Unity engine's player: it builds the scenes in code and runs them.
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using MimeKit;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -16,20 +15,9 @@ public class BugReportTests
 
 	void StartGame()
 	{
-		dataPath = Path.Combine(Path.GetTempPath(), "bugreport-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dataPath);
-		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataPath);
 		Environment.SetEnvironmentVariable("SMTP_HOST", "localhost");
-		Engine.Reset();
-		Scenes.Register();
-		SceneManager.LoadScene("title");
-		Engine.Run(2);
-		foreach (string button in new[] { "Play", "Singleplayer", "NewGame", "StartGame" })
-		{
-			Engine.Click(Engine.Find(button));
-			Engine.Frame();
-		}
-		Engine.Run(5);
+		Play.NewGame();
+		dataPath = Application.persistentDataPath;
 		runTimeLog.self.log("Meteor struck the hull");
 	}
 

@@ -10,15 +10,6 @@ using Xunit;
 /// </summary>
 public class PanelsAndOptionsTests
 {
-	static void StartFromTitle()
-	{
-		Play.Click("Play");
-		Play.Click("Singleplayer");
-		Play.Click("NewGame");
-		Play.Click("StartGame");
-		Play.Until(() => playerBuilder.self != null && !playerBuilder.self.loading);
-	}
-
 	static void Drag(string slider, float x)
 	{
 		Play.Click(slider);
@@ -122,7 +113,7 @@ public class PanelsAndOptionsTests
 			options.pause = KeyCode.Space;
 			options.masterVolume = 0.5f;
 			options.UIScale = 1;
-			StartFromTitle();
+			Play.NewGameFromTitle();
 			Assert.Equal(0.75f, options.masterVolume, 3);
 			Assert.Equal(1.5f, options.self.CScaler.scaleFactor);
 			Play.Click("Speed2");
@@ -147,7 +138,7 @@ public class PanelsAndOptionsTests
 		red.Save(png);
 		string tile = Path.Combine(Application.persistentDataPath, "tile-2-0.png");
 		File.WriteAllBytes(tile, png.ToArray());
-		StartFromTitle();
+		Play.NewGameFromTitle();
 		Texture2D edited = Engine.Find("Sprites").GetComponent<sprites>().tileTextures[1];
 		Assert.Equal(3, edited.width);
 		Assert.Equal(2, edited.height);

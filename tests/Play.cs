@@ -34,6 +34,14 @@ public static class Play
 	public static void NewGame()
 	{
 		Title();
+		NewGameFromTitle();
+	}
+
+	/// <summary>
+	/// The same from the title already shown.
+	/// </summary>
+	public static void NewGameFromTitle()
+	{
 		Click("Play");
 		Click("Singleplayer");
 		Click("NewGame");

@@ -78,6 +78,7 @@ namespace UnityEngine
 			Time.time = Time.deltaTime = 0;
 			now = 0;
 			Time.timeScale = 1;
+			Random.rng = new System.Random(0); // each test plays the same game
 		}
 
 		// --- scene loads ---

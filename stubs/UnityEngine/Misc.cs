@@ -129,7 +129,7 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		static System.Random rng = new System.Random();
+		internal static System.Random rng = new System.Random();
 		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
 		public static float Range(float min, float max) { return (float)(min + (max - min) * (rng.Next() / (double)(int.MaxValue - 1))); }
 	}

@@ -55,7 +55,7 @@ public static partial class Scenes
 			case "wait":
 				float seconds;
 				if (!float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) return "usage: wait SECONDS";
-				Wait(seconds);
+				Engine.Run(seconds);
 				return "";
 			case "type":
 				string[] nt = rest.Split(new[] { ' ' }, 2);
@@ -77,16 +77,6 @@ public static partial class Scenes
 	/// Runs frames for that much game time; while the game is paused (time scale 0, as when a save
 	/// loads) a frame counts as one frame step, so the wait still ends.
 	/// </summary>
-	static void Wait(float seconds)
-	{
-		float left = seconds;
-		do
-		{
-			Engine.Frame();
-			left -= Time.timeScale > 0 ? Time.deltaTime : Engine.FrameStep;
-		} while (left > 1e-4f);
-	}
-
 	/// <summary>
 	/// The active object of that name; else the active button whose label reads it (save slots and
 	/// other rows made at run time are found by their text).

@@ -59,14 +59,13 @@ namespace UnityEngine
 
 		public static void Run(float gameSeconds)
 		{
-			if (Time.timeScale == 0)
+			// A paused frame counts as one frame step, so a run ends even while the game is paused.
+			double left = gameSeconds;
+			do
 			{
-				int n = Math.Max(1, (int)Math.Round(gameSeconds / FrameStep));
-				for (int i = 0; i < n; i++) Frame();
-				return;
-			}
-			double end = now + gameSeconds;
-			do Frame(); while (now < end - 1e-6 && Time.timeScale > 0);
+				Frame();
+				left -= Time.timeScale > 0 ? Time.deltaTime : FrameStep;
+			} while (left > 1e-4);
 		}
 
 		public static void Reset()

@@ -176,9 +176,6 @@ public static partial class Scenes
 	}
 
 	/// <summary>
-	/// A panel with one Text, hidden until the game shows it.
-	/// </summary>
-	/// <summary>
 	/// In a match the speed goes through the local player to every player; alone, straight to the game.
 	/// </summary>
 	static void Speed(builderUI b, float speed)
@@ -187,6 +184,9 @@ public static partial class Scenes
 		else b.setSpeed(speed);
 	}
 
+	/// <summary>
+	/// A panel with one Text, hidden until the game shows it.
+	/// </summary>
 	static GameObject Readout(string name, Transform parent, out Text text)
 	{
 		GameObject g = Panel(name, parent, false);

@@ -23,6 +23,7 @@ public static class Program
 			string output = Scenes.Command(line);
 			if (output == null) break;
 			if (output != "") Console.WriteLine(output);
+			if (Engine.Quitting) break;
 		}
 	}
 }

@@ -13,7 +13,7 @@ using UnityEngine.UI;
 /// </summary>
 public static partial class Scenes
 {
-	public const string Help = "commands: click NAME | key KEYCODE | mouse X Y | wait SECONDS | type NAME TEXT | screen | quit";
+	public const string Help = "commands: click NAME | hover NAME | key KEYCODE[+KEYCODE...] | mouse X Y | wait SECONDS | type NAME TEXT | screen | quit";
 
 	public static void Register()
 	{
@@ -32,15 +32,28 @@ public static partial class Scenes
 		switch (parts[0].ToLowerInvariant())
 		{
 			case "click":
+			case "hover":
 				GameObject go = Clickable(rest);
 				if (go == null) return "no active object named '" + rest + "'";
-				Engine.Click(go);
+				// the pointer goes to the object's place on screen, and is over it for a frame
+				if (go.transform is RectTransform) Input.SetMousePosition(go.transform.position);
+				Engine.Hover(go);
 				Engine.Frame();
+				if (parts[0].ToLowerInvariant() == "click")
+				{
+					Engine.Click(go);
+					Engine.Frame();
+				}
 				return "";
 			case "key":
-				KeyCode key;
-				if (!Enum.TryParse(rest, true, out key)) return "no key named '" + rest + "'";
-				Input.PressKey(key);
+				List<KeyCode> keys = new List<KeyCode>();
+				foreach (string name in rest.Split('+'))
+				{
+					KeyCode key;
+					if (!Enum.TryParse(name.Trim(), true, out key)) return "no key named '" + name.Trim() + "'";
+					keys.Add(key);
+				}
+				foreach (KeyCode key in keys) Input.PressKey(key);
 				Engine.Frame();
 				return "";
 			case "mouse":
@@ -50,6 +63,7 @@ public static partial class Scenes
 					|| !float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
 					return "usage: mouse X Y";
 				Input.SetMousePosition(new Vector3(x, y, 0));
+				Engine.Hover(null);
 				Engine.Frame();
 				return "";
 			case "wait":
@@ -73,10 +87,6 @@ public static partial class Scenes
 		return Help;
 	}
 
-	/// <summary>
-	/// Runs frames for that much game time; while the game is paused (time scale 0, as when a save
-	/// loads) a frame counts as one frame step, so the wait still ends.
-	/// </summary>
 	/// <summary>
 	/// The active object of that name; else the active button whose label reads it (save slots and
 	/// other rows made at run time are found by their text).

@@ -27,14 +27,16 @@ public static partial class Scenes
 		sprites sheets = Obj("Sprites", null).AddComponent<sprites>();
 		sheets.tileTextures = new Texture2D[8];
 		sheets.roofTextures = new Texture2D[8];
+		// the sheets' own textures, which the tiles' sprites are cut from
 		for (int i = 0; i < 8; i++)
 		{
-			sheets.tileTextures[i] = new Texture2D(120, 1) { name = "tile-" + (i + 1) + "-0" };
-			sheets.roofTextures[i] = new Texture2D(120, 1) { name = "roof-" + (i + 1) + "-0" };
+			sheets.tileTextures[i] = Resources.Load<Texture2D>("Sprites/originals/tile-" + (i + 1) + "-0");
+			sheets.roofTextures[i] = Resources.Load<Texture2D>("Sprites/originals/roof-" + (i + 1) + "-0");
 		}
 
 		GameObject canvas = Panel("Canvas", null, true, 0, 0, 1280, 800);
 		CanvasScaler scaler = canvas.AddComponent<CanvasScaler>();
+		canvas.AddComponent<UIpane>(); // the pointer over any panel is over the interface
 		Transform c = canvas.transform;
 		GameObject uiGroup = Panel("UIGroup", c);
 

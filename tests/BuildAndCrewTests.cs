@@ -46,12 +46,21 @@ public class BuildAndCrewTests
 	}
 
 	[Fact]
+	public void BuildClickAfterAnAsteroidWasShownOrdersOnlyTheBuild()
+	{
+		Play.NewGame();
+		playerBuilder.cellID[15, 20, 20] = 5;
+		Play.Point(20, 20);
+		Assert.True(pb.showingAsteroid);
+		Play.Place("Floor", 26, 30);
+		Assert.Equal(new[] { 0, 1 }, new[] { meeple.jobs.Single().newCellType, meeple.jobs.Single().newCell });
+	}
+
+	[Fact]
 	public void BuilderBuildsRotatedItemAndSalvageRefundsEightyPercent()
 	{
 		Play.NewGame();
-		Play.Click("FoodUnit");
-		Key("R");
-		Play.ClickCell(33, 33);
+		Play.Place("FoodUnit", 33, 33, 1);
 		Assert.Equal(1, meeple.jobs.Single().rotation);
 		Play.Click("Salvage");
 		Play.ClickCell(32, 37);
@@ -143,6 +152,7 @@ public class BuildAndCrewTests
 		Play.Click("Speed3");
 		Play.Until(() => meeple.jobs[0].assigned > 0, 30);
 		meeple builder = meeple.meeps.Single(m => m.currentJob == 0);
+		Engine.Hover(builder.gameObject);
 		Engine.Click(builder.gameObject);
 		Assert.True(pb.camFollow);
 		Play.Until(() => builder.p.z != 15, 120);

@@ -54,11 +54,7 @@ public class CrewTraderSlipsTests
 		while (playerBuilder.cellID[a.z, a.x, far + 1] != 0)
 			far++;
 		Play.Sandbox();
-		Play.Click("AirlockOut");
-		Scenes.Command("key R");
-		Play.Point(a.x, far);
-		Input.PressMouse(0);
-		Engine.Frame();
+		Play.Place("AirlockOut", a.x, far, 1);
 		Scenes.Command("key T");
 		Play.Point(a.x, a.y);
 		Scenes.Command("key T");

@@ -136,10 +136,12 @@ public class PanelsAndOptionsTests
 		for (int i = 0; i < 6; i++) red.SetPixel(255, 0, 0, i % 3, i / 3);
 		var png = new MemoryStream();
 		red.Save(png);
-		string tile = Path.Combine(Application.persistentDataPath, "tile-2-0.png");
+		string tile = Path.Combine(Application.persistentDataPath, "tile-1-0.png");
 		File.WriteAllBytes(tile, png.ToArray());
 		Play.NewGameFromTitle();
-		Texture2D edited = Engine.Find("Sprites").GetComponent<sprites>().tileTextures[1];
+		// a floor tile draws from the edited sheet
+		Texture2D edited = playerBuilder.tileRens[15, 30, 30].sprite.texture;
+		Assert.Same(Engine.Find("Sprites").GetComponent<sprites>().tileTextures[0], edited);
 		Assert.Equal(3, edited.width);
 		Assert.Equal(2, edited.height);
 		Assert.Equal(png.ToArray(), File.ReadAllBytes(tile));
@@ -185,8 +187,7 @@ public class PanelsAndOptionsTests
 		Play.Click("Crew");
 		meepleSlot[] slots = Engine.SceneObjects().Select(g => g.GetComponent<meepleSlot>()).Where(s => s != null).ToArray();
 		Assert.Equal(meeple.meeps.Select(x => x.meepName), slots.Select(s => s.txt.text));
-		Engine.PointerEnter(slots[1].gameObject);
-		Engine.Frame();
+		Assert.Equal("", Scenes.Command("hover " + m.meepName));
 		Assert.Equal(m.meepName, Engine.Find("MeepName").GetComponent<UnityEngine.UI.Text>().text);
 		Assert.Contains("-5 Hungry", builderUI.self.meepMood.Select(t => t.text));
 		Engine.Click(slots[1].gameObject);

@@ -70,8 +70,8 @@ public static class Play
 		Camera cam = Camera.main;
 		float unit = 2 * cam.orthographicSize / Screen.height;
 		Vector3 c = cam.transform.position;
-		Input.SetMousePosition(new Vector3((w.x - c.x) / unit + Screen.width / 2f, (w.y - c.y) / unit + Screen.height / 2f, 0));
-		Engine.Frame();
+		float sx = (w.x - c.x) / unit + Screen.width / 2f, sy = (w.y - c.y) / unit + Screen.height / 2f;
+		Assert.Equal("", Scenes.Command(FormattableString.Invariant($"mouse {sx} {sy}")));
 		Assert.True(playerBuilder.self.p.x == x && playerBuilder.self.p.y == y, "pointer missed the cell");
 	}
 
@@ -81,18 +81,18 @@ public static class Play
 	public static void ClickCell(int x, int y)
 	{
 		Point(x, y);
-		Input.PressMouse(0);
-		Engine.Frame();
+		Assert.Equal("", Scenes.Command("key Mouse0"));
 	}
 
 	/// <summary>
-	/// Picks a tool from the build menu, turns it, and clicks the cell with it.
+	/// Picks a tool from the build menu, turns it over the cell, and clicks the cell with it.
 	/// </summary>
 	public static void Place(string tool, int x, int y, int turns = 0)
 	{
 		Click(tool);
+		Point(x, y);
 		for (int i = 0; i < turns; i++) Scenes.Command("key R");
-		ClickCell(x, y);
+		Assert.Equal("", Scenes.Command("key Mouse0"));
 	}
 
 	/// <summary>
@@ -100,8 +100,6 @@ public static class Play
 	/// </summary>
 	public static void Sandbox()
 	{
-		Input.HoldKey(KeyCode.RightShift, true);
-		Scenes.Command("key Slash");
-		Input.HoldKey(KeyCode.RightShift, false);
+		Assert.Equal("", Scenes.Command("key RightShift+Slash"));
 	}
 }

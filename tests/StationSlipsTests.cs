@@ -113,6 +113,7 @@ public class StationSlipsTests
 		Engine.Frame();
 		Assert.False(powerInfo.activeSelf);
 		Play.Click("StopPlacing");
+		Play.Point(wire.x, wire.y);
 		Engine.Frame();
 		Assert.True(powerInfo.activeSelf);
 	}

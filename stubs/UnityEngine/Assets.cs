@@ -55,7 +55,7 @@ namespace UnityEngine
 
 	public class Sprite : Object
 	{
-		internal Texture2D texture;
+		public Texture2D texture { get; private set; }
 		internal Rect rect;
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
@@ -66,12 +66,16 @@ namespace UnityEngine
 	public class AudioClip : Object { }
 	public class RuntimeAnimatorController : Object { }
 
-	// Unity's Resources folder: Resources/<path>.<ext> beside the program
+	// Unity's Resources folder: Resources/<path>.<ext> beside the program. An asset is loaded once:
+	// every load of a path returns the same object.
 	public static class Resources
 	{
 		static Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
 		static string File(string path, string ext) { return Path.Combine(AppContext.BaseDirectory, "Resources", path + ext); }
+
+		// a new start loads every asset afresh
+		internal static void Unload() { loaded.Clear(); }
 
 		public static Object Load(string path) { return Load<Object>(path); }
 		public static T Load<T>(string path) where T : Object
@@ -80,23 +84,30 @@ namespace UnityEngine
 			Object o = null;
 			if (System.IO.File.Exists(File(path, ".wav"))) o = new AudioClip();
 			else if (System.IO.File.Exists(File(path, ".controller"))) o = new RuntimeAnimatorController();
+			else if (System.IO.File.Exists(File(path, ".png")))
+			{
+				var tex = new Texture2D(1, 1);
+				tex.LoadImage(System.IO.File.ReadAllBytes(File(path, ".png")));
+				o = tex;
+			}
 			else return null;
 			o.name = Path.GetFileName(path);
 			loaded[path] = o;
 			return o as T;
 		}
 
-		// a sheet is cut into square cells as tall as the image, left to right
+		// a sheet is cut into square cells as tall as the image was imported, left to right; the cells
+		// share the path's texture
 		public static T[] LoadAll<T>(string path) where T : Object
 		{
-			var file = File(path, ".png");
-			if (!System.IO.File.Exists(file)) return new T[0];
-			var tex = new Texture2D(1, 1) { name = Path.GetFileName(path) };
-			tex.LoadImage(System.IO.File.ReadAllBytes(file));
+			var tex = Load<Texture2D>(path);
+			if (tex == null) return new T[0];
+			var imported = new Texture2D(1, 1);
+			imported.LoadImage(System.IO.File.ReadAllBytes(File(path, ".png")));
 			var cells = new List<T>();
-			for (int i = 0; i < tex.width / tex.height; i++)
+			for (int i = 0; i < imported.width / imported.height; i++)
 			{
-				var s = Sprite.Create(tex, new Rect(i * tex.height, 0, tex.height, tex.height), new Vector2(0.5f, 0.5f));
+				var s = Sprite.Create(tex, new Rect(i * imported.height, 0, imported.height, imported.height), new Vector2(0.5f, 0.5f));
 				s.name = tex.name + "_" + i;
 				cells.Add(s as T);
 			}

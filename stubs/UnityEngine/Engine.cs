@@ -23,6 +23,7 @@ namespace UnityEngine
 		static bool swept;
 		static double now; // game time, kept in double so that waits don't drift
 		static int frame;
+		public static bool Quitting { get; internal set; } // Application.Quit: the start ends after this frame
 
 		public static void RegisterScene(string name, Action build) { scenes[name] = build; }
 
@@ -65,7 +66,7 @@ namespace UnityEngine
 			{
 				Frame();
 				left -= Time.timeScale > 0 ? Time.deltaTime : FrameStep;
-			} while (left > 1e-4);
+			} while (left > 1e-4 && !Quitting);
 		}
 
 		public static void Reset()
@@ -74,6 +75,9 @@ namespace UnityEngine
 			all.Clear(); behaviours.Clear(); coroutines.Clear(); doomed.Clear();
 			pendingScene = null; deferred = null;
 			Input.Clear();
+			hovered.Clear();
+			Quitting = false;
+			Resources.Unload();
 			Time.time = Time.deltaTime = 0;
 			now = 0;
 			Time.timeScale = 1;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the host's pointer (click, enter, exit on a named object), as the EventSystem and mouse messages deliver it.
+// Stand-in for the Unity engine: the host's pointer (hover and click on a named object), as the EventSystem and mouse messages deliver it.
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -17,20 +17,24 @@ namespace UnityEngine
 			Mouse(go, "OnMouseDown");
 		}
 
-		public static void PointerEnter(GameObject go)
-		{
-			if (go == null || !go.activeInHierarchy) return;
-			PointerEventData data = new PointerEventData();
-			foreach (IPointerEnterHandler h in Handlers<IPointerEnterHandler>(go)) Deliver(() => h.OnPointerEnter(data));
-			Mouse(go, "OnMouseOver");
-		}
+		static List<GameObject> hovered = new List<GameObject>();
 
-		public static void PointerExit(GameObject go)
+		// The pointer moves onto the object (null: off every object). As the EventSystem does, what it
+		// was over gets pointer exit, from that object up through its parents, then the object and its
+		// parents get pointer enter; the mouse messages go to the object itself.
+		public static void Hover(GameObject go)
 		{
-			if (go == null || !go.activeInHierarchy) return;
 			PointerEventData data = new PointerEventData();
-			foreach (IPointerExitHandler h in Handlers<IPointerExitHandler>(go)) Deliver(() => h.OnPointerExit(data));
-			Mouse(go, "OnMouseExit");
+			foreach (GameObject g in hovered)
+				if (!g.destroyed && g.activeInHierarchy)
+					foreach (IPointerExitHandler h in Handlers<IPointerExitHandler>(g)) Deliver(() => h.OnPointerExit(data));
+			if (hovered.Count > 0 && !hovered[0].destroyed) Mouse(hovered[0], "OnMouseExit");
+			hovered.Clear();
+			if (go == null || !go.activeInHierarchy) return;
+			for (Transform t = go.transform; t != null; t = t.parent) hovered.Add(t.gameObject);
+			foreach (GameObject g in hovered)
+				foreach (IPointerEnterHandler h in Handlers<IPointerEnterHandler>(g)) Deliver(() => h.OnPointerEnter(data));
+			Mouse(go, "OnMouseOver");
 		}
 
 		// The mouse message goes to the enabled scripts of the object, if it is still active.

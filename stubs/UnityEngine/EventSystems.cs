@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine.EventSystems, the pointer handlers that Engine.Click/PointerEnter/PointerExit call.
+// Stand-in for the Unity engine: UnityEngine.EventSystems, the pointer handlers that Engine.Click and Engine.Hover call.
 namespace UnityEngine.EventSystems
 {
 	public interface IEventSystemHandler { }

@@ -55,8 +55,8 @@ namespace UnityEngine
 				return p;
 			}
 		}
-		// no window to close and no browser: both are logged
-		public static void Quit() { Debug.Log("Application.Quit"); }
+		// no window to close and no browser: both are logged, and Quit ends the start after this frame
+		public static void Quit() { Debug.Log("Application.Quit"); Engine.Quitting = true; }
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
 	}
 

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: components that keep state and draw or play nothing (SpriteRenderer, Animator, AudioSource, Camera).
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -14,9 +13,8 @@ namespace UnityEngine
 	{
 		public RuntimeAnimatorController runtimeAnimatorController;
 		internal string state;
-		internal Dictionary<string, int> parameters = new Dictionary<string, int>();
 		public void Play(string stateName) { state = stateName; }
-		public void SetInteger(string name, int value) { parameters[name] = value; }
+		public void SetInteger(string name, int value) { }
 	}
 
 	public class AudioSource : Behaviour

@@ -362,7 +362,6 @@ namespace UnityEngine
 			Engine.Raise(s);
 		}
 		public static void Log(object message) { Write(message == null ? "Null" : message.ToString()); }
-		public static void LogWarning(object message) { Write("Warning: " + message); }
 		public static void LogError(object message) { Write("Error: " + message); }
 		public static void LogException(Exception e) { Write(e.GetType().FullName + ": " + e.Message + "\n" + e.StackTrace); }
 	}

@@ -25,7 +25,6 @@ namespace UnityEngine.Events
 		List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
 
 		public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-		public void RemoveAllListeners() { calls.Clear(); }
 
 		public void Invoke(T0 arg0)
 		{

@@ -21,25 +21,22 @@ namespace UnityEngine
 		Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
 	}
 
-	// The host sets the state: a press holds for the next frame, a held key until released.
+	// The host sets the state: keys pressed together are down, and held, for the next frame.
 	public static class Input
 	{
-		static HashSet<KeyCode> down = new HashSet<KeyCode>(), held = new HashSet<KeyCode>();
-		static Dictionary<string, float> axes = new Dictionary<string, float>();
+		static HashSet<KeyCode> down = new HashSet<KeyCode>();
 		public static Vector3 mousePosition { get; private set; }
 
 		public static void PressKey(KeyCode k) { down.Add(k); }
-		public static void HoldKey(KeyCode k, bool isHeld) { if (isHeld) held.Add(k); else held.Remove(k); }
 		public static void PressMouse(int button) { PressKey(KeyCode.Mouse0 + button); }
 		public static void SetMousePosition(Vector3 p) { mousePosition = p; }
-		public static void SetAxis(string name, float v) { axes[name] = v; }
 
-		public static bool GetKey(KeyCode k) { return held.Contains(k) || down.Contains(k); }
+		public static bool GetKey(KeyCode k) { return down.Contains(k); }
 		public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
-		public static float GetAxisRaw(string name) { return axes.TryGetValue(name, out var v) ? v : 0; }
+		public static float GetAxisRaw(string name) { return 0; } // no wheel
 
-		internal static void EndFrame() { down.Clear(); axes.Clear(); }
-		internal static void Clear() { EndFrame(); held.Clear(); mousePosition = new Vector3(0, 0, 0); }
+		internal static void EndFrame() { down.Clear(); }
+		internal static void Clear() { EndFrame(); mousePosition = new Vector3(0, 0, 0); }
 	}
 
 	public static class Application
@@ -63,8 +60,7 @@ namespace UnityEngine
 	public static class Screen
 	{
 		public static int width = 1280, height = 720;
-		public static bool fullScreen;
-		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
+		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
 	}
 
 	public enum GraphicsDeviceType { Null = 4 }

@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine.Networking.Types
 {
-	public enum NetworkID : ulong { Invalid = ulong.MaxValue }
+	public enum NetworkID : ulong { }
 }
 
 namespace UnityEngine.Networking.Match

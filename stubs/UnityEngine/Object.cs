@@ -19,7 +19,6 @@ namespace UnityEngine
 			return ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
-		public static implicit operator bool(Object o) { return o != null; }
 		public override bool Equals(object o) { return o is Object ob ? this == ob : (o == null && destroyed); }
 		public override int GetHashCode() { return base.GetHashCode(); }
 
@@ -36,7 +35,6 @@ namespace UnityEngine
 		public Transform transform { get { return go.transform; } }
 		public override string name { get { return go.name; } set { go.name = value; } }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
 	}
 
@@ -117,11 +115,6 @@ namespace UnityEngine
 			foreach (var c in components) if (!c.destroyed && c is T t) l.Add(t);
 			return l.ToArray();
 		}
-		public T GetComponentInChildren<T>()
-		{
-			var a = GetComponentsInChildren<T>(false);
-			return a.Length > 0 ? a[0] : default(T);
-		}
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			var l = new List<T>();
@@ -133,13 +126,6 @@ namespace UnityEngine
 			if (!inactive && !g.activeInHierarchy) return;
 			foreach (var c in g.components) if (!c.destroyed && c is T t) l.Add(t);
 			foreach (var ch in g._transform.children) Collect(ch.go, inactive, l);
-		}
-
-		// calls the method of that name on each script of the object that has it
-		public void SendMessage(string methodName)
-		{
-			foreach (var c in components.ToArray())
-				if (c is MonoBehaviour mb && !mb.destroyed) Engine.Call(mb, methodName, null);
 		}
 	}
 

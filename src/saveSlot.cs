@@ -33,11 +33,17 @@ public class saveSlot : MonoBehaviour {
 		}
 		txt.color = select;
 		selected = this;
-		if(loadSlot) saveAndLoad.self.selectSlot(txt.text);
-		else saveAndLoad.self.selectSaveSlot(txt.text);
+		if(loadSlot){
+			saveAndLoad.self.selectSlot(txt.text);
+		}else{
+			saveAndLoad.self.selectSaveSlot(txt.text);
+		}
 	}
 	public void deleteSlot(){
-		if(loadSlot) saveAndLoad.self.deleteLoadSlot(txt.text);
-		else saveAndLoad.self.deleteSaveSlot(txt.text);
+		if(loadSlot){
+			saveAndLoad.self.deleteLoadSlot(txt.text);
+		}else{
+			saveAndLoad.self.deleteSaveSlot(txt.text);
+		}
 	}
 }

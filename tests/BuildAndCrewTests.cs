@@ -186,6 +186,3 @@ public class BuildAndCrewTests
 	}
 }
 
-/// <summary>
-/// Clicks a cell of the layer in view: the pointer goes to the cell's screen point and the left button is pressed for a frame.
-/// </summary>

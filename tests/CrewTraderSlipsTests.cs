@@ -7,7 +7,7 @@ using Xunit;
 
 /// <summary>
 /// Slips that gave wrong results in crew choices, storage, traders, the options slider and the
-/// save menu (issue 13), each shown through the game as the player runs it.
+/// save menu, each shown through the game as the player runs it.
 /// </summary>
 public class CrewTraderSlipsTests
 {

@@ -66,18 +66,6 @@ public class PanelsAndOptionsTests
 	}
 
 	[Fact]
-	public void PauseKeyStopsTimeAndRestoresTheLastSpeed()
-	{
-		Play.NewGame();
-		Play.Click("Speed3");
-		Scenes.Command("key Space");
-		Assert.Equal(0, Time.timeScale);
-		Assert.Equal("PAUSED", Engine.Find("Speed").GetComponent<UnityEngine.UI.Text>().text);
-		Scenes.Command("key Space");
-		Assert.Equal(3, Time.timeScale);
-	}
-
-	[Fact]
 	public void OptionsRebindScaleAndVolumeAreSavedAndACustomResolutionRevertsUnlessKept()
 	{
 		var saved = typeof(options).GetFields(BindingFlags.Public | BindingFlags.Static).ToDictionary(f => f, f => f.GetValue(null));
@@ -121,6 +109,9 @@ public class PanelsAndOptionsTests
 			Assert.Equal(2, Time.timeScale);
 			Scenes.Command("key P");
 			Assert.Equal(0, Time.timeScale);
+			Assert.Equal("PAUSED", Engine.Find("Speed").GetComponent<UnityEngine.UI.Text>().text);
+			Scenes.Command("key P");
+			Assert.Equal(2, Time.timeScale);
 		}
 		finally
 		{

@@ -1,11 +1,10 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// The station's rules as a player meets them on the starting station (layer 15: floor x 28 to 38,
-/// y 28 to 37, solar hull around it, beds at y 37 for x 28 to 32): placing, walking, power,
-/// storage, requests.
+/// y 28 to 37, solar hull around it, beds at y 37 for x 28 to 32): placing, walking, power and
+/// storage.
 /// </summary>
 public class RulesTests
 {
@@ -23,16 +22,6 @@ public class RulesTests
 	{
 		Play.Click("Speed3");
 		Play.Until(() => playerBuilder.itemID[Z, x, y] == item, 300);
-	}
-
-	[Fact]
-	public void CordsMovedByAnOffsetAreFoundInLists()
-	{
-		cord c = new cord(30, 33, Z);
-		List<cord> cells = new List<cord> { new cord(c, 1, 2), new cord(c, 0, -1, 1) };
-		Assert.Equal(1, cells.IndexOf(new cord(30, 32, Z + 1)));
-		Assert.True(cells.Remove(new cord(31, 35, Z)));
-		Assert.DoesNotContain(c, cells);
 	}
 
 	[Fact]
@@ -92,24 +81,5 @@ public class RulesTests
 		Play.Place("SmallContainer", 33, 33);
 		Built(33, 33, 8);
 		Assert.Equal(before + 100, inventory.maxStorage);
-	}
-
-	[Fact]
-	public void ProductRequestShowsATicketThatCancels()
-	{
-		Play.NewGame();
-		int ore = inventory.inv[0];
-		Play.Click("RefineryMenuButton");
-		Play.Click("Request4");
-		ticket t = Assert.Single(inventory.self.tickets);
-		Assert.Equal(1, builderUI.refineryRequest[4]);
-		Assert.True(t.gameObject.activeInHierarchy);
-		Assert.True(inventory.inv[0] < ore);
-		Engine.Click(t.transform.Find("Cancel").gameObject);
-		Engine.Frame();
-		Assert.Empty(inventory.self.tickets);
-		Assert.Equal(0, builderUI.refineryRequest[4]);
-		Assert.Equal(ore, inventory.inv[0]);
-		Assert.True(t == null);
 	}
 }

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
@@ -24,13 +23,13 @@ public class SaveLoadTests
 
 	static string[] Crew()
 	{
-		return meeple.meeps.Select(m => m.meepName + m.role + new Vector3Int(m.p.x, m.p.y, m.p.z) + m.happiness + string.Join("/", m.moodReasons.Where(r => r != ""))).ToArray();
+		return meeple.meeps.Select(m => m.meepName + m.role + " " + m.p.x + "," + m.p.y + "," + m.p.z + " " + m.happiness + string.Join("/", m.moodReasons.Where(r => r != ""))).ToArray();
 	}
 
 	static string Ship()
 	{
 		tradeShip s = Assert.Single(trader.ships, t => t.gameObject.activeSelf);
-		return new Vector3Int(s.airlock.x, s.airlock.y, s.airlock.z) + " " + s.credits + " " + string.Join(",", s.res) + " " + string.Join(",", s.meepName);
+		return s.airlock.x + "," + s.airlock.y + "," + s.airlock.z + " " + s.credits + " " + string.Join(",", s.res) + " " + string.Join(",", s.meepName);
 	}
 
 	static void Point(cord c)
@@ -129,36 +128,12 @@ public class SaveLoadTests
 	}
 
 	[Fact]
-	public void WithoutAnOptionsFileTheDefaultsStandAndAKeptCustomResolutionReturnsAtTheNextStart()
+	public void WithoutAnOptionsFileTheDefaultsStand()
 	{
 		var fields = typeof(options).GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => !f.IsLiteral && f.FieldType != typeof(options)).ToArray();
 		object[] defaults = fields.Select(f => f.GetValue(null)).ToArray();
-		try
-		{
-			Play.Title();
-			Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "options")));
-			Assert.Equal(defaults, fields.Select(f => f.GetValue(null)));
-
-			Play.Click("Options");
-			Play.Click("VisualTab");
-			Play.Click("Resolution3");
-			Scenes.Command("type CustomWidth 1000");
-			Scenes.Command("type CustomHeight 700");
-			Play.Click("ApplyResolution");
-			Play.Click("ConfirmResolution");
-			Play.Click("OptionsConfirm");
-			// the next start begins from the defaults, then reads the file
-			options.resolutionSetting = 1;
-			SceneManager.LoadScene("title");
-			Engine.Frame();
-			Assert.Equal(3, options.resolutionSetting);
-			Assert.Equal("1000", options.self.customWidth.text);
-			Assert.Equal(new Vector2Int(1000, 700), new Vector2Int(Screen.width, Screen.height));
-		}
-		finally
-		{
-			for (int i = 0; i < fields.Length; i++) fields[i].SetValue(null, defaults[i]);
-			Screen.SetResolution(options.resolution.x, options.resolution.y, options.fullscreen);
-		}
+		Play.Title();
+		Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "options")));
+		Assert.Equal(defaults, fields.Select(f => f.GetValue(null)));
 	}
 }

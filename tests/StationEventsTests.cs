@@ -72,13 +72,10 @@ public class StationEventsTests
 		Play.Click("Speed1");
 		Play.Until(() => playerBuilder.cellID[hit.z, hit.x, hit.y] == 0, 2);
 		Engine.Run(1);
-		// what is left of the room, if anything, has lost its air
-		var left = cells.Where(c => playerBuilder.cellID[c.z, c.x, c.y] != 0).GroupBy(c => playerBuilder.roomID[c.z, c.x, c.y]).OrderByDescending(g => g.Count());
-		Assert.All(left.Take(1), g =>
-		{
-			Assert.True(playerBuilder.roomIsBreached[g.Key]);
-			Assert.Equal(0, playerBuilder.roomOxygen[g.Key]);
-		});
+		// what is left of the room has lost its air
+		int left = cells.Where(c => playerBuilder.cellID[c.z, c.x, c.y] != 0).GroupBy(c => playerBuilder.roomID[c.z, c.x, c.y]).OrderByDescending(g => g.Count()).First().Key;
+		Assert.True(playerBuilder.roomIsBreached[left]);
+		Assert.Equal(0, playerBuilder.roomOxygen[left]);
 
 		// every meteor of a shower falls on a room cell
 		Play.Click("Pause");
@@ -129,15 +126,23 @@ public class StationEventsTests
 	{
 		Play.NewGame();
 		Play.Click("Speed3");
-		Play.Sandbox();
-		// against the hull, so on its circuit; the refiner works it
-		Play.Place("Refinery", 28, 32, 2);
-		Assert.Equal(15, playerBuilder.itemID[Z, 29, 32]);
 		int ore = inventory.inv[0];
 		Play.Click("RefineryMenuButton");
 		Play.Click("Request4");
 		Assert.Equal(ore - builderUI.mineralRecipes[4, 0], inventory.inv[0]);
+		// a request shows its ticket, and cancelling it before a refiner takes it gives the ores back
+		ticket t = Assert.Single(inventory.self.tickets);
+		Play.Click("Cancel");
+		Assert.Empty(inventory.self.tickets);
+		Assert.Equal(0, builderUI.refineryRequest[4]);
+		Assert.Equal(ore, inventory.inv[0]);
+		Assert.True(t == null);
 
+		Play.Sandbox();
+		// against the hull, so on its circuit; the refiner works it
+		Play.Place("Refinery", 28, 32, 2);
+		Assert.Equal(15, playerBuilder.itemID[Z, 29, 32]);
+		Play.Click("Request4");
 		Play.Until(() => inventory.inv[4] == 1, 60);
 		Assert.Equal(0, builderUI.refineryRequest[4]);
 		Assert.Equal(0, builderUI.assignedRequests[4]);

@@ -3451,7 +3451,7 @@ public class meeple : MonoBehaviour {
       int air = playerBuilder.roomOxygen[roomid];
       int size = playerBuilder.rooms[roomid].Count;
       // This works out to the room's air per cell. With air 500 in a 50-cell room, (500 / 0.5) /
-      // 100 = 10. At 10 or more, air is not drawn down here.
+      // 100 = 10.
       int breathable = (int)((air / (size/100f))/100f);
       if (breathable < 10) {
         // Thin air: while oxygen is at or below the air level, breathing consumes 1 room air and

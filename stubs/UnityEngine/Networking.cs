@@ -26,7 +26,6 @@ namespace UnityEngine.Networking.Match
 		public string name;
 		public int maxSize;
 		public int currentSize;
-		public bool isPrivate;
 	}
 
 	// The match maker. Its matches live in this process; each request is answered on the next frame, as the service answers later.
@@ -42,7 +41,7 @@ namespace UnityEngine.Networking.Match
 
 			public MatchInfoSnapshot Snapshot()
 			{
-				return new MatchInfoSnapshot { networkId = networkId, name = name, maxSize = maxSize, currentSize = currentSize, isPrivate = password != "" };
+				return new MatchInfoSnapshot { networkId = networkId, name = name, maxSize = maxSize, currentSize = currentSize };
 			}
 		}
 
@@ -129,7 +128,6 @@ namespace UnityEngine.Networking
 		public static string networkSceneName = "";
 
 		public GameObject playerPrefab;
-		public string onlineScene = "";
 		public NetworkMatch matchMaker;
 		public bool isNetworkActive;
 
@@ -150,7 +148,6 @@ namespace UnityEngine.Networking
 		{
 			NetworkServer.Listen(info, 7777);
 			StartNetwork();
-			if (!string.IsNullOrEmpty(onlineScene)) ServerChangeScene(onlineScene);
 		}
 
 		public void StartHost()
@@ -161,8 +158,7 @@ namespace UnityEngine.Networking
 		public void StartClient(MatchInfo info)
 		{
 			StartNetwork();
-			string scene = !string.IsNullOrEmpty(networkSceneName) ? networkSceneName : onlineScene;
-			if (!string.IsNullOrEmpty(scene)) SceneManager.LoadScene(scene);
+			if (!string.IsNullOrEmpty(networkSceneName)) SceneManager.LoadScene(networkSceneName);
 		}
 
 		public void StopHost()

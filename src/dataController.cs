@@ -34,6 +34,7 @@ public static class dataController
 		playerBuilder.circuitID = new int[32, 64, 64];
 		playerBuilder.highCircuitID = new int[32, 64, 64];
 		playerBuilder.fuellineID = new int[32, 64, 64];
+		playerBuilder.shieldPower = playerBuilder.shieldPowerMax = 0;
 
 		tutorial.sub1 = tutorial.sub2 = tutorial.sub3 = tutorial.sub4 = tutorial.sub5 = tutorial.sub6 = tutorial.sub7 = 0;
 		tutorial.showOxygen = false;

@@ -153,10 +153,6 @@ public partial class playerBuilder : MonoBehaviour {
             }
             if (rooms[selectedRoom].Count > 0) {
                 int selectedCell = Random.Range(0, rooms[selectedRoom].Count);
-                // The integer Random.Range excludes its upper bound, so size and effect are each 0
-                // to 3.
-                int size = Random.Range(0, 4);
-                int effect = Random.Range(0, 4);
                 // The spawn cord is a copy of the chosen cell, where the meteor lands.
                 cord spot = new cord(rooms[selectedRoom][selectedCell], 0, 0, 0);
                 builderUI.self.spawnMeteor(spot);

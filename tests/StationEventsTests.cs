@@ -87,7 +87,7 @@ public class StationEventsTests
 	}
 
 	[Fact]
-	public void ShieldGeneratorOnAPoweredHighCircuitChargesTheShields()
+	public void ShieldGeneratorOnAPoweredHighCircuitChargesTheShieldsThatStopAMeteor()
 	{
 		Play.NewGame();
 		Play.Click("Speed3");
@@ -99,6 +99,18 @@ public class StationEventsTests
 		Assert.Equal(0, playerBuilder.shieldPower);
 		Engine.Run(30);
 		Assert.InRange(playerBuilder.shieldPower, 1, playerBuilder.shieldPowerMax);
+
+		// with 5 in hand the shields stop a meteor and spend them
+		Play.Until(() => playerBuilder.shieldPower >= 5, 60);
+		Play.Click("Pause");
+		Scenes.Command("key Alpha0");
+		cord hit = Assert.Single(MeteorTargets());
+		int charge = playerBuilder.shieldPower;
+		Play.Click("Speed1");
+		Engine.Run(2);
+		Assert.NotEqual(0, playerBuilder.cellID[hit.z, hit.x, hit.y]);
+		// the generator may add one meanwhile
+		Assert.InRange(playerBuilder.shieldPower, charge - 5, charge - 4);
 	}
 
 	[Fact]

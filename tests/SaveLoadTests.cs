@@ -129,6 +129,26 @@ public class SaveLoadTests
 	}
 
 	[Fact]
+	public void LoadedRenownGivesNoResearchPoint()
+	{
+		Play.Title();
+		gameData save = newStations.stations[2];
+		save.renown = 110;
+		File.WriteAllText(Path.Combine(Application.persistentDataPath, "[MSSAVE]Ranked"), JsonUtility.ToJson(save));
+		Play.Click("Play");
+		Play.Click("Singleplayer");
+		Play.Click("LoadGameMenu");
+		Play.Click("Ranked");
+		Play.Click("LoadGame");
+		// unpaused before the station has loaded
+		Play.Click("Speed1");
+		Loaded(null);
+		Engine.Run(2);
+		Assert.Equal(2, builderUI.rank);
+		Assert.Equal(save.research, builderUI.researchPoints);
+	}
+
+	[Fact]
 	public void WithoutAnOptionsFileTheDefaultsStandAndAKeptCustomResolutionReturnsAtTheNextStart()
 	{
 		var fields = typeof(options).GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => !f.IsLiteral && f.FieldType != typeof(options)).ToArray();

@@ -23,8 +23,10 @@ public static class newStations
 	/// <summary>
 	/// The tutorial's own station. Its main deck on layer 15 leaves free the cells the tutorial asks
 	/// for: the food unit at (34,33)-(35,33), the airlock and suits at (33,28)-(33,30) and the trade
-	/// airlock at (33,36), with hull beyond it at (33,37). A ladder at (31,34) leads down through
-	/// layer 14 to a lower deck on layer 13, where the wire goes at (30,33) beside a power cell.
+	/// airlock at (33,36), with hull beyond it at (33,37). The airlocks' cells are chambers walled
+	/// off by hull, each behind a bulkhead (33,31) and (33,35), so that using one vents only its
+	/// chamber. A ladder at (31,34) leads down through layer 14 to a lower deck on layer 13, where
+	/// the wire goes at (30,33) beside a power cell.
 	/// </summary>
 	public static gameData tutorialStation
 	{
@@ -38,6 +40,16 @@ public static class newStations
 				cell(d, 31, 34, z, 2);
 			}
 			size++;
+			int[] walls = { 29, 30, 31, 35, 36 };
+			foreach (int y in walls)
+			{
+				cell(d, 32, y, 15, 4);
+				cell(d, 34, y, 15, 4);
+			}
+			item(d, 33, 31, 15, 1, 1);
+			item(d, 33, 35, 15, 1, 1);
+			// the chambers' three cells, their ten walls and the two bulkheads leave the main room
+			size -= 15;
 			item(d, 29, 31, 15, 13, 0);
 			item(d, 29, 32, 15, 20, 0);
 			item(d, 37, 35, 15, 8, 0);
@@ -47,10 +59,12 @@ public static class newStations
 			string[] names = { "Ada Reyes", "Tomas Berg", "Lena Okafor", "Ivo Marsh" };
 			for (int i = 0; i < roles.Length; i++)
 			{
-				meep(d, 32 + i, 35, 15, names[i], roles[i]);
+				meep(d, 32 + i, 34, 15, names[i], roles[i]);
 			}
 			d.roomOxygen.Add(0);
 			d.roomOxygen.Add(size * 10);
+			d.roomOxygen.Add(30);
+			d.roomOxygen.Add(20);
 
 			d.inventory[0] = 40;
 			d.inventory[1] = 30;

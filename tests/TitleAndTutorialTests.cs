@@ -88,7 +88,7 @@ public class TitleAndTutorialTests
 		Step(5);
 		// a second job is an action for step 4: nothing changes
 		Play.Click("Table");
-		Play.ClickCell(33, 31);
+		Play.ClickCell(32, 32);
 		Assert.Equal(2, meeple.jobs.Count);
 		Step(5);
 		// step 5 goes on once the crew has placed the food unit
@@ -96,5 +96,28 @@ public class TitleAndTutorialTests
 		Play.Until(() => playerBuilder.itemID[15, 35, 33] == 16, 300);
 		Play.Until(() => tutorial.progress == 6 && Engine.Find("TutorialStep6") != null, 10);
 		Assert.Null(Engine.Find("TutorialStep5"));
+	}
+
+	[Fact]
+	public void TutorialTripOutsideVentsOnlyTheAirlocksChamber()
+	{
+		Play.Title();
+		Play.Click("Play");
+		Play.Click("Singleplayer");
+		Play.Click("Tutorial");
+		Play.Until(() => playerBuilder.self != null && !playerBuilder.self.loading);
+		int main = playerBuilder.roomID[15, 33, 33];
+		int full = playerBuilder.roomOxygen[main];
+		// the airlock and suits where step 14 flashes, then a floor outside for the crew to build
+		Play.Sandbox();
+		Play.Place("Suits", 33, 30);
+		Play.Place("AirlockIn", 33, 29, 3);
+		Play.Place("AirlockOut", 33, 28);
+		Play.Sandbox();
+		Play.Place("Floor", 33, 27);
+		Play.Click("Speed3");
+		Play.Until(() => tutorial.showOxygen, 300);
+		Assert.Equal(0, playerBuilder.roomOxygen[playerBuilder.roomID[15, 33, 29]]);
+		Assert.True(playerBuilder.roomOxygen[main] > full / 2);
 	}
 }

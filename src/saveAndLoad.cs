@@ -309,11 +309,11 @@ public class saveAndLoad : MonoBehaviour {
 		inGameLoadConfirm.SetActive (false);
 	}
 	public void loadGameButton(){
-		// Clears the current data before reading so nothing from the running game carries into the
-		// loaded one.
-		dataController.resetCurrentGameData ();
 		string path = Path.Combine (Application.persistentDataPath, "[MSSAVE]" + selectedSlot);
 		if (File.Exists (path)) {
+			// Clears the current data before reading so nothing from the running game carries into the
+			// loaded one.
+			dataController.resetCurrentGameData ();
 			loadScreen.SetActive (true);
 			dataController.loadGameData(path);
 			// The flag is cleared before hosting so a later load from this menu defaults to

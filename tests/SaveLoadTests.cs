@@ -149,6 +149,21 @@ public class SaveLoadTests
 	}
 
 	[Fact]
+	public void FailedLoadKeepsTheRunningStation()
+	{
+		Play.NewGame();
+		int[,,] cellIDs = (int[,,])playerBuilder.cellID.Clone(), items = (int[,,])playerBuilder.itemID.Clone();
+		// no slot picked: there is no file to load
+		Play.Click("Menu");
+		Play.Click("Load");
+		Play.Click("LoadGame");
+		Play.Click("ConfirmLoad");
+		Engine.Run(1);
+		Assert.Empty(Differ(cellIDs, playerBuilder.cellID));
+		Assert.Empty(Differ(items, playerBuilder.itemID));
+	}
+
+	[Fact]
 	public void WithoutAnOptionsFileTheDefaultsStandAndAKeptCustomResolutionReturnsAtTheNextStart()
 	{
 		var fields = typeof(options).GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => !f.IsLiteral && f.FieldType != typeof(options)).ToArray();

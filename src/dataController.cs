@@ -11,6 +11,11 @@ using UnityEngine;
 public static class dataController
 {
 	public static gameData data = new gameData();
+	/// <summary>
+	/// The record the running game was loaded from (playerBuilder.startLoadSequence sets it): the
+	/// save and load menus read the clicked file into data.
+	/// </summary>
+	public static gameData playing = new gameData();
 
 	static string optionsPath
 	{
@@ -61,15 +66,15 @@ public static class dataController
 	/// <summary>
 	/// Rebuilds data from the running game. It starts from a new record, since picking a slot in the
 	/// save menu has just read another file into data; only the fields the game never changes while
-	/// playing are carried over.
+	/// playing are carried over, from the record it was loaded from.
 	/// </summary>
 	public static void saveGameData()
 	{
 		gameData d = new gameData();
-		d.bgColor = data.bgColor;
-		d.bgSprite = data.bgSprite;
-		d.minutesPlayed = data.minutesPlayed;
-		d.difficulty = data.difficulty;
+		d.bgColor = playing.bgColor;
+		d.bgSprite = playing.bgSprite;
+		d.minutesPlayed = playing.minutesPlayed;
+		d.difficulty = playing.difficulty;
 
 		//cells and items, layer by layer
 		for (int z = 0; z < playerBuilder.cellID.GetLength(0); z++)

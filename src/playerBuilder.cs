@@ -106,6 +106,7 @@ public partial class playerBuilder : MonoBehaviour {
     }
 
     public void startLoadSequence() {
+        dataController.playing = dataController.data;
         StartCoroutine(readGameSave(System.DateTime.Now));
     }
 

@@ -164,6 +164,26 @@ public class SaveLoadTests
 	}
 
 	[Fact]
+	public void SavingOverAClickedSlotWritesTheGameBeingPlayed()
+	{
+		Play.Title();
+		gameData other = newStations.stations[0];
+		other.difficulty = 1;
+		other.minutesPlayed = 90;
+		string path = Path.Combine(Application.persistentDataPath, "[MSSAVE]Other");
+		File.WriteAllText(path, JsonUtility.ToJson(other));
+		Play.NewGameFromTitle();
+		Play.Click("Menu");
+		Play.Click("Save");
+		Play.Click("Other");
+		Play.Click("SaveGame");
+		Play.Click("ConfirmOverwrite");
+		gameData saved = JsonUtility.FromJson<gameData>(File.ReadAllText(path));
+		Assert.Equal(5, saved.difficulty);
+		Assert.Equal(0, saved.minutesPlayed);
+	}
+
+	[Fact]
 	public void WithoutAnOptionsFileTheDefaultsStandAndAKeptCustomResolutionReturnsAtTheNextStart()
 	{
 		var fields = typeof(options).GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => !f.IsLiteral && f.FieldType != typeof(options)).ToArray();

@@ -147,7 +147,7 @@ public class titleUI : NetworkBehaviour {
     }
 
     public void hostNewGame() { 
-        
+        newStation();
     }
 
     public void attemptJoinMatch(NetworkID networkId) {
@@ -256,6 +256,11 @@ public class titleUI : NetworkBehaviour {
 
 	public void startGame() {
 		loadScreen.SetActive(true);
+		newStation();
+        SceneManager.LoadScene("singleplayer");
+	}
+
+	void newStation() {
 		dataController.resetCurrentGameData();
         // Station layout comes from stationChoice, but the copied inventory below comes from
         // resourceChoice, so both values index newStations.stations.
@@ -268,7 +273,6 @@ public class titleUI : NetworkBehaviour {
 		dataController.data.difficulty = difficultyChoice;
 
         terrainGenerator.generateMatrixTerrain();
-        SceneManager.LoadScene("singleplayer");
 	}
 
 	public void quit() {

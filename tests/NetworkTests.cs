@@ -62,8 +62,9 @@ public class NetworkTests : IDisposable
 	}
 
 	[Fact]
-	public void NetworkHostingListsTheMatchAndStartsTheStation()
+	public void NetworkHostingANewGameListsTheMatchAndStartsTheChosenStation()
 	{
+		gameData station = newStations.stations[2];
 		Click("Play");
 		Click("Multiplayer");
 		Click("HostGame");
@@ -75,6 +76,8 @@ public class NetworkTests : IDisposable
 		Assert.Contains(ListedMatches(), m => m.name == "Alpha");
 		Assert.True(player.self.isLocalPlayer);
 		Assert.True(player.self.isServer);
+		Assert.Equal(station.inventory.Take(16), inventory.inv.Take(16));
+		Assert.Equal(station.meepName, meeple.meeps.Select(m => m.meepName));
 	}
 
 	[Fact]

@@ -46,6 +46,7 @@ public class tutorial : MonoBehaviour
 	{
 		if (titleScreen) {
 			if (PlayerPrefs.GetInt ("tutorial") == 0) {
+				titlepopup.SetActive (true);
 			}
 		}
 	}
@@ -71,7 +72,7 @@ public class tutorial : MonoBehaviour
 	public void startTutorial()
 	{		
 		titlepopup.SetActive(false);
-		PlayerPrefs.SetInt ("tutorial", 0);
+		PlayerPrefs.SetInt ("tutorial", 1);
 
 		doingTutorial = true;
 
@@ -81,7 +82,7 @@ public class tutorial : MonoBehaviour
 	public void closeTutorial()
 	{
 		titlepopup.SetActive(false);
-		PlayerPrefs.SetInt ("tutorial", 0);
+		PlayerPrefs.SetInt ("tutorial", 1);
 	}
 
 	/// <summary>

@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
@@ -55,6 +56,18 @@ public class TitleAndTutorialTests
 		Play.Click("SingleplayerBack");
 		Play.Click("GameTypesBack");
 		Shows("MainMenu");
+	}
+
+	[Fact]
+	public void TitleOffersTheTutorialUntilItIsAnswered()
+	{
+		Play.Title();
+		Assert.NotNull(Engine.Find("TutorialPopup"));
+		Play.Click("CloseTutorial");
+		Assert.Null(Engine.Find("TutorialPopup"));
+		SceneManager.LoadScene("title");
+		Engine.Frame();
+		Assert.Null(Engine.Find("TutorialPopup"));
 	}
 
 	static void Step(int n)

@@ -3,11 +3,21 @@ using UnityEngine;
 
 /// <summary>
 /// Sound volumes. SoundSources play at the options' sound volume times the master volume; crew on
-/// another layer than the one in view play at half of it, as meeple.Start sets them.
+/// another layer than the one in view play at half of it, as meeple.Start sets them. The scene's
+/// music loops at the music volume times the master volume.
 /// </summary>
 public class AudioHandler : MonoBehaviour {
 	public static List<AudioSource> SoundSources = new List<AudioSource>();
 	static AudioSource aud;
+	AudioSource music;
+
+	void Start() {
+		music = gameObject.AddComponent<AudioSource>();
+		music.clip = Resources.Load<AudioClip>("Audio/Music/music");
+		music.loop = true;
+		music.volume = options.musicVolume * options.masterVolume;
+		music.Play();
+	}
 
 	/// <summary>
 	/// The source for these sounds is made on first use, and again after a scene change.
@@ -44,5 +54,6 @@ public class AudioHandler : MonoBehaviour {
 			}
 		}
 		UpdateMeepleVolume();
+		music.volume = options.musicVolume * options.masterVolume;
 	}
 }

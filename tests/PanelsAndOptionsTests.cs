@@ -177,6 +177,27 @@ public class PanelsAndOptionsTests
 	}
 
 	[Fact]
+	public void MusicLoopsAtTheMusicVolumeAndFollowsItsSlider()
+	{
+		float music = options.musicVolume;
+		try
+		{
+			Play.Title();
+			AudioSource source = Engine.Find("AudioHandler").GetComponent<AudioSource>();
+			Assert.True(source.isPlaying && source.loop);
+			Assert.Equal(music * options.masterVolume, source.volume, 3);
+			Play.Click("Options");
+			Play.Click("AudioTab");
+			Drag("MusicVolume", 500);
+			Assert.Equal(0.25f * options.masterVolume, source.volume, 3);
+		}
+		finally
+		{
+			options.musicVolume = music;
+		}
+	}
+
+	[Fact]
 	public void CrewListHasASlotEachFollowsTheClickedOneAndShowsItsMood()
 	{
 		Play.NewGame();

@@ -102,11 +102,11 @@ public class StationEventsTests
 
 		// with 5 in hand the shields stop a meteor and spend them
 		Play.Until(() => playerBuilder.shieldPower >= 5, 60);
-		Play.Click("Pause");
+		Scenes.Command("key Space");
 		Scenes.Command("key Alpha0");
 		cord hit = Assert.Single(MeteorTargets());
 		int charge = playerBuilder.shieldPower;
-		Play.Click("Speed1");
+		Scenes.Command("key Space");
 		Engine.Run(2);
 		Assert.NotEqual(0, playerBuilder.cellID[hit.z, hit.x, hit.y]);
 		// the generator may add one meanwhile

@@ -128,6 +128,61 @@ public class SaveLoadTests
 	}
 
 	[Fact]
+	public void LoadedRenownGivesNoResearchPoint()
+	{
+		Play.Title();
+		gameData save = newStations.stations[2];
+		save.renown = 110;
+		File.WriteAllText(Path.Combine(Application.persistentDataPath, "[MSSAVE]Ranked"), JsonUtility.ToJson(save));
+		Play.Click("Play");
+		Play.Click("Singleplayer");
+		Play.Click("LoadGameMenu");
+		Play.Click("Ranked");
+		Play.Click("LoadGame");
+		// unpaused before the station has loaded
+		Play.Click("Speed1");
+		Loaded(null);
+		Engine.Run(2);
+		Assert.Equal(2, builderUI.rank);
+		Assert.Equal(save.research, builderUI.researchPoints);
+	}
+
+	[Fact]
+	public void FailedLoadKeepsTheRunningStation()
+	{
+		Play.NewGame();
+		int[,,] cellIDs = (int[,,])playerBuilder.cellID.Clone(), items = (int[,,])playerBuilder.itemID.Clone();
+		// no slot picked: there is no file to load
+		Play.Click("Menu");
+		Play.Click("Load");
+		Play.Click("LoadGame");
+		Play.Click("ConfirmLoad");
+		Engine.Run(1);
+		Assert.Empty(Differ(cellIDs, playerBuilder.cellID));
+		Assert.Empty(Differ(items, playerBuilder.itemID));
+	}
+
+	[Fact]
+	public void SavingOverAClickedSlotWritesTheGameBeingPlayed()
+	{
+		Play.Title();
+		gameData other = newStations.stations[0];
+		other.difficulty = 1;
+		other.minutesPlayed = 90;
+		string path = Path.Combine(Application.persistentDataPath, "[MSSAVE]Other");
+		File.WriteAllText(path, JsonUtility.ToJson(other));
+		Play.NewGameFromTitle();
+		Play.Click("Menu");
+		Play.Click("Save");
+		Play.Click("Other");
+		Play.Click("SaveGame");
+		Play.Click("ConfirmOverwrite");
+		gameData saved = JsonUtility.FromJson<gameData>(File.ReadAllText(path));
+		Assert.Equal(5, saved.difficulty);
+		Assert.Equal(0, saved.minutesPlayed);
+	}
+
+	[Fact]
 	public void WithoutAnOptionsFileTheDefaultsStand()
 	{
 		var fields = typeof(options).GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => !f.IsLiteral && f.FieldType != typeof(options)).ToArray();

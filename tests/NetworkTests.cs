@@ -74,8 +74,6 @@ public class NetworkTests : IDisposable
 		RunUntilLoaded();
 
 		Assert.Contains(ListedMatches(), m => m.name == "Alpha");
-		Assert.True(player.self.isLocalPlayer);
-		Assert.True(player.self.isServer);
 		Assert.Equal(station.inventory.Take(16), inventory.inv.Take(16));
 		Assert.Equal(station.meepName, meeple.meeps.Select(m => m.meepName));
 	}

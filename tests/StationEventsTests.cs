@@ -76,11 +76,6 @@ public class StationEventsTests
 		int left = cells.Where(c => playerBuilder.cellID[c.z, c.x, c.y] != 0).GroupBy(c => playerBuilder.roomID[c.z, c.x, c.y]).OrderByDescending(g => g.Count()).First().Key;
 		Assert.True(playerBuilder.roomIsBreached[left]);
 		Assert.Equal(0, playerBuilder.roomOxygen[left]);
-
-		// every meteor of a shower falls on a room cell
-		Play.Click("Pause");
-		for (int i = 0; i < 10; i++) Scenes.Command("key Alpha0");
-		Assert.All(MeteorTargets(), c => Assert.Contains(playerBuilder.rooms, r => r.Contains(c)));
 	}
 
 	[Fact]

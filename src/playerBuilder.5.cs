@@ -967,7 +967,9 @@ public partial class playerBuilder : MonoBehaviour
     {
         // Renumbers everything while preserving stored amounts. It records one surviving cell per
         // old id, rebuilds, and then writes the old amount to whatever id that cell now has. Ids
-        // with no cells lose their amount.
+        // with no cells lose their amount. The hover state starts afresh, as its old number may
+        // name another room or none.
+        hideRoom(currentRoom);
         int[] amount = new int[rooms.Count];
         cord[] locations = new cord[rooms.Count];
         bool[] works = new bool[rooms.Count];
@@ -1005,6 +1007,7 @@ public partial class playerBuilder : MonoBehaviour
 
     public void calibrateFuelLineAssignment()
     {
+        hideFuelLine(currentFuelLine);
         int[] amount = new int[fuelLines.Count];
         cord[] locations = new cord[fuelLines.Count];
         bool[] works = new bool[fuelLines.Count];
@@ -1038,6 +1041,7 @@ public partial class playerBuilder : MonoBehaviour
 
     public void calibrateHighCircuitAssignment()
     {
+        hideHighCircuit(currentHighCircuit);
         int[] amount = new int[highCircuits.Count];
         cord[] locations = new cord[highCircuits.Count];
         bool[] works = new bool[highCircuits.Count];
@@ -1071,6 +1075,7 @@ public partial class playerBuilder : MonoBehaviour
 
     public void calibrateCircuitAssignment()
     {
+        hideCircuit(currentCircuit);
         int[] amount = new int[circuits.Count];
         cord[] locations = new cord[circuits.Count];
         bool[] works = new bool[circuits.Count];

@@ -17,6 +17,14 @@ public class StationSlipsTests
 		foreach (cord c in at) playerBuilder.self.changeCell(new job(c, 0, 0, newCell, newCellType, 0));
 	}
 
+	static void Save(string name)
+	{
+		Play.Click("Menu");
+		Play.Click("Save");
+		Assert.Equal("", Scenes.Command("type SaveName " + name));
+		Play.Click("SaveGame");
+	}
+
 	[Fact]
 	public void SpriteJoinsFloorsOnAllFourSidesWithAFloorAbove()
 	{
@@ -115,6 +123,24 @@ public class StationSlipsTests
 		Play.Click("StopPlacing");
 		Engine.Frame();
 		Assert.True(powerInfo.activeSelf);
+	}
+
+	[Fact]
+	public void ClicksAndKeysStillActAfterASaveRenumbersTheRoomAndCircuitUnderThePointer()
+	{
+		Play.NewGame();
+		Play.Sandbox();
+		// the middle power grate joins two rooms and two circuits: the save renumbers them
+		Play.Place("PowerGrate", 20, 20);
+		Play.ClickCell(22, 20);
+		Play.ClickCell(21, 20);
+		Play.Click("StopPlacing");
+		Engine.Frame();
+		Assert.True(builderUI.self.roomInfo.activeSelf && builderUI.self.powerInfo.activeSelf);
+		Save("Hover");
+		Play.Click("Speed1");
+		Scenes.Command("key Space");
+		Assert.Equal(0, Time.timeScale);
 	}
 
 	[Fact]

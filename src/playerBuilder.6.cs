@@ -958,10 +958,6 @@ public partial class playerBuilder : MonoBehaviour {
     IEnumerator transformer(cord pos)//convert low power into high power
     {
         yield return new WaitForSeconds(0.3f);//check this piece every so often
-        // The circuit IDs are read once per cycle. If the networks are rebuilt mid-cycle, this
-        // cycle keeps using the old numbers until it restarts.
-        int lowid = circuitID[pos.z, pos.x, pos.y];
-        int highid = highCircuitID[pos.z, pos.x, pos.y];
         // The loop counter advances only on ticks that succeed, because a failed tick decrements
         // it first. Five successful draws of 2 low power produce 1 high power. That is 10 low for
         // 1 high, and each cycle takes at least 0.3 + 5 × 0.2 = 1.3 s.
@@ -970,9 +966,9 @@ public partial class playerBuilder : MonoBehaviour {
             if (builderUI.energyConverter.Contains(itemID[pos.z, pos.x, pos.y]))
             {
                 //check for power
-                if (circuitPower[lowid] > 1 && highCircuitPower[highid]<maxHighPower[highid])//low circuit has power and the high circuit is not full
+                if (circuitPower[circuitID[pos.z, pos.x, pos.y]] > 1 && highCircuitPower[highCircuitID[pos.z, pos.x, pos.y]]<maxHighPower[highCircuitID[pos.z, pos.x, pos.y]])//low circuit has power and the high circuit is not full
                 {
-                    circuitPower[lowid] -= 2;
+                    circuitPower[circuitID[pos.z, pos.x, pos.y]] -= 2;
                 }
                 else
                 {
@@ -989,7 +985,7 @@ public partial class playerBuilder : MonoBehaviour {
         if (builderUI.energyConverter.Contains(itemID[pos.z, pos.x, pos.y]))
         {
             //continue process
-            highCircuitPower[highid]++;
+            highCircuitPower[highCircuitID[pos.z, pos.x, pos.y]]++;
             creatingHighPower[pos.z, pos.x, pos.y] = true;
             StartCoroutine(transformer(pos));
         }

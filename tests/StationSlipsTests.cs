@@ -25,6 +25,14 @@ public class StationSlipsTests
 		Play.Click("SaveGame");
 	}
 
+	/// <summary>
+	/// A solar hull cell of the new station's circuit, with nothing on it.
+	/// </summary>
+	static cord PoweredHull()
+	{
+		return Enumerable.Range(0, 64 * 64).Select(n => new cord(n / 64, n % 64, 15)).First(c => playerBuilder.cellID[15, c.x, c.y] == 4 && playerBuilder.circuitID[15, c.x, c.y] != 0 && playerBuilder.itemID[15, c.x, c.y] == 0);
+	}
+
 	[Fact]
 	public void SpriteJoinsFloorsOnAllFourSidesWithAFloorAbove()
 	{
@@ -141,6 +149,25 @@ public class StationSlipsTests
 		Play.Click("Speed1");
 		Scenes.Command("key Space");
 		Assert.Equal(0, Time.timeScale);
+	}
+
+	[Fact]
+	public void TransformerGoesOnMakingHighPowerAfterASave()
+	{
+		Play.NewGame();
+		cord hull = PoweredHull(), wire = new cord(20, 20, 15);
+		// a large wire laid and salvaged leaves a gap in the high circuits' numbers
+		Build(1, 29, wire);
+		Build(2, 0, wire);
+		Build(1, 28, hull);
+		Play.Click("Speed3");
+		System.Func<int> high = () => playerBuilder.highCircuitPower[playerBuilder.highCircuitID[hull.z, hull.x, hull.y]];
+		Play.Until(() => high() > 0, 60);
+		// the save comes in the middle of a conversion cycle
+		Engine.Run(0.6f);
+		Save("High");
+		int saved = high();
+		Play.Until(() => high() > saved, 60);
 	}
 
 	[Fact]

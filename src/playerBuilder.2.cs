@@ -553,11 +553,11 @@ public partial class playerBuilder : MonoBehaviour
                 inventory.editItem(i, builderUI.tileRecipes[oldCellID, i]);
             }
         }
-        // The cell leaves its room first, then splitRoom checks the cell itself and its six
-        // neighbours, including up and down, to see whether the room has come apart.
+        // splitRoom takes each part's share of the air while the cell still counts in its room,
+        // then checks the cell itself and its six neighbours, including up and down, to see
+        // whether the room has come apart.
         if (newCell==0 && roomID[num3,num1,num2]!=0)
         {
-            removeCellFromRoom(new cord(num1,num2,num3));
             cord[] c1 = new cord[7];
             cord c = new cord(num1, num2, num3);
             c1[0] = new cord(c, 0, 0, 0);

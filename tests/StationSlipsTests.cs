@@ -171,6 +171,18 @@ public class StationSlipsTests
 	}
 
 	[Fact]
+	public void SalvagingAFloorThatSplitsAFullRoomLeavesEachPartAtAHundredPercent()
+	{
+		Play.NewGame();
+		Build(0, 1, new cord(20, 20, 15), new cord(21, 20, 15), new cord(22, 20, 15));
+		playerBuilder.roomOxygen[playerBuilder.roomID[15, 20, 20]] = 30;
+		Build(2, 0, new cord(21, 20, 15));
+		Play.Point(22, 20);
+		Engine.Frame();
+		Assert.Equal("100%", builderUI.self.roomOxygentxt.text);
+	}
+
+	[Fact]
 	public void MeteorsReachTheLastCellOfTheLastRoomAndFollowStopsWhenTheCrewMemberIsGone()
 	{
 		Play.NewGame();

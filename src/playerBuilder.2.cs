@@ -553,6 +553,11 @@ public partial class playerBuilder : MonoBehaviour
                 inventory.editItem(i, builderUI.tileRecipes[oldCellID, i]);
             }
         }
+        //These two lines make sure that when you kill or replace a conductive or powered tile, the entire network is recalculated.
+        if (builderUI.powerProducingTile.Contains(oldCellID) || builderUI.conductableTile.Contains(oldCellID))
+        {
+            removeCellFromCircuit(new cord(num1,num2,num3));
+        }
         // splitRoom takes each part's share of the air while the cell still counts in its room,
         // then checks the cell itself and its six neighbours, including up and down, to see
         // whether the room has come apart.
@@ -568,12 +573,6 @@ public partial class playerBuilder : MonoBehaviour
             c1[5] = new cord(c, 0, 0, 1);
             c1[6] = new cord(c, 0, 0, -1);
             splitRoom(c1);
-
-            //These two lines make sure that when you kill a conductive or powered tile, the entire network is recalculated.
-            if (builderUI.powerProducingTile.Contains(oldCellID) || builderUI.conductableTile.Contains(oldCellID))
-            {
-                removeCellFromCircuit(new cord(num1,num2,num3));
-            }
         }
         else if (!loading && builderUI.interiorTiles.Contains(cellID[num3, num1, num2]))
         {

@@ -183,6 +183,15 @@ public class StationSlipsTests
 	}
 
 	[Fact]
+	public void SalvagedHullCellLeavesItsCircuit()
+	{
+		Play.NewGame();
+		cord hull = PoweredHull();
+		Build(2, 0, hull);
+		Assert.Equal(0, playerBuilder.circuitID[hull.z, hull.x, hull.y]);
+	}
+
+	[Fact]
 	public void MeteorsReachTheLastCellOfTheLastRoomAndFollowStopsWhenTheCrewMemberIsGone()
 	{
 		Play.NewGame();

@@ -2739,7 +2739,6 @@ public class meeple : MonoBehaviour {
                   playerBuilder.self.camUpdate();
                 }
                 times += twice;
-                times++;
                 yield return new WaitForSeconds(wait);
               }
 
@@ -2846,7 +2845,6 @@ public class meeple : MonoBehaviour {
                   playerBuilder.self.camUpdate();
                 }
                 times += twice;
-                times++;
                 yield return new WaitForSeconds(wait);
               }
 
@@ -3008,7 +3006,6 @@ public class meeple : MonoBehaviour {
         playerBuilder.self.camUpdate();
       }
       times += twice;
-      times++;
       yield return new WaitForSeconds(wait);
     }
 
@@ -3275,7 +3272,6 @@ public class meeple : MonoBehaviour {
                 playerBuilder.self.camUpdate();
               }
               times += twice;
-              times++;
               yield return new WaitForSeconds(wait);
             }
 
@@ -3379,7 +3375,6 @@ public class meeple : MonoBehaviour {
                 playerBuilder.self.camUpdate();
               }
               times += twice;
-              times++;
               yield return new WaitForSeconds(wait);
             }
 

@@ -5,7 +5,8 @@ using Xunit;
 
 /// <summary>
 /// Slips that gave wrong results in a running station: tile sprites, removing items, breaches,
-/// rooms after a save, the power readout, meteors and camera follow, and the light path.
+/// rooms, the hover readouts and high power after a save, splitting a room, salvaging hull, the
+/// power readout, meteors and camera follow, crew drawn where they walk, and the light path.
 /// </summary>
 public class StationSlipsTests
 {
@@ -211,6 +212,20 @@ public class StationSlipsTests
 		pb.toggleJobTasking();
 		for (int i = 0; i < 100; i++) Scenes.Command("key Alpha0");
 		Assert.Contains(Engine.SceneObjects(), g => g.name == "Meteor(Clone)" && Vector2.Distance(g.transform.position, first) < 0.001f);
+	}
+
+	[Fact]
+	public void CrewAreDrawnOnTheCellTheyWalkedTo()
+	{
+		Play.NewGame();
+		meeple m = meeple.meeps[0];
+		cord from = m.p;
+		m.move();
+		Play.Click("Speed1");
+		Play.Until(() => !m.inAction, 10);
+		Assert.False(cord.same(from, m.p));
+		Vector3 cell = playerBuilder.getCellPosition(m.p.x, m.p.y, m.p.z);
+		Assert.True(Vector2.Distance(cell, m.transform.position) < 0.01f);
 	}
 
 	[Fact]

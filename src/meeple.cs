@@ -223,9 +223,10 @@ public class meeple : MonoBehaviour {
 
   /// <summary>
   /// Officials only. Every 300 seconds they rate the room they stand in, and only if that room
-  /// holds a desk.
+  /// holds a desk. The first rating waits until a load has built the rooms and desks.
   /// </summary>
   IEnumerator roomCooldown() {
+    yield return new WaitWhile(() => playerBuilder.self.loading);
     int roomid = playerBuilder.roomID[p.z, p.x, p.y];
     int val = -1;
 

@@ -129,6 +129,32 @@ public class SaveLoadTests
 	}
 
 	[Fact]
+	public void LoadedOfficialRatesTheHeadquartersOnceItsRoomAndDeskAreLoaded()
+	{
+		Play.NewGame();
+		Play.Sandbox();
+		Play.Place("ResearchDesk", 33, 33);
+		Play.Click("StopPlacing");
+		Play.Point(35, 35);
+		Scenes.Command("key Alpha7");
+		Engine.Frame();
+		string[] rating = meeple.meeps.Single(m => m.role == 7).moodReasons.Where(r => r.EndsWith("headquarters")).ToArray();
+		Play.Click("Menu");
+		Play.Click("Save");
+		Assert.Equal("", Scenes.Command("type SaveName Official"));
+		Play.Click("SaveGame");
+		playerBuilder before = playerBuilder.self;
+		Play.Click("Menu");
+		Play.Click("Load");
+		Play.Click("Official");
+		Play.Click("LoadGame");
+		Play.Click("ConfirmLoad");
+		Loaded(before);
+
+		Assert.Equal(rating.Concat(rating), meeple.meeps.Single(m => m.role == 7).moodReasons.Where(r => r.EndsWith("headquarters")));
+	}
+
+	[Fact]
 	public void WithoutAnOptionsFileTheDefaultsStandAndAKeptCustomResolutionReturnsAtTheNextStart()
 	{
 		var fields = typeof(options).GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => !f.IsLiteral && f.FieldType != typeof(options)).ToArray();

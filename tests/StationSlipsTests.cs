@@ -5,7 +5,8 @@ using Xunit;
 
 /// <summary>
 /// Slips that gave wrong results in a running station: tile sprites, removing items, breaches,
-/// rooms after a save, the power readout, meteors and camera follow, and the light path.
+/// rooms, the hover readouts and high power after a save, splitting a room, salvaging hull, the
+/// power readout, meteors and camera follow, crew drawn where they walk, and the light path.
 /// </summary>
 public class StationSlipsTests
 {
@@ -15,6 +16,22 @@ public class StationSlipsTests
 	static void Build(int newCellType, int newCell, params cord[] at)
 	{
 		foreach (cord c in at) playerBuilder.self.changeCell(new job(c, 0, 0, newCell, newCellType, 0));
+	}
+
+	static void Save(string name)
+	{
+		Play.Click("Menu");
+		Play.Click("Save");
+		Assert.Equal("", Scenes.Command("type SaveName " + name));
+		Play.Click("SaveGame");
+	}
+
+	/// <summary>
+	/// A solar hull cell of the new station's circuit, with nothing on it.
+	/// </summary>
+	static cord PoweredHull()
+	{
+		return Enumerable.Range(0, 64 * 64).Select(n => new cord(n / 64, n % 64, 15)).First(c => playerBuilder.cellID[15, c.x, c.y] == 4 && playerBuilder.circuitID[15, c.x, c.y] != 0 && playerBuilder.itemID[15, c.x, c.y] == 0);
 	}
 
 	[Fact]
@@ -119,6 +136,77 @@ public class StationSlipsTests
 	}
 
 	[Fact]
+	public void ClicksAndKeysStillActAfterASaveRenumbersTheRoomAndCircuitUnderThePointer()
+	{
+		Play.NewGame();
+		Play.Sandbox();
+		// a layer up, the menu button lies over open space, where the pointer rests while saving
+		Scenes.Command("key Comma");
+		Assert.Equal("", Scenes.Command("hover Menu"));
+		cord under = playerBuilder.self.p;
+		// the middle power grate, under the button, joins two rooms and two circuits: the save
+		// renumbers them
+		Play.Place("PowerGrate", under.x - 1, under.y);
+		Play.ClickCell(under.x + 1, under.y);
+		Play.ClickCell(under.x, under.y);
+		Play.Click("StopPlacing");
+		List<string> logged = new List<string>();
+		Engine.Logged += logged.Add;
+		try
+		{
+			Save("Hover");
+			Play.Click("Speed1");
+			Scenes.Command("key Space");
+		}
+		finally
+		{
+			Engine.Logged -= logged.Add;
+		}
+		Assert.Equal(0, Time.timeScale);
+		Assert.DoesNotContain(logged, l => l.Contains("Exception"));
+	}
+
+	[Fact]
+	public void TransformerGoesOnMakingHighPowerAfterASave()
+	{
+		Play.NewGame();
+		cord hull = PoweredHull(), wire = new cord(20, 20, 15);
+		// a large wire laid and salvaged leaves a gap in the high circuits' numbers
+		Build(1, 29, wire);
+		Build(2, 0, wire);
+		Build(1, 28, hull);
+		Play.Click("Speed3");
+		System.Func<int> high = () => playerBuilder.highCircuitPower[playerBuilder.highCircuitID[hull.z, hull.x, hull.y]];
+		Play.Until(() => high() > 0, 60);
+		// the save comes in the middle of a conversion cycle
+		Engine.Run(0.6f);
+		Save("High");
+		int saved = high();
+		Play.Until(() => high() > saved, 60);
+	}
+
+	[Fact]
+	public void SalvagingAFloorThatSplitsAFullRoomLeavesEachPartAtAHundredPercent()
+	{
+		Play.NewGame();
+		Build(0, 1, new cord(20, 20, 15), new cord(21, 20, 15), new cord(22, 20, 15));
+		playerBuilder.roomOxygen[playerBuilder.roomID[15, 20, 20]] = 30;
+		Build(2, 0, new cord(21, 20, 15));
+		Play.Point(22, 20);
+		Engine.Frame();
+		Assert.Equal("100%", builderUI.self.roomOxygentxt.text);
+	}
+
+	[Fact]
+	public void SalvagedHullCellLeavesItsCircuit()
+	{
+		Play.NewGame();
+		cord hull = PoweredHull();
+		Build(2, 0, hull);
+		Assert.Equal(0, playerBuilder.circuitID[hull.z, hull.x, hull.y]);
+	}
+
+	[Fact]
 	public void MeteorsReachTheLastCellOfTheLastRoomAndFollowStopsWhenTheCrewMemberIsGone()
 	{
 		Play.NewGame();
@@ -138,6 +226,20 @@ public class StationSlipsTests
 		pb.toggleJobTasking();
 		for (int i = 0; i < 100; i++) Scenes.Command("key Alpha0");
 		Assert.Contains(Engine.SceneObjects(), g => g.name == "Meteor(Clone)" && Vector2.Distance(g.transform.position, first) < 0.001f);
+	}
+
+	[Fact]
+	public void CrewAreDrawnOnTheCellTheyWalkedTo()
+	{
+		Play.NewGame();
+		meeple m = meeple.meeps[0];
+		cord from = m.p;
+		m.move();
+		Play.Click("Speed1");
+		Play.Until(() => !m.inAction, 10);
+		Assert.False(cord.same(from, m.p));
+		Vector3 cell = playerBuilder.getCellPosition(m.p.x, m.p.y, m.p.z);
+		Assert.True(Vector2.Distance(cell, m.transform.position) < 0.01f);
 	}
 
 	[Fact]

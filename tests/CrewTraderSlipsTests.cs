@@ -131,16 +131,9 @@ public class CrewTraderSlipsTests
 		int renown = builderUI.renown;
 		int crew = meeple.meeps.Count;
 
-		Play.Click("Menu");
-		Play.Click("Save");
-		Assert.Equal("", Scenes.Command("type SaveName Traders"));
-		Play.Click("SaveGame");
+		Play.Save("Traders");
 		playerBuilder before = playerBuilder.self;
-		Play.Click("Menu");
-		Play.Click("Load");
-		Play.Click("Traders");
-		Play.Click("LoadGame");
-		Play.Click("ConfirmLoad");
+		Play.Load("Traders");
 		Play.Until(() => playerBuilder.self != before && !playerBuilder.self.loading && trader.ships.Count == 2 && trader.ships.All(s => s.canTrade));
 		Engine.Run(1);
 

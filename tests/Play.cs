@@ -96,6 +96,29 @@ public static class Play
 	}
 
 	/// <summary>
+	/// Saves the running game under the name, from the in-game menu.
+	/// </summary>
+	public static void Save(string name)
+	{
+		Click("Menu");
+		Click("Save");
+		Assert.Equal("", Scenes.Command("type SaveName " + name));
+		Click("SaveGame");
+	}
+
+	/// <summary>
+	/// Loads the save of that name from the in-game menu; the new station then loads.
+	/// </summary>
+	public static void Load(string name)
+	{
+		Click("Menu");
+		Click("Load");
+		Click(name);
+		Click("LoadGame");
+		Click("ConfirmLoad");
+	}
+
+	/// <summary>
 	/// The developer's sandbox (right shift and slash): tools act at once and the number keys work.
 	/// </summary>
 	public static void Sandbox()

@@ -96,10 +96,7 @@ public class SaveLoadTests
 		int[] inv = (int[])inventory.inv.Clone();
 		int credits = builderUI.credits;
 		string ship = Ship();
-		Play.Click("Menu");
-		Play.Click("Save");
-		Assert.Equal("", Scenes.Command("type SaveName Keep"));
-		Play.Click("SaveGame");
+		Play.Save("Keep");
 		Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "[MSSAVE]Keep")));
 
 		// changes after the save, all undone by the load
@@ -111,11 +108,7 @@ public class SaveLoadTests
 		Scenes.Command("wait 5");
 
 		playerBuilder before = playerBuilder.self;
-		Play.Click("Menu");
-		Play.Click("Load");
-		Play.Click("Keep");
-		Play.Click("LoadGame");
-		Play.Click("ConfirmLoad");
+		Play.Load("Keep");
 		Loaded(before);
 
 		Assert.Empty(Differ(cellIDs, playerBuilder.cellID));
@@ -193,16 +186,9 @@ public class SaveLoadTests
 		Scenes.Command("key Alpha7");
 		Engine.Frame();
 		string[] rating = meeple.meeps.Single(m => m.role == 7).moodReasons.Where(r => r.EndsWith("headquarters")).ToArray();
-		Play.Click("Menu");
-		Play.Click("Save");
-		Assert.Equal("", Scenes.Command("type SaveName Official"));
-		Play.Click("SaveGame");
+		Play.Save("Official");
 		playerBuilder before = playerBuilder.self;
-		Play.Click("Menu");
-		Play.Click("Load");
-		Play.Click("Official");
-		Play.Click("LoadGame");
-		Play.Click("ConfirmLoad");
+		Play.Load("Official");
 		Loaded(before);
 
 		Assert.Equal(rating.Concat(rating), meeple.meeps.Single(m => m.role == 7).moodReasons.Where(r => r.EndsWith("headquarters")));

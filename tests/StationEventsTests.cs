@@ -34,10 +34,7 @@ public class StationEventsTests
 		Assert.Equal(6, playerBuilder.itemID[Z, 33, 33]);
 		int credits = builderUI.credits;
 		string[] crew = meeple.meeps.Select(m => m.meepName).ToArray();
-		Play.Click("Menu");
-		Play.Click("Save");
-		Assert.Equal("", Scenes.Command("type SaveName Mine"));
-		Play.Click("SaveGame");
+		Play.Save("Mine");
 		Play.Place("Bed", 33, 33);
 		Scenes.Command("key H");
 		Assert.Equal(0, playerBuilder.itemID[Z, 33, 33]);

@@ -18,14 +18,6 @@ public class StationSlipsTests
 		foreach (cord c in at) playerBuilder.self.changeCell(new job(c, 0, 0, newCell, newCellType, 0));
 	}
 
-	static void Save(string name)
-	{
-		Play.Click("Menu");
-		Play.Click("Save");
-		Assert.Equal("", Scenes.Command("type SaveName " + name));
-		Play.Click("SaveGame");
-	}
-
 	/// <summary>
 	/// A solar hull cell of the new station's circuit, with nothing on it.
 	/// </summary>
@@ -93,17 +85,10 @@ public class StationSlipsTests
 	public void RoomFlagsMatchTheRoomsAfterASaveAndALoad()
 	{
 		Play.NewGame();
-		Play.Click("Menu");
-		Play.Click("Save");
-		Assert.Equal("", Scenes.Command("type SaveName Slips"));
-		Play.Click("SaveGame");
+		Play.Save("Slips");
 		Assert.Equal(playerBuilder.rooms.Count, playerBuilder.roomIsBreached.Count);
 		playerBuilder before = playerBuilder.self;
-		Play.Click("Menu");
-		Play.Click("Load");
-		Play.Click("Slips");
-		Play.Click("LoadGame");
-		Play.Click("ConfirmLoad");
+		Play.Load("Slips");
 		Play.Until(() => playerBuilder.self != before && !playerBuilder.self.loading);
 
 		Assert.True(playerBuilder.rooms.Count > 1);
@@ -154,7 +139,7 @@ public class StationSlipsTests
 		Engine.Logged += logged.Add;
 		try
 		{
-			Save("Hover");
+			Play.Save("Hover");
 			Play.Click("Speed1");
 			Scenes.Command("key Space");
 		}
@@ -180,7 +165,7 @@ public class StationSlipsTests
 		Play.Until(() => high() > 0, 60);
 		// the save comes in the middle of a conversion cycle
 		Engine.Run(0.6f);
-		Save("High");
+		Play.Save("High");
 		int saved = high();
 		Play.Until(() => high() > saved, 60);
 	}

@@ -28,8 +28,8 @@ public static partial class Scenes
 	{
 		string[] parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
 		if (parts.Length == 0) return "";
-		string rest = parts.Length > 1 ? parts[1].Trim() : "";
-		switch (parts[0].ToLowerInvariant())
+		string command = parts[0].ToLowerInvariant(), rest = parts.Length > 1 ? parts[1].Trim() : "";
+		switch (command)
 		{
 			case "click":
 			case "hover":
@@ -39,7 +39,7 @@ public static partial class Scenes
 				if (go.transform is RectTransform) Input.SetMousePosition(go.transform.position);
 				Engine.Hover(go);
 				Engine.Frame();
-				if (parts[0].ToLowerInvariant() == "click")
+				if (command == "click")
 				{
 					Engine.Click(go);
 					Engine.Frame();

@@ -1136,6 +1136,11 @@ public partial class playerBuilder : MonoBehaviour
                 }
             }
         }
+        // A room stays breached while any of its cells is a breached tile.
+        for (int r = 1; r < rooms.Count; r++)
+        {
+            roomIsBreached[r] = rooms[r].Exists(c => breachedTile[c.z, c.x, c.y]);
+        }
     }
 
     public void assembleCircuits()

@@ -73,6 +73,15 @@ public class StationEventsTests
 		int left = cells.Where(c => playerBuilder.cellID[c.z, c.x, c.y] != 0).GroupBy(c => playerBuilder.roomID[c.z, c.x, c.y]).OrderByDescending(g => g.Count()).First().Key;
 		Assert.True(playerBuilder.roomIsBreached[left]);
 		Assert.Equal(0, playerBuilder.roomOxygen[left]);
+
+		// a save renumbers the rooms and a load rebuilds them: the holed room stays breached
+		cord kept = cells.First(c => playerBuilder.roomID[c.z, c.x, c.y] == left);
+		Play.Save("Holed");
+		Assert.True(playerBuilder.roomIsBreached[playerBuilder.roomID[kept.z, kept.x, kept.y]]);
+		playerBuilder before = playerBuilder.self;
+		Play.Load("Holed");
+		Play.Until(() => playerBuilder.self != before && !playerBuilder.self.loading);
+		Assert.True(playerBuilder.roomIsBreached[playerBuilder.roomID[kept.z, kept.x, kept.y]]);
 	}
 
 	[Fact]

@@ -852,9 +852,10 @@ public partial class playerBuilder : MonoBehaviour {
     int getAdjacentCircuit(cord pos)
     {
         // -1 means no neighbouring circuit. Neighbours are tried in the order +x, -x, +y, -y, and
-        // the first non-zero ID wins. No bounds checks are made, so pos.x and pos.y must be
-        // between 1 and 62.
+        // the first non-zero ID wins. A cell on the map's edge gets -1 before a neighbour outside
+        // the grid is read: no cell outside the build area is in a circuit.
         int circNum = -1;//circuit to the left
+        if (pos.x < 1 || pos.x > 62 || pos.y < 1 || pos.y > 62) return circNum;
         if (circuitID[pos.z, pos.x + 1, pos.y] != 0)
         {
             circNum = circuitID[pos.z, pos.x + 1, pos.y];

@@ -192,6 +192,26 @@ public class StationSlipsTests
 	}
 
 	[Fact]
+	public void SolarHullScrapOnTheMapsEdgeRunsWithoutAnException()
+	{
+		Play.NewGame();
+		playerBuilder.cellID[15, 0, 30] = 4;
+		Play.Save("Edge");
+		playerBuilder before = playerBuilder.self;
+		Play.Load("Edge");
+		Play.Until(() => playerBuilder.self != before && !playerBuilder.self.loading);
+		List<string> logged = new List<string>();
+		Engine.Logged += logged.Add;
+		try
+		{
+			Play.Click("Speed1");
+			Engine.Run(1);
+			Assert.DoesNotContain(logged, l => l.Contains("Exception"));
+		}
+		finally { Engine.Logged -= logged.Add; }
+	}
+
+	[Fact]
 	public void MeteorsReachTheLastCellOfTheLastRoomAndFollowStopsWhenTheCrewMemberIsGone()
 	{
 		Play.NewGame();

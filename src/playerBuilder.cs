@@ -401,6 +401,10 @@ public partial class playerBuilder : MonoBehaviour {
                 changePlacingNumber(1);
                 changePlacingType(2);
             }
+            if (placingNumber != 0 && showingAsteroid) { // a tool picked by key hides the asteroid, as the interface does for a button
+                showingAsteroid = false;
+                hideAsteroid();
+            }
             if (Input.GetKeyDown(options.pause) && tradeShip.trading == false) {
                 // The current speed is saved before pausing so that unpausing restores it instead
                 // of resetting to normal speed.

@@ -57,6 +57,17 @@ public class BuildAndCrewTests
 	}
 
 	[Fact]
+	public void SalvageKeyOverAnAsteroidOrdersOnlyTheSalvage()
+	{
+		Play.NewGame();
+		playerBuilder.cellID[15, 20, 20] = 5;
+		Play.Point(20, 20);
+		Key("V");
+		Play.ClickCell(27, 30);
+		Assert.Equal(2, meeple.jobs.Single().newCellType);
+	}
+
+	[Fact]
 	public void BuilderBuildsRotatedItemAndSalvageRefundsEightyPercent()
 	{
 		Play.NewGame();

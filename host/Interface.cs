@@ -49,10 +49,10 @@ public static partial class Scenes
 		b.cursorInfo = Label("CursorInfo", canvas, "", 0, 0, false);
 
 		b.speedText = Label("Speed", group, "", 640, 700);
-		Btn("Pause", group, "||", () => Speed(b, 0), 560, 670);
-		Btn("Speed1", group, "x1", () => Speed(b, 1), 600, 670);
-		Btn("Speed2", group, "x2", () => Speed(b, 2), 640, 670);
-		Btn("Speed3", group, "x3", () => Speed(b, 3), 680, 670);
+		Btn("Pause", group, "||", () => b.changeSpeed(0), 560, 670);
+		Btn("Speed1", group, "x1", () => b.changeSpeed(1), 600, 670);
+		Btn("Speed2", group, "x2", () => b.changeSpeed(2), 640, 670);
+		Btn("Speed3", group, "x3", () => b.changeSpeed(3), 680, 670);
 		b.creditsText = Label("Credits", group, "", 800, 700);
 		b.renownText = Label("Renown", group, "", 900, 700);
 
@@ -173,15 +173,6 @@ public static partial class Scenes
 		b.creditIconPrefab = Prefab("CreditIcon", typeof(SpriteRenderer));
 		b.chunkPrefabs = new GameObject[5];
 		for (int i = 0; i < 5; i++) b.chunkPrefabs[i] = Prefab("Chunk" + i, typeof(SpriteRenderer));
-	}
-
-	/// <summary>
-	/// In a match the speed goes through the local player to every player; alone, straight to the game.
-	/// </summary>
-	static void Speed(builderUI b, float speed)
-	{
-		if (player.self != null) player.self.setSpeed(speed);
-		else b.setSpeed(speed);
 	}
 
 	/// <summary>

@@ -76,6 +76,14 @@ public class NetworkTests : IDisposable
 		Assert.Contains(ListedMatches(), m => m.name == "Alpha");
 		Assert.Equal(station.inventory.Take(16), inventory.inv.Take(16));
 		Assert.Equal(station.meepName, meeple.meeps.Select(m => m.meepName));
+
+		// a speed key, as the buttons, goes through the local player to every player's game
+		builderUI other = new GameObject("OtherPlayersGame").AddComponent<builderUI>();
+		other.enabled = false;
+		other.speedText = new GameObject("OtherSpeed").AddComponent<UnityEngine.UI.Text>();
+		Click("Speed1");
+		Assert.Equal("", Scenes.Command("key Equals"));
+		Assert.Equal("x2", other.speedText.text);
 	}
 
 	[Fact]

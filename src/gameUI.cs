@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.Networking;
 
 /// <summary>
 /// The in-game menu. menuOpen is set while it is open, and playerBuilder and tradeShip ignore
@@ -43,8 +44,16 @@ public class gameUI : MonoBehaviour {
         reporter.toggleBugReporter();
     }
 
+    /// <summary>
+    /// In a match, the host stops it and a joined player leaves it before the title loads.
+    /// </summary>
     public void quitToTitle() {
         menuOpen = false;
+        if (NetworkServer.active) {
+            NetworkManager.singleton.StopHost();
+        } else if (NetworkManager.singleton.isNetworkActive) {
+            NetworkManager.singleton.StopClient();
+        }
         SceneManager.LoadScene("title");
     }
 }

@@ -87,6 +87,20 @@ public class NetworkTests : IDisposable
 	}
 
 	[Fact]
+	public void NetworkQuittingAHostedMatchToTheTitleEndsItAndAGameAloneHasNoPlayer()
+	{
+		HostSavedStation();
+		Click("Menu");
+		Click("QuitToTitle");
+		Assert.Empty(ListedMatches());
+
+		Play.NewGameFromTitle();
+		Click("Speed2");
+		Assert.True(player.self == null);
+		Assert.Equal(2, Time.timeScale);
+	}
+
+	[Fact]
 	public void NetworkClientJoinsFromTheServerListAndLoadsTheServersStation()
 	{
 		gameData station = newStations.stations[1];

@@ -161,11 +161,18 @@ namespace UnityEngine.Networking
 			if (!string.IsNullOrEmpty(networkSceneName)) SceneManager.LoadScene(networkSceneName);
 		}
 
+		// The host's match maker goes with it, and its match with that.
 		public void StopHost()
 		{
 			NetworkServer.active = false;
-			isNetworkActive = false;
 			networkSceneName = "";
+			Destroy(matchMaker);
+			StopClient();
+		}
+
+		public void StopClient()
+		{
+			isNetworkActive = false;
 			if (localPlayer != null) Destroy(localPlayer);
 		}
 

@@ -10,7 +10,7 @@ using Xunit;
 
 /// <summary>
 /// Multiplayer in one process: hosting from the title, the server list and joining, the station sent
-/// to a joining client, a remote player's click, and the lobby hook.
+/// to a joining client, a remote player's click, speed, quitting a match, and the lobby hook.
 /// </summary>
 public class NetworkTests : IDisposable
 {

@@ -10,7 +10,7 @@ using Xunit;
 
 /// <summary>
 /// Multiplayer in one process: hosting from the title, the server list and joining, the station sent
-/// to a joining client, a remote player's click, and the lobby hook.
+/// to a joining client, a remote player's click, speed, quitting a match, and the lobby hook.
 /// </summary>
 public class NetworkTests : IDisposable
 {
@@ -76,6 +76,28 @@ public class NetworkTests : IDisposable
 		Assert.Contains(ListedMatches(), m => m.name == "Alpha");
 		Assert.Equal(station.inventory.Take(16), inventory.inv.Take(16));
 		Assert.Equal(station.meepName, meeple.meeps.Select(m => m.meepName));
+
+		// a speed key, as the buttons, goes through the local player to every player's game
+		builderUI other = new GameObject("OtherPlayersGame").AddComponent<builderUI>();
+		other.enabled = false;
+		other.speedText = new GameObject("OtherSpeed").AddComponent<UnityEngine.UI.Text>();
+		Click("Speed1");
+		Assert.Equal("", Scenes.Command("key Equals"));
+		Assert.Equal("x2", other.speedText.text);
+	}
+
+	[Fact]
+	public void NetworkQuittingAHostedMatchToTheTitleEndsItAndAGameAloneHasNoPlayer()
+	{
+		HostSavedStation();
+		Click("Menu");
+		Click("QuitToTitle");
+		Assert.Empty(ListedMatches());
+
+		Play.NewGameFromTitle();
+		Click("Speed2");
+		Assert.True(player.self == null);
+		Assert.Equal(2, Time.timeScale);
 	}
 
 	[Fact]

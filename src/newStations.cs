@@ -50,7 +50,11 @@ public static class newStations
 			item(d, 33, 35, 15, 1, 1);
 			// the chambers' three cells, their ten walls and the two bulkheads leave the main room
 			size -= 15;
+			// life support fills the main room before a chamber, so three units against the hull
+			// refill a chamber while crew breathe in it
 			item(d, 29, 31, 15, 13, 0);
+			item(d, 29, 29, 15, 13, 0);
+			item(d, 29, 30, 15, 13, 0);
 			item(d, 29, 32, 15, 20, 0);
 			item(d, 37, 35, 15, 8, 0);
 			item(d, 29, 33, 13, 20, 0);

@@ -121,14 +121,20 @@ public class TitleAndTutorialTests
 		Play.Until(() => playerBuilder.self != null && !playerBuilder.self.loading);
 		int main = playerBuilder.roomID[15, 33, 33];
 		int full = playerBuilder.roomOxygen[main];
-		// the airlock and suits where step 14 flashes, then a floor outside for the crew to build
-		Play.Sandbox();
+		// the engineers build the airlock and suits where step 14 flashes, in the north chamber,
+		// and keep their air; then a floor outside for them to build
 		Play.Place("Suits", 33, 30);
 		Play.Place("AirlockIn", 33, 29, 3);
 		Play.Place("AirlockOut", 33, 28);
-		Play.Sandbox();
-		Play.Place("Floor", 33, 27);
 		Play.Click("Speed3");
+		int least = 10;
+		Play.Until(() =>
+		{
+			least = meeple.meeps.Where(m => m.role == 2).Select(m => m.oxygen).Append(least).Min();
+			return playerBuilder.itemID[15, 33, 28] == 3 && playerBuilder.itemID[15, 33, 29] == 2 && playerBuilder.itemID[15, 33, 30] == 7;
+		}, 300);
+		Assert.True(least > 5, "an engineer's oxygen fell to " + least);
+		Play.Place("Floor", 33, 27);
 		Play.Until(() => tutorial.showOxygen, 300);
 		Assert.Equal(0, playerBuilder.roomOxygen[playerBuilder.roomID[15, 33, 29]]);
 		Assert.True(playerBuilder.roomOxygen[main] > full / 2);

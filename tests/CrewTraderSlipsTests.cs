@@ -132,9 +132,8 @@ public class CrewTraderSlipsTests
 		int crew = meeple.meeps.Count;
 
 		Play.Save("Traders");
-		playerBuilder before = playerBuilder.self;
 		Play.Load("Traders");
-		Play.Until(() => playerBuilder.self != before && !playerBuilder.self.loading && trader.ships.Count == 2 && trader.ships.All(s => s.canTrade));
+		Play.Until(() => trader.ships.Count == 2 && trader.ships.All(s => s.canTrade));
 		Engine.Run(1);
 
 		Assert.Equal(cargo, trader.ships.Select(s => s.res).ToArray());

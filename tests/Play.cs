@@ -107,15 +107,17 @@ public static class Play
 	}
 
 	/// <summary>
-	/// Loads the save of that name from the in-game menu; the new station then loads.
+	/// Loads the save of that name from the in-game menu, run until the new station has loaded.
 	/// </summary>
 	public static void Load(string name)
 	{
+		playerBuilder before = playerBuilder.self;
 		Click("Menu");
 		Click("Load");
 		Click(name);
 		Click("LoadGame");
 		Click("ConfirmLoad");
+		Until(() => playerBuilder.self != before && !playerBuilder.self.loading);
 	}
 
 	/// <summary>

@@ -10,9 +10,9 @@ using Xunit;
 /// </summary>
 public class SaveLoadTests
 {
-	static void Loaded(playerBuilder before)
+	static void Loaded()
 	{
-		Play.Until(() => playerBuilder.self != null && playerBuilder.self != before && !playerBuilder.self.loading);
+		Play.Until(() => playerBuilder.self != null && !playerBuilder.self.loading);
 		Engine.Run(0.1f);
 	}
 
@@ -56,7 +56,7 @@ public class SaveLoadTests
 		Play.Click("Station1");
 		Play.Click("Resources0");
 		Play.Click("StartGame");
-		Loaded(null);
+		Loaded();
 
 		var cells = Enumerable.Range(0, station.cellID.Count).Select(i => new cord(station.cellxcord[i], station.cellycord[i], station.cellzcord[i])).ToList();
 		for (int i = 0; i < cells.Count; i++) Assert.Equal(station.cellID[i], playerBuilder.cellID[cells[i].z, cells[i].x, cells[i].y]);
@@ -107,9 +107,8 @@ public class SaveLoadTests
 		meeple.meeps[0].mood(-3, "Tired");
 		Scenes.Command("wait 5");
 
-		playerBuilder before = playerBuilder.self;
 		Play.Load("Keep");
-		Loaded(before);
+		Engine.Run(0.1f);
 
 		Assert.Empty(Differ(cellIDs, playerBuilder.cellID));
 		Assert.Empty(Differ(items, playerBuilder.itemID));
@@ -134,7 +133,7 @@ public class SaveLoadTests
 		Play.Click("LoadGame");
 		// unpaused before the station has loaded
 		Play.Click("Speed1");
-		Loaded(null);
+		Loaded();
 		Engine.Run(2);
 		Assert.Equal(2, builderUI.rank);
 		Assert.Equal(save.research, builderUI.researchPoints);
@@ -187,9 +186,8 @@ public class SaveLoadTests
 		Engine.Frame();
 		string[] rating = meeple.meeps.Single(m => m.role == 7).moodReasons.Where(r => r.EndsWith("headquarters")).ToArray();
 		Play.Save("Official");
-		playerBuilder before = playerBuilder.self;
 		Play.Load("Official");
-		Loaded(before);
+		Engine.Run(0.1f);
 
 		Assert.Equal(rating.Concat(rating), meeple.meeps.Single(m => m.role == 7).moodReasons.Where(r => r.EndsWith("headquarters")));
 	}

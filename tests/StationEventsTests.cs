@@ -78,9 +78,7 @@ public class StationEventsTests
 		cord kept = cells.First(c => playerBuilder.roomID[c.z, c.x, c.y] == left);
 		Play.Save("Holed");
 		Assert.True(playerBuilder.roomIsBreached[playerBuilder.roomID[kept.z, kept.x, kept.y]]);
-		playerBuilder before = playerBuilder.self;
 		Play.Load("Holed");
-		Play.Until(() => playerBuilder.self != before && !playerBuilder.self.loading);
 		Assert.True(playerBuilder.roomIsBreached[playerBuilder.roomID[kept.z, kept.x, kept.y]]);
 	}
 

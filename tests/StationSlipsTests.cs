@@ -87,9 +87,7 @@ public class StationSlipsTests
 		Play.NewGame();
 		Play.Save("Slips");
 		Assert.Equal(playerBuilder.rooms.Count, playerBuilder.roomIsBreached.Count);
-		playerBuilder before = playerBuilder.self;
 		Play.Load("Slips");
-		Play.Until(() => playerBuilder.self != before && !playerBuilder.self.loading);
 
 		Assert.True(playerBuilder.rooms.Count > 1);
 		Assert.Equal(playerBuilder.rooms.Count, playerBuilder.roomIsBreached.Count);
@@ -197,9 +195,7 @@ public class StationSlipsTests
 		Play.NewGame();
 		playerBuilder.cellID[15, 0, 30] = 4;
 		Play.Save("Edge");
-		playerBuilder before = playerBuilder.self;
 		Play.Load("Edge");
-		Play.Until(() => playerBuilder.self != before && !playerBuilder.self.loading);
 		List<string> logged = new List<string>();
 		Engine.Logged += logged.Add;
 		try

@@ -411,10 +411,7 @@ public partial class playerBuilder : MonoBehaviour
             float diff = Mathf.Abs((roomOxygen[num1] / (10 * rooms[num1].Count / 100f) - roomOxygen[num2] / (10 * rooms[num2].Count / 100f)) / 10f);
             if (diff != 0)
             {
-                // If roomOxygen is an integer list, this divides as integers before the float
-                // conversion. For example, 100 oxygen over 10 + 30 cells gives 2 per cell, so the
-                // rooms end with 20 and 60, a total of 80.
-                float totAir = (roomOxygen[num1] + roomOxygen[num2]) / (rooms[num1].Count + rooms[num2].Count);
+                float totAir = (float)(roomOxygen[num1] + roomOxygen[num2]) / (rooms[num1].Count + rooms[num2].Count);
                 roomOxygen[num1] = (int)(((float)rooms[num1].Count) * totAir);
                 roomOxygen[num2] = (int)(((float)rooms[num2].Count) * totAir);
                 // Clamps each room to 0 .. 10 per cell.
@@ -474,6 +471,8 @@ public partial class playerBuilder : MonoBehaviour
         // how to spilt a room:
         // find the old room 
         int roomTarget = roomID[pos[0].z, pos[0].x, pos[0].y];
+        // neighbours outside the grid are left out
+        pos = System.Array.FindAll(pos, cellInRange);
 
         // save the breath amount of air
         float perc = (float)roomOxygen[roomTarget] / ((float)(rooms[roomTarget].Count * 10) * .01f) * .01f;
@@ -531,6 +530,7 @@ public partial class playerBuilder : MonoBehaviour
 
     public void removeCellFromFuelLine(cord pos)
     {
+        int old = fuellineID[pos.z, pos.x, pos.y];
         fuellineID[pos.z, pos.x, pos.y] = 0;
         // A fuel line only connects through the four horizontal neighbours on the same z.
         List<cord> possibles = new List<cord>(new cord[] { new cord(pos, 1, 0), new cord(pos, -1, 0), new cord(pos, 0, 1), new cord(pos, 0, -1) });
@@ -548,10 +548,16 @@ public partial class playerBuilder : MonoBehaviour
         {
             splitFuelLine(numbers);
         }
+        else
+        {
+            fuelLines[old].Remove(pos);
+            updateFuelCapacity(old);
+        }
     }
 
     public void removeCellFromHighCircuit(cord pos)
     {
+        int old = highCircuitID[pos.z, pos.x, pos.y];
         highCircuitID[pos.z, pos.x, pos.y] = 0;
         List<cord> possibles = new List<cord>(new cord[] { new cord(pos, 1, 0), new cord(pos, -1, 0), new cord(pos, 0, 1), new cord(pos, 0, -1) });
         List<cord> numbers = new List<cord>();
@@ -566,10 +572,16 @@ public partial class playerBuilder : MonoBehaviour
         {
             splitHighCircuit(numbers);
         }
+        else
+        {
+            highCircuits[old].Remove(pos);
+            updateHighCircuitCapacity(old);
+        }
     }
 
     public void removeCellFromCircuit(cord pos)
     {
+        int old = circuitID[pos.z, pos.x, pos.y];
         circuitID[pos.z, pos.x, pos.y] = 0;
         List<cord> possibles = new List<cord>(new cord[] { new cord(pos, 1, 0), new cord(pos, -1, 0), new cord(pos, 0, 1), new cord(pos, 0, -1) });
         // The low power circuit also connects vertically, but only where pathfinding allows
@@ -587,6 +599,11 @@ public partial class playerBuilder : MonoBehaviour
         if (numbers.Count > 1)
         {
             splitCircuit(numbers);
+        }
+        else
+        {
+            circuits[old].Remove(pos);
+            updateCircuitCapacity(old);
         }
     }
 

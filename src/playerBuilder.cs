@@ -480,11 +480,13 @@ public partial class playerBuilder : MonoBehaviour {
                         lastx = p.x;
                         lasty = p.y;
                         lastz = p.z;
-                    } else if (placingType == 2) { // salvage
+                    } else if (placingType == 2 && cellInRange(p)) { // salvage
                         if (cellID[p.z, p.x, p.y] != 0 || itemID[p.z, p.x, p.y] != 0) {
                             if (jobTasking) {
                                 addJob(new cord(p.x, p.y, p.z), 0, placingType, -1);
-                            } else if (!jobTasking) {
+                            } else if (itemID[p.z, p.x, p.y] != 0) {
+                                CommissionItemChange(p.x, p.y, p.z, 0, 0, true);
+                            } else {
                                 CommissionCellChange(p.x, p.y, p.z, 0);
                             }
                         }
@@ -541,7 +543,9 @@ public partial class playerBuilder : MonoBehaviour {
                             if (cellID[p.z, p.x, p.y] != 0 || itemID[p.z, p.x, p.y] != 0) {
                                 if (jobTasking) {
                                     addJob(new cord(p.x, p.y, p.z), 0, placingType, -1);
-                                } else if (!jobTasking) {
+                                } else if (itemID[p.z, p.x, p.y] != 0) {
+                                    CommissionItemChange(p.x, p.y, p.z, 0, 0, true);
+                                } else {
                                     CommissionCellChange(p.x, p.y, p.z, 0);
                                 }
                             }
@@ -734,7 +738,9 @@ public partial class playerBuilder : MonoBehaviour {
             if (cellID[pos.z, pos.x, pos.y] != 0 || itemID[pos.z, pos.x, pos.y] != 0) {
                 if (jobTasking) {
                     addJob(new cord(pos.x, pos.y, pos.z), 0, type, rot);
-                } else if (!jobTasking) {
+                } else if (itemID[pos.z, pos.x, pos.y] != 0) {
+                    CommissionItemChange(pos.x, pos.y, pos.z, 0, 0, true);
+                } else {
                     CommissionCellChange(pos.x, pos.y, pos.z, 0);
                 }
             }

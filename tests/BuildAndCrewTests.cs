@@ -42,6 +42,10 @@ public class BuildAndCrewTests
 		Play.ClickCell(33, 33);
 		Assert.Equal(1, playerBuilder.cellID[15, 26, 30]);
 		Assert.Equal(4, playerBuilder.itemID[15, 33, 33]);
+		// salvage takes the item before the floor under it, as a crew member's job does
+		Play.Click("Salvage");
+		Play.ClickCell(33, 33);
+		Assert.Equal(new[] { 1, 0 }, new[] { playerBuilder.cellID[15, 33, 33], playerBuilder.itemID[15, 33, 33] });
 		Assert.Empty(meeple.jobs);
 	}
 
@@ -65,6 +69,24 @@ public class BuildAndCrewTests
 		Key("V");
 		Play.ClickCell(27, 30);
 		Assert.Equal(2, meeple.jobs.Single().newCellType);
+	}
+
+	[Fact]
+	public void SalvageClickOffTheMapDoesNothing()
+	{
+		Play.NewGame();
+		for (int i = 0; i < 100; i++) Key("A");
+		Play.Click("Salvage");
+		Assert.Equal("", Scenes.Command("mouse 100 100"));
+		Assert.False(playerBuilder.cellInRange(pb.p));
+		int[,,] cells = (int[,,])playerBuilder.cellID.Clone();
+		List<string> logged = new List<string>();
+		Engine.Logged += logged.Add;
+		try { Key("Mouse0"); }
+		finally { Engine.Logged -= logged.Add; }
+		Assert.DoesNotContain(logged, l => l.Contains("Exception"));
+		Assert.Equal(cells, playerBuilder.cellID);
+		Assert.Empty(meeple.jobs);
 	}
 
 	[Fact]

@@ -74,6 +74,21 @@ public class RulesTests
 	}
 
 	[Fact]
+	public void SalvagedPowerCellAtTheEndOfACircuitNoLongerCounts()
+	{
+		Play.NewGame();
+		int circuit = playerBuilder.circuitID[Z, 28, 30];
+		// a second power cell beside the station's own at (28, 30)
+		Play.Place("PowerCell", 29, 30);
+		Built(29, 30, 20);
+		Assert.Equal(100, playerBuilder.maxPower[circuit]);
+		Play.Place("Salvage", 29, 30);
+		Play.Until(() => playerBuilder.itemID[Z, 29, 30] == 0, 300);
+		Assert.Equal(50, playerBuilder.maxPower[circuit]);
+		Assert.DoesNotContain(new cord(29, 30, Z), playerBuilder.circuits[circuit]);
+	}
+
+	[Fact]
 	public void BuiltContainerRaisesStorage()
 	{
 		Play.NewGame();

@@ -5,8 +5,9 @@ using Xunit;
 
 /// <summary>
 /// Slips that gave wrong results in a running station: tile sprites, removing items, breaches,
-/// rooms, the hover readouts and high power after a save, splitting a room, salvaging hull, the
-/// power readout, meteors and camera follow, crew drawn where they walk, and the light path.
+/// rooms, the hover readouts and high power after a save, splitting a room, rooms on the top and
+/// bottom layers, air through a bulkhead, salvaging hull, the power readout, meteors and camera
+/// follow, crew drawn where they walk, and the light path.
 /// </summary>
 public class StationSlipsTests
 {
@@ -178,6 +179,35 @@ public class StationSlipsTests
 		Play.Point(22, 20);
 		Engine.Frame();
 		Assert.Equal("100%", builderUI.self.roomOxygentxt.text);
+	}
+
+	[Fact]
+	public void FloorAndBulkheadComeAndGoOnTheTopAndBottomLayers()
+	{
+		Play.NewGame();
+		foreach (int z in new[] { 31, 0 })
+		{
+			cord c = new cord(30, 30, z);
+			Build(0, 1, c);
+			Build(2, 0, c);
+			Build(0, 1, c);
+			Build(1, 1, c);
+			Build(2, 0, c);
+			Build(2, 0, c);
+			Assert.Equal(new[] { 0, 0, 0 }, new[] { playerBuilder.cellID[z, 30, 30], playerBuilder.itemID[z, 30, 30], playerBuilder.roomID[z, 30, 30] });
+		}
+	}
+
+	[Fact]
+	public void OpeningTheAirlockChambersBulkheadKeepsTheAir()
+	{
+		Play.NewGame();
+		// the bulkhead at (33, 27) joins the main room to the chamber beyond it
+		int main = playerBuilder.roomID[15, 33, 28], chamber = playerBuilder.roomID[15, 33, 26];
+		playerBuilder.roomOxygen[chamber] = 0;
+		int air = playerBuilder.roomOxygen[main];
+		playerBuilder.animateItem(33, 27, 15);
+		Assert.True(playerBuilder.roomOxygen[main] + playerBuilder.roomOxygen[chamber] >= air - 2);
 	}
 
 	[Fact]

@@ -277,6 +277,7 @@ public class trader : MonoBehaviour {
     IEnumerator loadTrader(int loadID)
     {
         cord pos = new cord(dataController.data.shipPos[loadID]);
+        usedAirlocks.Add(pos);
         int selShip = -1;
         bool offsideTrader = dataController.data.shipOffside[loadID];
         int rotation = dataController.data.shipRotation[loadID];
@@ -520,8 +521,7 @@ public class trader : MonoBehaviour {
 
 
         ships[selShip].gameObject.SetActive(false);
-        // Frees the airlock for the next visit. Removing a cord that was never added changes
-        // nothing.
+        // Frees the airlock for the next visit.
         usedAirlocks.Remove(pos);
     }
 

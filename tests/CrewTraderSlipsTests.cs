@@ -140,6 +140,11 @@ public class CrewTraderSlipsTests
 		Assert.Equal(credits, builderUI.credits);
 		Assert.Equal(renown, builderUI.renown);
 		Assert.Equal(crew, meeple.meeps.Count);
+
+		// Both docks hold a reloaded ship, so no third ship is sent.
+		trader.self.forceNewtrader();
+		Engine.Frame();
+		Assert.Equal(2, trader.ships.Count(s => s.gameObject.activeSelf));
 	}
 
 	[Fact]

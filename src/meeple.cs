@@ -328,12 +328,26 @@ public class meeple : MonoBehaviour {
     for(int i = 0; i < 4; i++) {
       if (adj[i].z > 0 && adj[i].z < playerBuilder.cellID.GetLength(0) && adj[i].x > 0 && adj[i].x < playerBuilder.cellID.GetLength(1) && adj[i].y > 0 && adj[i].y < playerBuilder.cellID.GetLength(2)) {
         // A cell holding at least 10 food, which is one meal, qualifies directly. Item 17
-        // qualifies regardless, and its stock is read from the cell behind it in
-        // getFoodFromAdjacent.
+        // qualifies when the cell behind it, opposite its facing, holds a meal, as
+        // getFoodFromAdjacent reads it.
         if (playerBuilder.storedFood[adj[i].z, adj[i].x, adj[i].y] >= 10) {
           return true;
         } else if (playerBuilder.itemID[adj[i].z, adj[i].x, adj[i].y] == 17) {
-          return true;
+          int rot = playerBuilder.itemRotation[adj[i].z, adj[i].x, adj[i].y];
+          int tx = 0;
+          int ty = 0;
+          if (rot == 0) {
+            tx++;
+          } else if (rot == 1) { 
+            ty--;
+          } else if (rot == 2) { 
+            tx--;
+          } else if (rot == 3) { 
+            ty++;
+          }
+          if (playerBuilder.storedFood[adj[i].z, adj[i].x+tx, adj[i].y+ty] >= 10) {
+            return true;
+          }
         }
       }
     }
@@ -1431,6 +1445,7 @@ public class meeple : MonoBehaviour {
           performingTask = false;
           demandCell = new cord(-1, -1, -1);
           StartCoroutine(makeDemand());
+          yield break;
         }
         mood(5, "gave an order");
         runTimeLog.self.log(meepName+" gave an order", p);
@@ -2563,7 +2578,7 @@ public class meeple : MonoBehaviour {
 
       if (emptyPath.Length == 0 && isJob) {
         dropTask("can't find suitrack");
-      } else {
+      } else if (emptyPath.Length > 0) {
         StartCoroutine(pathToLocation(sp[chosen], isJob, true, emptyPath));
       }
     } else if (isJob) {
@@ -3145,8 +3160,11 @@ public class meeple : MonoBehaviour {
         }
       }
 
-      // At least one open direction is assumed, because Random.Range over an empty list gives
-      // index 0 of nothing.
+      // With no open direction there is nowhere to step.
+      if (options.Count == 0) {
+        inAction = false;
+        yield break;
+      }
       int goal = options[UnityEngine.Random.Range(0, options.Count)];
       int tx = 0;
       int ty = 0;

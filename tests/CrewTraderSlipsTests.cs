@@ -77,6 +77,18 @@ public class CrewTraderSlipsTests
 		Play.Until(() => miner.suited, 30);
 		Assert.Equal(0, Logged("dropped task: can't find suitrack"));
 
+		// Hungry and suited indoors, with only that rack left, a crew member waits until a rack
+		// is built beside it and takes the suit off there.
+		playerBuilder.suits.RemoveAll(c => !cord.same(c, above));
+		meeple suited = Spawn(FreeFloor(), 3, true);
+		suited.suited = true;
+		suited.hunger = 60;
+		Engine.Run(5);
+		cord rack = new cord(suited.p, 1, 0, 0);
+		playerBuilder.itemID[rack.z, rack.x, rack.y] = 7;
+		playerBuilder.suits.Add(rack);
+		Play.Until(() => !suited.suited, 30);
+
 		// An official at its order spot beside empty floor, with nothing affordable, orders a
 		// salvage and goes on acting.
 		meeple official = Spawn(FreeFloor(), 7, true);
@@ -111,6 +123,38 @@ public class CrewTraderSlipsTests
 		Assert.True(j.suspended);
 		Assert.Equal(0, j.assigned);
 		Assert.All(meeple.meeps, m => Assert.Equal(-1, m.currentJob));
+	}
+
+	[Fact]
+	public void HungryCrewPassAFoodUnitWithoutAMealAndAStoreOutOfReachAndBoxedInCrewPushedStillEat()
+	{
+		Play.NewGame();
+		Play.Click("Speed3");
+		// The station's food unit (38,29) holds meals; one beside the crew member holds less than
+		// a meal, and a nearer one a deck up can't be reached.
+		playerBuilder.storedFood[15, 38, 29] = 30;
+		cord c = FreeFloor();
+		playerBuilder.itemID[c.z, c.x, c.y] = 17;
+		playerBuilder.itemRotation[c.z, c.x, c.y] = 0;
+		playerBuilder.itemID[c.z, c.x + 1, c.y] = 16;
+		playerBuilder.storedFood[c.z, c.x + 1, c.y] = 5;
+		playerBuilder.cellID[c.z + 1, c.x - 1, c.y] = 1;
+		playerBuilder.itemID[c.z + 1, c.x - 1, c.y] = 16;
+		playerBuilder.storedFood[c.z + 1, c.x - 1, c.y] = 20;
+		meeple beside = Spawn(new cord(c.x - 1, c.y, c.z), 3, true);
+
+		// Pushed with hull on every side, a crew member stays put.
+		cord b = FreeFloor();
+		meeple boxed = Spawn(b, 3, true);
+		cord[] around = { new cord(b, 1, 0, 0), new cord(b, -1, 0, 0), new cord(b, 0, 1, 0), new cord(b, 0, -1, 0) };
+		foreach (cord a in around) playerBuilder.cellID[a.z, a.x, a.y] = 4;
+		boxed.move();
+		Engine.Frame();
+		foreach (cord a in around) playerBuilder.cellID[a.z, a.x, a.y] = 1;
+
+		beside.hunger = 60;
+		boxed.hunger = 60;
+		Play.Until(() => beside.hunger >= 70 && boxed.hunger >= 70, 60);
 	}
 
 	[Fact]

@@ -129,10 +129,12 @@ public class options : MonoBehaviour
     {
         if (resolutionSetting == 3)
         {
+            // A countdown still running from an earlier apply is stopped, so it cannot revert a
+            // resolution confirmed later.
+            if (resolutionTimer != null) StopCoroutine(resolutionTimer);
             resolutionTimer = null;
             // Creates a fresh enumerator each time so confirmResolution can stop exactly the
-            // countdown started here. A second call replaces the stored reference, and the older
-            // countdown keeps running.
+            // countdown started here.
             resolutionTimer = resolutionTimeout();
             StartCoroutine(resolutionTimer);
             setResolutionOptions();
@@ -152,9 +154,9 @@ public class options : MonoBehaviour
     {
         timerMenu.SetActive(true);
         timer.text = "5";
-        // Counts 4, 3, 2, 1, 0, -1 after the initial "5", so six one-second waits pass before
-        // reverting. The last label shown is "-1".
-        for (int i = 4; i > -2; i--)
+        // Counts 4, 3, 2, 1, 0 after the initial "5", so five one-second waits pass before
+        // reverting.
+        for (int i = 4; i > -1; i--)
         {
             yield return new WaitForSeconds(1);
             timer.text = i.ToString();
@@ -196,9 +198,8 @@ public class options : MonoBehaviour
     {
         if (detectingKeyPress)
         {
-            // Scans every KeyCode each frame while waiting. The first held key sets the binding,
-            // but later held keys in the same loop call changeKey again, so the last one in enum
-            // order wins.
+            // Scans every KeyCode each frame while waiting. The first held key in enum order sets
+            // the binding.
             foreach (KeyCode kcode in Enum.GetValues(typeof(KeyCode))) 
             {
                 if (Input.GetKey(kcode))
@@ -206,6 +207,7 @@ public class options : MonoBehaviour
                     changeKey(kcode);
                     detectingKeyPress = false;
                     waitingForKeyPress.SetActive(false);
+                    break;
                 }
             }
         }

@@ -86,6 +86,8 @@ public class PanelsAndOptionsTests
 			Scenes.Command("type CustomWidth 1000");
 			Scenes.Command("type CustomHeight 700");
 			Play.Click("ApplyResolution");
+			// applied twice: the first countdown no longer reverts the kept resolution
+			Play.Click("ApplyResolution");
 			Play.Click("ConfirmResolution");
 			Scenes.Command("wait 7");
 			Assert.Equal(3, options.resolutionSetting);

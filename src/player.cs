@@ -8,13 +8,11 @@ public class player: NetworkBehaviour
     public static player self;
     public static bool receiving;
 
-    void Awake()
-    {
-        player.self = this;
-    }
-
     void Start()
     {
+        // Only this process's own player can send commands; another player's object here has no
+        // authority. isLocalPlayer is not yet known in Awake.
+        if (isLocalPlayer) player.self = this;
         // On the server, the player of a client that has joined gets the station.
         if (isServer && !isLocalPlayer) NetworkCommands.self.CmdSyncGameData();
     }

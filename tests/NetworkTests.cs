@@ -152,6 +152,8 @@ public class NetworkTests : IDisposable
 		// a remote player's click on (42,40,15) reaches the server as its command
 		GameObject remote = UnityEngine.Object.Instantiate(NetworkManager.singleton.playerPrefab, new Vector3(0, 0, 0), Quaternion.identity);
 		Engine.Frame();
+		// this process still speaks through its own player
+		Assert.True(player.self.isLocalPlayer);
 		typeof(player).GetMethod("CmdTryMouseDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
 			.Invoke(remote.GetComponent<player>(), new object[] { new cord(42, 40, 15), 0, 1 });
 		job sent = meeple.jobs.Single(j => j.pos.x == 42 && j.pos.y == 40 && j.pos.z == 15);

@@ -26,8 +26,8 @@ public class researchButton : MonoBehaviour, IPointerEnterHandler, IPointerExitH
 	
 	public void clickToResearch()
 	{
-		// Needs one research point and every required tech unlocked; this check runs before the
-		// tutorial gate.
+		// Needs the tech not yet researched, one research point and every required tech unlocked;
+		// this check runs before the tutorial gate.
 		if (!canUnlock())
 			return;
 
@@ -53,7 +53,7 @@ public class researchButton : MonoBehaviour, IPointerEnterHandler, IPointerExitH
 	private bool canUnlock()
 	{
 		bool go = true;
-		if (builderUI.researchPoints < 1)
+		if (builderUI.researchPoints < 1 || builderUI.research[id])
 		{
 			go = false;
 		}
@@ -85,8 +85,8 @@ public class researchButton : MonoBehaviour, IPointerEnterHandler, IPointerExitH
 
 	public void updateAppearance()
 	{
-		// Researched techs show white and stay clickable; locked ones are black and clickable only
-		// when affordable.
+		// Researched techs show white and stay clickable, but a click spends nothing; locked ones
+		// are black and clickable only when affordable.
 		if (builderUI.research[id])
 		{
 			img.color = Color.white;

@@ -39,6 +39,8 @@ public class PanelsAndOptionsTests
 		Assert.False(builderUI.research[4]);
 		Play.Click("Research3");
 		Assert.True(builderUI.research[3]);
+		// a researched tech clicked again spends nothing
+		Play.Click("Research3");
 		Play.Click("Research4");
 		Assert.True(builderUI.research[4]);
 		Assert.Equal(0, builderUI.researchPoints);

@@ -43,9 +43,9 @@ public class runTimeLog : MonoBehaviour
 		for (int q = 0; q < lines.Count; q++)
 		{
 			Vector2 pos = origin.position;
-			// Newest line sits nearest the origin: line q goes down by (count − q − 1) heights
-			// plus half a height, scaled by UI scale.
-			pos.y -= (height*(lines.Count - (q+1)) + height/2)*options.UIScale;
+			// Newest line (index shownLines, just written) sits nearest the origin: line q goes down
+			// by (shownLines − q) heights plus half a height, scaled by UI scale.
+			pos.y -= (height*(shownLines - q) + height/2)*options.UIScale;
 			// Height is updated after use, so each line is positioned with the height of the line
 			// before it.
 			height = lines[q].txt.rectTransform.rect.height;

@@ -139,6 +139,11 @@ public class saveAndLoad : MonoBehaviour {
 				if (splitter[1] == slotname) {
 					foundscreenshot = true;
 					byte[] fileData = File.ReadAllBytes (screenshotFiles[a]);
+					// The previous screenshot's sprite and texture are released before a new pair is made.
+					if (screenshotLoadImage.sprite != null) {
+						Destroy (screenshotLoadImage.sprite.texture);
+						Destroy (screenshotLoadImage.sprite);
+					}
 					// The size here is only a start; LoadImage resizes the texture to the PNG's
 					// own dimensions.
 					Texture2D tex = new Texture2D ((int)screenshotLoadImage.rectTransform.rect.width, (int)screenshotLoadImage.rectTransform.rect.height);
@@ -181,6 +186,11 @@ public class saveAndLoad : MonoBehaviour {
 				if (splitter[1] == slotname) {
 					foundscreenshot = true;
 					byte[] fileData = File.ReadAllBytes (screenshotFiles[a]);
+					// The previous screenshot's sprite and texture are released before a new pair is made.
+					if (screenshotSaveImage.sprite != null) {
+						Destroy (screenshotSaveImage.sprite.texture);
+						Destroy (screenshotSaveImage.sprite);
+					}
 					Texture2D tex = new Texture2D ((int)screenshotSaveImage.rectTransform.rect.width, (int)screenshotSaveImage.rectTransform.rect.height);
 					tex.LoadImage (fileData);
 					Sprite sprite = Sprite.Create (tex, new Rect (0.0f, 0.0f, tex.width, tex.height), new Vector2 (0.5f, 0.5f));

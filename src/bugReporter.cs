@@ -95,8 +95,10 @@ public class bugReporter : MonoBehaviour
     void SendEmail()
     {
         try {
-            MailMessage mail = new MailMessage();
-            LinkedResource image = new LinkedResource(filepath);
+            // Disposing the message, image and client closes the screenshot and save files they
+            // hold open, whether or not the send succeeds.
+            using MailMessage mail = new MailMessage();
+            using LinkedResource image = new LinkedResource(filepath, "image/png");
             image.ContentId = Guid.NewGuid().ToString();
 
             mail.From = new MailAddress(from);
@@ -108,6 +110,10 @@ public class bugReporter : MonoBehaviour
             mail.IsBodyHtml = true;
             if (showScreen)
             {
+                // The HTML view carries the image that the body's cid refers to.
+                AlternateView view = AlternateView.CreateAlternateViewFromString(mail.Body, null, "text/html");
+                view.LinkedResources.Add(image);
+                mail.AlternateViews.Add(view);
                 Attachment inline_image = new Attachment(filepath);
                 inline_image.ContentDisposition.Inline = true;
                 mail.Attachments.Add(inline_image);
@@ -122,7 +128,7 @@ public class bugReporter : MonoBehaviour
                 savefile.ContentDisposition.Inline = true;
                 mail.Attachments.Add(savefile);
             }
-            SmtpClient client = new SmtpClient(smtp);
+            using SmtpClient client = new SmtpClient(smtp);
             client.Port = 587;
             client.EnableSsl = true;
             client.Credentials = new NetworkCredential(from, password);

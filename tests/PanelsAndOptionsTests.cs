@@ -39,6 +39,8 @@ public class PanelsAndOptionsTests
 		Assert.False(builderUI.research[4]);
 		Play.Click("Research3");
 		Assert.True(builderUI.research[3]);
+		// a researched tech clicked again spends nothing
+		Play.Click("Research3");
 		Play.Click("Research4");
 		Assert.True(builderUI.research[4]);
 		Assert.Equal(0, builderUI.researchPoints);
@@ -85,6 +87,8 @@ public class PanelsAndOptionsTests
 			Play.Click("Resolution3");
 			Scenes.Command("type CustomWidth 1000");
 			Scenes.Command("type CustomHeight 700");
+			Play.Click("ApplyResolution");
+			// applied twice: the first countdown no longer reverts the kept resolution
 			Play.Click("ApplyResolution");
 			Play.Click("ConfirmResolution");
 			Scenes.Command("wait 7");

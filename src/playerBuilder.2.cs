@@ -893,7 +893,7 @@ public partial class playerBuilder : MonoBehaviour
                 int motheroom = 0;
                 for (int i = 0; i < c.Length; i++)
                 {
-                    if (roomID[c[i].z, c[i].x, c[i].y] != 0)
+                    if (cellInRange(c[i]) && roomID[c[i].z, c[i].x, c[i].y] != 0)
                     {
                         if (motheroom == 0)
                         {
@@ -1122,8 +1122,9 @@ public partial class playerBuilder : MonoBehaviour
             job j = new job(new cord(num1, num2, num3), 6, 2, 25, 1, 0);
             meeple.jobs.Add(j);
         }
-        // Placing item 1 may split a room, so the cell and its six neighbours are checked again.
-        if (newItem==1 && !loading)
+        // Placing item 1 in a room may split it, so the cell and its six neighbours are checked
+        // again.
+        if (newItem==1 && !loading && roomID[num3, num1, num2] != 0)
         {
             cord[] c1 = new cord[7];
             cord c = new cord(num1, num2, num3);

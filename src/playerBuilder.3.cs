@@ -72,12 +72,11 @@ public partial class playerBuilder : MonoBehaviour {
                 StartCoroutine(powerUnit(new cord(num1, num2, num3)));
             }
         }
-        // This runs for air cells as well as built ones, so an air cell that was just hidden still
-        // has its sprite set and its adjacents refreshed a second time.
-        if(!breachedTile[num3, num1, num2])
+        // An air cell that was just hidden also has its sprite set and its adjacents refreshed a
+        // second time; built cells were drawn above.
+        if(cellID[num3, num1, num2] == 0 && tiles[num3, num1, num2] != null && !breachedTile[num3, num1, num2])
         {
-            // For air this calls setSprite with cellID 0, so row 0 of the tile and roof sheets is
-            // used, and the tile renderers must already exist.
+            // This calls setSprite with cellID 0, so row 0 of the tile and roof sheets is used.
             setTileSprite(num1, num2, num3, false);
             if (updateAdjacents) { updateAdjacentCells(num1, num2, num3); }
         }
@@ -143,10 +142,9 @@ public partial class playerBuilder : MonoBehaviour {
 		if (itemID[num3,num1,num2] != 21 && itemID[num3, num1, num2] != 29 && itemID[num3, num1, num2] != 35) {
             if (itemID[num3,num1,num2] == 1)
             {
-                // A bulkhead with a wire on its -x or -y side uses the wired controller. This
-                // reads num1 - 1 and num2 - 1 with no range check, so a bulkhead on the grid's
-                // zero edge would index out of range.
-                if (itemID[num3, num1 - 1, num2] == 21 || itemID[num3, num1, num2 - 1] == 21)
+                // A bulkhead with a wire on its -x or -y side uses the wired controller; on the
+                // grid's zero edge that side is off the grid.
+                if ((num1 > 0 && itemID[num3, num1 - 1, num2] == 21) || (num2 > 0 && itemID[num3, num1, num2 - 1] == 21))
                 {
                     itemAnims[num3,num1, num2].runtimeAnimatorController = bulkheadWired;
                 }

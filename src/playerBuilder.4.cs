@@ -646,9 +646,8 @@ public partial class playerBuilder : MonoBehaviour {
 							adjacents.Add(new cord(p, 0, 0, -1));
 						}
 						for (int i = 0; i < adjacents.Count; i++) {
-							// Neighbours are indexed without a range check, so p must not be on
-							// the outer edge of the grid here.
-							if (tileRens[adjacents[i].z, adjacents[i].x, adjacents[i].y] != null) {
+							// Neighbours off the grid are skipped.
+							if (cellInRange(adjacents[i]) && tileRens[adjacents[i].z, adjacents[i].x, adjacents[i].y] != null) {
 								tileRens[adjacents[i].z, adjacents[i].x, adjacents[i].y].color = new Color(0.2f, 0.8f, 0.2f, 1);
 							}
 						}

@@ -504,7 +504,8 @@ public partial class playerBuilder : MonoBehaviour
             }
         }
 
-        // then calculate the air percentages for each new location
+        // then calculate the air percentages for each new location, the kept room's as well
+        roomOxygen[roomTarget] = (int)((rooms[roomTarget].Count * 10) * perc);
         for (int i = 1; i < pos.Length; i++)
         {
             int num = roomID[pos[i].z, pos[i].x, pos[i].y];
@@ -875,11 +876,10 @@ public partial class playerBuilder : MonoBehaviour
         {
             fuelAmount[num1] += fuelAmount[num2];
             fuelAmount[num2] = 0;
-            // The clamp uses num1's capacity from before num2's cells join, because the recount
-            // happens only at the end.
-            if (fuelAmount[num1] > maxFuel[num1])
+            // The recount happens only at the end, so the clamp adds num2's capacity to num1's.
+            if (fuelAmount[num1] > maxFuel[num1] + maxFuel[num2])
             {
-                fuelAmount[num1] = maxFuel[num1];
+                fuelAmount[num1] = maxFuel[num1] + maxFuel[num2];
             }
             for (int i = 0; i < fuelLines[num2].Count; i++)
             {
@@ -913,9 +913,9 @@ public partial class playerBuilder : MonoBehaviour
         {
             highCircuitPower[num1] += highCircuitPower[num2];
             highCircuitPower[num2] = 0;
-            if (highCircuitPower[num1] > maxHighPower[num1])
+            if (highCircuitPower[num1] > maxHighPower[num1] + maxHighPower[num2])
             {
-                highCircuitPower[num1] = maxHighPower[num1];
+                highCircuitPower[num1] = maxHighPower[num1] + maxHighPower[num2];
             }
             for (int i = 0; i < highCircuits[num2].Count; i++)
             {
@@ -948,9 +948,9 @@ public partial class playerBuilder : MonoBehaviour
         {
             circuitPower[num1] += circuitPower[num2];
             circuitPower[num2] = 0;
-            if (circuitPower[num1] > maxPower[num1])
+            if (circuitPower[num1] > maxPower[num1] + maxPower[num2])
             {
-                circuitPower[num1] = maxPower[num1];
+                circuitPower[num1] = maxPower[num1] + maxPower[num2];
             }
             for (int i = 0; i < circuits[num2].Count; i++)
             {

@@ -712,9 +712,9 @@ public partial class playerBuilder : MonoBehaviour {
             if (!jobTasking) {
                 CommissionCellChange(pos.x, pos.y, pos.z, cellNum);
             }
-            lastx = p.x;
-            lasty = p.y;
-            lastz = p.z;
+            lastx = pos.x;
+            lasty = pos.y;
+            lastz = pos.z;
         } else if (type == 1 && // place furniture
             pos.x >= 16 && pos.x < 48 && pos.y >= 16 && pos.y < 48) {
             int furnNum = 0;

@@ -205,35 +205,36 @@ public class terrainGenerator : MonoBehaviour
 
     /// <summary>
     /// Each site gets scrap independently with a 50% chance. Range(0, 100) &lt; 50 covers 0 to 49.
+    /// Sites are the corners of generateAllResourceTerrain's windows, on the veins' layers 14..21.
     /// </summary>
     public static void generateScrap()
     {
         if (Random.Range(0,100) < 50)
-            generateScrap(5, 5, 5);
+            generateScrap(5, 5, Random.Range(14, 22));
         if (Random.Range(0, 100) < 50)
-            generateScrap(5, 53, 53);
+            generateScrap(53, 53, Random.Range(14, 22));
         if (Random.Range(0, 100) < 50)
-            generateScrap(5, 5, 53);
+            generateScrap(5, 53, Random.Range(14, 22));
         if (Random.Range(0, 100) < 50)
-            generateScrap(6, 53, 5);
+            generateScrap(53, 5, Random.Range(14, 22));
 
         if (Random.Range(0, 100) < 50)
-            generateScrap(7, 21, 5);
+            generateScrap(21, 5, Random.Range(14, 22));
         if (Random.Range(0, 100) < 50)
-            generateScrap(6, 37, 5);
+            generateScrap(37, 5, Random.Range(14, 22));
         if (Random.Range(0, 100) < 50)
-            generateScrap(7, 21, 53);
+            generateScrap(21, 53, Random.Range(14, 22));
         if (Random.Range(0, 100) < 50)
-            generateScrap(7, 37, 53);
+            generateScrap(37, 53, Random.Range(14, 22));
 
         if (Random.Range(0, 100) < 50)
-            generateScrap(8, 5, 21);
+            generateScrap(5, 21, Random.Range(14, 22));
         if (Random.Range(0, 100) < 50)
-            generateScrap(7, 5, 37);
+            generateScrap(5, 37, Random.Range(14, 22));
         if (Random.Range(0, 100) < 50)
-            generateScrap(5, 53, 21);
+            generateScrap(53, 21, Random.Range(14, 22));
         if (Random.Range(0, 100) < 50)
-            generateScrap(6, 53, 37);
+            generateScrap(53, 37, Random.Range(14, 22));
     }
 
 

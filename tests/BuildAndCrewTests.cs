@@ -47,6 +47,13 @@ public class BuildAndCrewTests
 		Play.ClickCell(33, 33);
 		Assert.Equal(new[] { 1, 0 }, new[] { playerBuilder.cellID[15, 33, 33], playerBuilder.itemID[15, 33, 33] });
 		Assert.Empty(meeple.jobs);
+		// an airlock door placed on open space has no tile to redraw
+		List<string> logged = new List<string>();
+		Engine.Logged += logged.Add;
+		try { Play.Place("AirlockIn", 26, 26); }
+		finally { Engine.Logged -= logged.Add; }
+		Assert.DoesNotContain(logged, l => l.Contains("Exception"));
+		Assert.Equal(2, playerBuilder.itemID[15, 26, 26]);
 	}
 
 	[Fact]
@@ -87,6 +94,19 @@ public class BuildAndCrewTests
 		Assert.DoesNotContain(logged, l => l.Contains("Exception"));
 		Assert.Equal(cells, playerBuilder.cellID);
 		Assert.Empty(meeple.jobs);
+	}
+
+	[Fact]
+	public void FloorToolOverTheMapsEdgeRunsWithoutAnException()
+	{
+		Play.NewGame();
+		Play.Click("Floor");
+		Play.Point(1, 30);
+		List<string> logged = new List<string>();
+		Engine.Logged += logged.Add;
+		try { Play.Point(0, 30); }
+		finally { Engine.Logged -= logged.Add; }
+		Assert.DoesNotContain(logged, l => l.Contains("Exception"));
 	}
 
 	[Fact]

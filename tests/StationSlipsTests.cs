@@ -5,9 +5,9 @@ using Xunit;
 
 /// <summary>
 /// Slips that gave wrong results in a running station: tile sprites, removing items, breaches,
-/// rooms, the hover readouts and high power after a save, splitting a room, rooms on the top and
-/// bottom layers, air through a bulkhead, salvaging hull, the power readout, meteors and camera
-/// follow, crew drawn where they walk, and the light path.
+/// rooms, the hover readouts and high power after a save, splitting a room, rooms on the grid's
+/// edges, air through and around a bulkhead, joining fuel lines and circuits, scrap, salvaging hull,
+/// the power readout, meteors and camera follow, crew drawn where they walk, and the light path.
 /// </summary>
 public class StationSlipsTests
 {
@@ -182,20 +182,62 @@ public class StationSlipsTests
 	}
 
 	[Fact]
-	public void FloorAndBulkheadComeAndGoOnTheTopAndBottomLayers()
+	public void FloorAndBulkheadComeAndGoOnTheGridsEdges()
 	{
 		Play.NewGame();
-		foreach (int z in new[] { 31, 0 })
+		foreach (cord c in new[] { new cord(30, 30, 31), new cord(30, 30, 0), new cord(0, 30, 15) })
 		{
-			cord c = new cord(30, 30, z);
 			Build(0, 1, c);
 			Build(2, 0, c);
 			Build(0, 1, c);
 			Build(1, 1, c);
 			Build(2, 0, c);
 			Build(2, 0, c);
-			Assert.Equal(new[] { 0, 0, 0 }, new[] { playerBuilder.cellID[z, 30, 30], playerBuilder.itemID[z, 30, 30], playerBuilder.roomID[z, 30, 30] });
+			Assert.Equal(new[] { 0, 0, 0 }, new[] { playerBuilder.cellID[c.z, c.x, c.y], playerBuilder.itemID[c.z, c.x, c.y], playerBuilder.roomID[c.z, c.x, c.y] });
 		}
+	}
+
+	[Fact]
+	public void ABulkheadLeavesNoRoomWithMoreAirThanItsCellsHold()
+	{
+		Play.NewGame();
+		// on the hull beside the main room it stands in no room and splits none
+		int main = playerBuilder.roomID[15, 33, 30], air = playerBuilder.roomOxygen[main];
+		Build(1, 1, new cord(39, 30, 15));
+		Assert.Equal(air, playerBuilder.roomOxygen[main]);
+		// across a full corridor, the room of the cell it stands on keeps only that cell's share
+		Build(0, 1, new cord(20, 20, 5), new cord(21, 20, 5), new cord(22, 20, 5));
+		playerBuilder.roomOxygen[playerBuilder.roomID[5, 20, 20]] = 30;
+		Build(1, 1, new cord(21, 20, 5));
+		Assert.All(Enumerable.Range(1, playerBuilder.rooms.Count - 1), r => Assert.InRange(playerBuilder.roomOxygen[r], 0, playerBuilder.rooms[r].Count * 10));
+	}
+
+	[Fact]
+	public void JoinedFuelLinesAndCircuitsKeepWhatBothHeld()
+	{
+		Play.NewGame();
+		Build(0, 1, new cord(20, 20, 5), new cord(21, 20, 5), new cord(22, 20, 5), new cord(20, 22, 5), new cord(21, 22, 5), new cord(22, 22, 5));
+		Build(1, 34, new cord(20, 20, 5), new cord(22, 20, 5));
+		Build(1, 20, new cord(20, 22, 5), new cord(22, 22, 5));
+		playerBuilder.fuelAmount[playerBuilder.fuellineID[5, 20, 20]] = playerBuilder.fuelAmount[playerBuilder.fuellineID[5, 22, 20]] = 100;
+		playerBuilder.circuitPower[playerBuilder.circuitID[5, 20, 22]] = playerBuilder.circuitPower[playerBuilder.circuitID[5, 22, 22]] = 50;
+		// a fuel line and a wire between the two
+		Build(1, 35, new cord(21, 20, 5));
+		Build(1, 21, new cord(21, 22, 5));
+		Assert.Equal(200, playerBuilder.fuelAmount[playerBuilder.fuellineID[5, 21, 20]]);
+		Assert.Equal(100, playerBuilder.circuitPower[playerBuilder.circuitID[5, 21, 22]]);
+	}
+
+	[Fact]
+	public void ScrapLandsOnTheVeinsLayers()
+	{
+		Engine.Reset();
+		dataController.resetCurrentGameData();
+		terrainGenerator.generateScrap();
+		gameData d = dataController.data;
+		Assert.NotEmpty(d.cellzcord);
+		// layers 14 to 21, give or take the jitter and the pieces' own depth
+		Assert.All(d.cellzcord, z => Assert.InRange(z, 10, 25));
 	}
 
 	[Fact]

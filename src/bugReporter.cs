@@ -98,7 +98,7 @@ public class bugReporter : MonoBehaviour
             // Disposing the message, image and client closes the screenshot and save files they
             // hold open, whether or not the send succeeds.
             using MailMessage mail = new MailMessage();
-            using LinkedResource image = new LinkedResource(filepath, "image/png");
+            using LinkedResource image = new LinkedResource(filepath);
             image.ContentId = Guid.NewGuid().ToString();
 
             mail.From = new MailAddress(from);
@@ -110,12 +110,10 @@ public class bugReporter : MonoBehaviour
             mail.IsBodyHtml = true;
             if (showScreen)
             {
-                // The HTML view carries the image that the body's cid refers to.
-                AlternateView view = AlternateView.CreateAlternateViewFromString(mail.Body, null, "text/html");
-                view.LinkedResources.Add(image);
-                mail.AlternateViews.Add(view);
-                Attachment inline_image = new Attachment(filepath);
+                Attachment inline_image = new Attachment(filepath, "image/png");
                 inline_image.ContentDisposition.Inline = true;
+                // The body's img tag names this part by its content id.
+                inline_image.ContentId = image.ContentId;
                 mail.Attachments.Add(inline_image);
             }
             if (giveFile)

@@ -72,11 +72,13 @@ public partial class playerBuilder : MonoBehaviour {
                 StartCoroutine(powerUnit(new cord(num1, num2, num3)));
             }
         }
-        // An air cell that was just hidden also has its sprite set and its adjacents refreshed a
-        // second time; built cells were drawn above.
-        if(cellID[num3, num1, num2] == 0 && tiles[num3, num1, num2] != null && !breachedTile[num3, num1, num2])
+        // This runs for air cells as well as built ones, so an air cell that was just hidden still
+        // has its sprite set and its adjacents refreshed a second time. An air cell that was never
+        // instantiated has no renderers to set.
+        if(tiles[num3, num1, num2] != null && !breachedTile[num3, num1, num2])
         {
-            // This calls setSprite with cellID 0, so row 0 of the tile and roof sheets is used.
+            // For air this calls setSprite with cellID 0, so row 0 of the tile and roof sheets is
+            // used.
             setTileSprite(num1, num2, num3, false);
             if (updateAdjacents) { updateAdjacentCells(num1, num2, num3); }
         }

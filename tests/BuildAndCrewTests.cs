@@ -48,11 +48,7 @@ public class BuildAndCrewTests
 		Assert.Equal(new[] { 1, 0 }, new[] { playerBuilder.cellID[15, 33, 33], playerBuilder.itemID[15, 33, 33] });
 		Assert.Empty(meeple.jobs);
 		// an airlock door placed on open space has no tile to redraw
-		List<string> logged = new List<string>();
-		Engine.Logged += logged.Add;
-		try { Play.Place("AirlockIn", 26, 26); }
-		finally { Engine.Logged -= logged.Add; }
-		Assert.DoesNotContain(logged, l => l.Contains("Exception"));
+		Play.NoException(() => Play.Place("AirlockIn", 26, 26));
 		Assert.Equal(2, playerBuilder.itemID[15, 26, 26]);
 	}
 
@@ -87,11 +83,7 @@ public class BuildAndCrewTests
 		Assert.Equal("", Scenes.Command("mouse 100 100"));
 		Assert.False(playerBuilder.cellInRange(pb.p));
 		int[,,] cells = (int[,,])playerBuilder.cellID.Clone();
-		List<string> logged = new List<string>();
-		Engine.Logged += logged.Add;
-		try { Key("Mouse0"); }
-		finally { Engine.Logged -= logged.Add; }
-		Assert.DoesNotContain(logged, l => l.Contains("Exception"));
+		Play.NoException(() => Key("Mouse0"));
 		Assert.Equal(cells, playerBuilder.cellID);
 		Assert.Empty(meeple.jobs);
 	}
@@ -102,11 +94,7 @@ public class BuildAndCrewTests
 		Play.NewGame();
 		Play.Click("Floor");
 		Play.Point(1, 30);
-		List<string> logged = new List<string>();
-		Engine.Logged += logged.Add;
-		try { Play.Point(0, 30); }
-		finally { Engine.Logged -= logged.Add; }
-		Assert.DoesNotContain(logged, l => l.Contains("Exception"));
+		Play.NoException(() => Play.Point(0, 30));
 	}
 
 	[Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -59,6 +60,18 @@ public static class Play
 			Assert.True(t < seconds, "timed out");
 			Engine.Frame();
 		}
+	}
+
+	/// <summary>
+	/// Runs the steps and checks that the engine's console showed no exception meanwhile.
+	/// </summary>
+	public static void NoException(Action steps)
+	{
+		List<string> logged = new List<string>();
+		Engine.Logged += logged.Add;
+		try { steps(); }
+		finally { Engine.Logged -= logged.Add; }
+		Assert.DoesNotContain(logged, l => l.Contains("Exception"));
 	}
 
 	/// <summary>

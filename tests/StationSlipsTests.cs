@@ -64,22 +64,15 @@ public class StationSlipsTests
 	public void BreachFlingsEveryUnsuitedCrewMemberBesideItAndBreaksATileWithAJob()
 	{
 		Play.NewGame();
-		List<string> logged = new List<string>();
-		Engine.Logged += logged.Add;
-		try
-		{
-			cord tile = meeple.meeps[0].p;
-			meeple.meeps[1].p = new cord(tile, 1, 0, 0);
-			meeple.jobs.Clear();
-			meeple.jobs.Add(new job(tile, 0, 10, 1, 1, 0));
-			playerBuilder.self.meteorHit(tile);
+		cord tile = meeple.meeps[0].p;
+		meeple.meeps[1].p = new cord(tile, 1, 0, 0);
+		meeple.jobs.Clear();
+		meeple.jobs.Add(new job(tile, 0, 10, 1, 1, 0));
+		Play.NoException(() => playerBuilder.self.meteorHit(tile));
 
-			Assert.DoesNotContain(meeple.meeps, m => cord.sameOrAdjacentOrDiagonal(m.p, tile));
-			Assert.Equal(0, playerBuilder.cellID[tile.z, tile.x, tile.y]);
-			Assert.Empty(meeple.jobs);
-			Assert.DoesNotContain(logged, l => l.Contains("Exception"));
-		}
-		finally { Engine.Logged -= logged.Add; }
+		Assert.DoesNotContain(meeple.meeps, m => cord.sameOrAdjacentOrDiagonal(m.p, tile));
+		Assert.Equal(0, playerBuilder.cellID[tile.z, tile.x, tile.y]);
+		Assert.Empty(meeple.jobs);
 	}
 
 	[Fact]
@@ -134,20 +127,13 @@ public class StationSlipsTests
 		Play.ClickCell(under.x + 1, under.y);
 		Play.ClickCell(under.x, under.y);
 		Play.Click("StopPlacing");
-		List<string> logged = new List<string>();
-		Engine.Logged += logged.Add;
-		try
+		Play.NoException(() =>
 		{
 			Play.Save("Hover");
 			Play.Click("Speed1");
 			Scenes.Command("key Space");
-		}
-		finally
-		{
-			Engine.Logged -= logged.Add;
-		}
+		});
 		Assert.Equal(0, Time.timeScale);
-		Assert.DoesNotContain(logged, l => l.Contains("Exception"));
 	}
 
 	[Fact]
@@ -268,15 +254,11 @@ public class StationSlipsTests
 		playerBuilder.cellID[15, 0, 30] = 4;
 		Play.Save("Edge");
 		Play.Load("Edge");
-		List<string> logged = new List<string>();
-		Engine.Logged += logged.Add;
-		try
+		Play.NoException(() =>
 		{
 			Play.Click("Speed1");
 			Engine.Run(1);
-			Assert.DoesNotContain(logged, l => l.Contains("Exception"));
-		}
-		finally { Engine.Logged -= logged.Add; }
+		});
 	}
 
 	[Fact]

@@ -80,11 +80,11 @@ public class trader : MonoBehaviour {
         {
             for (int j = -1; j < 2; j++)
             {
-                for (int z = 0; z < 7; z++)
+                for (int k = 0; k < 7; k++)
                 {
                     // No bounds check, so an airlock within a cell or level of the grid edge makes
                     // this index leave the array.
-                    if (playerBuilder.cellID[cells[z].z + i, cells[z].x + j * xdir, cells[z].y + j * ydir] != 0)
+                    if (playerBuilder.cellID[cells[k].z + i, cells[k].x + j * xdir, cells[k].y + j * ydir] != 0)
                     {
                         return false;
                     }
@@ -138,12 +138,12 @@ public class trader : MonoBehaviour {
         {
             for (int j = -1; j < 2; j++)
             {
-                for (int z = 0; z < 7; z++)
+                for (int k = 0; k < 7; k++)
                 {
-                    if (playerBuilder.cellID[cells[z].z + i, cells[z].x + j * xdir, cells[z].y + j * ydir] != 0)
+                    if (playerBuilder.cellID[cells[k].z + i, cells[k].x + j * xdir, cells[k].y + j * ydir] != 0)
                     {
                         // Returned cords use (x, y, z) order, while cellID is indexed [z, x, y].
-                        blocked.Add(new cord(cells[z].x + j * xdir, cells[z].y + j * ydir, cells[z].z + i));
+                        blocked.Add(new cord(cells[k].x + j * xdir, cells[k].y + j * ydir, cells[k].z + i));
                     }
                 }
             }
@@ -230,22 +230,22 @@ public class trader : MonoBehaviour {
     /// Turns a rotation 0-3 half a turn (0-&gt;2, 1-&gt;3, 2-&gt;0, 3-&gt;1); values outside 0-3
     /// come back unchanged.
     /// </summary>
-    int flipRotation(int num)
+    int flipRotation(int rotation)
     {
-        if (num > -1 && num < 4)
+        if (rotation > -1 && rotation < 4)
         {
-            num = num + 2;
-            if (num == 4)
+            rotation = rotation + 2;
+            if (rotation == 4)
             {
-                num = 0;
+                rotation = 0;
             }
-            if (num == 5)
+            if (rotation == 5)
             {
-                num = 1;
+                rotation = 1;
             }
         }
 
-        return num;
+        return rotation;
     }
 
     /// <summary>
@@ -332,17 +332,17 @@ public class trader : MonoBehaviour {
         Vector3 targetpos = playerBuilder.getCellPosition(pos.x + xd, pos.y + yd, pos.z);
         // Ships enter 64 cells from the airlock on one side and leave 64 cells out on the opposite
         // side.
-        Vector3 pos1 = playerBuilder.getCellPosition(pos.x - 64 * xm, pos.y - 64 * ym, pos.z);
-        Vector3 pos2 = playerBuilder.getCellPosition(pos.x + 64 * xm, pos.y + 64 * ym, pos.z);
+        Vector3 approachPos = playerBuilder.getCellPosition(pos.x - 64 * xm, pos.y - 64 * ym, pos.z);
+        Vector3 exitPos = playerBuilder.getCellPosition(pos.x + 64 * xm, pos.y + 64 * ym, pos.z);
 
 
         if(selShip == -1)
         {
-            GameObject tshi = Instantiate(traderPrefab, pos1, Quaternion.identity);
-            ships.Add(tshi.GetComponent<tradeShip>());
+            GameObject ship = Instantiate(traderPrefab, approachPos, Quaternion.identity);
+            ships.Add(ship.GetComponent<tradeShip>());
             selShip = ships.Count - 1;
         }
-        ships[selShip].transform.position = pos1;
+        ships[selShip].transform.position = approachPos;
         ships[selShip].gameObject.SetActive(true);
         StartCoroutine(fadeIn(ships[selShip].ren));
         // Depth is taken from two cells out and pulled 0.006 nearer so the docked ship draws in
@@ -363,11 +363,10 @@ public class trader : MonoBehaviour {
         {
             animrotation = flipRotation(rotation);
         }
-        // The saved sprite index is used as is, unlike traderRoutine, which works out ran * 4 +
+        // The saved sprite index is used as is, unlike traderRoutine, which works out design * 4 +
         // animrotation.
-        int ran = dataController.data.shipSprite[loadID];
-        int id = ran;
-        ships[selShip].ren.sprite = traderSprites[ran];
+        int id = dataController.data.shipSprite[loadID];
+        ships[selShip].ren.sprite = traderSprites[id];
 
         //Get resources
         ships[selShip].res = new int[16];
@@ -396,7 +395,7 @@ public class trader : MonoBehaviour {
 
         // Steps below this count run without waiting, fast-forwarding the ship to where it was
         // when saved.
-        int bonusRange = dataController.data.shipProgress[loadID];
+        int savedProgress = dataController.data.shipProgress[loadID];
 
 
         ships[selShip].rotation = rotation;
@@ -405,8 +404,8 @@ public class trader : MonoBehaviour {
 
         // Movement unit is 1/64 of the inbound path; the travel phase below covers 57 + 4 + 3 = 64
         // such units, ending exactly on the dock.
-        float xper = (targetpos.x - pos1.x) / 64;
-        float yper = (targetpos.y - pos1.y) / 64;
+        float xper = (targetpos.x - approachPos.x) / 64;
+        float yper = (targetpos.y - approachPos.y) / 64;
 
 
         ships[selShip].anim.gameObject.SetActive(true);
@@ -420,16 +419,16 @@ public class trader : MonoBehaviour {
             {
                 // From step 620 to 720 the ship sits slightly behind the docking depth, then
                 // settles onto it.
-                pos1.z = targetpos.z + 0.01f;
+                approachPos.z = targetpos.z + 0.01f;
             }
             else if (ships[selShip].progress == 720)
             {
-                pos1.z = targetpos.z;
+                approachPos.z = targetpos.z;
             }
             else if (ships[selShip].progress == 800)
             {
                 // A reloaded ship saved at step 800 or later was paid when it first docked.
-                if (bonusRange < 800)
+                if (savedProgress < 800)
                 {
                     builderUI.self.showCreditIcon(pos);
                     builderUI.credits = builderUI.credits + 50;
@@ -451,9 +450,9 @@ public class trader : MonoBehaviour {
                 ships[selShip].anim.gameObject.SetActive(true);
                 ships[selShip].anim.SetInteger("rotation", animrotation);
                 // Departure reuses xper/yper as 1/64 of the path from dock to exit: 15 + 4 + 57
-                // units covers 76, carrying the ship past pos2.
-                xper = (pos2.x - targetpos.x) / 64;
-                yper = (pos2.y - targetpos.y) / 64;
+                // units covers 76, carrying the ship past exitPos.
+                xper = (exitPos.x - targetpos.x) / 64;
+                yper = (exitPos.y - targetpos.y) / 64;
             }
             else if (ships[selShip].progress == 1530)
             {
@@ -465,28 +464,28 @@ public class trader : MonoBehaviour {
             {
                 if (ships[selShip].progress < 570)
                 {
-                    pos1.x = pos1.x + xper / 10;
-                    pos1.y = pos1.y + yper / 10;
+                    approachPos.x = approachPos.x + xper / 10;
+                    approachPos.y = approachPos.y + yper / 10;
                 }
                 else if (ships[selShip].progress < 650)
                 {
-                    pos1.x = pos1.x + xper / 20;
-                    pos1.y = pos1.y + yper / 20;
+                    approachPos.x = approachPos.x + xper / 20;
+                    approachPos.y = approachPos.y + yper / 20;
                 }
                 else
                 {
-                    pos1.x = pos1.x + xper / 50;
-                    pos1.y = pos1.y + yper / 50;
+                    approachPos.x = approachPos.x + xper / 50;
+                    approachPos.y = approachPos.y + yper / 50;
                 }
-                ships[selShip].transform.position = pos1;
-                if (ships[selShip].progress >= bonusRange)
+                ships[selShip].transform.position = approachPos;
+                if (ships[selShip].progress >= savedProgress)
                 {
                     yield return new WaitForSeconds(0.025f);
                 }
             }
             else if (ships[selShip].progress < 900)
             {
-                if (ships[selShip].progress >= bonusRange)
+                if (ships[selShip].progress >= savedProgress)
                 {
                     yield return new WaitForSeconds(1f);
                 }
@@ -510,7 +509,7 @@ public class trader : MonoBehaviour {
                 }
 
                 ships[selShip].transform.position = targetpos;
-                if (ships[selShip].progress >= bonusRange)
+                if (ships[selShip].progress >= savedProgress)
                 {
                     yield return new WaitForSeconds(0.025f);
                 }
@@ -538,7 +537,7 @@ public class trader : MonoBehaviour {
 
 
         // Picks at random which side the ship approaches from.
-        bool offsideTrader = Random.Range(0, 2) == 0 ? true : false;
+        bool offsideTrader = Random.Range(0, 2) == 0;
 
         for (int i = 0; i < ships.Count; i++)
         {
@@ -596,19 +595,19 @@ public class trader : MonoBehaviour {
 
 
         Vector3 targetpos = playerBuilder.getCellPosition(pos.x + xd, pos.y + yd, pos.z);
-        Vector3 pos1 = playerBuilder.getCellPosition(pos.x - 64 * xm, pos.y - 64 * ym, pos.z);
-        Vector3 pos2 = playerBuilder.getCellPosition(pos.x + 64 * xm, pos.y + 64 * ym, pos.z);
+        Vector3 approachPos = playerBuilder.getCellPosition(pos.x - 64 * xm, pos.y - 64 * ym, pos.z);
+        Vector3 exitPos = playerBuilder.getCellPosition(pos.x + 64 * xm, pos.y + 64 * ym, pos.z);
 
         targetpos.z = playerBuilder.getCellPosition(pos.x + xd * 2, pos.y + yd * 2, pos.z).z - 0.006f;
 
 
         if (selShip == -1)
         {
-            GameObject ship = Instantiate(traderPrefab, pos1, Quaternion.identity);
+            GameObject ship = Instantiate(traderPrefab, approachPos, Quaternion.identity);
             ships.Add(ship.GetComponent<tradeShip>());
             selShip = ships.Count - 1;
         }
-        ships[selShip].transform.position = pos1;
+        ships[selShip].transform.position = approachPos;
         StartCoroutine(fadeIn(ships[selShip].ren));
         ships[selShip].gameObject.SetActive(true);
 
@@ -625,14 +624,14 @@ public class trader : MonoBehaviour {
 
         // traderSprites holds 4 frames per ship design, one per facing, so Length / 4 designs can
         // be picked.
-        int ran = Random.Range(0, traderSprites.Length / 4);
+        int design = Random.Range(0, traderSprites.Length / 4);
         int animrotation = rotation;
 
         if ((!offsideTrader && rotation < 2) || (offsideTrader && rotation > 1))
         {
             animrotation = flipRotation(rotation);
         }
-        int id = ran * 4 + animrotation;
+        int id = design * 4 + animrotation;
         ships[selShip].ren.sprite = traderSprites[id];
 
         //Get resources
@@ -641,12 +640,12 @@ public class trader : MonoBehaviour {
         {
             // Stock falls 20 per resource index from a random 260-319; index 13 and up is capped
             // at 0 below.
-            int res = Random.Range(260, 320) - i * 20;
-            if (res < 0)
+            int stock = Random.Range(260, 320) - i * 20;
+            if (stock < 0)
             {
-                res = 0;
+                stock = 0;
             }
-            ships[selShip].res[i] = res;
+            ships[selShip].res[i] = stock;
         }
 
         ships[selShip].meepName.Clear();
@@ -692,8 +691,8 @@ public class trader : MonoBehaviour {
         ships[selShip].offside = offsideTrader;
         ships[selShip].spriteID = id;
 
-        float xper = (targetpos.x - pos1.x) / 64;
-        float yper = (targetpos.y - pos1.y) / 64;
+        float xper = (targetpos.x - approachPos.x) / 64;
+        float yper = (targetpos.y - approachPos.y) / 64;
 
 
         ships[selShip].anim.gameObject.SetActive(true);
@@ -703,11 +702,11 @@ public class trader : MonoBehaviour {
         {
             if (ships[selShip].progress == 620)
             {
-                pos1.z = targetpos.z + 0.01f;
+                approachPos.z = targetpos.z + 0.01f;
             }
             else if (ships[selShip].progress == 720)
             {
-                pos1.z = targetpos.z;
+                approachPos.z = targetpos.z;
             }
             else if (ships[selShip].progress == 800)
             {
@@ -729,8 +728,8 @@ public class trader : MonoBehaviour {
 
                 ships[selShip].anim.gameObject.SetActive(true);
                 ships[selShip].anim.SetInteger("rotation", animrotation);
-                xper = (pos2.x - targetpos.x) / 64;
-                yper = (pos2.y - targetpos.y) / 64;
+                xper = (exitPos.x - targetpos.x) / 64;
+                yper = (exitPos.y - targetpos.y) / 64;
             }
             else if (ships[selShip].progress == 1530)
             {
@@ -744,20 +743,20 @@ public class trader : MonoBehaviour {
             {
                 if (ships[selShip].progress < 570)
                 {
-                    pos1.x = pos1.x + xper / 10;
-                    pos1.y = pos1.y + yper / 10;
+                    approachPos.x = approachPos.x + xper / 10;
+                    approachPos.y = approachPos.y + yper / 10;
                 }
                 else if (ships[selShip].progress < 650)
                 {
-                    pos1.x = pos1.x + xper / 20;
-                    pos1.y = pos1.y + yper / 20;
+                    approachPos.x = approachPos.x + xper / 20;
+                    approachPos.y = approachPos.y + yper / 20;
                 }
                 else
                 {
-                    pos1.x = pos1.x + xper / 50;
-                    pos1.y = pos1.y + yper / 50;
+                    approachPos.x = approachPos.x + xper / 50;
+                    approachPos.y = approachPos.y + yper / 50;
                 }
-                ships[selShip].transform.position = pos1;
+                ships[selShip].transform.position = approachPos;
                 // A new visit always waits each step; only loaded ships fast-forward.
                 yield return new WaitForSeconds(0.025f);
             }
@@ -801,13 +800,13 @@ public class trader : MonoBehaviour {
     /// </summary>
     IEnumerator fadeIn(SpriteRenderer ren)
     {
-        Color temp = Color.white;
-        temp.a = 0f;
+        Color color = Color.white;
+        color.a = 0f;
 
         for(int i = 0; i < 50; i++)
         {
-            temp.a = temp.a + 0.02f;
-            ren.color = temp;
+            color.a = color.a + 0.02f;
+            ren.color = color;
             yield return 1;
         }
     }
@@ -817,12 +816,12 @@ public class trader : MonoBehaviour {
     /// </summary>
     IEnumerator fadeOut(SpriteRenderer ren)
     {
-        Color temp = Color.white;
+        Color color = Color.white;
 
         for (int i = 0; i < 50; i++)
         {
-            temp.a = temp.a - 0.02f;
-            ren.color = temp;
+            color.a = color.a - 0.02f;
+            ren.color = color;
             yield return new WaitForSeconds(0.02f);
         }
     }
@@ -832,7 +831,7 @@ public class trader : MonoBehaviour {
     /// Grants an officer when the renown rank exceeds the number of role-7 crew, so each rank
     /// gained can bring one officer.
     /// </summary>
-    void rankCheck(tradeShip here)
+    void rankCheck(tradeShip ship)
     {
         int ensigns = 0;
         for (int i = 0; i < meeple.meeps.Count; i++)
@@ -857,7 +856,7 @@ public class trader : MonoBehaviour {
 
         if (rank > ensigns)
         {
-            builderUI.self.spawnOfficer(here);
+            builderUI.self.spawnOfficer(ship);
         }
     }
 

@@ -52,23 +52,23 @@ public class researchButton : MonoBehaviour, IPointerEnterHandler, IPointerExitH
 
 	private bool canUnlock()
 	{
-		bool go = true;
+		bool unlockable = true;
 		if (builderUI.researchPoints < 1 || builderUI.research[id])
 		{
-			go = false;
+			unlockable = false;
 		}
 		else
 		{
-			for (int q = 0; q < requiredTechs.Length; q++)
+			for (int i = 0; i < requiredTechs.Length; i++)
 			{
-				if (!builderUI.research[requiredTechs[q].id])
+				if (!builderUI.research[requiredTechs[i].id])
 				{
-					go = false;
+					unlockable = false;
 					break;
 				}
 			}
 		}
-		return go;
+		return unlockable;
 	}
 
 	public void OnPointerEnter(PointerEventData eventData)
@@ -94,8 +94,7 @@ public class researchButton : MonoBehaviour, IPointerEnterHandler, IPointerExitH
 		}
 		else
 		{
-			bool cUnlock = canUnlock();
-			if (cUnlock)
+			if (canUnlock())
 			{
 				img.color = Color.black;
 				btn.interactable = true;

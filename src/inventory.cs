@@ -92,22 +92,22 @@ public class inventory : MonoBehaviour
         }
         if (updateTickets)
         {
-            for (int q = 4; q < builderUI.refineryRequest.Length && q < inv.Length; q++)
+            for (int product = 4; product < builderUI.refineryRequest.Length && product < inv.Length; product++)
             {
                 bool found = false;
                 for (int i = 0; i < tickets.Count; i++)
                 {
-                    if (tickets[i].id + 4 == q)
+                    if (tickets[i].id + 4 == product)
                     {
                         found = true;
                     }
                 }
-                if (builderUI.refineryRequest[q] > 0 && !found)
+                if (builderUI.refineryRequest[product] > 0 && !found)
                 {
-                    GameObject temp = Instantiate(ticketPrefab, ticketList.position, Quaternion.identity);
-                    temp.transform.SetParent(ticketList);
-                    ticket t = temp.GetComponent<ticket>();
-                    t.setGraphic(q);
+                    GameObject ticketObject = Instantiate(ticketPrefab, ticketList.position, Quaternion.identity);
+                    ticketObject.transform.SetParent(ticketList);
+                    ticket t = ticketObject.GetComponent<ticket>();
+                    t.setGraphic(product);
                     tickets.Add(t);
                 }
             }

@@ -36,13 +36,13 @@ public class ticket : MonoBehaviour
     };
 
     /// <summary>
-    /// Passing a mineral index sets id to num - 4. Calling with no argument keeps the current id.
+    /// Passing an inventory slot sets id to slot - 4. Calling with no argument keeps the current id.
     /// Only the upper bound is checked, so the colour table limits id to 0..15.
     /// </summary>
-    public void setGraphic(int num = -1)
+    public void setGraphic(int slot = -1)
     {
-        if (num != -1)
-            id = num - 4;
+        if (slot != -1)
+            id = slot - 4;
         if (id < backgroundColors.Length)
         {
             res.sprite = sprites.inventory[id + 4];

@@ -86,12 +86,12 @@ public class tutorial : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Advances only when num equals the current step, so a repeated or stale trigger for an
+	/// Advances only when step equals the current step, so a repeated or stale trigger for an
 	/// earlier step does nothing.
 	/// </summary>
-	public void addProgress(int num)
+	public void addProgress(int step)
 	{
-		if (num == progress) {
+		if (step == progress) {
 			progress++;
 			hidePops ();
 
@@ -136,9 +136,9 @@ public class tutorial : MonoBehaviour
 		}
 	}
 
-	public void addProgressDelayed(int num)
+	public void addProgressDelayed(int step)
 	{
-		if (num == progress) {
+		if (step == progress) {
 			progress++;
 			hidePops ();
 
@@ -181,11 +181,11 @@ public class tutorial : MonoBehaviour
 
 	void hidePops()
 	{
-		for (int a = 0; a < popups.Length; a++) {
-			popups [a].SetActive (false);
+		for (int i = 0; i < popups.Length; i++) {
+			popups [i].SetActive (false);
 
-			if (optional [a] != null) {
-				optional [a].SetActive (false);
+			if (optional [i] != null) {
+				optional [i].SetActive (false);
 			}
 		}
 	}

@@ -7,11 +7,11 @@ public class SoundLibrary : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// num picks a clip: 0 to 2 are the poly tones, 3 to 7 the clicks, 8 the negative tone; any
+	/// sound picks a clip: 0 to 2 are the poly tones, 3 to 7 the clicks, 8 the negative tone; any
 	/// other value plays nothing.
 	/// </summary>
-	public void UIbuttonSound(int num){
-		switch(num){
+	public void UIbuttonSound(int sound){
+		switch(sound){
 		case 0:
 			// Each call loads the clip by Resources path, so a renamed or moved asset fails only
 			// when it is played.

@@ -62,15 +62,15 @@ public class sprites : MonoBehaviour {
 	private void implementSpriteSheets(){
 		// Sheets come from Resources originals, not the textures loaded from disk, and roof sheets
 		// use the tile count.
-		for(int m = 1; m < tileTextures.Length+1; m++){
-			Sprite[] wallsprites = Resources.LoadAll<Sprite> ("Sprites/originals/tile-"+m+"-0");
+		for(int sheet = 1; sheet < tileTextures.Length+1; sheet++){
+			Sprite[] wallsprites = Resources.LoadAll<Sprite> ("Sprites/originals/tile-"+sheet+"-0");
 			for (int i = 0; i < wallsprites.Length; i++) {
-				// Stored at index m, not m-1, matching the 1-based file numbering.
-				tilesheet [m, i] = wallsprites [i];
+				// Stored at index sheet, not sheet-1, matching the 1-based file numbering.
+				tilesheet [sheet, i] = wallsprites [i];
 			}
-			Sprite[] roofsprites = Resources.LoadAll<Sprite> ("Sprites/originals/roof-"+m+"-0");
+			Sprite[] roofsprites = Resources.LoadAll<Sprite> ("Sprites/originals/roof-"+sheet+"-0");
 			for (int i = 0; i < roofsprites.Length; i++) {
-				roofsheet [m, i] = roofsprites [i];
+				roofsheet [sheet, i] = roofsprites [i];
 			}
 		}
 

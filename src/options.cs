@@ -93,31 +93,31 @@ public class options : MonoBehaviour
         // Maps sensitivity back to a 0..1 fraction of the slider track, the inverse of the drag
         // formula in Update. The default 0.4 gives 0.4/0.5-0.1 = 0.7, so the handle starts at 70%
         // of the track.
-        float sizzz = (cameraSensitivity / 0.5f) - 0.1f;
-        Vector3 camSlideP = camSlider.position;
-        camSlideP.x = camSliderL.position.x + ((camSliderR.position.x - camSliderL.position.x) * sizzz);
-        camSlider.position = camSlideP;
+        float fraction = (cameraSensitivity / 0.5f) - 0.1f;
+        Vector3 sliderPos = camSlider.position;
+        sliderPos.x = camSliderL.position.x + ((camSliderR.position.x - camSliderL.position.x) * fraction);
+        camSlider.position = sliderPos;
         // Shows sensitivity/0.5 as a percentage like the drag code; the default 0.4 reads 80%.
         camSensitivityText.text = (int)((cameraSensitivity / 0.5f) * 100f) + "%";
 
 
 
-        sizzz = masterVolume;
-        camSlideP = masterSlider.position;
-        camSlideP.x = volumeL.position.x + ((volumeR.position.x - volumeL.position.x) * sizzz);
-        masterSlider.position = camSlideP;
+        fraction = masterVolume;
+        sliderPos = masterSlider.position;
+        sliderPos.x = volumeL.position.x + ((volumeR.position.x - volumeL.position.x) * fraction);
+        masterSlider.position = sliderPos;
         masterText.text = (int)(masterVolume * 100f) + "%";
 
-        sizzz = musicVolume;
-        camSlideP = musicSlider.position;
-        camSlideP.x = volumeL.position.x + ((volumeR.position.x - volumeL.position.x) * sizzz);
-        musicSlider.position = camSlideP;
+        fraction = musicVolume;
+        sliderPos = musicSlider.position;
+        sliderPos.x = volumeL.position.x + ((volumeR.position.x - volumeL.position.x) * fraction);
+        musicSlider.position = sliderPos;
         musicText.text = (int)(musicVolume * 100f) + "%";
 
-        sizzz = soundVolume;
-        camSlideP = soundSlider.position;
-        camSlideP.x = volumeL.position.x + ((volumeR.position.x - volumeL.position.x) * sizzz);
-        soundSlider.position = camSlideP;
+        fraction = soundVolume;
+        sliderPos = soundSlider.position;
+        sliderPos.x = volumeL.position.x + ((volumeR.position.x - volumeL.position.x) * fraction);
+        soundSlider.position = sliderPos;
         soundText.text = (int)(soundVolume * 100f) + "%";
 
         setKeytexts();
@@ -213,33 +213,33 @@ public class options : MonoBehaviour
         }
         if (draggingCamSlider)
         {
-            Vector3 slidePotPos = camSlider.position;
-            // Clamps the handle to the track so zzz stays within 0..100.
+            Vector3 sliderPos = camSlider.position;
+            // Clamps the handle to the track so percent stays within 0..100.
             if (Input.mousePosition.x > camSliderR.position.x)
             {
-                slidePotPos.x = camSliderR.position.x;
+                sliderPos.x = camSliderR.position.x;
             } 
             else
             {
                 if (Input.mousePosition.x < camSliderL.position.x)
                 {
-                    slidePotPos.x = camSliderL.position.x;
+                    sliderPos.x = camSliderL.position.x;
                 } else
                 {
-                    slidePotPos.x = Input.mousePosition.x;
+                    sliderPos.x = Input.mousePosition.x;
                 }
             }
             
-            // zzz is the handle's distance from the right end as a percent of the track, from 0 at
+            // percent is the handle's distance from the right end as a percent of the track, from 0 at
             // the right to 100 at the left.
-            float zzz = (camSliderR.position.x - slidePotPos.x) / ((camSliderR.position.x - camSliderL.position.x)/100f);
-            camSlider.position = slidePotPos;
+            float percent = (camSliderR.position.x - sliderPos.x) / ((camSliderR.position.x - camSliderL.position.x)/100f);
+            camSlider.position = sliderPos;
 
             // Sensitivity runs from 0.5*1.1 = 0.55 at the right end down to 0.5*0.1 = 0.05 at the
-            // left end. At the midpoint (zzz = 50) it is 0.3.
-            cameraSensitivity = 0.5f*(1.1f - zzz*0.01f);
+            // left end. At the midpoint (percent = 50) it is 0.3.
+            cameraSensitivity = 0.5f*(1.1f - percent*0.01f);
 
-            camSensitivityText.text = (int)((1.1f - zzz*0.01f) * 100f) + "%";
+            camSensitivityText.text = (int)((1.1f - percent*0.01f) * 100f) + "%";
 
         } else if (dragMaster)
         {
@@ -258,16 +258,16 @@ public class options : MonoBehaviour
                 sliderPos.x = Input.mousePosition.x;
             }
 
-            // zzz is the percent of the track from the left end, so the volume runs from 0 to 1
+            // percent is the handle's place on the track from the left end, so the volume runs from 0 to 1
             // left to right. At the midpoint it is 0.5 and reads 50%.
-            float zzz = (sliderPos.x - volumeL.position.x) / ((volumeR.position.x - volumeL.position.x) / 100f);
+            float percent = (sliderPos.x - volumeL.position.x) / ((volumeR.position.x - volumeL.position.x) / 100f);
             masterSlider.position = sliderPos;
 
-            masterVolume = zzz * 0.01f;
+            masterVolume = percent * 0.01f;
             // The audio handler is reached through slot 3 of UIHandler's prefab list. It re-reads
             // the static volumes, so the volume field must be set before this call.
             UIHandler.self.UIPrefabs[3].GetComponent<AudioHandler>().UpdateVolume();
-            masterText.text = ((int)zzz) + "%";
+            masterText.text = ((int)percent) + "%";
 
         } else if (dragMusic)
         {
@@ -285,12 +285,12 @@ public class options : MonoBehaviour
                 sliderPos.x = Input.mousePosition.x;
             }
 
-            float zzz = (sliderPos.x - volumeL.position.x) / ((volumeR.position.x - volumeL.position.x) / 100f);
+            float percent = (sliderPos.x - volumeL.position.x) / ((volumeR.position.x - volumeL.position.x) / 100f);
             musicSlider.position = sliderPos;
 
-            musicVolume = zzz * 0.01f;
+            musicVolume = percent * 0.01f;
             UIHandler.self.UIPrefabs[3].GetComponent<AudioHandler>().UpdateVolume();
-            musicText.text = (int)zzz + "%";
+            musicText.text = (int)percent + "%";
 
         } else if (dragSound)
         {
@@ -308,24 +308,24 @@ public class options : MonoBehaviour
                 sliderPos.x = Input.mousePosition.x;
             }
 
-            float zzz = (sliderPos.x - volumeL.position.x) / ((volumeR.position.x - volumeL.position.x) / 100f);
+            float percent = (sliderPos.x - volumeL.position.x) / ((volumeR.position.x - volumeL.position.x) / 100f);
             soundSlider.position = sliderPos;
 
-            soundVolume = zzz * 0.01f;
+            soundVolume = percent * 0.01f;
             UIHandler.self.UIPrefabs[3].GetComponent<AudioHandler>().UpdateVolume();
-            soundText.text = (int)zzz + "%";
+            soundText.text = (int)percent + "%";
 
         }
     }
 
-    public void changeOptionsMenu(int num)
+    public void changeOptionsMenu(int menuID)
     {
         visualMenu.SetActive(false);
         audioMenu.SetActive(false);
         generalMenu.SetActive(false);
         keybindingMenu.SetActive(false);
 
-        switch (num)
+        switch (menuID)
         {
             case 0:
                 visualMenu.SetActive(true);
@@ -369,28 +369,28 @@ public class options : MonoBehaviour
         }
     }
 
-    public void changeResolution(int num)
+    public void changeResolution(int setting)
     {
         // The setting is stored before branching, so a value outside 0..3 keeps the previous
         // resolution. setResMarkerPos then indexes resButtons with that value.
-        resolutionSetting = num;
-        if (num == 0)
+        resolutionSetting = setting;
+        if (setting == 0)
         {
             resolution = new Vector2Int(2730, 1536);
-        } else if (num == 1)
+        } else if (setting == 1)
         {
             resolution = new Vector2Int(2464, 1536);
-        } else if (num == 2)
+        } else if (setting == 2)
         {
             resolution = new Vector2Int(3690, 2304);
-        } else if (num == 3)
+        } else if (setting == 3)
         {
-            int rows, cols;
+            int height, width;
             // If either field does not parse, TryParse leaves that dimension as 0, and a 0 is
             // passed to Screen.SetResolution.
-            Int32.TryParse(customWidth.text, out cols);
-            Int32.TryParse(customHeight.text, out rows);
-            resolution = new Vector2Int(cols, rows);
+            Int32.TryParse(customWidth.text, out width);
+            Int32.TryParse(customHeight.text, out height);
+            resolution = new Vector2Int(width, height);
         }
         setResMarkerPos();
         // Both presets and custom sizes go through here with the current fullscreen flag.
@@ -415,30 +415,30 @@ public class options : MonoBehaviour
         draggingCamSlider = false;
     }
 
-    public void volumeDown(int num)
+    public void volumeDown(int slider)
     {
-        if (num == 0)
+        if (slider == 0)
         {
             dragMaster = true;
         }
-        else if (num == 1)
+        else if (slider == 1)
         {
             dragSound = true;
         }
-        else if (num == 2)
+        else if (slider == 2)
         {
             dragMusic = true;
         }
     }
-    public void volumeUp(int num)
+    public void volumeUp(int slider)
     {
-        if (num == 0)
+        if (slider == 0)
         {
             dragMaster = false;
-        } else if (num == 1)
+        } else if (slider == 1)
         {
             dragSound = false;
-        } else if (num == 2)
+        } else if (slider == 2)
         {
             dragMusic = false;
         }
@@ -458,9 +458,9 @@ public class options : MonoBehaviour
         toggleMenu(backMenu);
     }
 
-    public void changeUIScale(float num)
+    public void changeUIScale(float scale)
     {
-        UIScale = num;
+        UIScale = scale;
         CScaler.scaleFactor = UIScale;
         // Exact float matches only. A scale not in this list changes the canvas but leaves the
         // marker where it was.
@@ -500,11 +500,11 @@ public class options : MonoBehaviour
         inSettings = menu.activeSelf;
     }
 
-    public void rebindKey(int num)
+    public void rebindKey(int keyID)
     {
         // The id must match both changeKey's switch and the keycodeText index. Both run from 0 to
         // 21 in the same order.
-        changingKeyID = num;
+        changingKeyID = keyID;
         detectingKeyPress = true;
         waitingForKeyPress.SetActive(true);
     }

@@ -47,7 +47,6 @@ public class titleUI : NetworkBehaviour {
 		// Resets time scale to 1 on entering the title, so the fade timing does not depend on a
 		// paused scale left by an earlier scene.
 		Time.timeScale = 1;
-		Color col = Color.white;
         // The cover image is enabled before the fade starts so the menu is hidden until the
         // coroutine clears it.
         screen.gameObject.SetActive(true);
@@ -74,9 +73,9 @@ public class titleUI : NetworkBehaviour {
 
 	}
 
-    public void playSound(AudioClip sf)
+    public void playSound(AudioClip clip)
     {
-        aud.PlayOneShot(sf);
+        aud.PlayOneShot(clip);
     }
 
 	/// <summary>
@@ -95,11 +94,11 @@ public class titleUI : NetworkBehaviour {
         NewServerMenu.SetActive(false);
 	}
 
-	public void changeMatchName(InputField txt) {
-		matchName = txt.text;
+	public void changeMatchName(InputField field) {
+		matchName = field.text;
 	}
-	public void changeMatchPass(InputField txt) {
-		matchPassword = txt.text;
+	public void changeMatchPass(InputField field) {
+		matchPassword = field.text;
 	}
 
 	public void showNewGameMenu() {
@@ -214,26 +213,26 @@ public class titleUI : NetworkBehaviour {
 		resourceMarker.transform.position = resourceChoices[resourceChoice].transform.position;
 	}
 
-    public void linkTo(string lk) {
-        Application.OpenURL(lk);
+    public void linkTo(string url) {
+        Application.OpenURL(url);
     }
 	
 	/// <summary>
-	/// num is not range-checked; it must be a valid index into the matching button array.
+	/// choice is not range-checked; it must be a valid index into the matching button array.
 	/// </summary>
-	public void selectStartingStation(int num)
+	public void selectStartingStation(int choice)
 	{
-		stationChoice = num;
+		stationChoice = choice;
 		setNewGameMarkers();
 	}
-	public void selectDifficulty(int num)
+	public void selectDifficulty(int choice)
 	{
-		difficultyChoice = num;
+		difficultyChoice = choice;
 		setNewGameMarkers();
 	}
-	public void selectResources(int num)
+	public void selectResources(int choice)
 	{
-		resourceChoice = num;
+		resourceChoice = choice;
 		setNewGameMarkers();
 	}
 	public void startTutorial() {

@@ -148,8 +148,7 @@ public class saveAndLoad : MonoBehaviour {
 					// own dimensions.
 					Texture2D tex = new Texture2D ((int)screenshotLoadImage.rectTransform.rect.width, (int)screenshotLoadImage.rectTransform.rect.height);
 					tex.LoadImage (fileData);
-					Sprite sprite = Sprite.Create (tex, new Rect (0.0f, 0.0f, tex.width, tex.height), new Vector2 (0.5f, 0.5f));
-					screenshotLoadImage.sprite = sprite;
+					screenshotLoadImage.sprite = Sprite.Create (tex, new Rect (0.0f, 0.0f, tex.width, tex.height), new Vector2 (0.5f, 0.5f));
 				}
 			}
 		}
@@ -193,8 +192,7 @@ public class saveAndLoad : MonoBehaviour {
 					}
 					Texture2D tex = new Texture2D ((int)screenshotSaveImage.rectTransform.rect.width, (int)screenshotSaveImage.rectTransform.rect.height);
 					tex.LoadImage (fileData);
-					Sprite sprite = Sprite.Create (tex, new Rect (0.0f, 0.0f, tex.width, tex.height), new Vector2 (0.5f, 0.5f));
-					screenshotSaveImage.sprite = sprite;
+					screenshotSaveImage.sprite = Sprite.Create (tex, new Rect (0.0f, 0.0f, tex.width, tex.height), new Vector2 (0.5f, 0.5f));
 				}
 			}
 		}
@@ -252,7 +250,7 @@ public class saveAndLoad : MonoBehaviour {
 		savefiles = Directory.GetFiles (Application.persistentDataPath, "[MSSAVE]*");
 		// The height covers one 24-unit row per save plus a 24-unit margin, scaled; for 3 saves at
 		// scale 1 that is 96.
-		loadSlotlist.sizeDelta = new Vector2(loadSlotlist.rect.width, (24 + 24*savefiles.Length)*options.UIScale);
+		loadSlotlist.sizeDelta = new Vector2(loadSlotlist.rect.width, (24 + yinc*savefiles.Length)*options.UIScale);
 		loadSlotlist.position = loadSlotOrigin.position;
 		for (int i = loadSlots.Count; i < savefiles.Length; i++) {
 			if (File.Exists (savefiles [i])) {
@@ -273,7 +271,7 @@ public class saveAndLoad : MonoBehaviour {
 	}
 	private void createSaveSlots(){
 		savefiles = Directory.GetFiles (Application.persistentDataPath, "[MSSAVE]*");
-		saveSlotlist.sizeDelta = new Vector2(saveSlotlist.rect.width, (24 + 24*savefiles.Length)*options.UIScale);
+		saveSlotlist.sizeDelta = new Vector2(saveSlotlist.rect.width, (24 + yinc*savefiles.Length)*options.UIScale);
 		saveSlotlist.position = saveSlotOrigin.position;
 		for (int i = saveSlots.Count; i < savefiles.Length; i++) {
 			if (File.Exists (savefiles [i])) {
@@ -297,8 +295,7 @@ public class saveAndLoad : MonoBehaviour {
 		if(selectedSlot!=string.Empty && selectedSlot != ""){
 			string path = Path.Combine (Application.persistentDataPath, "[MSSAVE]" + selectedSlot);
 			// An existing file is only replaced after confirmOverwrite.
-			bool fileOverwrite = File.Exists(path);
-			if(fileOverwrite){
+			if(File.Exists(path)){
 				overwriteMenu.SetActive(true);
 			}
 			else{

@@ -18,17 +18,16 @@ public class NetworkCommands : NetworkBehaviour {
 	public void CmdSyncGameData() {
 		Debug.Log("sending gameData");
 		dataController.saveGameData();
-		string data = JsonUtility.ToJson(dataController.data);
-		RpcSyncGameData(data);
+		RpcSyncGameData(JsonUtility.ToJson(dataController.data));
 	}
 
 	[ClientRpc]
-	public void RpcSyncGameData(string data) {
+	public void RpcSyncGameData(string json) {
 		// The host is also a client and receives its own Rpc; it skips reloading data it already
 		// holds.
 		if(!isServer){
 			Debug.Log("received and loading gamedata");
-			dataController.data = JsonUtility.FromJson<gameData>(data);
+			dataController.data = JsonUtility.FromJson<gameData>(json);
 			player.receiving = false;
 			playerBuilder.self.startLoadSequence();
 		} else {

@@ -80,12 +80,10 @@ public class NetworkController : NetworkManager {
 		if(success){
 			Debug.Log("match successfully created");
 
-			MatchInfo hostInfo = matchInfo;
-
 			// Listens on port 9000 for this match, starts hosting, then moves every connection
 			// into the game scene.
-			NetworkServer.Listen(hostInfo, 9000);
-			StartHost(hostInfo);
+			NetworkServer.Listen(matchInfo, 9000);
+			StartHost(matchInfo);
 
 			ServerChangeScene("singleplayer");
 
@@ -98,9 +96,7 @@ public class NetworkController : NetworkManager {
 		if(success){
 			Debug.Log("match successfully joined");
 
-			MatchInfo hostInfo = matchInfo;
-
-			StartClient(hostInfo);
+			StartClient(matchInfo);
 
 		} else {
 			Debug.Log("OH NO!!! - match failed to create");

@@ -10,7 +10,7 @@ public class NetworkServerLine : MonoBehaviour {
 	public Text slotInfo;	
 	public Button joinButton;
 
-	public void Populate(MatchInfoSnapshot match, Color c){
+	public void Populate(MatchInfoSnapshot match, Color color){
 		serverInfoText.text = match.name;
 		slotInfo.text = match.currentSize.ToString() + "/" + match.maxSize.ToString();
 
@@ -24,7 +24,7 @@ public class NetworkServerLine : MonoBehaviour {
 			JoinMatch(networkID);
 		});
 
-		GetComponent<Image>().color = c;
+		GetComponent<Image>().color = color;
 	}
 
 	private void JoinMatch(NetworkID networkID) {

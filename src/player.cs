@@ -26,32 +26,32 @@ public class player: NetworkBehaviour
         }
     }
 
-    public void setSpeed(float spd)
+    public void setSpeed(float speed)
     {
-        CmdChangeSpeed(spd);
+        CmdChangeSpeed(speed);
     }
 
     [ClientRpc]
-    void RpcTryMouseDown(cord pos, int type, int num)
+    void RpcTryMouseDown(cord pos, int type, int id)
     {
-        playerBuilder.self.tryMouseDown(pos, type, num, -1);
+        playerBuilder.self.tryMouseDown(pos, type, id, -1);
     }
 
     [Command]
-    void CmdTryMouseDown(cord pos, int type, int num)
+    void CmdTryMouseDown(cord pos, int type, int id)
     {
-        RpcTryMouseDown(pos, type, num);
+        RpcTryMouseDown(pos, type, id);
     }
 
     [Command]
-    void CmdChangeSpeed(float spd)
+    void CmdChangeSpeed(float speed)
     {
-        RpcChangeSpeed(spd);
+        RpcChangeSpeed(speed);
     }
 
     [ClientRpc]
-    void RpcChangeSpeed(float spd)
+    void RpcChangeSpeed(float speed)
     {
-        builderUI.self.setSpeed(spd);
+        builderUI.self.setSpeed(speed);
     }
 }

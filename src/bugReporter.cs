@@ -158,7 +158,7 @@ public class bugReporter : MonoBehaviour
     string GetHardwareInfo()
     {
         //Returns data about the user's hardware and system.
-        string graphicsinfo = "Graphics Device Name: " + SystemInfo.graphicsDeviceName + "<br/>" +
+        return "Graphics Device Name: " + SystemInfo.graphicsDeviceName + "<br/>" +
                               "Graphics Device Type: " + SystemInfo.graphicsDeviceType.ToString() + "<br/>" +
                               "Graphics Device Version: " + SystemInfo.graphicsDeviceVersion + "<br/>" +
                               "Graphics Memory Size: " + MBtoGB(SystemInfo.graphicsMemorySize) + "<br/>" +
@@ -170,7 +170,6 @@ public class bugReporter : MonoBehaviour
                               "Processor Frequency: " + SystemInfo.processorFrequency + "<br/>"+
                               "System Memory Size: " + MBtoGB(SystemInfo.systemMemorySize) + "<br/>"+
                               "Screen Size: " + Screen.width.ToString() + "x" + Screen.height.ToString();
-        return graphicsinfo;
     }
 
     string MBtoGB(int mb)

@@ -58,17 +58,16 @@ public class runTimeLog : MonoBehaviour
 		if (shownLines >= lines.Count)
 		{
 			Vector2 pos = origin.position;
-			GameObject tempL = Instantiate(linePrefab, pos, Quaternion.identity);
-			tempL.transform.SetParent(content.transform);
-			lines.Add(tempL.GetComponent<loggedLine>());
+			GameObject newLine = Instantiate(linePrefab, pos, Quaternion.identity);
+			newLine.transform.SetParent(content.transform);
+			lines.Add(newLine.GetComponent<loggedLine>());
 			lineCord.Add(new cord(-1,-1,-1));
 		}
 		
 		lines[shownLines].txt.text = msg;
 		lineCord[shownLines] = new cord(-1,-1,-1);
 		height = lines[shownLines].txt.rectTransform.rect.height * options.UIScale;
-		Vector2 pos2 = new Vector2(content.rect.width, height*(lines.Count+1));
-		content.sizeDelta = pos2;
+		content.sizeDelta = new Vector2(content.rect.width, height*(lines.Count+1));
 
 		alignLogs();
 		shownLines++;
@@ -77,26 +76,24 @@ public class runTimeLog : MonoBehaviour
 		fullLog.SetActive(true);
 	}
 
-	public void log(string msg, cord newcord)
+	public void log(string msg, cord target)
 	{
 		if (shownLines >= lines.Count)
 		{
 			Vector2 pos = origin.position;
-			GameObject tempL = Instantiate(linePrefab, pos, Quaternion.identity);
-			Vector3 newScale = new Vector3(options.UIScale,options.UIScale,options.UIScale);
-			tempL.transform.localScale = newScale;
-			tempL.transform.SetParent(content.transform);
-			lines.Add(tempL.GetComponent<loggedLine>());
+			GameObject newLine = Instantiate(linePrefab, pos, Quaternion.identity);
+			newLine.transform.localScale = new Vector3(options.UIScale,options.UIScale,options.UIScale);
+			newLine.transform.SetParent(content.transform);
+			lines.Add(newLine.GetComponent<loggedLine>());
 			lineCord.Add(new cord(-1,-1,-1));
 		}
 
 		lines[shownLines].txt.text = msg;
 		// Stores the focus target so clicking the line can jump the camera there; plain log lines
 		// keep (-1,-1,-1).
-		lineCord[shownLines] = new cord(newcord, 0, 0, 0);
+		lineCord[shownLines] = new cord(target, 0, 0, 0);
 		height = lines[shownLines].txt.rectTransform.rect.height * options.UIScale;
-		Vector2 pos3 = new Vector2(content.rect.width, height*(lines.Count+1));
-		content.sizeDelta = pos3;
+		content.sizeDelta = new Vector2(content.rect.width, height*(lines.Count+1));
 
 		alignLogs();
 		shownLines++;

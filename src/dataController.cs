@@ -105,8 +105,8 @@ public static class dataController
 						// trade gets a cell that matches none.
 						if (builderUI.airlockEntrancefurniture.Contains(playerBuilder.itemID[z, x, y]))
 						{
-							int a = playerBuilder.airlocks.IndexOf(new cord(x, y, z));
-							if (a != -1 && playerBuilder.tradeDock[a])
+							int airlockIndex = playerBuilder.airlocks.IndexOf(new cord(x, y, z));
+							if (airlockIndex != -1 && playerBuilder.tradeDock[airlockIndex])
 							{
 								d.docks.Add(new Vector3Int(x, y, z));
 							}

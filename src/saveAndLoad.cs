@@ -122,8 +122,8 @@ public class saveAndLoad : MonoBehaviour {
 				// Splits the full path at ']' so that index 1 is the text after the prefix; this
 				// relies on the data path holding no ']', and a slot name with ']' would be cut
 				// short.
-				string[] splitter = savefiles [i].Split (']');
-				if (splitter [1] == slotname) {
+				string[] parts = savefiles [i].Split (']');
+				if (parts [1] == slotname) {
 					dataController.loadGameData (savefiles [i]);
 				}
 			}
@@ -135,8 +135,8 @@ public class saveAndLoad : MonoBehaviour {
 		bool foundscreenshot = false;
 		for (int a = 0; a < screenshotFiles.Length; a++) {
 			if (File.Exists (screenshotFiles [a])) {
-				string[] splitter = screenshotFiles [a].Split (']');
-				if (splitter[1] == slotname) {
+				string[] parts = screenshotFiles [a].Split (']');
+				if (parts[1] == slotname) {
 					foundscreenshot = true;
 					byte[] fileData = File.ReadAllBytes (screenshotFiles[a]);
 					// The previous screenshot's sprite and texture are released before a new pair is made.
@@ -170,8 +170,8 @@ public class saveAndLoad : MonoBehaviour {
 		saveField.text = selectedSlot;
 		for (int i = 0; i < savefiles.Length; i++) {
 			if (File.Exists (savefiles [i])) {
-				string[] splitter = savefiles [i].Split (']');
-				if (splitter [1] == slotname) {
+				string[] parts = savefiles [i].Split (']');
+				if (parts [1] == slotname) {
 					dataController.loadGameData (savefiles [i]);
 				}
 			}
@@ -181,8 +181,8 @@ public class saveAndLoad : MonoBehaviour {
 		bool foundscreenshot = false;
 		for (int a = 0; a < screenshotFiles.Length; a++) {
 			if (File.Exists (screenshotFiles [a])) {
-				string[] splitter = screenshotFiles [a].Split (']');
-				if (splitter[1] == slotname) {
+				string[] parts = screenshotFiles [a].Split (']');
+				if (parts[1] == slotname) {
 					foundscreenshot = true;
 					byte[] fileData = File.ReadAllBytes (screenshotFiles[a]);
 					// The previous screenshot's sprite and texture are released before a new pair is made.
@@ -220,8 +220,8 @@ public class saveAndLoad : MonoBehaviour {
 	private void deleteSlot(string slotname){
 		for (int i = 0; i < savefiles.Length; i++) {
 			if (File.Exists (savefiles [i])) {
-				string[] splitter = savefiles [i].Split (']');
-				if (splitter [1] == slotname) {
+				string[] parts = savefiles [i].Split (']');
+				if (parts [1] == slotname) {
 					Debug.Log ("deleting slot");
 					File.Delete (savefiles [i]);
 				}
@@ -257,14 +257,14 @@ public class saveAndLoad : MonoBehaviour {
 				Vector3 spawnpos = loadSlotOrigin.position;
 				// Row i sits 24*i+12 below the origin; for i = 2 at scale 1 that is 60.
 				spawnpos.y -= (yinc * i+12)*options.UIScale;
-				string[] splitter = savefiles [i].Split (']');
+				string[] parts = savefiles [i].Split (']');
 				GameObject newSlot = Instantiate (loadSlotPrefab, spawnpos, Quaternion.identity);
 				newSlot.transform.localScale = new Vector3 (options.UIScale, options.UIScale, options.UIScale);
 				loadSlots.Add (newSlot);
 				// worldPositionStays is true, so the spawn position computed in world space is
 				// kept under the scroll content.
 				newSlot.transform.SetParent (loadSlotlist, true);
-				newSlot.GetComponent<Text> ().text = splitter [1];
+				newSlot.GetComponent<Text> ().text = parts [1];
 				newSlot.GetComponent<saveSlot> ().loadSlot = true;
 			}
 		}
@@ -277,12 +277,12 @@ public class saveAndLoad : MonoBehaviour {
 			if (File.Exists (savefiles [i])) {
 				Vector3 spawnpos = saveSlotOrigin.position;
 				spawnpos.y -= (yinc * i+12)*options.UIScale;
-				string[] splitter = savefiles [i].Split (']');
+				string[] parts = savefiles [i].Split (']');
 				GameObject newSlot = Instantiate (saveSlotPrefab, spawnpos, Quaternion.identity);
 				newSlot.transform.localScale = new Vector3 (options.UIScale, options.UIScale, options.UIScale);
 				saveSlots.Add (newSlot);
 				newSlot.transform.SetParent (saveSlotlist, true);
-				newSlot.GetComponent<Text> ().text = splitter [1];
+				newSlot.GetComponent<Text> ().text = parts [1];
 			}
 		}
 	}

@@ -9,12 +9,12 @@ public class NetworkLobbyHook : Prototype.NetworkLobby.LobbyHook
 	public override void OnLobbyServerSceneLoadedForPlayer(NetworkManager manager, GameObject lobbyPlayer, GameObject gamePlayer)
 	{
 		Prototype.NetworkLobby.LobbyPlayer lobby = lobbyPlayer.GetComponent<Prototype.NetworkLobby.LobbyPlayer> ();
-		NetworkSpaceship player = gamePlayer.GetComponent<NetworkSpaceship> ();
+		NetworkSpaceship spaceship = gamePlayer.GetComponent<NetworkSpaceship> ();
 
-		player.name = lobby.name;
-		player.Networkcolor = lobby.playerColor;
-		player.Networkscore = 0;
-		player.NetworklifeCount = 3;
+		spaceship.name = lobby.name;
+		spaceship.Networkcolor = lobby.playerColor;
+		spaceship.Networkscore = 0;
+		spaceship.NetworklifeCount = 3;
 	}
 
 }

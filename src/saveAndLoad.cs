@@ -122,8 +122,8 @@ public class saveAndLoad : MonoBehaviour {
 				// Splits the full path at ']' so that index 1 is the text after the prefix; this
 				// relies on the data path holding no ']', and a slot name with ']' would be cut
 				// short.
-				string[] splitter = savefiles [i].Split (']');
-				if (splitter [1] == slotname) {
+				string[] parts = savefiles [i].Split (']');
+				if (parts [1] == slotname) {
 					dataController.loadGameData (savefiles [i]);
 				}
 			}
@@ -135,8 +135,8 @@ public class saveAndLoad : MonoBehaviour {
 		bool foundscreenshot = false;
 		for (int a = 0; a < screenshotFiles.Length; a++) {
 			if (File.Exists (screenshotFiles [a])) {
-				string[] splitter = screenshotFiles [a].Split (']');
-				if (splitter[1] == slotname) {
+				string[] parts = screenshotFiles [a].Split (']');
+				if (parts[1] == slotname) {
 					foundscreenshot = true;
 					byte[] fileData = File.ReadAllBytes (screenshotFiles[a]);
 					// The previous screenshot's sprite and texture are released before a new pair is made.
@@ -148,8 +148,7 @@ public class saveAndLoad : MonoBehaviour {
 					// own dimensions.
 					Texture2D tex = new Texture2D ((int)screenshotLoadImage.rectTransform.rect.width, (int)screenshotLoadImage.rectTransform.rect.height);
 					tex.LoadImage (fileData);
-					Sprite sprite = Sprite.Create (tex, new Rect (0.0f, 0.0f, tex.width, tex.height), new Vector2 (0.5f, 0.5f));
-					screenshotLoadImage.sprite = sprite;
+					screenshotLoadImage.sprite = Sprite.Create (tex, new Rect (0.0f, 0.0f, tex.width, tex.height), new Vector2 (0.5f, 0.5f));
 				}
 			}
 		}
@@ -171,8 +170,8 @@ public class saveAndLoad : MonoBehaviour {
 		saveField.text = selectedSlot;
 		for (int i = 0; i < savefiles.Length; i++) {
 			if (File.Exists (savefiles [i])) {
-				string[] splitter = savefiles [i].Split (']');
-				if (splitter [1] == slotname) {
+				string[] parts = savefiles [i].Split (']');
+				if (parts [1] == slotname) {
 					dataController.loadGameData (savefiles [i]);
 				}
 			}
@@ -182,8 +181,8 @@ public class saveAndLoad : MonoBehaviour {
 		bool foundscreenshot = false;
 		for (int a = 0; a < screenshotFiles.Length; a++) {
 			if (File.Exists (screenshotFiles [a])) {
-				string[] splitter = screenshotFiles [a].Split (']');
-				if (splitter[1] == slotname) {
+				string[] parts = screenshotFiles [a].Split (']');
+				if (parts[1] == slotname) {
 					foundscreenshot = true;
 					byte[] fileData = File.ReadAllBytes (screenshotFiles[a]);
 					// The previous screenshot's sprite and texture are released before a new pair is made.
@@ -193,8 +192,7 @@ public class saveAndLoad : MonoBehaviour {
 					}
 					Texture2D tex = new Texture2D ((int)screenshotSaveImage.rectTransform.rect.width, (int)screenshotSaveImage.rectTransform.rect.height);
 					tex.LoadImage (fileData);
-					Sprite sprite = Sprite.Create (tex, new Rect (0.0f, 0.0f, tex.width, tex.height), new Vector2 (0.5f, 0.5f));
-					screenshotSaveImage.sprite = sprite;
+					screenshotSaveImage.sprite = Sprite.Create (tex, new Rect (0.0f, 0.0f, tex.width, tex.height), new Vector2 (0.5f, 0.5f));
 				}
 			}
 		}
@@ -222,8 +220,8 @@ public class saveAndLoad : MonoBehaviour {
 	private void deleteSlot(string slotname){
 		for (int i = 0; i < savefiles.Length; i++) {
 			if (File.Exists (savefiles [i])) {
-				string[] splitter = savefiles [i].Split (']');
-				if (splitter [1] == slotname) {
+				string[] parts = savefiles [i].Split (']');
+				if (parts [1] == slotname) {
 					Debug.Log ("deleting slot");
 					File.Delete (savefiles [i]);
 				}
@@ -252,39 +250,39 @@ public class saveAndLoad : MonoBehaviour {
 		savefiles = Directory.GetFiles (Application.persistentDataPath, "[MSSAVE]*");
 		// The height covers one 24-unit row per save plus a 24-unit margin, scaled; for 3 saves at
 		// scale 1 that is 96.
-		loadSlotlist.sizeDelta = new Vector2(loadSlotlist.rect.width, (24 + 24*savefiles.Length)*options.UIScale);
+		loadSlotlist.sizeDelta = new Vector2(loadSlotlist.rect.width, (24 + yinc*savefiles.Length)*options.UIScale);
 		loadSlotlist.position = loadSlotOrigin.position;
 		for (int i = loadSlots.Count; i < savefiles.Length; i++) {
 			if (File.Exists (savefiles [i])) {
 				Vector3 spawnpos = loadSlotOrigin.position;
 				// Row i sits 24*i+12 below the origin; for i = 2 at scale 1 that is 60.
 				spawnpos.y -= (yinc * i+12)*options.UIScale;
-				string[] splitter = savefiles [i].Split (']');
+				string[] parts = savefiles [i].Split (']');
 				GameObject newSlot = Instantiate (loadSlotPrefab, spawnpos, Quaternion.identity);
 				newSlot.transform.localScale = new Vector3 (options.UIScale, options.UIScale, options.UIScale);
 				loadSlots.Add (newSlot);
 				// worldPositionStays is true, so the spawn position computed in world space is
 				// kept under the scroll content.
 				newSlot.transform.SetParent (loadSlotlist, true);
-				newSlot.GetComponent<Text> ().text = splitter [1];
+				newSlot.GetComponent<Text> ().text = parts [1];
 				newSlot.GetComponent<saveSlot> ().loadSlot = true;
 			}
 		}
 	}
 	private void createSaveSlots(){
 		savefiles = Directory.GetFiles (Application.persistentDataPath, "[MSSAVE]*");
-		saveSlotlist.sizeDelta = new Vector2(saveSlotlist.rect.width, (24 + 24*savefiles.Length)*options.UIScale);
+		saveSlotlist.sizeDelta = new Vector2(saveSlotlist.rect.width, (24 + yinc*savefiles.Length)*options.UIScale);
 		saveSlotlist.position = saveSlotOrigin.position;
 		for (int i = saveSlots.Count; i < savefiles.Length; i++) {
 			if (File.Exists (savefiles [i])) {
 				Vector3 spawnpos = saveSlotOrigin.position;
 				spawnpos.y -= (yinc * i+12)*options.UIScale;
-				string[] splitter = savefiles [i].Split (']');
+				string[] parts = savefiles [i].Split (']');
 				GameObject newSlot = Instantiate (saveSlotPrefab, spawnpos, Quaternion.identity);
 				newSlot.transform.localScale = new Vector3 (options.UIScale, options.UIScale, options.UIScale);
 				saveSlots.Add (newSlot);
 				newSlot.transform.SetParent (saveSlotlist, true);
-				newSlot.GetComponent<Text> ().text = splitter [1];
+				newSlot.GetComponent<Text> ().text = parts [1];
 			}
 		}
 	}
@@ -297,8 +295,7 @@ public class saveAndLoad : MonoBehaviour {
 		if(selectedSlot!=string.Empty && selectedSlot != ""){
 			string path = Path.Combine (Application.persistentDataPath, "[MSSAVE]" + selectedSlot);
 			// An existing file is only replaced after confirmOverwrite.
-			bool fileOverwrite = File.Exists(path);
-			if(fileOverwrite){
+			if(File.Exists(path)){
 				overwriteMenu.SetActive(true);
 			}
 			else{

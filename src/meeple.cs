@@ -641,22 +641,22 @@ public class meeple : MonoBehaviour {
   /// Checks a single step. Both the tile and its furniture must be walkable, and changing layer
   /// additionally needs climbable tiles in both the source layer and the target layer at this x/y.
   /// </summary>
-  bool checkCellWalkable(int layer, int num1, int num2) {
+  bool checkCellWalkable(int layer, int x, int y) {
     bool valid = false;
 
     if (layer > 0 && 
         layer < playerBuilder.cellID.GetLength(0) && 
-        num1 > 0 && 
-        num1 < playerBuilder.cellID.GetLength(1) && 
-        num2 > 0 && 
-        num2 < playerBuilder.cellID.GetLength(2)) {
-      if (builderUI.walkableTiles.Contains(playerBuilder.cellID[layer, num1, num2]) && builderUI.walkableFurniture.Contains(playerBuilder.itemID[layer, num1, num2])) {
+        x > 0 && 
+        x < playerBuilder.cellID.GetLength(1) && 
+        y > 0 && 
+        y < playerBuilder.cellID.GetLength(2)) {
+      if (builderUI.walkableTiles.Contains(playerBuilder.cellID[layer, x, y]) && builderUI.walkableFurniture.Contains(playerBuilder.itemID[layer, x, y])) {
         valid = true;
       }
     }
 
     if (layer != p.z && valid == true) {
-      if (!builderUI.climableTiles.Contains(playerBuilder.cellID[layer, num1, num2]) || !builderUI.climableTiles.Contains(playerBuilder.cellID[p.z, num1, num2])){
+      if (!builderUI.climableTiles.Contains(playerBuilder.cellID[layer, x, y]) || !builderUI.climableTiles.Contains(playerBuilder.cellID[p.z, x, y])){
         valid = false;
       }
     }
@@ -703,10 +703,10 @@ public class meeple : MonoBehaviour {
     return valid;
   }
 
-  List<meeple> getMeepleOnCell(int layer, int num1, int num2) {
+  List<meeple> getMeepleOnCell(int layer, int x, int y) {
     List<meeple> mps = new List<meeple>();
     for(int i = 0; i < meeps.Count; i++) {
-      if (meeps[i].p.z == layer && meeps[i].p.x == num1 && meeps[i].p.y == num2) {
+      if (meeps[i].p.z == layer && meeps[i].p.x == x && meeps[i].p.y == y) {
         mps.Add(meeps[i]);
       }
     }
@@ -797,29 +797,30 @@ public class meeple : MonoBehaviour {
   }
 
   /// <summary>
-  /// Removes job num and keeps every crew member's currentJob pointing at the same job. The holder
-  /// of num is cleared first, and then every higher index shifts down by one. The order matters:
-  /// shifting first would make the job at num+1 look like the removed one.
+  /// Removes the job at jobIndex and keeps every crew member's currentJob pointing at the same job.
+  /// The holder of jobIndex is cleared first, and then every higher index shifts down by one. The
+  /// order matters: shifting first would make the job at jobIndex+1 look like the removed one.
   /// </summary>
-  public static void cancelTask(int num) {
-    if (num == -1) {
+  public static void cancelTask(int jobIndex) {
+    if (jobIndex == -1) {
       return;
     } else {
 
       for(int i = 0; i < meeps.Count; i++) {
-        if (meeps[i].currentJob == num) {
+        if (meeps[i].currentJob == jobIndex) {
           meeps[i].currentJob = -1;
         }
       }
       for(int i = 0; i < meeps.Count; i++) {
-        if (meeps[i].currentJob > num) {
+        if (meeps[i].currentJob > jobIndex) {
           meeps[i].currentJob--;
         }
       }
 
-      // A crew member whose currentJob is num is cleared above even when num is outside the list.
-      if (num > -1 && num < jobs.Count) {
-        jobs.RemoveAt(num);
+      // A crew member whose currentJob is jobIndex is cleared above even when jobIndex is outside
+      // the list.
+      if (jobIndex > -1 && jobIndex < jobs.Count) {
+        jobs.RemoveAt(jobIndex);
       }
     }
   }
@@ -829,26 +830,26 @@ public class meeple : MonoBehaviour {
   /// after 1 second and botanist jobs (role 6) after 8 seconds. Other roles stay suspended until
   /// something else clears the flag.
   /// </summary>
-  public void suspendTask(int num) {
-    jobs[num].suspended = true;
-    playerBuilder.self.updateJobCell(jobs[num].pos.x, jobs[num].pos.y, jobs[num].pos.z, false);
+  public void suspendTask(int jobIndex) {
+    jobs[jobIndex].suspended = true;
+    playerBuilder.self.updateJobCell(jobs[jobIndex].pos.x, jobs[jobIndex].pos.y, jobs[jobIndex].pos.z, false);
 
-    if (jobs[num].role == 3 || jobs[num].role == 4 || jobs[num].role == 6) {
-      if (jobs[num].role == 6) {
-        StartCoroutine(unsuspendTask(jobs[num], 8));
+    if (jobs[jobIndex].role == 3 || jobs[jobIndex].role == 4 || jobs[jobIndex].role == 6) {
+      if (jobs[jobIndex].role == 6) {
+        StartCoroutine(unsuspendTask(jobs[jobIndex], 8));
       } else {
-        StartCoroutine(unsuspendTask(jobs[num], 1));
+        StartCoroutine(unsuspendTask(jobs[jobIndex], 1));
       }
     }
   }
 
-  IEnumerator unsuspendTask(job num, float wait) {
+  IEnumerator unsuspendTask(job toReopen, float wait) {
     yield return new WaitForSeconds(wait);
     // The job may have been completed or suspended again in the meantime, so only a
     // still-suspended one is reopened.
-    if (num != null && num.suspended) {
-      num.suspended = false;
-      playerBuilder.self.updateJobCell(num.pos.x, num.pos.y, num.pos.z, false);
+    if (toReopen != null && toReopen.suspended) {
+      toReopen.suspended = false;
+      playerBuilder.self.updateJobCell(toReopen.pos.x, toReopen.pos.y, toReopen.pos.z, false);
     } 
   }
 
@@ -3118,7 +3119,7 @@ public class meeple : MonoBehaviour {
   IEnumerator idleWalk() {
     if (inAction == false) {
       inAction = true;
-      int num = UnityEngine.Random.Range(1, 4);
+      int steps = UnityEngine.Random.Range(1, 4);
       List<int> options = new List<int>();
       if (indoors) {
         if (checkCellWalkable(p.z, p.x+1, p.y)) {
@@ -3190,7 +3191,7 @@ public class meeple : MonoBehaviour {
         aud.Play();
       }
 
-      for(int i = 0; i < num; i++) {
+      for(int i = 0; i < steps; i++) {
         if (indoors) {
           bool valid = false;
           cord it = new cord(p, tx, ty, tz);
@@ -3588,12 +3589,12 @@ public class meeple : MonoBehaviour {
 }
 
   /// <summary>
-  /// Adds num and clamps happiness to 0 to 100. Dropping below 0 increments breakCount, and any
+  /// Adds amount and clamps happiness to 0 to 100. Dropping below 0 increments breakCount, and any
   /// result above 0 resets it, so breakCount counts consecutive hits at rock bottom. A hit that
   /// lands exactly on 0 leaves breakCount unchanged.
   /// </summary>
-  public void mood(int num, string reason) {
-    happiness += num;
+  public void mood(int amount, string reason) {
+    happiness += amount;
     if (happiness > 100) {
       happiness = 100;
     } else if (happiness < 0) {
@@ -3603,12 +3604,12 @@ public class meeple : MonoBehaviour {
       breakCount = 0;
     }
 
-    if (num > 0) {
+    if (amount > 0) {
       // Zero counts as negative here, so a 0 change is listed without a '+' and shows green only
       // through its leading digit.
-      moodReasons.Add("+"+num.ToString() + " "+ reason);
+      moodReasons.Add("+"+amount.ToString() + " "+ reason);
     } else {
-      moodReasons.Add(num.ToString() + " "+ reason);
+      moodReasons.Add(amount.ToString() + " "+ reason);
     }
     // Only the 8 newest reasons are kept, matching the 8 panel lines.
     if (moodReasons.Count > 8) {
@@ -3670,17 +3671,17 @@ public class meeple : MonoBehaviour {
   public void spawnPoop() {
     if (indoors && !dead) {
       bool alreadyHas = false;
-      int num = 0;
+      int jobIndex = 0;
       for(int j = 0; j < jobs.Count; j++) {
         if (jobs[j].role == 5 && cord.same(jobs[j].pos, p)) {
           alreadyHas = true;
-          num = j;
+          jobIndex = j;
           break;
         }
       }
       if (alreadyHas) {
-        if (jobs[num].progress < 200) {
-          jobs[num].progress += 40;
+        if (jobs[jobIndex].progress < 200) {
+          jobs[jobIndex].progress += 40;
         }
       } else {
         // A new waste job starts at progress 40, below the 50 needed for the dirty-environment

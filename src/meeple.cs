@@ -1400,37 +1400,37 @@ public class meeple : MonoBehaviour {
         } else if (playerBuilder.cellID[there.z, there.x, there.y] != 0) {
 
           // Candidates are every demandable item whose full recipe is in stock.
-          List<int> options = new List<int>();
+          List<int> affordableItems = new List<int>();
           for(int i = 0; i < playerBuilder.anims.Length; i++) {
             if (!builderUI.nonDemandableItem.Contains(i)) {
-              bool v = true;
+              bool inStock = true;
               for(int j = 0; j < 16; j++) {
                 if (inventory.inv[j] < builderUI.itemRecipes[i, j] && builderUI.itemRecipes[i, j] > 0) {
-                  v = false;
+                  inStock = false;
                   break;
                 }
               }
-              if (v) {
-                options.Add(i);
+              if (inStock) {
+                affordableItems.Add(i);
               }
             }
           }
 
           int rotat = UnityEngine.Random.Range(0, 4);
-          int itemid = options.Count > 0 ? options[UnityEngine.Random.Range(0, options.Count)] : -1;
+          int itemid = affordableItems.Count > 0 ? affordableItems[UnityEngine.Random.Range(0, affordableItems.Count)] : -1;
           int[] cells = playerBuilder.self.GetAdjacentCellIDs(there.x, there.y, there.z);
           int[] items = playerBuilder.self.GetAdjacentItemIDs(there.x, there.y, there.z);
-          bool check = itemid != -1 && furniture.canBuild(items, cells, itemid, rotat);
-          if (!check) {
-            List<int> goods = new List<int>();
-            options.Remove(itemid);
-            for(int i = 0; i < options.Count; i++) {
-              if (furniture.canBuild(items, cells, options[i], rotat)) {
-                goods.Add(options[i]);
+          bool buildable = itemid != -1 && furniture.canBuild(items, cells, itemid, rotat);
+          if (!buildable) {
+            List<int> buildableItems = new List<int>();
+            affordableItems.Remove(itemid);
+            for(int i = 0; i < affordableItems.Count; i++) {
+              if (furniture.canBuild(items, cells, affordableItems[i], rotat)) {
+                buildableItems.Add(affordableItems[i]);
               }
             }
-            if (goods.Count > 0) {
-              itemid = goods[UnityEngine.Random.Range(0, goods.Count)];
+            if (buildableItems.Count > 0) {
+              itemid = buildableItems[UnityEngine.Random.Range(0, buildableItems.Count)];
             } else {
               itemid = -1;
             }
@@ -2652,8 +2652,7 @@ public class meeple : MonoBehaviour {
         for(int i = 0; i < path.Length - filthMoves; i++) {
           if (indoors && !dead) {
 
-            bool valid = false;
-            valid = pathfinding.checkCellWalkable(path[i]);
+            bool valid = pathfinding.checkCellWalkable(path[i]);
             dir = getDirectionOfNextCell(p, path[i]);
 
             if (valid) { //note this also checks temporary aspects
@@ -2798,8 +2797,7 @@ public class meeple : MonoBehaviour {
                break;
             }
           } else if (indoors == false && dead == false) {
-            bool valid = false;
-            valid = pathfinding.checkCellFlyable(path[i]);
+            bool valid = pathfinding.checkCellFlyable(path[i]);
             dir = getDirectionOfNextCell(p, path[i]);
 
             if (valid) { //note this also checks temporary aspects
@@ -3120,67 +3118,67 @@ public class meeple : MonoBehaviour {
     if (inAction == false) {
       inAction = true;
       int steps = UnityEngine.Random.Range(1, 4);
-      List<int> options = new List<int>();
+      List<int> directions = new List<int>();
       if (indoors) {
         if (checkCellWalkable(p.z, p.x+1, p.y)) {
-          options.Add(0);
+          directions.Add(0);
         }
         if (checkCellWalkable(p.z, p.x, p.y+1)) {
-          options.Add(1);
+          directions.Add(1);
         }
         if (checkCellWalkable(p.z, p.x, p.y-1)) {
-          options.Add(2);
+          directions.Add(2);
         }
         if (checkCellWalkable(p.z, p.x-1, p.y)) {
-          options.Add(3);
+          directions.Add(3);
         }
         if (checkCellWalkable(p.z+1, p.x, p.y)) {
-          options.Add(4);
+          directions.Add(4);
         }
         if (checkCellWalkable(p.z-1, p.x, p.y)) {
-          options.Add(5);
+          directions.Add(5);
         }
       } else {
         if (pathfinding.checkCellFlyable(new cord(p, 1, 0, 0))) {
-          options.Add(0);
+          directions.Add(0);
         }
         if (pathfinding.checkCellFlyable(new cord(p, 0, 1, 0))) {
-          options.Add(1);
+          directions.Add(1);
         }
         if (pathfinding.checkCellFlyable(new cord(p, 0, -1, 0))) {
-          options.Add(2);
+          directions.Add(2);
         }
         if (pathfinding.checkCellFlyable(new cord(p, -1, 0, 0))) {
-          options.Add(3);
+          directions.Add(3);
         }
         if (pathfinding.checkCellFlyable(new cord(p, 0, 0, 1))) {
-          options.Add(4);
+          directions.Add(4);
         }
         if (pathfinding.checkCellFlyable(new cord(p, 0, 0, -1))) {
-          options.Add(5);
+          directions.Add(5);
         }
       }
 
       // With no open direction there is nowhere to step.
-      if (options.Count == 0) {
+      if (directions.Count == 0) {
         inAction = false;
         yield break;
       }
-      int goal = options[UnityEngine.Random.Range(0, options.Count)];
+      int dir = directions[UnityEngine.Random.Range(0, directions.Count)];
       int tx = 0;
       int ty = 0;
       int tz = 0;
-      if (goal == 0) {
+      if (dir == 0) {
         tx++;
-      } else if (goal == 1) {
+      } else if (dir == 1) {
         ty++;
-      } else if (goal == 2) {
+      } else if (dir == 2) {
         ty--;
-      } else if (goal == 3) {
+      } else if (dir == 3) {
         tx--;
-      } else if (goal == 4) {
+      } else if (dir == 4) {
         tz++;
-      } else if (goal == 5) {
+      } else if (dir == 5) {
         tz--;
       }
 
@@ -3193,9 +3191,8 @@ public class meeple : MonoBehaviour {
 
       for(int i = 0; i < steps; i++) {
         if (indoors) {
-          bool valid = false;
-          cord it = new cord(p, tx, ty, tz);
-          valid = checkCellWalkable(it.z, it.x, it.y);
+          cord next = new cord(p, tx, ty, tz);
+          bool valid = checkCellWalkable(next.z, next.x, next.y);
 
           if (valid) { //note this also checks temporary aspects
             if (playerBuilder.itemID[p.z+tz, p.x+tx, p.y+ty] > 0) {
@@ -3206,7 +3203,7 @@ public class meeple : MonoBehaviour {
             float y = ydiff / 24;
             float x = xdiff / 24;
             float z = 0;
-            if (goal == 0) {
+            if (dir == 0) {
               z = z+0.01f;
               x = xdiff/24*-1;
               if (!suited) {
@@ -3214,14 +3211,14 @@ public class meeple : MonoBehaviour {
               } else {
                 anim.Play("meepleSuitWalkNW");
               }
-            } else if (goal == 1) {
+            } else if (dir == 1) {
               z = z+0.01f;
               if (!suited) {
                 anim.Play("meepleWalkNE"+skin);
               } else {
                 anim.Play("meepleSuitWalkNE");
               }
-            } else if (goal == 2) {
+            } else if (dir == 2) {
               z = z-0.01f;
               y = ydiff/24*-1;
               x = xdiff/24*-1;
@@ -3230,7 +3227,7 @@ public class meeple : MonoBehaviour {
               } else {
                 anim.Play("meepleSuitWalkSW");
               }
-            } else if (goal == 3) {
+            } else if (dir == 3) {
               z = z-0.01f;
               if (!suited) {
                 anim.Play("meepleWalkSE"+skin);
@@ -3238,7 +3235,7 @@ public class meeple : MonoBehaviour {
                 anim.Play("meepleSuitWalkSE");
               }
               y = ydiff/24*-1;
-            } else if (goal == 4) {
+            } else if (dir == 4) {
               if (!aud.isPlaying) {
                 aud.PlayOneShot(Resources.Load("Audio/Meeple/climbing") as AudioClip);
               }
@@ -3250,7 +3247,7 @@ public class meeple : MonoBehaviour {
               }
               y = zdiff/24*1;
               x = 0;
-            } else if (goal == 5) {
+            } else if (dir == 5) {
               if (!aud.isPlaying) {
                 aud.PlayOneShot(Resources.Load("Audio/Meeple/climbing") as AudioClip);
               }
@@ -3295,18 +3292,18 @@ public class meeple : MonoBehaviour {
               yield return new WaitForSeconds(wait);
             }
 
-            if (goal == 0) {
+            if (dir == 0) {
               p.x = p.x + 1;
-            } else if (goal == 1) {
+            } else if (dir == 1) {
               p.y = p.y + 1;
-            } else if (goal == 2) {
+            } else if (dir == 2) {
               p.y = p.y - 1;
-            } else if (goal == 3) {
+            } else if (dir == 3) {
               p.x = p.x - 1;
-            } else if (goal == 4) {
+            } else if (dir == 4) {
               p.z++;
               setTransparency();
-            } else if (goal == 5) {
+            } else if (dir == 5) {
               p.z--;
               setTransparency();
             }
@@ -3331,9 +3328,7 @@ public class meeple : MonoBehaviour {
             break;
           }
         } else if (indoors == false && dead == false) {
-          bool valid = false;
-          cord af = new cord(p, tx, ty, tz);
-          valid = pathfinding.checkCellFlyable(af);
+          bool valid = pathfinding.checkCellFlyable(new cord(p, tx, ty, tz));
 
           if (valid) { //note this also checks temporary aspects
             if (playerBuilder.itemID[p.z+tz, p.x+tx, p.y+ty] > 0) {
@@ -3344,27 +3339,27 @@ public class meeple : MonoBehaviour {
             float y = ydiff / 12;
             float x = xdiff / 12;
             float z = 0;
-            if (goal == 0) {
+            if (dir == 0) {
               z = z+0.01f;
               x = xdiff/12*-1;
               anim.Play("meepleFlyNW");
-            } else if (goal == 1) {
+            } else if (dir == 1) {
               z = z+0.01f;
               anim.Play("meepleFlyNE");
-            } else if (goal == 2) {
+            } else if (dir == 2) {
               z = z-0.01f;
               y = ydiff/12*-1;
               x = xdiff/12*-1;
               anim.Play("meepleFlySW");
-            } else if (goal == 3) {
+            } else if (dir == 3) {
               z = z-0.01f;
               anim.Play("meepleFlySE");
               y = ydiff/12*-1;
-            } else if (goal == 4) {
+            } else if (dir == 4) {
               z = z-1;
               y = zdiff/12*1;
               x = 0;
-            } else if (goal == 5) {
+            } else if (dir == 5) {
               z = z+1;
               y = zdiff/12*-1;
               x = 0;
@@ -3398,18 +3393,18 @@ public class meeple : MonoBehaviour {
               yield return new WaitForSeconds(wait);
             }
 
-            if (goal == 0) {
+            if (dir == 0) {
               p.x = p.x + 1;
-            } else if (goal == 1) {
+            } else if (dir == 1) {
               p.y = p.y + 1;
-            } else if (goal == 2) {
+            } else if (dir == 2) {
               p.y = p.y - 1;
-            } else if (goal == 3) {
+            } else if (dir == 3) {
               p.x = p.x - 1;
-            } else if (goal == 4) {
+            } else if (dir == 4) {
               p.z++;
               setTransparency();
-            } else if (goal == 5) {
+            } else if (dir == 5) {
               p.z--;
               setTransparency();
             }
@@ -3423,27 +3418,27 @@ public class meeple : MonoBehaviour {
       aud.Stop();
       aud.loop = false;
       if (!suited) {
-        if (goal == 0) {
+        if (dir == 0) {
           anim.Play("meepleNW"+skin);
-        } else if (goal == 1) {
+        } else if (dir == 1) {
           anim.Play("meepleNE"+skin);
-        } else if (goal == 2) {
+        } else if (dir == 2) {
           anim.Play("meepleSW"+skin);
-        } else if (goal == 3) {
+        } else if (dir == 3) {
           anim.Play("meepleSE"+skin);
-        } else if (goal == 4 || goal == 5) {
+        } else if (dir == 4 || dir == 5) {
           anim.Play("meepleSE"+skin);
         }
       } else {
-        if (goal == 0) {
+        if (dir == 0) {
           anim.Play("meepleFlyidleNW");
-        } else if (goal == 1) {
+        } else if (dir == 1) {
           anim.Play("meepleFlyidleNE");
-        } else if (goal == 2) {
+        } else if (dir == 2) {
           anim.Play("meepleFlyidleSW");
-        } else if (goal == 3) {
+        } else if (dir == 3) {
           anim.Play("meepleFlyidleSE");
-        } else if (goal == 4 || goal == 5) {
+        } else if (dir == 4 || dir == 5) {
           anim.Play("meepleFlyidleSE");
         }
       }

@@ -1499,8 +1499,7 @@ public class meeple : MonoBehaviour {
             bool valid = checkCellAirlock(p);
             if (valid) {
               runTimeLog.self.log(meepName+" jumped out of an airlock", p);
-              int d = playerBuilder.itemRotation[p.z, p.x, p.y];
-              StartCoroutine(spaceSpin(d));
+              StartCoroutine(spaceSpin(playerBuilder.itemRotation[p.z, p.x, p.y]));
             } else {
               findAirlock();
             }
@@ -1718,35 +1717,34 @@ public class meeple : MonoBehaviour {
       performingTask = true;
       if (inAction == false && gettingNeed == false && dead == false) {
 
-        bool goodHere = false;
-        // goodHere becomes desiredIndoors, the side of the hull the work must be done from.
-        // Production roles (3 and above) always work indoors.
+        bool desiredIndoors = false;
+        // desiredIndoors is the side of the hull the work must be done from. Production roles (3
+        // and above) always work indoors.
         if (jobs[currentJob].role > 2) {
-          goodHere = true;
+          desiredIndoors = true;
         } else if (jobs[currentJob].newCellType == 0) {
           // Tile jobs are done from indoors when the target is walkable, and otherwise from
           // outside in a suit.
           if (pathfinding.checkCellWalkable(jobs[currentJob].pos)) {
-            goodHere = true;
+            desiredIndoors = true;
           } else {
-            goodHere = false;
+            desiredIndoors = false;
           }
         } else if (jobs[currentJob].newCellType == 2) {
           if (playerBuilder.itemID[jobs[currentJob].pos.z, jobs[currentJob].pos.x, jobs[currentJob].pos.y] != 0) {
-            goodHere = true;
+            desiredIndoors = true;
           } else {
-            goodHere = false;
+            desiredIndoors = false;
           }
         } else if (jobs[currentJob].newCellType == 1) {
           // Outdoor furniture has to be built from outside.
           if (builderUI.outdoorFurniture.Contains(jobs[currentJob].newCell)) {
-            goodHere = false;
+            desiredIndoors = false;
           } else {
-            goodHere = true;
+            desiredIndoors = true;
           }
         }
         cord toBuild = new cord(jobs[currentJob].pos, 0, 0, 0);
-        bool desiredIndoors = goodHere;
         bool hasTarget = false;
         cord[] adj = getImmediateAdjacents(jobs[currentJob].pos);
         // Being on the right side, the crew member is in place when it stands on any same-layer or
@@ -1791,8 +1789,7 @@ public class meeple : MonoBehaviour {
                   tx--;
                   ty++;
                 }
-                cord there = new cord(jobs[currentJob].pos, tx, ty, 0);
-                tiles.Add(there);
+                tiles.Add(new cord(jobs[currentJob].pos, tx, ty, 0));
               }
             }
             //get meep to target sides
@@ -1826,7 +1823,7 @@ public class meeple : MonoBehaviour {
                   findSuit(true);
                 }
               } else {
-                cord[] emptyPath = new cord[0];
+                cord[] path = new cord[0];
                 if (jobs[currentJob].newCellType == 1) {
                   List<cord> tiles = new List<cord>();
                   int[] blockedTiles = furniture.getBlockedIDs(jobs[currentJob].newCell, jobs[currentJob].rotation);
@@ -1855,26 +1852,25 @@ public class meeple : MonoBehaviour {
                         tx--;
                         ty++;
                       }
-                      cord there = new cord(jobs[currentJob].pos, tx, ty, 0);
-                      tiles.Add(there);
+                      tiles.Add(new cord(jobs[currentJob].pos, tx, ty, 0));
                     }
                   }
                   //get meep to target sides
                   if (tiles.Count > 0) {
                     // The path targets the anchor cell plus every footprint cell, so the nearest
                     // reachable side is used.
-                    cord[] tilesa = new cord[tiles.Count + 1];
-                    tilesa[0] = new cord(jobs[currentJob].pos, 0, 0, 0);
+                    cord[] targets = new cord[tiles.Count + 1];
+                    targets[0] = new cord(jobs[currentJob].pos, 0, 0, 0);
                     for(int i = 0; i < tiles.Count; i++) {
-                      tilesa[i+1] = new cord(tiles[i], 0, 0, 0);
+                      targets[i+1] = new cord(tiles[i], 0, 0, 0);
                     }
-                    emptyPath = pathfinding.getPath(p, tilesa, indoors, true);
+                    path = pathfinding.getPath(p, targets, indoors, true);
                   }
 
                 }
                 // With isTask set, a failed path drops the job. standOnCell false stops one cell
                 // short of the target.
-                StartCoroutine(pathToLocation(jobs[currentJob].pos, true, false, emptyPath));
+                StartCoroutine(pathToLocation(jobs[currentJob].pos, true, false, path));
               }
             } else if (indoors && !desiredIndoors) {
               if (suited) {
@@ -2200,7 +2196,7 @@ public class meeple : MonoBehaviour {
     }
 
     if(sp.Count > 0) {
-      cord[] emptyPath = new cord[0];
+      cord[] path = new cord[0];
 
       int dist = cord.distance(sp[0], p);
       int chosen = 0;
@@ -2232,8 +2228,8 @@ public class meeple : MonoBehaviour {
               new cord(sp[chosen], 0, 0, 0), 
               new cord(sp[chosen], tx, ty, 0)
             };
-            emptyPath = pathfinding.getPath(p, targs, true, false);
-            if (emptyPath.Length == 0) {
+            path = pathfinding.getPath(p, targs, true, false);
+            if (path.Length == 0) {
               // i = -1 restarts the scan at index 0 once the unreachable entry is removed.
               i = -1;
               dist = int.MaxValue;
@@ -2246,10 +2242,10 @@ public class meeple : MonoBehaviour {
       
 
       // The path is only computed indoors, so outdoors it stays empty and counts as no food found.
-      if (emptyPath.Length == 0) {
+      if (path.Length == 0) {
         foodDelay = foodDelay + 5;
       } else {
-        StartCoroutine(pathToLocation(sp[chosen], false, true, emptyPath));
+        StartCoroutine(pathToLocation(sp[chosen], false, true, path));
       }
     } else {
       foodDelay = foodDelay + 5;
@@ -2297,7 +2293,7 @@ public class meeple : MonoBehaviour {
         sp.AddRange(master);
       }
 
-      cord[] emptyPath = new cord[0];
+      cord[] path = new cord[0];
 
       int dist = cord.distance(sp[0], p);
       int chosen = 0;
@@ -2309,8 +2305,8 @@ public class meeple : MonoBehaviour {
         }
         if (i == sp.Count - 1) {
           if (indoors) {
-            emptyPath = pathfinding.getPath(p, sp[chosen], true, false);
-            if (emptyPath.Length == 0) {
+            path = pathfinding.getPath(p, sp[chosen], true, false);
+            if (path.Length == 0) {
               i = -1;
               dist = int.MaxValue;
               sp.RemoveAt(chosen);
@@ -2320,7 +2316,7 @@ public class meeple : MonoBehaviour {
         }
       }
 
-      if(emptyPath.Length == 0) {
+      if(path.Length == 0) {
         if (carriedFood >= 10) {
           runTimeLog.self.log("can't access seating", p);
           StartCoroutine(eatYourFood());
@@ -2328,7 +2324,7 @@ public class meeple : MonoBehaviour {
       } else {
         // The seat is reserved before walking so canSitAndEat rejects it for others.
         currentSeat = new cord(sp[chosen], 0, 0, 0);
-        StartCoroutine(pathToLocation(sp[chosen], false, true, emptyPath));
+        StartCoroutine(pathToLocation(sp[chosen], false, true, path));
       }
     } else {
       if (carriedFood >= 10) {
@@ -2423,7 +2419,7 @@ public class meeple : MonoBehaviour {
             sp.AddRange(master);
           }
 
-          cord[] emptyPath = new cord[0];
+          cord[] path = new cord[0];
 
           int dist = cord.distance(sp[0], p);
           int chosen = 0;
@@ -2438,12 +2434,12 @@ public class meeple : MonoBehaviour {
                 // The lighter pathfinder is tried first when the simpler-pathfinding option is on.
                 // The full pathfinder is only run if it finds nothing.
                 if (options.simplerPathfinding) {
-                  emptyPath = pathfinding.getLightPath(p, sp[chosen], true, false);
+                  path = pathfinding.getLightPath(p, sp[chosen], true, false);
                 }
-                if (emptyPath.Length == 0) {
-                  emptyPath = pathfinding.getPath(p, sp[chosen], true, false);
+                if (path.Length == 0) {
+                  path = pathfinding.getPath(p, sp[chosen], true, false);
                 }
-                if (emptyPath.Length == 0) {
+                if (path.Length == 0) {
                   i = -1;
                   dist = int.MaxValue;
                   sp.RemoveAt(chosen);
@@ -2452,28 +2448,28 @@ public class meeple : MonoBehaviour {
               }
             }
           }
-          if (emptyPath.Length == 0) {
+          if (path.Length == 0) {
             StartCoroutine(goToSleep());
           } else {
             currentBed = new cord(sp[chosen], 0, 0, 0);
-            StartCoroutine(pathToLocation(sp[chosen], false, true, emptyPath));
+            StartCoroutine(pathToLocation(sp[chosen], false, true, path));
           }
         }
       }
 
       if (playerBuilder.cellInRange(ownedBed)) {
-        cord[] emptyPath = new cord[0];
+        cord[] path = new cord[0];
         if (options.simplerPathfinding) {
-          emptyPath = pathfinding.getLightPath(p, ownedBed, true, false);
+          path = pathfinding.getLightPath(p, ownedBed, true, false);
         }
-        if (emptyPath.Length == 0) {
-          emptyPath = pathfinding.getPath(p, ownedBed, true, false);
+        if (path.Length == 0) {
+          path = pathfinding.getPath(p, ownedBed, true, false);
         }
-        if (emptyPath.Length == 0) {
+        if (path.Length == 0) {
           StartCoroutine(goToSleep());
         } else {
           currentBed = new cord(ownedBed, 0, 0, 0);
-          StartCoroutine(pathToLocation(ownedBed, false, true, emptyPath));
+          StartCoroutine(pathToLocation(ownedBed, false, true, path));
         }
       }
     } else {
@@ -2521,22 +2517,22 @@ public class meeple : MonoBehaviour {
         cs[i] = sp[i];
       }
 
-      cord[] emptyPath = new cord[0];
+      cord[] path = new cord[0];
       if (!indoors || options.simplerPathfinding) {
-        emptyPath = pathfinding.getLightPath(p, cs, indoors, false);
+        path = pathfinding.getLightPath(p, cs, indoors, false);
       }
-      if (indoors && emptyPath.Length == 0) {
-        emptyPath = pathfinding.getPath(p, cs, indoors, false);
+      if (indoors && path.Length == 0) {
+        path = pathfinding.getPath(p, cs, indoors, false);
       }
 
       // Outdoors, an empty path still starts pathToLocation, which then retries with its own
       // search.
-      if (emptyPath.Length == 0 && isJob && indoors) {
+      if (path.Length == 0 && isJob && indoors) {
         dropTask("can't access airlock");
       } else {
         // chosen is never updated, so the first candidate is passed as the end point. The
         // precomputed path decides the actual route.
-        StartCoroutine(pathToLocation(sp[chosen], isJob, true, emptyPath));
+        StartCoroutine(pathToLocation(sp[chosen], isJob, true, path));
       }
     } else if (isJob) {
       dropTask("can't find airlock");
@@ -2556,7 +2552,7 @@ public class meeple : MonoBehaviour {
     }
     if (sp.Count > 0) {
 
-      cord[] emptyPath = new cord[0];
+      cord[] path = new cord[0];
 
       int dist = cord.distance(sp[0], p);
       int chosen = 0;
@@ -2567,8 +2563,8 @@ public class meeple : MonoBehaviour {
           chosen = i;
         }
         if (i == sp.Count - 1) {
-          emptyPath = pathfinding.getPath(p, sp[chosen], true, false);
-          if (emptyPath.Length == 0) {
+          path = pathfinding.getPath(p, sp[chosen], true, false);
+          if (path.Length == 0) {
             i = -1;
             dist = int.MaxValue;
             sp.RemoveAt(chosen);
@@ -2577,10 +2573,10 @@ public class meeple : MonoBehaviour {
         }
       }
 
-      if (emptyPath.Length == 0 && isJob) {
+      if (path.Length == 0 && isJob) {
         dropTask("can't find suitrack");
-      } else if (emptyPath.Length > 0) {
-        StartCoroutine(pathToLocation(sp[chosen], isJob, true, emptyPath));
+      } else if (path.Length > 0) {
+        StartCoroutine(pathToLocation(sp[chosen], isJob, true, path));
       }
     } else if (isJob) {
       dropTask("can't find suitrack");

@@ -1167,61 +1167,61 @@ public class meeple : MonoBehaviour {
               }
             }
 
-            List<int> master = new List<int>();
+            List<int> preferred = new List<int>();
             for(int i = 0; i < seatInRooms.Count; i++) {
               // Officials prefer seating rooms with a desk, and everyone else prefers rooms
               // without one. If no room matches the preference, all seating rooms stay eligible.
               if (role == 7) {
                 for(int j = 0; j < playerBuilder.desks.Count; j++) {
                   if (playerBuilder.rooms[seatInRooms[i]].Contains(playerBuilder.desks[j])) {
-                    master.Add(seatInRooms[i]);
+                    preferred.Add(seatInRooms[i]);
                     break;
                   }
                 }
               } else {
-                bool norm = true;
+                bool noDesk = true;
                 for(int j = 0; j < playerBuilder.desks.Count; j++) {
                   if (playerBuilder.rooms[seatInRooms[i]].Contains(playerBuilder.desks[j])) {
-                    norm = false;
+                    noDesk = false;
                     break;
                   }
                 }
-                if (norm) {
-                  master.Add(seatInRooms[i]);
+                if (noDesk) {
+                  preferred.Add(seatInRooms[i]);
                 }
               }
             }
 
-            if (master.Count > 0) {
+            if (preferred.Count > 0) {
               seatInRooms.Clear();
-              seatInRooms.AddRange(master);
+              seatInRooms.AddRange(preferred);
             }
 
             if (seatInRooms.Count > 0) {
-              int random = seatInRooms[UnityEngine.Random.Range(0, seatInRooms.Count)];
-              cord posm = new cord(playerBuilder.rooms[random][UnityEngine.Random.Range(0, playerBuilder.rooms[random].Count)], 0, 0, 0);
+              int room = seatInRooms[UnityEngine.Random.Range(0, seatInRooms.Count)];
+              cord spot = new cord(playerBuilder.rooms[room][UnityEngine.Random.Range(0, playerBuilder.rooms[room].Count)], 0, 0, 0);
               bool viable = false;
-              if (builderUI.walkableTiles.Contains(playerBuilder.cellID[posm.z, posm.x, posm.y])) {
+              if (builderUI.walkableTiles.Contains(playerBuilder.cellID[spot.z, spot.x, spot.y])) {
                 // Only an empty cell or one holding item 21 counts as a standing spot.
-                if (playerBuilder.itemID[posm.z, posm.x, posm.y] == 0  || playerBuilder.itemID[posm.z, posm.x, posm.y] == 21) {
+                if (playerBuilder.itemID[spot.z, spot.x, spot.y] == 0  || playerBuilder.itemID[spot.z, spot.x, spot.y] == 21) {
                   viable = true;
                 }
               }
               if (viable == false) {
-                List<int> goodB = new List<int>();
-                for(int i = 0; i < playerBuilder.rooms[random].Count; i++) {
-                  if (builderUI.walkableTiles.Contains(playerBuilder.cellID[playerBuilder.rooms[random][i].z, playerBuilder.rooms[random][i].x, playerBuilder.rooms[random][i].y])) {
-                    if (playerBuilder.itemID[playerBuilder.rooms[random][i].z, playerBuilder.rooms[random][i].x, playerBuilder.rooms[random][i].y] == 0 || playerBuilder.itemID[playerBuilder.rooms[random][i].z, playerBuilder.rooms[random][i].x, playerBuilder.rooms[random][i].y] == 21) {
-                      goodB.Add(i);
+                List<int> freeSpots = new List<int>();
+                for(int i = 0; i < playerBuilder.rooms[room].Count; i++) {
+                  if (builderUI.walkableTiles.Contains(playerBuilder.cellID[playerBuilder.rooms[room][i].z, playerBuilder.rooms[room][i].x, playerBuilder.rooms[room][i].y])) {
+                    if (playerBuilder.itemID[playerBuilder.rooms[room][i].z, playerBuilder.rooms[room][i].x, playerBuilder.rooms[room][i].y] == 0 || playerBuilder.itemID[playerBuilder.rooms[room][i].z, playerBuilder.rooms[room][i].x, playerBuilder.rooms[room][i].y] == 21) {
+                      freeSpots.Add(i);
                     }
                   }
                 }
-                if (goodB.Count > 0) {
-                  posm = new cord(playerBuilder.rooms[random][goodB[UnityEngine.Random.Range(0, goodB.Count)]], 0, 0, 0);
+                if (freeSpots.Count > 0) {
+                  spot = new cord(playerBuilder.rooms[room][freeSpots[UnityEngine.Random.Range(0, freeSpots.Count)]], 0, 0, 0);
                 }
               }
               cord[] emptyPath = new cord[0];
-              StartCoroutine(pathToLocation(posm, false, true, emptyPath));
+              StartCoroutine(pathToLocation(spot, false, true, emptyPath));
             }
             recreation = false;
             yield break;
@@ -1248,11 +1248,11 @@ public class meeple : MonoBehaviour {
   /// <summary>
   /// With no direction given, one of 0 to 3 is drawn at random.
   /// </summary>
-  public void flingIntoSpace(int d = -1) {
-    if (d == -1) {
-      d = UnityEngine.Random.Range(0, 4);
+  public void flingIntoSpace(int direction = -1) {
+    if (direction == -1) {
+      direction = UnityEngine.Random.Range(0, 4);
     }
-    StartCoroutine(spaceSpin(d));
+    StartCoroutine(spaceSpin(direction));
   }
 
   /// <summary>
@@ -1273,16 +1273,16 @@ public class meeple : MonoBehaviour {
     } if (direction == 3) {
       ty--;
     }
-    cord kill = new cord(p, tx, ty, 0);
+    cord exitCell = new cord(p, tx, ty, 0);
     if (indoors) {
-      int roomid1 = currentRoomID();
-      if (roomid1 != -1) {
+      int roomid = currentRoomID();
+      if (roomid != -1) {
         // The room the crew member leaves is exchanged with room 0, as in useAirlock.
-        playerBuilder.osmosisRooms(roomid1, 0);
+        playerBuilder.osmosisRooms(roomid, 0);
       }
     }
-    if (playerBuilder.itemID[kill.z, kill.x, kill.y] > 0) {
-      playerBuilder.animateItem(kill.x, kill.y, kill.z);
+    if (playerBuilder.itemID[exitCell.z, exitCell.x, exitCell.y] > 0) {
+      playerBuilder.animateItem(exitCell.x, exitCell.y, exitCell.z);
     }
     dead = true;
     dropTask("jumped out of an airlock");
@@ -2182,38 +2182,38 @@ public class meeple : MonoBehaviour {
   /// sought again for about 25 seconds (5 ticks of 5 seconds).
   /// </summary>
   void findFood() {
-    List<cord> sp = new List<cord>();
+    List<cord> stores = new List<cord>();
     for(int i = 0; i < playerBuilder.itemID.GetLength(0); i++) {
       for(int j = 0; j < playerBuilder.itemID.GetLength(1); j++) {
         for(int k = 0; k < playerBuilder.itemID.GetLength(2); k++) {
           if (playerBuilder.storedFood[i, j, k] >= 10) {
             // Storage arrays are indexed [z, x, y] and the cord constructor takes (x, y, z), hence
             // (j, k, i).
-            sp.Add(new cord(j, k, i));
+            stores.Add(new cord(j, k, i));
           }
         }
       }
     }
 
-    if(sp.Count > 0) {
+    if(stores.Count > 0) {
       cord[] path = new cord[0];
 
-      int dist = cord.distance(sp[0], p);
+      int dist = cord.distance(stores[0], p);
       int chosen = 0;
-      for(int i = 0; i < sp.Count; i++) {
-        int tdist = cord.distance(sp[i], p);
+      for(int i = 0; i < stores.Count; i++) {
+        int tdist = cord.distance(stores[i], p);
         if (tdist < dist) {
           dist = tdist;
           chosen = i;
         }
-        if (i == sp.Count - 1) {
+        if (i == stores.Count - 1) {
           if (indoors) {
             int tx = 0;
             int ty = 0;
-            int rot = playerBuilder.itemRotation[sp[chosen].z, sp[chosen].x, sp[chosen].y];
+            int rot = playerBuilder.itemRotation[stores[chosen].z, stores[chosen].x, stores[chosen].y];
             // A store whose item id is below 20 may be a fridge-like item whose stock is reached
             // from the cell in front of it. That cell is added as a second target.
-            if (playerBuilder.itemID[sp[chosen].z, sp[chosen].x, sp[chosen].y] < 20) { //if adjacent to furniture, also use position in front of furniture
+            if (playerBuilder.itemID[stores[chosen].z, stores[chosen].x, stores[chosen].y] < 20) { //if adjacent to furniture, also use position in front of furniture
                 if (rot == 0) {
                   tx--;
                 } else if (rot == 1) { 
@@ -2225,15 +2225,15 @@ public class meeple : MonoBehaviour {
                 }
             }
             cord[] targs = {
-              new cord(sp[chosen], 0, 0, 0), 
-              new cord(sp[chosen], tx, ty, 0)
+              new cord(stores[chosen], 0, 0, 0), 
+              new cord(stores[chosen], tx, ty, 0)
             };
             path = pathfinding.getPath(p, targs, true, false);
             if (path.Length == 0) {
               // i = -1 restarts the scan at index 0 once the unreachable entry is removed.
               i = -1;
               dist = int.MaxValue;
-              sp.RemoveAt(chosen);
+              stores.RemoveAt(chosen);
               chosen = 0;
             }
           }
@@ -2245,7 +2245,7 @@ public class meeple : MonoBehaviour {
       if (path.Length == 0) {
         foodDelay = foodDelay + 5;
       } else {
-        StartCoroutine(pathToLocation(sp[chosen], false, true, path));
+        StartCoroutine(pathToLocation(stores[chosen], false, true, path));
       }
     } else {
       foodDelay = foodDelay + 5;
@@ -2257,59 +2257,59 @@ public class meeple : MonoBehaviour {
   /// falling back to all seats. If no seat is reachable, the crew member eats standing.
   /// </summary>
   void findEatingSpot() {
-    List<cord> sp = new List<cord>();
+    List<cord> seats = new List<cord>();
     for(int i = 0; i < playerBuilder.seating.Count; i++) {
       if (builderUI.seatFurniture.Contains(playerBuilder.itemID[playerBuilder.seating[i].z, playerBuilder.seating[i].x, playerBuilder.seating[i].y]) && canSitAndEat(playerBuilder.seating[i])) {
-        sp.Add(playerBuilder.seating[i]);
+        seats.Add(playerBuilder.seating[i]);
       }      
     }
 
-    if(sp.Count > 0) {
-      List<cord> master = new List<cord>();
-      for(int i = 0; i < sp.Count; i++) {
+    if(seats.Count > 0) {
+      List<cord> preferred = new List<cord>();
+      for(int i = 0; i < seats.Count; i++) {
         if (role == 7) {
           for(int j = 0; j < playerBuilder.desks.Count; j++) {
-            if (playerBuilder.rooms[playerBuilder.roomID[sp[i].z, sp[i].x, sp[i].y]].Contains(playerBuilder.desks[j])) {
-              master.Add(sp[i]);
+            if (playerBuilder.rooms[playerBuilder.roomID[seats[i].z, seats[i].x, seats[i].y]].Contains(playerBuilder.desks[j])) {
+              preferred.Add(seats[i]);
               break;
             }
           }
         } else {
-          bool norm = true;
+          bool noDesk = true;
           for(int j = 0; j < playerBuilder.desks.Count; j++) {
-            if (playerBuilder.rooms[playerBuilder.roomID[sp[i].z, sp[i].x, sp[i].y]].Contains(playerBuilder.desks[j])) {
-              norm = false;
+            if (playerBuilder.rooms[playerBuilder.roomID[seats[i].z, seats[i].x, seats[i].y]].Contains(playerBuilder.desks[j])) {
+              noDesk = false;
               break;
             }
           }
-          if (norm) {
-            master.Add(sp[i]);
+          if (noDesk) {
+            preferred.Add(seats[i]);
           }
         }
       }
 
-      if (master.Count > 0) {
-        sp.Clear();
-        sp.AddRange(master);
+      if (preferred.Count > 0) {
+        seats.Clear();
+        seats.AddRange(preferred);
       }
 
       cord[] path = new cord[0];
 
-      int dist = cord.distance(sp[0], p);
+      int dist = cord.distance(seats[0], p);
       int chosen = 0;
-      for(int i = 0; i < sp.Count; i++) {
-        int tdist = cord.distance(sp[i], p);
+      for(int i = 0; i < seats.Count; i++) {
+        int tdist = cord.distance(seats[i], p);
         if (tdist < dist) {
           dist = tdist;
           chosen = i;
         }
-        if (i == sp.Count - 1) {
+        if (i == seats.Count - 1) {
           if (indoors) {
-            path = pathfinding.getPath(p, sp[chosen], true, false);
+            path = pathfinding.getPath(p, seats[chosen], true, false);
             if (path.Length == 0) {
               i = -1;
               dist = int.MaxValue;
-              sp.RemoveAt(chosen);
+              seats.RemoveAt(chosen);
               chosen = 0;
             }
           }
@@ -2323,8 +2323,8 @@ public class meeple : MonoBehaviour {
         }
       } else {
         // The seat is reserved before walking so canSitAndEat rejects it for others.
-        currentSeat = new cord(sp[chosen], 0, 0, 0);
-        StartCoroutine(pathToLocation(sp[chosen], false, true, path));
+        currentSeat = new cord(seats[chosen], 0, 0, 0);
+        StartCoroutine(pathToLocation(seats[chosen], false, true, path));
       }
     } else {
       if (carriedFood >= 10) {
@@ -2340,21 +2340,21 @@ public class meeple : MonoBehaviour {
   /// reachable bed, the crew member sleeps where it stands.
   /// </summary>
   void findBed() {
-    List<cord> sp = new List<cord>();
+    List<cord> freeBeds = new List<cord>();
     if (!playerBuilder.cellInRange(ownedBed)) {
       currentBed = new cord(0, 0, 0);
       
       for(int i = 0; i < playerBuilder.beds.Count; i++) {
         if (builderUI.sleepableFurniture.Contains(playerBuilder.itemID[playerBuilder.beds[i].z, playerBuilder.beds[i].x, playerBuilder.beds[i].y])) {
-          bool belongs = true;
+          bool free = true;
           for(int j = 0; j < meeps.Count; j++) {
             if (cord.same(meeps[j].currentBed, playerBuilder.beds[i])) {
-              belongs = false;
+              free = false;
               break;
             }
           }
-          if (belongs) {
-            sp.Add(playerBuilder.beds[i]);
+          if (free) {
+            freeBeds.Add(playerBuilder.beds[i]);
           }
         }      
       }
@@ -2363,49 +2363,49 @@ public class meeple : MonoBehaviour {
     for(int i = 0; i < meeps.Count; i++) {
       if (meeps[i] != this) {
         // Beds owned by other crew are never offered, even when they are free tonight.
-        sp.Remove(meeps[i].ownedBed);
+        freeBeds.Remove(meeps[i].ownedBed);
       }
     }
 
-    if(sp.Count > 0 || playerBuilder.cellInRange(ownedBed)) {
+    if(freeBeds.Count > 0 || playerBuilder.cellInRange(ownedBed)) {
       if(!playerBuilder.cellInRange(ownedBed)) {
-        List<cord> master = new List<cord>();
-        for(int i = 0; i < sp.Count; i++) {
+        List<cord> preferred = new List<cord>();
+        for(int i = 0; i < freeBeds.Count; i++) {
           if (role == 7) {
             for(int j = 0; j < playerBuilder.desks.Count; j++) {
-              if (playerBuilder.rooms[playerBuilder.roomID[sp[i].z, sp[i].x, sp[i].y]].Contains(playerBuilder.desks[j])) {
-                master.Add(sp[i]);
+              if (playerBuilder.rooms[playerBuilder.roomID[freeBeds[i].z, freeBeds[i].x, freeBeds[i].y]].Contains(playerBuilder.desks[j])) {
+                preferred.Add(freeBeds[i]);
                 break;
               }
             }
           } else {
-            bool norm = true;
+            bool noDesk = true;
             for(int j = 0; j < playerBuilder.desks.Count; j++) {
-              if (playerBuilder.rooms[playerBuilder.roomID[sp[i].z, sp[i].x, sp[i].y]].Contains(playerBuilder.desks[j])) {
-                norm = false;
+              if (playerBuilder.rooms[playerBuilder.roomID[freeBeds[i].z, freeBeds[i].x, freeBeds[i].y]].Contains(playerBuilder.desks[j])) {
+                noDesk = false;
                 break;
               }
             }
-            if (norm) {
-              master.Add(sp[i]);
+            if (noDesk) {
+              preferred.Add(freeBeds[i]);
             }
           }
         }
 
         if (role == 7) {
-          for(int i = 0; i < master.Count; i++) {
+          for(int i = 0; i < preferred.Count; i++) {
             // privateBed is indexed in parallel with beds, so the same position is used to look it
             // up.
-            if (playerBuilder.privateBed[playerBuilder.beds.IndexOf(master[i])]) {
-              bool t = true;
+            if (playerBuilder.privateBed[playerBuilder.beds.IndexOf(preferred[i])]) {
+              bool unowned = true;
               for(int j = 0; j < meeps.Count; j++) {
-                if (meeps[j] != this && cord.same(meeps[j].ownedBed, master[i])) {
-                  t = false;
+                if (meeps[j] != this && cord.same(meeps[j].ownedBed, preferred[i])) {
+                  unowned = false;
                   break;
                 }
               }
-              if (t) {
-                ownedBed = master[i];
+              if (unowned) {
+                ownedBed = preferred[i];
                 break;
               }
             }
@@ -2414,35 +2414,35 @@ public class meeple : MonoBehaviour {
 
         if (!playerBuilder.cellInRange(ownedBed)) {
 
-          if (master.Count > 0) {
-            sp.Clear();
-            sp.AddRange(master);
+          if (preferred.Count > 0) {
+            freeBeds.Clear();
+            freeBeds.AddRange(preferred);
           }
 
           cord[] path = new cord[0];
 
-          int dist = cord.distance(sp[0], p);
+          int dist = cord.distance(freeBeds[0], p);
           int chosen = 0;
-          for(int i = 0; i < sp.Count; i++) {
-            int tdist = cord.distance(sp[i], p);
+          for(int i = 0; i < freeBeds.Count; i++) {
+            int tdist = cord.distance(freeBeds[i], p);
             if (tdist < dist) {
               dist = tdist;
               chosen = i;
             }
-            if (i == sp.Count - 1) {
+            if (i == freeBeds.Count - 1) {
               if (indoors) {
                 // The lighter pathfinder is tried first when the simpler-pathfinding option is on.
                 // The full pathfinder is only run if it finds nothing.
                 if (options.simplerPathfinding) {
-                  path = pathfinding.getLightPath(p, sp[chosen], true, false);
+                  path = pathfinding.getLightPath(p, freeBeds[chosen], true, false);
                 }
                 if (path.Length == 0) {
-                  path = pathfinding.getPath(p, sp[chosen], true, false);
+                  path = pathfinding.getPath(p, freeBeds[chosen], true, false);
                 }
                 if (path.Length == 0) {
                   i = -1;
                   dist = int.MaxValue;
-                  sp.RemoveAt(chosen);
+                  freeBeds.RemoveAt(chosen);
                   chosen = 0;
                 }
               }
@@ -2451,8 +2451,8 @@ public class meeple : MonoBehaviour {
           if (path.Length == 0) {
             StartCoroutine(goToSleep());
           } else {
-            currentBed = new cord(sp[chosen], 0, 0, 0);
-            StartCoroutine(pathToLocation(sp[chosen], false, true, path));
+            currentBed = new cord(freeBeds[chosen], 0, 0, 0);
+            StartCoroutine(pathToLocation(freeBeds[chosen], false, true, path));
           }
         }
       }
@@ -2483,12 +2483,12 @@ public class meeple : MonoBehaviour {
   /// once.
   /// </summary>
   void findAirlock(bool isJob = false) {
-    List<cord> sp = new List<cord>();
+    List<cord> entries = new List<cord>();
     for(int i = 0; i < playerBuilder.airlocks.Count; i++) {
       // Trade docks are airlocks that crew never use.
       if (!playerBuilder.tradeDock[i]) {
         if (!indoors) {
-          sp.Add(playerBuilder.airlocks[i]);
+          entries.Add(playerBuilder.airlocks[i]);
         } else {
           int rotation = playerBuilder.itemRotation[playerBuilder.airlocks[i].z, playerBuilder.airlocks[i].x, playerBuilder.airlocks[i].y];
           int tx = 0;
@@ -2502,19 +2502,19 @@ public class meeple : MonoBehaviour {
           } else if (rotation == 3) { 
             ty--;
           }
-          sp.Add(new cord(playerBuilder.airlocks[i], tx, ty, 0));
+          entries.Add(new cord(playerBuilder.airlocks[i], tx, ty, 0));
         }
       }   
     }
 
-    if (sp.Count > 0) {
+    if (entries.Count > 0) {
 
-      int dist = cord.distance(sp[0], p);
+      int dist = cord.distance(entries[0], p);
       int chosen = 0;
 
-      cord[] cs = new cord[sp.Count];
-      for(int i = 0; i < sp.Count; i++) {
-        cs[i] = sp[i];
+      cord[] cs = new cord[entries.Count];
+      for(int i = 0; i < entries.Count; i++) {
+        cs[i] = entries[i];
       }
 
       cord[] path = new cord[0];
@@ -2532,7 +2532,7 @@ public class meeple : MonoBehaviour {
       } else {
         // chosen is never updated, so the first candidate is passed as the end point. The
         // precomputed path decides the actual route.
-        StartCoroutine(pathToLocation(sp[chosen], isJob, true, path));
+        StartCoroutine(pathToLocation(entries[chosen], isJob, true, path));
       }
     } else if (isJob) {
       dropTask("can't find airlock");
@@ -2544,30 +2544,30 @@ public class meeple : MonoBehaviour {
   /// job.
   /// </summary>
   void findSuit(bool isJob = false) {
-    List<cord> sp = new List<cord>();
+    List<cord> racks = new List<cord>();
     for(int i = 0; i < playerBuilder.suits.Count; i++) {
       if (builderUI.suitableFurniture.Contains(playerBuilder.itemID[playerBuilder.suits[i].z, playerBuilder.suits[i].x, playerBuilder.suits[i].y])) {
-        sp.Add(playerBuilder.suits[i]);
+        racks.Add(playerBuilder.suits[i]);
       }   
     }
-    if (sp.Count > 0) {
+    if (racks.Count > 0) {
 
       cord[] path = new cord[0];
 
-      int dist = cord.distance(sp[0], p);
+      int dist = cord.distance(racks[0], p);
       int chosen = 0;
-      for(int i = 0; i < sp.Count; i++) {
-        int tdist = cord.distance(sp[i], p);
+      for(int i = 0; i < racks.Count; i++) {
+        int tdist = cord.distance(racks[i], p);
         if (tdist < dist) {
           dist = tdist;
           chosen = i;
         }
-        if (i == sp.Count - 1) {
-          path = pathfinding.getPath(p, sp[chosen], true, false);
+        if (i == racks.Count - 1) {
+          path = pathfinding.getPath(p, racks[chosen], true, false);
           if (path.Length == 0) {
             i = -1;
             dist = int.MaxValue;
-            sp.RemoveAt(chosen);
+            racks.RemoveAt(chosen);
             chosen = 0;
           }
         }
@@ -2576,7 +2576,7 @@ public class meeple : MonoBehaviour {
       if (path.Length == 0 && isJob) {
         dropTask("can't find suitrack");
       } else if (path.Length > 0) {
-        StartCoroutine(pathToLocation(sp[chosen], isJob, true, path));
+        StartCoroutine(pathToLocation(racks[chosen], isJob, true, path));
       }
     } else if (isJob) {
       dropTask("can't find suitrack");

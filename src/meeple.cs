@@ -962,11 +962,11 @@ public class meeple : MonoBehaviour {
   void completeTask() {
 
     bool meepOnCell = false;
-    int meepWithMe = 0;
+    int meepOnCellIndex = 0;
     for(int i = 0; i < meeps.Count; i++) {
       if (meeps[i].p.z == jobs[currentJob].pos.z && meeps[i].p.x == jobs[currentJob].pos.x && meeps[i].p.y == jobs[currentJob].pos.y) {
         meepOnCell = true;
-        meepWithMe = i;
+        meepOnCellIndex = i;
         break;
       }
     }
@@ -1102,15 +1102,14 @@ public class meeple : MonoBehaviour {
         jobs[currentJob].progress = 2;
       } else if (jobs[currentJob].newCell == 25) {
         jobs[currentJob].progress = 2;
-        // This local p shadows the crew position field inside this branch only.
-        cord p = new cord(jobs[currentJob].pos, 0, 0, 0);
+        cord store = new cord(jobs[currentJob].pos, 0, 0, 0);
         int toPut = carriedFood;
         // The deposit is capped so the store does not exceed 500. With 490 stored and 20 carried,
         // 10 go in and 10 stay carried.
-        if (500-playerBuilder.storedFood[p.z, p.x, p.y] < carriedFood) {
-          toPut = 500 - playerBuilder.storedFood[p.z, p.x, p.y];
+        if (500-playerBuilder.storedFood[store.z, store.x, store.y] < carriedFood) {
+          toPut = 500 - playerBuilder.storedFood[store.z, store.x, store.y];
         }
-        playerBuilder.storedFood[p.z, p.x, p.y] += toPut;
+        playerBuilder.storedFood[store.z, store.x, store.y] += toPut;
         carriedFood -= toPut;
       }
       // Botanist jobs persist, so the assignment is released instead of cancelling the job.
@@ -1128,7 +1127,7 @@ public class meeple : MonoBehaviour {
       jobs[currentJob].progress++;
       suspendTask(currentJob);
       findSomethingToDo();
-      meeps[meepWithMe].move();
+      meeps[meepOnCellIndex].move();
     }
   }
 
@@ -2590,8 +2589,8 @@ public class meeple : MonoBehaviour {
   void dropTask(string msg = "unknown reason") {
     if (currentJob != -1) {
       //tried performing task, but no path found. temp no-path
-      bool alreadyHasCant= jobs[currentJob].noPathID.Contains(meepID);
-      if (!alreadyHasCant) {
+      bool alreadyListed= jobs[currentJob].noPathID.Contains(meepID);
+      if (!alreadyListed) {
         jobs[currentJob].noPathID.Add(meepID);
       }
 
@@ -2631,10 +2630,10 @@ public class meeple : MonoBehaviour {
       dropTask("can't find path");
       yield break;
     } else {
-      int filthMoves = 0;
+      int skippedCells = 0;
       // standOnCell false skips the last path cell, so the crew member stops beside the target.
       if (!standOnCell) {
-        filthMoves = 1;
+        skippedCells = 1;
       }
       
       if (path.Length > 0) {
@@ -2645,7 +2644,7 @@ public class meeple : MonoBehaviour {
           aud.clip = Resources.Load("Audio/Meeple/jetpack") as AudioClip;
           aud.Play();
         }
-        for(int i = 0; i < path.Length - filthMoves; i++) {
+        for(int i = 0; i < path.Length - skippedCells; i++) {
           if (indoors && !dead) {
 
             bool valid = pathfinding.checkCellWalkable(path[i]);
@@ -2725,7 +2724,7 @@ public class meeple : MonoBehaviour {
                 // and times advances by 2, so a cell takes 12 passes. Only the final pass (times
                 // 23) moves a single step, which keeps the total at one cell when the count lands
                 // on it exactly.
-                int twice = (int)Time.timeScale - 1;
+                int extraSteps = (int)Time.timeScale - 1;
                 float wait = 0.02f;
                 float xa = x;
                 float ya = y;
@@ -2750,7 +2749,7 @@ public class meeple : MonoBehaviour {
                 if (playerBuilder.self.camFollowID == meepID) {
                   playerBuilder.self.camUpdate();
                 }
-                times += twice;
+                times += extraSteps;
                 yield return new WaitForSeconds(wait);
               }
 
@@ -2833,7 +2832,7 @@ public class meeple : MonoBehaviour {
               bool validZ = false;
 
               for(int times = 0; times < 12; times++) {
-                int twice = (int)Time.timeScale - 1;
+                int extraSteps = (int)Time.timeScale - 1;
                 float wait = 0.02f;
                 float xa = x;
                 float ya = y;
@@ -2855,7 +2854,7 @@ public class meeple : MonoBehaviour {
                 if (playerBuilder.self.camFollowID == meepID) {
                   playerBuilder.self.camUpdate();
                 }
-                times += twice;
+                times += extraSteps;
                 yield return new WaitForSeconds(wait);
               }
 
@@ -2993,7 +2992,7 @@ public class meeple : MonoBehaviour {
     bool validZ = false;
 
     for(int times = 0; times < 12; times++) {
-      int twice = (int)Time.timeScale - 1;
+      int extraSteps = (int)Time.timeScale - 1;
       float wait = 0.02f;
       float xa = x;
       float ya = y;
@@ -3016,7 +3015,7 @@ public class meeple : MonoBehaviour {
       if (playerBuilder.self.camFollowID == meepID) {
         playerBuilder.self.camUpdate();
       }
-      times += twice;
+      times += extraSteps;
       yield return new WaitForSeconds(wait);
     }
 
@@ -3260,7 +3259,7 @@ public class meeple : MonoBehaviour {
             bool validZ = false;
 
             for(int times = 0; times < 24; times++) {
-              int twice = (int)Time.timeScale - 1;
+              int extraSteps = (int)Time.timeScale - 1;
               float wait = 0.02f;
               float xa = x;
               float ya = y;
@@ -3284,7 +3283,7 @@ public class meeple : MonoBehaviour {
               if (playerBuilder.self.camFollowID == meepID) {
                 playerBuilder.self.camUpdate();
               }
-              times += twice;
+              times += extraSteps;
               yield return new WaitForSeconds(wait);
             }
 
@@ -3363,7 +3362,7 @@ public class meeple : MonoBehaviour {
             bool validZ = false;
 
             for(int times = 0; times < 12; times++) {
-              int twice = (int)Time.timeScale - 1;
+              int extraSteps = (int)Time.timeScale - 1;
               float wait = 0.02f;
               float xa = x;
               float ya = y;
@@ -3385,7 +3384,7 @@ public class meeple : MonoBehaviour {
               if (playerBuilder.self.camFollowID == meepID) {
                 playerBuilder.self.camUpdate();
               }
-              times += twice;
+              times += extraSteps;
               yield return new WaitForSeconds(wait);
             }
 
@@ -3452,7 +3451,7 @@ public class meeple : MonoBehaviour {
     yield return new WaitForSeconds(1);
 
     if (!suited) {
-      bool ox = false;
+      bool losingOxygen = false;
       int roomid = playerBuilder.roomID[p.z, p.x, p.y];
       int air = playerBuilder.roomOxygen[roomid];
       int size = playerBuilder.rooms[roomid].Count;
@@ -3470,7 +3469,7 @@ public class meeple : MonoBehaviour {
           }
         } else if (oxygen > breathable) {
           oxygen--;
-          ox = true;
+          losingOxygen = true;
         }
       } else {
         // With air at or above 10 per cell, each unsuited crew member still consumes 1 air per
@@ -3478,7 +3477,7 @@ public class meeple : MonoBehaviour {
         playerBuilder.roomOxygen[roomid]--;
       }
 
-      if (ox == true) {
+      if (losingOxygen == true) {
         // Exact-value checks mean each level's mood fires once on the way down. Reaching 0 kills.
         if (oxygen == 7) {
           mood(-1, "dizzy from low oxygen");

@@ -962,11 +962,11 @@ public class meeple : MonoBehaviour {
   void completeTask() {
 
     bool meepOnCell = false;
-    int meepOnCellIndex = 0;
+    int meepWithMe = 0;
     for(int i = 0; i < meeps.Count; i++) {
       if (meeps[i].p.z == jobs[currentJob].pos.z && meeps[i].p.x == jobs[currentJob].pos.x && meeps[i].p.y == jobs[currentJob].pos.y) {
         meepOnCell = true;
-        meepOnCellIndex = i;
+        meepWithMe = i;
         break;
       }
     }
@@ -1127,7 +1127,7 @@ public class meeple : MonoBehaviour {
       jobs[currentJob].progress++;
       suspendTask(currentJob);
       findSomethingToDo();
-      meeps[meepOnCellIndex].move();
+      meeps[meepWithMe].move();
     }
   }
 
@@ -1274,10 +1274,10 @@ public class meeple : MonoBehaviour {
     }
     cord exitCell = new cord(p, tx, ty, 0);
     if (indoors) {
-      int roomid = currentRoomID();
-      if (roomid != -1) {
+      int roomid1 = currentRoomID();
+      if (roomid1 != -1) {
         // The room the crew member leaves is exchanged with room 0, as in useAirlock.
-        playerBuilder.osmosisRooms(roomid, 0);
+        playerBuilder.osmosisRooms(roomid1, 0);
       }
     }
     if (playerBuilder.itemID[exitCell.z, exitCell.x, exitCell.y] > 0) {
@@ -1498,7 +1498,8 @@ public class meeple : MonoBehaviour {
             bool valid = checkCellAirlock(p);
             if (valid) {
               runTimeLog.self.log(meepName+" jumped out of an airlock", p);
-              StartCoroutine(spaceSpin(playerBuilder.itemRotation[p.z, p.x, p.y]));
+              int d = playerBuilder.itemRotation[p.z, p.x, p.y];
+              StartCoroutine(spaceSpin(d));
             } else {
               findAirlock();
             }
@@ -2181,38 +2182,38 @@ public class meeple : MonoBehaviour {
   /// sought again for about 25 seconds (5 ticks of 5 seconds).
   /// </summary>
   void findFood() {
-    List<cord> stores = new List<cord>();
+    List<cord> sp = new List<cord>();
     for(int i = 0; i < playerBuilder.itemID.GetLength(0); i++) {
       for(int j = 0; j < playerBuilder.itemID.GetLength(1); j++) {
         for(int k = 0; k < playerBuilder.itemID.GetLength(2); k++) {
           if (playerBuilder.storedFood[i, j, k] >= 10) {
             // Storage arrays are indexed [z, x, y] and the cord constructor takes (x, y, z), hence
             // (j, k, i).
-            stores.Add(new cord(j, k, i));
+            sp.Add(new cord(j, k, i));
           }
         }
       }
     }
 
-    if(stores.Count > 0) {
+    if(sp.Count > 0) {
       cord[] path = new cord[0];
 
-      int dist = cord.distance(stores[0], p);
+      int dist = cord.distance(sp[0], p);
       int chosen = 0;
-      for(int i = 0; i < stores.Count; i++) {
-        int tdist = cord.distance(stores[i], p);
+      for(int i = 0; i < sp.Count; i++) {
+        int tdist = cord.distance(sp[i], p);
         if (tdist < dist) {
           dist = tdist;
           chosen = i;
         }
-        if (i == stores.Count - 1) {
+        if (i == sp.Count - 1) {
           if (indoors) {
             int tx = 0;
             int ty = 0;
-            int rot = playerBuilder.itemRotation[stores[chosen].z, stores[chosen].x, stores[chosen].y];
+            int rot = playerBuilder.itemRotation[sp[chosen].z, sp[chosen].x, sp[chosen].y];
             // A store whose item id is below 20 may be a fridge-like item whose stock is reached
             // from the cell in front of it. That cell is added as a second target.
-            if (playerBuilder.itemID[stores[chosen].z, stores[chosen].x, stores[chosen].y] < 20) { //if adjacent to furniture, also use position in front of furniture
+            if (playerBuilder.itemID[sp[chosen].z, sp[chosen].x, sp[chosen].y] < 20) { //if adjacent to furniture, also use position in front of furniture
                 if (rot == 0) {
                   tx--;
                 } else if (rot == 1) { 
@@ -2224,15 +2225,15 @@ public class meeple : MonoBehaviour {
                 }
             }
             cord[] targs = {
-              new cord(stores[chosen], 0, 0, 0), 
-              new cord(stores[chosen], tx, ty, 0)
+              new cord(sp[chosen], 0, 0, 0), 
+              new cord(sp[chosen], tx, ty, 0)
             };
             path = pathfinding.getPath(p, targs, true, false);
             if (path.Length == 0) {
               // i = -1 restarts the scan at index 0 once the unreachable entry is removed.
               i = -1;
               dist = int.MaxValue;
-              stores.RemoveAt(chosen);
+              sp.RemoveAt(chosen);
               chosen = 0;
             }
           }
@@ -2244,7 +2245,7 @@ public class meeple : MonoBehaviour {
       if (path.Length == 0) {
         foodDelay = foodDelay + 5;
       } else {
-        StartCoroutine(pathToLocation(stores[chosen], false, true, path));
+        StartCoroutine(pathToLocation(sp[chosen], false, true, path));
       }
     } else {
       foodDelay = foodDelay + 5;
@@ -2256,59 +2257,59 @@ public class meeple : MonoBehaviour {
   /// falling back to all seats. If no seat is reachable, the crew member eats standing.
   /// </summary>
   void findEatingSpot() {
-    List<cord> seats = new List<cord>();
+    List<cord> sp = new List<cord>();
     for(int i = 0; i < playerBuilder.seating.Count; i++) {
       if (builderUI.seatFurniture.Contains(playerBuilder.itemID[playerBuilder.seating[i].z, playerBuilder.seating[i].x, playerBuilder.seating[i].y]) && canSitAndEat(playerBuilder.seating[i])) {
-        seats.Add(playerBuilder.seating[i]);
+        sp.Add(playerBuilder.seating[i]);
       }      
     }
 
-    if(seats.Count > 0) {
+    if(sp.Count > 0) {
       List<cord> preferred = new List<cord>();
-      for(int i = 0; i < seats.Count; i++) {
+      for(int i = 0; i < sp.Count; i++) {
         if (role == 7) {
           for(int j = 0; j < playerBuilder.desks.Count; j++) {
-            if (playerBuilder.rooms[playerBuilder.roomID[seats[i].z, seats[i].x, seats[i].y]].Contains(playerBuilder.desks[j])) {
-              preferred.Add(seats[i]);
+            if (playerBuilder.rooms[playerBuilder.roomID[sp[i].z, sp[i].x, sp[i].y]].Contains(playerBuilder.desks[j])) {
+              preferred.Add(sp[i]);
               break;
             }
           }
         } else {
           bool noDesk = true;
           for(int j = 0; j < playerBuilder.desks.Count; j++) {
-            if (playerBuilder.rooms[playerBuilder.roomID[seats[i].z, seats[i].x, seats[i].y]].Contains(playerBuilder.desks[j])) {
+            if (playerBuilder.rooms[playerBuilder.roomID[sp[i].z, sp[i].x, sp[i].y]].Contains(playerBuilder.desks[j])) {
               noDesk = false;
               break;
             }
           }
           if (noDesk) {
-            preferred.Add(seats[i]);
+            preferred.Add(sp[i]);
           }
         }
       }
 
       if (preferred.Count > 0) {
-        seats.Clear();
-        seats.AddRange(preferred);
+        sp.Clear();
+        sp.AddRange(preferred);
       }
 
       cord[] path = new cord[0];
 
-      int dist = cord.distance(seats[0], p);
+      int dist = cord.distance(sp[0], p);
       int chosen = 0;
-      for(int i = 0; i < seats.Count; i++) {
-        int tdist = cord.distance(seats[i], p);
+      for(int i = 0; i < sp.Count; i++) {
+        int tdist = cord.distance(sp[i], p);
         if (tdist < dist) {
           dist = tdist;
           chosen = i;
         }
-        if (i == seats.Count - 1) {
+        if (i == sp.Count - 1) {
           if (indoors) {
-            path = pathfinding.getPath(p, seats[chosen], true, false);
+            path = pathfinding.getPath(p, sp[chosen], true, false);
             if (path.Length == 0) {
               i = -1;
               dist = int.MaxValue;
-              seats.RemoveAt(chosen);
+              sp.RemoveAt(chosen);
               chosen = 0;
             }
           }
@@ -2322,8 +2323,8 @@ public class meeple : MonoBehaviour {
         }
       } else {
         // The seat is reserved before walking so canSitAndEat rejects it for others.
-        currentSeat = new cord(seats[chosen], 0, 0, 0);
-        StartCoroutine(pathToLocation(seats[chosen], false, true, path));
+        currentSeat = new cord(sp[chosen], 0, 0, 0);
+        StartCoroutine(pathToLocation(sp[chosen], false, true, path));
       }
     } else {
       if (carriedFood >= 10) {
@@ -2339,7 +2340,7 @@ public class meeple : MonoBehaviour {
   /// reachable bed, the crew member sleeps where it stands.
   /// </summary>
   void findBed() {
-    List<cord> freeBeds = new List<cord>();
+    List<cord> sp = new List<cord>();
     if (!playerBuilder.cellInRange(ownedBed)) {
       currentBed = new cord(0, 0, 0);
       
@@ -2353,7 +2354,7 @@ public class meeple : MonoBehaviour {
             }
           }
           if (free) {
-            freeBeds.Add(playerBuilder.beds[i]);
+            sp.Add(playerBuilder.beds[i]);
           }
         }      
       }
@@ -2362,31 +2363,31 @@ public class meeple : MonoBehaviour {
     for(int i = 0; i < meeps.Count; i++) {
       if (meeps[i] != this) {
         // Beds owned by other crew are never offered, even when they are free tonight.
-        freeBeds.Remove(meeps[i].ownedBed);
+        sp.Remove(meeps[i].ownedBed);
       }
     }
 
-    if(freeBeds.Count > 0 || playerBuilder.cellInRange(ownedBed)) {
+    if(sp.Count > 0 || playerBuilder.cellInRange(ownedBed)) {
       if(!playerBuilder.cellInRange(ownedBed)) {
         List<cord> preferred = new List<cord>();
-        for(int i = 0; i < freeBeds.Count; i++) {
+        for(int i = 0; i < sp.Count; i++) {
           if (role == 7) {
             for(int j = 0; j < playerBuilder.desks.Count; j++) {
-              if (playerBuilder.rooms[playerBuilder.roomID[freeBeds[i].z, freeBeds[i].x, freeBeds[i].y]].Contains(playerBuilder.desks[j])) {
-                preferred.Add(freeBeds[i]);
+              if (playerBuilder.rooms[playerBuilder.roomID[sp[i].z, sp[i].x, sp[i].y]].Contains(playerBuilder.desks[j])) {
+                preferred.Add(sp[i]);
                 break;
               }
             }
           } else {
             bool noDesk = true;
             for(int j = 0; j < playerBuilder.desks.Count; j++) {
-              if (playerBuilder.rooms[playerBuilder.roomID[freeBeds[i].z, freeBeds[i].x, freeBeds[i].y]].Contains(playerBuilder.desks[j])) {
+              if (playerBuilder.rooms[playerBuilder.roomID[sp[i].z, sp[i].x, sp[i].y]].Contains(playerBuilder.desks[j])) {
                 noDesk = false;
                 break;
               }
             }
             if (noDesk) {
-              preferred.Add(freeBeds[i]);
+              preferred.Add(sp[i]);
             }
           }
         }
@@ -2414,34 +2415,34 @@ public class meeple : MonoBehaviour {
         if (!playerBuilder.cellInRange(ownedBed)) {
 
           if (preferred.Count > 0) {
-            freeBeds.Clear();
-            freeBeds.AddRange(preferred);
+            sp.Clear();
+            sp.AddRange(preferred);
           }
 
           cord[] path = new cord[0];
 
-          int dist = cord.distance(freeBeds[0], p);
+          int dist = cord.distance(sp[0], p);
           int chosen = 0;
-          for(int i = 0; i < freeBeds.Count; i++) {
-            int tdist = cord.distance(freeBeds[i], p);
+          for(int i = 0; i < sp.Count; i++) {
+            int tdist = cord.distance(sp[i], p);
             if (tdist < dist) {
               dist = tdist;
               chosen = i;
             }
-            if (i == freeBeds.Count - 1) {
+            if (i == sp.Count - 1) {
               if (indoors) {
                 // The lighter pathfinder is tried first when the simpler-pathfinding option is on.
                 // The full pathfinder is only run if it finds nothing.
                 if (options.simplerPathfinding) {
-                  path = pathfinding.getLightPath(p, freeBeds[chosen], true, false);
+                  path = pathfinding.getLightPath(p, sp[chosen], true, false);
                 }
                 if (path.Length == 0) {
-                  path = pathfinding.getPath(p, freeBeds[chosen], true, false);
+                  path = pathfinding.getPath(p, sp[chosen], true, false);
                 }
                 if (path.Length == 0) {
                   i = -1;
                   dist = int.MaxValue;
-                  freeBeds.RemoveAt(chosen);
+                  sp.RemoveAt(chosen);
                   chosen = 0;
                 }
               }
@@ -2450,8 +2451,8 @@ public class meeple : MonoBehaviour {
           if (path.Length == 0) {
             StartCoroutine(goToSleep());
           } else {
-            currentBed = new cord(freeBeds[chosen], 0, 0, 0);
-            StartCoroutine(pathToLocation(freeBeds[chosen], false, true, path));
+            currentBed = new cord(sp[chosen], 0, 0, 0);
+            StartCoroutine(pathToLocation(sp[chosen], false, true, path));
           }
         }
       }
@@ -2482,12 +2483,12 @@ public class meeple : MonoBehaviour {
   /// once.
   /// </summary>
   void findAirlock(bool isJob = false) {
-    List<cord> entries = new List<cord>();
+    List<cord> sp = new List<cord>();
     for(int i = 0; i < playerBuilder.airlocks.Count; i++) {
       // Trade docks are airlocks that crew never use.
       if (!playerBuilder.tradeDock[i]) {
         if (!indoors) {
-          entries.Add(playerBuilder.airlocks[i]);
+          sp.Add(playerBuilder.airlocks[i]);
         } else {
           int rotation = playerBuilder.itemRotation[playerBuilder.airlocks[i].z, playerBuilder.airlocks[i].x, playerBuilder.airlocks[i].y];
           int tx = 0;
@@ -2501,19 +2502,19 @@ public class meeple : MonoBehaviour {
           } else if (rotation == 3) { 
             ty--;
           }
-          entries.Add(new cord(playerBuilder.airlocks[i], tx, ty, 0));
+          sp.Add(new cord(playerBuilder.airlocks[i], tx, ty, 0));
         }
       }   
     }
 
-    if (entries.Count > 0) {
+    if (sp.Count > 0) {
 
-      int dist = cord.distance(entries[0], p);
+      int dist = cord.distance(sp[0], p);
       int chosen = 0;
 
-      cord[] cs = new cord[entries.Count];
-      for(int i = 0; i < entries.Count; i++) {
-        cs[i] = entries[i];
+      cord[] cs = new cord[sp.Count];
+      for(int i = 0; i < sp.Count; i++) {
+        cs[i] = sp[i];
       }
 
       cord[] path = new cord[0];
@@ -2531,7 +2532,7 @@ public class meeple : MonoBehaviour {
       } else {
         // chosen is never updated, so the first candidate is passed as the end point. The
         // precomputed path decides the actual route.
-        StartCoroutine(pathToLocation(entries[chosen], isJob, true, path));
+        StartCoroutine(pathToLocation(sp[chosen], isJob, true, path));
       }
     } else if (isJob) {
       dropTask("can't find airlock");
@@ -2543,30 +2544,30 @@ public class meeple : MonoBehaviour {
   /// job.
   /// </summary>
   void findSuit(bool isJob = false) {
-    List<cord> racks = new List<cord>();
+    List<cord> sp = new List<cord>();
     for(int i = 0; i < playerBuilder.suits.Count; i++) {
       if (builderUI.suitableFurniture.Contains(playerBuilder.itemID[playerBuilder.suits[i].z, playerBuilder.suits[i].x, playerBuilder.suits[i].y])) {
-        racks.Add(playerBuilder.suits[i]);
+        sp.Add(playerBuilder.suits[i]);
       }   
     }
-    if (racks.Count > 0) {
+    if (sp.Count > 0) {
 
       cord[] path = new cord[0];
 
-      int dist = cord.distance(racks[0], p);
+      int dist = cord.distance(sp[0], p);
       int chosen = 0;
-      for(int i = 0; i < racks.Count; i++) {
-        int tdist = cord.distance(racks[i], p);
+      for(int i = 0; i < sp.Count; i++) {
+        int tdist = cord.distance(sp[i], p);
         if (tdist < dist) {
           dist = tdist;
           chosen = i;
         }
-        if (i == racks.Count - 1) {
-          path = pathfinding.getPath(p, racks[chosen], true, false);
+        if (i == sp.Count - 1) {
+          path = pathfinding.getPath(p, sp[chosen], true, false);
           if (path.Length == 0) {
             i = -1;
             dist = int.MaxValue;
-            racks.RemoveAt(chosen);
+            sp.RemoveAt(chosen);
             chosen = 0;
           }
         }
@@ -2575,7 +2576,7 @@ public class meeple : MonoBehaviour {
       if (path.Length == 0 && isJob) {
         dropTask("can't find suitrack");
       } else if (path.Length > 0) {
-        StartCoroutine(pathToLocation(racks[chosen], isJob, true, path));
+        StartCoroutine(pathToLocation(sp[chosen], isJob, true, path));
       }
     } else if (isJob) {
       dropTask("can't find suitrack");
@@ -2589,8 +2590,8 @@ public class meeple : MonoBehaviour {
   void dropTask(string msg = "unknown reason") {
     if (currentJob != -1) {
       //tried performing task, but no path found. temp no-path
-      bool alreadyListed= jobs[currentJob].noPathID.Contains(meepID);
-      if (!alreadyListed) {
+      bool alreadyHasCant= jobs[currentJob].noPathID.Contains(meepID);
+      if (!alreadyHasCant) {
         jobs[currentJob].noPathID.Add(meepID);
       }
 
@@ -2647,7 +2648,8 @@ public class meeple : MonoBehaviour {
         for(int i = 0; i < path.Length - skippedCells; i++) {
           if (indoors && !dead) {
 
-            bool valid = pathfinding.checkCellWalkable(path[i]);
+            bool valid = false;
+            valid = pathfinding.checkCellWalkable(path[i]);
             dir = getDirectionOfNextCell(p, path[i]);
 
             if (valid) { //note this also checks temporary aspects
@@ -2792,7 +2794,8 @@ public class meeple : MonoBehaviour {
                break;
             }
           } else if (indoors == false && dead == false) {
-            bool valid = pathfinding.checkCellFlyable(path[i]);
+            bool valid = false;
+            valid = pathfinding.checkCellFlyable(path[i]);
             dir = getDirectionOfNextCell(p, path[i]);
 
             if (valid) { //note this also checks temporary aspects
@@ -3113,67 +3116,67 @@ public class meeple : MonoBehaviour {
     if (inAction == false) {
       inAction = true;
       int steps = UnityEngine.Random.Range(1, 4);
-      List<int> directions = new List<int>();
+      List<int> options = new List<int>();
       if (indoors) {
         if (checkCellWalkable(p.z, p.x+1, p.y)) {
-          directions.Add(0);
+          options.Add(0);
         }
         if (checkCellWalkable(p.z, p.x, p.y+1)) {
-          directions.Add(1);
+          options.Add(1);
         }
         if (checkCellWalkable(p.z, p.x, p.y-1)) {
-          directions.Add(2);
+          options.Add(2);
         }
         if (checkCellWalkable(p.z, p.x-1, p.y)) {
-          directions.Add(3);
+          options.Add(3);
         }
         if (checkCellWalkable(p.z+1, p.x, p.y)) {
-          directions.Add(4);
+          options.Add(4);
         }
         if (checkCellWalkable(p.z-1, p.x, p.y)) {
-          directions.Add(5);
+          options.Add(5);
         }
       } else {
         if (pathfinding.checkCellFlyable(new cord(p, 1, 0, 0))) {
-          directions.Add(0);
+          options.Add(0);
         }
         if (pathfinding.checkCellFlyable(new cord(p, 0, 1, 0))) {
-          directions.Add(1);
+          options.Add(1);
         }
         if (pathfinding.checkCellFlyable(new cord(p, 0, -1, 0))) {
-          directions.Add(2);
+          options.Add(2);
         }
         if (pathfinding.checkCellFlyable(new cord(p, -1, 0, 0))) {
-          directions.Add(3);
+          options.Add(3);
         }
         if (pathfinding.checkCellFlyable(new cord(p, 0, 0, 1))) {
-          directions.Add(4);
+          options.Add(4);
         }
         if (pathfinding.checkCellFlyable(new cord(p, 0, 0, -1))) {
-          directions.Add(5);
+          options.Add(5);
         }
       }
 
       // With no open direction there is nowhere to step.
-      if (directions.Count == 0) {
+      if (options.Count == 0) {
         inAction = false;
         yield break;
       }
-      int dir = directions[UnityEngine.Random.Range(0, directions.Count)];
+      int goal = options[UnityEngine.Random.Range(0, options.Count)];
       int tx = 0;
       int ty = 0;
       int tz = 0;
-      if (dir == 0) {
+      if (goal == 0) {
         tx++;
-      } else if (dir == 1) {
+      } else if (goal == 1) {
         ty++;
-      } else if (dir == 2) {
+      } else if (goal == 2) {
         ty--;
-      } else if (dir == 3) {
+      } else if (goal == 3) {
         tx--;
-      } else if (dir == 4) {
+      } else if (goal == 4) {
         tz++;
-      } else if (dir == 5) {
+      } else if (goal == 5) {
         tz--;
       }
 
@@ -3186,8 +3189,9 @@ public class meeple : MonoBehaviour {
 
       for(int i = 0; i < steps; i++) {
         if (indoors) {
-          cord next = new cord(p, tx, ty, tz);
-          bool valid = checkCellWalkable(next.z, next.x, next.y);
+          bool valid = false;
+          cord it = new cord(p, tx, ty, tz);
+          valid = checkCellWalkable(it.z, it.x, it.y);
 
           if (valid) { //note this also checks temporary aspects
             if (playerBuilder.itemID[p.z+tz, p.x+tx, p.y+ty] > 0) {
@@ -3198,7 +3202,7 @@ public class meeple : MonoBehaviour {
             float y = ydiff / 24;
             float x = xdiff / 24;
             float z = 0;
-            if (dir == 0) {
+            if (goal == 0) {
               z = z+0.01f;
               x = xdiff/24*-1;
               if (!suited) {
@@ -3206,14 +3210,14 @@ public class meeple : MonoBehaviour {
               } else {
                 anim.Play("meepleSuitWalkNW");
               }
-            } else if (dir == 1) {
+            } else if (goal == 1) {
               z = z+0.01f;
               if (!suited) {
                 anim.Play("meepleWalkNE"+skin);
               } else {
                 anim.Play("meepleSuitWalkNE");
               }
-            } else if (dir == 2) {
+            } else if (goal == 2) {
               z = z-0.01f;
               y = ydiff/24*-1;
               x = xdiff/24*-1;
@@ -3222,7 +3226,7 @@ public class meeple : MonoBehaviour {
               } else {
                 anim.Play("meepleSuitWalkSW");
               }
-            } else if (dir == 3) {
+            } else if (goal == 3) {
               z = z-0.01f;
               if (!suited) {
                 anim.Play("meepleWalkSE"+skin);
@@ -3230,7 +3234,7 @@ public class meeple : MonoBehaviour {
                 anim.Play("meepleSuitWalkSE");
               }
               y = ydiff/24*-1;
-            } else if (dir == 4) {
+            } else if (goal == 4) {
               if (!aud.isPlaying) {
                 aud.PlayOneShot(Resources.Load("Audio/Meeple/climbing") as AudioClip);
               }
@@ -3242,7 +3246,7 @@ public class meeple : MonoBehaviour {
               }
               y = zdiff/24*1;
               x = 0;
-            } else if (dir == 5) {
+            } else if (goal == 5) {
               if (!aud.isPlaying) {
                 aud.PlayOneShot(Resources.Load("Audio/Meeple/climbing") as AudioClip);
               }
@@ -3287,18 +3291,18 @@ public class meeple : MonoBehaviour {
               yield return new WaitForSeconds(wait);
             }
 
-            if (dir == 0) {
+            if (goal == 0) {
               p.x = p.x + 1;
-            } else if (dir == 1) {
+            } else if (goal == 1) {
               p.y = p.y + 1;
-            } else if (dir == 2) {
+            } else if (goal == 2) {
               p.y = p.y - 1;
-            } else if (dir == 3) {
+            } else if (goal == 3) {
               p.x = p.x - 1;
-            } else if (dir == 4) {
+            } else if (goal == 4) {
               p.z++;
               setTransparency();
-            } else if (dir == 5) {
+            } else if (goal == 5) {
               p.z--;
               setTransparency();
             }
@@ -3323,7 +3327,9 @@ public class meeple : MonoBehaviour {
             break;
           }
         } else if (indoors == false && dead == false) {
-          bool valid = pathfinding.checkCellFlyable(new cord(p, tx, ty, tz));
+          bool valid = false;
+          cord af = new cord(p, tx, ty, tz);
+          valid = pathfinding.checkCellFlyable(af);
 
           if (valid) { //note this also checks temporary aspects
             if (playerBuilder.itemID[p.z+tz, p.x+tx, p.y+ty] > 0) {
@@ -3334,27 +3340,27 @@ public class meeple : MonoBehaviour {
             float y = ydiff / 12;
             float x = xdiff / 12;
             float z = 0;
-            if (dir == 0) {
+            if (goal == 0) {
               z = z+0.01f;
               x = xdiff/12*-1;
               anim.Play("meepleFlyNW");
-            } else if (dir == 1) {
+            } else if (goal == 1) {
               z = z+0.01f;
               anim.Play("meepleFlyNE");
-            } else if (dir == 2) {
+            } else if (goal == 2) {
               z = z-0.01f;
               y = ydiff/12*-1;
               x = xdiff/12*-1;
               anim.Play("meepleFlySW");
-            } else if (dir == 3) {
+            } else if (goal == 3) {
               z = z-0.01f;
               anim.Play("meepleFlySE");
               y = ydiff/12*-1;
-            } else if (dir == 4) {
+            } else if (goal == 4) {
               z = z-1;
               y = zdiff/12*1;
               x = 0;
-            } else if (dir == 5) {
+            } else if (goal == 5) {
               z = z+1;
               y = zdiff/12*-1;
               x = 0;
@@ -3388,18 +3394,18 @@ public class meeple : MonoBehaviour {
               yield return new WaitForSeconds(wait);
             }
 
-            if (dir == 0) {
+            if (goal == 0) {
               p.x = p.x + 1;
-            } else if (dir == 1) {
+            } else if (goal == 1) {
               p.y = p.y + 1;
-            } else if (dir == 2) {
+            } else if (goal == 2) {
               p.y = p.y - 1;
-            } else if (dir == 3) {
+            } else if (goal == 3) {
               p.x = p.x - 1;
-            } else if (dir == 4) {
+            } else if (goal == 4) {
               p.z++;
               setTransparency();
-            } else if (dir == 5) {
+            } else if (goal == 5) {
               p.z--;
               setTransparency();
             }
@@ -3413,27 +3419,27 @@ public class meeple : MonoBehaviour {
       aud.Stop();
       aud.loop = false;
       if (!suited) {
-        if (dir == 0) {
+        if (goal == 0) {
           anim.Play("meepleNW"+skin);
-        } else if (dir == 1) {
+        } else if (goal == 1) {
           anim.Play("meepleNE"+skin);
-        } else if (dir == 2) {
+        } else if (goal == 2) {
           anim.Play("meepleSW"+skin);
-        } else if (dir == 3) {
+        } else if (goal == 3) {
           anim.Play("meepleSE"+skin);
-        } else if (dir == 4 || dir == 5) {
+        } else if (goal == 4 || goal == 5) {
           anim.Play("meepleSE"+skin);
         }
       } else {
-        if (dir == 0) {
+        if (goal == 0) {
           anim.Play("meepleFlyidleNW");
-        } else if (dir == 1) {
+        } else if (goal == 1) {
           anim.Play("meepleFlyidleNE");
-        } else if (dir == 2) {
+        } else if (goal == 2) {
           anim.Play("meepleFlyidleSW");
-        } else if (dir == 3) {
+        } else if (goal == 3) {
           anim.Play("meepleFlyidleSE");
-        } else if (dir == 4 || dir == 5) {
+        } else if (goal == 4 || goal == 5) {
           anim.Play("meepleFlyidleSE");
         }
       }
@@ -3451,7 +3457,7 @@ public class meeple : MonoBehaviour {
     yield return new WaitForSeconds(1);
 
     if (!suited) {
-      bool losingOxygen = false;
+      bool ox = false;
       int roomid = playerBuilder.roomID[p.z, p.x, p.y];
       int air = playerBuilder.roomOxygen[roomid];
       int size = playerBuilder.rooms[roomid].Count;
@@ -3469,7 +3475,7 @@ public class meeple : MonoBehaviour {
           }
         } else if (oxygen > breathable) {
           oxygen--;
-          losingOxygen = true;
+          ox = true;
         }
       } else {
         // With air at or above 10 per cell, each unsuited crew member still consumes 1 air per
@@ -3477,7 +3483,7 @@ public class meeple : MonoBehaviour {
         playerBuilder.roomOxygen[roomid]--;
       }
 
-      if (losingOxygen == true) {
+      if (ox == true) {
         // Exact-value checks mean each level's mood fires once on the way down. Reaching 0 kills.
         if (oxygen == 7) {
           mood(-1, "dizzy from low oxygen");

@@ -641,22 +641,22 @@ public class meeple : MonoBehaviour {
   /// Checks a single step. Both the tile and its furniture must be walkable, and changing layer
   /// additionally needs climbable tiles in both the source layer and the target layer at this x/y.
   /// </summary>
-  bool checkCellWalkable(int layer, int num1, int num2) {
+  bool checkCellWalkable(int layer, int x, int y) {
     bool valid = false;
 
     if (layer > 0 && 
         layer < playerBuilder.cellID.GetLength(0) && 
-        num1 > 0 && 
-        num1 < playerBuilder.cellID.GetLength(1) && 
-        num2 > 0 && 
-        num2 < playerBuilder.cellID.GetLength(2)) {
-      if (builderUI.walkableTiles.Contains(playerBuilder.cellID[layer, num1, num2]) && builderUI.walkableFurniture.Contains(playerBuilder.itemID[layer, num1, num2])) {
+        x > 0 && 
+        x < playerBuilder.cellID.GetLength(1) && 
+        y > 0 && 
+        y < playerBuilder.cellID.GetLength(2)) {
+      if (builderUI.walkableTiles.Contains(playerBuilder.cellID[layer, x, y]) && builderUI.walkableFurniture.Contains(playerBuilder.itemID[layer, x, y])) {
         valid = true;
       }
     }
 
     if (layer != p.z && valid == true) {
-      if (!builderUI.climableTiles.Contains(playerBuilder.cellID[layer, num1, num2]) || !builderUI.climableTiles.Contains(playerBuilder.cellID[p.z, num1, num2])){
+      if (!builderUI.climableTiles.Contains(playerBuilder.cellID[layer, x, y]) || !builderUI.climableTiles.Contains(playerBuilder.cellID[p.z, x, y])){
         valid = false;
       }
     }
@@ -703,10 +703,10 @@ public class meeple : MonoBehaviour {
     return valid;
   }
 
-  List<meeple> getMeepleOnCell(int layer, int num1, int num2) {
+  List<meeple> getMeepleOnCell(int layer, int x, int y) {
     List<meeple> mps = new List<meeple>();
     for(int i = 0; i < meeps.Count; i++) {
-      if (meeps[i].p.z == layer && meeps[i].p.x == num1 && meeps[i].p.y == num2) {
+      if (meeps[i].p.z == layer && meeps[i].p.x == x && meeps[i].p.y == y) {
         mps.Add(meeps[i]);
       }
     }
@@ -797,29 +797,30 @@ public class meeple : MonoBehaviour {
   }
 
   /// <summary>
-  /// Removes job num and keeps every crew member's currentJob pointing at the same job. The holder
-  /// of num is cleared first, and then every higher index shifts down by one. The order matters:
-  /// shifting first would make the job at num+1 look like the removed one.
+  /// Removes the job at jobIndex and keeps every crew member's currentJob pointing at the same job.
+  /// The holder of jobIndex is cleared first, and then every higher index shifts down by one. The
+  /// order matters: shifting first would make the job at jobIndex+1 look like the removed one.
   /// </summary>
-  public static void cancelTask(int num) {
-    if (num == -1) {
+  public static void cancelTask(int jobIndex) {
+    if (jobIndex == -1) {
       return;
     } else {
 
       for(int i = 0; i < meeps.Count; i++) {
-        if (meeps[i].currentJob == num) {
+        if (meeps[i].currentJob == jobIndex) {
           meeps[i].currentJob = -1;
         }
       }
       for(int i = 0; i < meeps.Count; i++) {
-        if (meeps[i].currentJob > num) {
+        if (meeps[i].currentJob > jobIndex) {
           meeps[i].currentJob--;
         }
       }
 
-      // A crew member whose currentJob is num is cleared above even when num is outside the list.
-      if (num > -1 && num < jobs.Count) {
-        jobs.RemoveAt(num);
+      // A crew member whose currentJob is jobIndex is cleared above even when jobIndex is outside
+      // the list.
+      if (jobIndex > -1 && jobIndex < jobs.Count) {
+        jobs.RemoveAt(jobIndex);
       }
     }
   }
@@ -829,26 +830,26 @@ public class meeple : MonoBehaviour {
   /// after 1 second and botanist jobs (role 6) after 8 seconds. Other roles stay suspended until
   /// something else clears the flag.
   /// </summary>
-  public void suspendTask(int num) {
-    jobs[num].suspended = true;
-    playerBuilder.self.updateJobCell(jobs[num].pos.x, jobs[num].pos.y, jobs[num].pos.z, false);
+  public void suspendTask(int jobIndex) {
+    jobs[jobIndex].suspended = true;
+    playerBuilder.self.updateJobCell(jobs[jobIndex].pos.x, jobs[jobIndex].pos.y, jobs[jobIndex].pos.z, false);
 
-    if (jobs[num].role == 3 || jobs[num].role == 4 || jobs[num].role == 6) {
-      if (jobs[num].role == 6) {
-        StartCoroutine(unsuspendTask(jobs[num], 8));
+    if (jobs[jobIndex].role == 3 || jobs[jobIndex].role == 4 || jobs[jobIndex].role == 6) {
+      if (jobs[jobIndex].role == 6) {
+        StartCoroutine(unsuspendTask(jobs[jobIndex], 8));
       } else {
-        StartCoroutine(unsuspendTask(jobs[num], 1));
+        StartCoroutine(unsuspendTask(jobs[jobIndex], 1));
       }
     }
   }
 
-  IEnumerator unsuspendTask(job num, float wait) {
+  IEnumerator unsuspendTask(job toReopen, float wait) {
     yield return new WaitForSeconds(wait);
     // The job may have been completed or suspended again in the meantime, so only a
     // still-suspended one is reopened.
-    if (num != null && num.suspended) {
-      num.suspended = false;
-      playerBuilder.self.updateJobCell(num.pos.x, num.pos.y, num.pos.z, false);
+    if (toReopen != null && toReopen.suspended) {
+      toReopen.suspended = false;
+      playerBuilder.self.updateJobCell(toReopen.pos.x, toReopen.pos.y, toReopen.pos.z, false);
     } 
   }
 
@@ -1101,15 +1102,14 @@ public class meeple : MonoBehaviour {
         jobs[currentJob].progress = 2;
       } else if (jobs[currentJob].newCell == 25) {
         jobs[currentJob].progress = 2;
-        // This local p shadows the crew position field inside this branch only.
-        cord p = new cord(jobs[currentJob].pos, 0, 0, 0);
+        cord store = new cord(jobs[currentJob].pos, 0, 0, 0);
         int toPut = carriedFood;
         // The deposit is capped so the store does not exceed 500. With 490 stored and 20 carried,
         // 10 go in and 10 stay carried.
-        if (500-playerBuilder.storedFood[p.z, p.x, p.y] < carriedFood) {
-          toPut = 500 - playerBuilder.storedFood[p.z, p.x, p.y];
+        if (500-playerBuilder.storedFood[store.z, store.x, store.y] < carriedFood) {
+          toPut = 500 - playerBuilder.storedFood[store.z, store.x, store.y];
         }
-        playerBuilder.storedFood[p.z, p.x, p.y] += toPut;
+        playerBuilder.storedFood[store.z, store.x, store.y] += toPut;
         carriedFood -= toPut;
       }
       // Botanist jobs persist, so the assignment is released instead of cancelling the job.
@@ -1166,61 +1166,61 @@ public class meeple : MonoBehaviour {
               }
             }
 
-            List<int> master = new List<int>();
+            List<int> preferred = new List<int>();
             for(int i = 0; i < seatInRooms.Count; i++) {
               // Officials prefer seating rooms with a desk, and everyone else prefers rooms
               // without one. If no room matches the preference, all seating rooms stay eligible.
               if (role == 7) {
                 for(int j = 0; j < playerBuilder.desks.Count; j++) {
                   if (playerBuilder.rooms[seatInRooms[i]].Contains(playerBuilder.desks[j])) {
-                    master.Add(seatInRooms[i]);
+                    preferred.Add(seatInRooms[i]);
                     break;
                   }
                 }
               } else {
-                bool norm = true;
+                bool noDesk = true;
                 for(int j = 0; j < playerBuilder.desks.Count; j++) {
                   if (playerBuilder.rooms[seatInRooms[i]].Contains(playerBuilder.desks[j])) {
-                    norm = false;
+                    noDesk = false;
                     break;
                   }
                 }
-                if (norm) {
-                  master.Add(seatInRooms[i]);
+                if (noDesk) {
+                  preferred.Add(seatInRooms[i]);
                 }
               }
             }
 
-            if (master.Count > 0) {
+            if (preferred.Count > 0) {
               seatInRooms.Clear();
-              seatInRooms.AddRange(master);
+              seatInRooms.AddRange(preferred);
             }
 
             if (seatInRooms.Count > 0) {
-              int random = seatInRooms[UnityEngine.Random.Range(0, seatInRooms.Count)];
-              cord posm = new cord(playerBuilder.rooms[random][UnityEngine.Random.Range(0, playerBuilder.rooms[random].Count)], 0, 0, 0);
+              int room = seatInRooms[UnityEngine.Random.Range(0, seatInRooms.Count)];
+              cord spot = new cord(playerBuilder.rooms[room][UnityEngine.Random.Range(0, playerBuilder.rooms[room].Count)], 0, 0, 0);
               bool viable = false;
-              if (builderUI.walkableTiles.Contains(playerBuilder.cellID[posm.z, posm.x, posm.y])) {
+              if (builderUI.walkableTiles.Contains(playerBuilder.cellID[spot.z, spot.x, spot.y])) {
                 // Only an empty cell or one holding item 21 counts as a standing spot.
-                if (playerBuilder.itemID[posm.z, posm.x, posm.y] == 0  || playerBuilder.itemID[posm.z, posm.x, posm.y] == 21) {
+                if (playerBuilder.itemID[spot.z, spot.x, spot.y] == 0  || playerBuilder.itemID[spot.z, spot.x, spot.y] == 21) {
                   viable = true;
                 }
               }
               if (viable == false) {
-                List<int> goodB = new List<int>();
-                for(int i = 0; i < playerBuilder.rooms[random].Count; i++) {
-                  if (builderUI.walkableTiles.Contains(playerBuilder.cellID[playerBuilder.rooms[random][i].z, playerBuilder.rooms[random][i].x, playerBuilder.rooms[random][i].y])) {
-                    if (playerBuilder.itemID[playerBuilder.rooms[random][i].z, playerBuilder.rooms[random][i].x, playerBuilder.rooms[random][i].y] == 0 || playerBuilder.itemID[playerBuilder.rooms[random][i].z, playerBuilder.rooms[random][i].x, playerBuilder.rooms[random][i].y] == 21) {
-                      goodB.Add(i);
+                List<int> freeSpots = new List<int>();
+                for(int i = 0; i < playerBuilder.rooms[room].Count; i++) {
+                  if (builderUI.walkableTiles.Contains(playerBuilder.cellID[playerBuilder.rooms[room][i].z, playerBuilder.rooms[room][i].x, playerBuilder.rooms[room][i].y])) {
+                    if (playerBuilder.itemID[playerBuilder.rooms[room][i].z, playerBuilder.rooms[room][i].x, playerBuilder.rooms[room][i].y] == 0 || playerBuilder.itemID[playerBuilder.rooms[room][i].z, playerBuilder.rooms[room][i].x, playerBuilder.rooms[room][i].y] == 21) {
+                      freeSpots.Add(i);
                     }
                   }
                 }
-                if (goodB.Count > 0) {
-                  posm = new cord(playerBuilder.rooms[random][goodB[UnityEngine.Random.Range(0, goodB.Count)]], 0, 0, 0);
+                if (freeSpots.Count > 0) {
+                  spot = new cord(playerBuilder.rooms[room][freeSpots[UnityEngine.Random.Range(0, freeSpots.Count)]], 0, 0, 0);
                 }
               }
               cord[] emptyPath = new cord[0];
-              StartCoroutine(pathToLocation(posm, false, true, emptyPath));
+              StartCoroutine(pathToLocation(spot, false, true, emptyPath));
             }
             recreation = false;
             yield break;
@@ -1247,11 +1247,11 @@ public class meeple : MonoBehaviour {
   /// <summary>
   /// With no direction given, one of 0 to 3 is drawn at random.
   /// </summary>
-  public void flingIntoSpace(int d = -1) {
-    if (d == -1) {
-      d = UnityEngine.Random.Range(0, 4);
+  public void flingIntoSpace(int direction = -1) {
+    if (direction == -1) {
+      direction = UnityEngine.Random.Range(0, 4);
     }
-    StartCoroutine(spaceSpin(d));
+    StartCoroutine(spaceSpin(direction));
   }
 
   /// <summary>
@@ -1272,7 +1272,7 @@ public class meeple : MonoBehaviour {
     } if (direction == 3) {
       ty--;
     }
-    cord kill = new cord(p, tx, ty, 0);
+    cord exitCell = new cord(p, tx, ty, 0);
     if (indoors) {
       int roomid1 = currentRoomID();
       if (roomid1 != -1) {
@@ -1280,8 +1280,8 @@ public class meeple : MonoBehaviour {
         playerBuilder.osmosisRooms(roomid1, 0);
       }
     }
-    if (playerBuilder.itemID[kill.z, kill.x, kill.y] > 0) {
-      playerBuilder.animateItem(kill.x, kill.y, kill.z);
+    if (playerBuilder.itemID[exitCell.z, exitCell.x, exitCell.y] > 0) {
+      playerBuilder.animateItem(exitCell.x, exitCell.y, exitCell.z);
     }
     dead = true;
     dropTask("jumped out of an airlock");
@@ -1399,37 +1399,37 @@ public class meeple : MonoBehaviour {
         } else if (playerBuilder.cellID[there.z, there.x, there.y] != 0) {
 
           // Candidates are every demandable item whose full recipe is in stock.
-          List<int> options = new List<int>();
+          List<int> affordableItems = new List<int>();
           for(int i = 0; i < playerBuilder.anims.Length; i++) {
             if (!builderUI.nonDemandableItem.Contains(i)) {
-              bool v = true;
+              bool inStock = true;
               for(int j = 0; j < 16; j++) {
                 if (inventory.inv[j] < builderUI.itemRecipes[i, j] && builderUI.itemRecipes[i, j] > 0) {
-                  v = false;
+                  inStock = false;
                   break;
                 }
               }
-              if (v) {
-                options.Add(i);
+              if (inStock) {
+                affordableItems.Add(i);
               }
             }
           }
 
           int rotat = UnityEngine.Random.Range(0, 4);
-          int itemid = options.Count > 0 ? options[UnityEngine.Random.Range(0, options.Count)] : -1;
+          int itemid = affordableItems.Count > 0 ? affordableItems[UnityEngine.Random.Range(0, affordableItems.Count)] : -1;
           int[] cells = playerBuilder.self.GetAdjacentCellIDs(there.x, there.y, there.z);
           int[] items = playerBuilder.self.GetAdjacentItemIDs(there.x, there.y, there.z);
-          bool check = itemid != -1 && furniture.canBuild(items, cells, itemid, rotat);
-          if (!check) {
-            List<int> goods = new List<int>();
-            options.Remove(itemid);
-            for(int i = 0; i < options.Count; i++) {
-              if (furniture.canBuild(items, cells, options[i], rotat)) {
-                goods.Add(options[i]);
+          bool buildable = itemid != -1 && furniture.canBuild(items, cells, itemid, rotat);
+          if (!buildable) {
+            List<int> buildableItems = new List<int>();
+            affordableItems.Remove(itemid);
+            for(int i = 0; i < affordableItems.Count; i++) {
+              if (furniture.canBuild(items, cells, affordableItems[i], rotat)) {
+                buildableItems.Add(affordableItems[i]);
               }
             }
-            if (goods.Count > 0) {
-              itemid = goods[UnityEngine.Random.Range(0, goods.Count)];
+            if (buildableItems.Count > 0) {
+              itemid = buildableItems[UnityEngine.Random.Range(0, buildableItems.Count)];
             } else {
               itemid = -1;
             }
@@ -1717,35 +1717,34 @@ public class meeple : MonoBehaviour {
       performingTask = true;
       if (inAction == false && gettingNeed == false && dead == false) {
 
-        bool goodHere = false;
-        // goodHere becomes desiredIndoors, the side of the hull the work must be done from.
-        // Production roles (3 and above) always work indoors.
+        bool desiredIndoors = false;
+        // desiredIndoors is the side of the hull the work must be done from. Production roles (3
+        // and above) always work indoors.
         if (jobs[currentJob].role > 2) {
-          goodHere = true;
+          desiredIndoors = true;
         } else if (jobs[currentJob].newCellType == 0) {
           // Tile jobs are done from indoors when the target is walkable, and otherwise from
           // outside in a suit.
           if (pathfinding.checkCellWalkable(jobs[currentJob].pos)) {
-            goodHere = true;
+            desiredIndoors = true;
           } else {
-            goodHere = false;
+            desiredIndoors = false;
           }
         } else if (jobs[currentJob].newCellType == 2) {
           if (playerBuilder.itemID[jobs[currentJob].pos.z, jobs[currentJob].pos.x, jobs[currentJob].pos.y] != 0) {
-            goodHere = true;
+            desiredIndoors = true;
           } else {
-            goodHere = false;
+            desiredIndoors = false;
           }
         } else if (jobs[currentJob].newCellType == 1) {
           // Outdoor furniture has to be built from outside.
           if (builderUI.outdoorFurniture.Contains(jobs[currentJob].newCell)) {
-            goodHere = false;
+            desiredIndoors = false;
           } else {
-            goodHere = true;
+            desiredIndoors = true;
           }
         }
         cord toBuild = new cord(jobs[currentJob].pos, 0, 0, 0);
-        bool desiredIndoors = goodHere;
         bool hasTarget = false;
         cord[] adj = getImmediateAdjacents(jobs[currentJob].pos);
         // Being on the right side, the crew member is in place when it stands on any same-layer or
@@ -1790,8 +1789,7 @@ public class meeple : MonoBehaviour {
                   tx--;
                   ty++;
                 }
-                cord there = new cord(jobs[currentJob].pos, tx, ty, 0);
-                tiles.Add(there);
+                tiles.Add(new cord(jobs[currentJob].pos, tx, ty, 0));
               }
             }
             //get meep to target sides
@@ -1825,7 +1823,7 @@ public class meeple : MonoBehaviour {
                   findSuit(true);
                 }
               } else {
-                cord[] emptyPath = new cord[0];
+                cord[] path = new cord[0];
                 if (jobs[currentJob].newCellType == 1) {
                   List<cord> tiles = new List<cord>();
                   int[] blockedTiles = furniture.getBlockedIDs(jobs[currentJob].newCell, jobs[currentJob].rotation);
@@ -1854,26 +1852,25 @@ public class meeple : MonoBehaviour {
                         tx--;
                         ty++;
                       }
-                      cord there = new cord(jobs[currentJob].pos, tx, ty, 0);
-                      tiles.Add(there);
+                      tiles.Add(new cord(jobs[currentJob].pos, tx, ty, 0));
                     }
                   }
                   //get meep to target sides
                   if (tiles.Count > 0) {
                     // The path targets the anchor cell plus every footprint cell, so the nearest
                     // reachable side is used.
-                    cord[] tilesa = new cord[tiles.Count + 1];
-                    tilesa[0] = new cord(jobs[currentJob].pos, 0, 0, 0);
+                    cord[] targets = new cord[tiles.Count + 1];
+                    targets[0] = new cord(jobs[currentJob].pos, 0, 0, 0);
                     for(int i = 0; i < tiles.Count; i++) {
-                      tilesa[i+1] = new cord(tiles[i], 0, 0, 0);
+                      targets[i+1] = new cord(tiles[i], 0, 0, 0);
                     }
-                    emptyPath = pathfinding.getPath(p, tilesa, indoors, true);
+                    path = pathfinding.getPath(p, targets, indoors, true);
                   }
 
                 }
                 // With isTask set, a failed path drops the job. standOnCell false stops one cell
                 // short of the target.
-                StartCoroutine(pathToLocation(jobs[currentJob].pos, true, false, emptyPath));
+                StartCoroutine(pathToLocation(jobs[currentJob].pos, true, false, path));
               }
             } else if (indoors && !desiredIndoors) {
               if (suited) {
@@ -2199,7 +2196,7 @@ public class meeple : MonoBehaviour {
     }
 
     if(sp.Count > 0) {
-      cord[] emptyPath = new cord[0];
+      cord[] path = new cord[0];
 
       int dist = cord.distance(sp[0], p);
       int chosen = 0;
@@ -2231,8 +2228,8 @@ public class meeple : MonoBehaviour {
               new cord(sp[chosen], 0, 0, 0), 
               new cord(sp[chosen], tx, ty, 0)
             };
-            emptyPath = pathfinding.getPath(p, targs, true, false);
-            if (emptyPath.Length == 0) {
+            path = pathfinding.getPath(p, targs, true, false);
+            if (path.Length == 0) {
               // i = -1 restarts the scan at index 0 once the unreachable entry is removed.
               i = -1;
               dist = int.MaxValue;
@@ -2245,10 +2242,10 @@ public class meeple : MonoBehaviour {
       
 
       // The path is only computed indoors, so outdoors it stays empty and counts as no food found.
-      if (emptyPath.Length == 0) {
+      if (path.Length == 0) {
         foodDelay = foodDelay + 5;
       } else {
-        StartCoroutine(pathToLocation(sp[chosen], false, true, emptyPath));
+        StartCoroutine(pathToLocation(sp[chosen], false, true, path));
       }
     } else {
       foodDelay = foodDelay + 5;
@@ -2268,35 +2265,35 @@ public class meeple : MonoBehaviour {
     }
 
     if(sp.Count > 0) {
-      List<cord> master = new List<cord>();
+      List<cord> preferred = new List<cord>();
       for(int i = 0; i < sp.Count; i++) {
         if (role == 7) {
           for(int j = 0; j < playerBuilder.desks.Count; j++) {
             if (playerBuilder.rooms[playerBuilder.roomID[sp[i].z, sp[i].x, sp[i].y]].Contains(playerBuilder.desks[j])) {
-              master.Add(sp[i]);
+              preferred.Add(sp[i]);
               break;
             }
           }
         } else {
-          bool norm = true;
+          bool noDesk = true;
           for(int j = 0; j < playerBuilder.desks.Count; j++) {
             if (playerBuilder.rooms[playerBuilder.roomID[sp[i].z, sp[i].x, sp[i].y]].Contains(playerBuilder.desks[j])) {
-              norm = false;
+              noDesk = false;
               break;
             }
           }
-          if (norm) {
-            master.Add(sp[i]);
+          if (noDesk) {
+            preferred.Add(sp[i]);
           }
         }
       }
 
-      if (master.Count > 0) {
+      if (preferred.Count > 0) {
         sp.Clear();
-        sp.AddRange(master);
+        sp.AddRange(preferred);
       }
 
-      cord[] emptyPath = new cord[0];
+      cord[] path = new cord[0];
 
       int dist = cord.distance(sp[0], p);
       int chosen = 0;
@@ -2308,8 +2305,8 @@ public class meeple : MonoBehaviour {
         }
         if (i == sp.Count - 1) {
           if (indoors) {
-            emptyPath = pathfinding.getPath(p, sp[chosen], true, false);
-            if (emptyPath.Length == 0) {
+            path = pathfinding.getPath(p, sp[chosen], true, false);
+            if (path.Length == 0) {
               i = -1;
               dist = int.MaxValue;
               sp.RemoveAt(chosen);
@@ -2319,7 +2316,7 @@ public class meeple : MonoBehaviour {
         }
       }
 
-      if(emptyPath.Length == 0) {
+      if(path.Length == 0) {
         if (carriedFood >= 10) {
           runTimeLog.self.log("can't access seating", p);
           StartCoroutine(eatYourFood());
@@ -2327,7 +2324,7 @@ public class meeple : MonoBehaviour {
       } else {
         // The seat is reserved before walking so canSitAndEat rejects it for others.
         currentSeat = new cord(sp[chosen], 0, 0, 0);
-        StartCoroutine(pathToLocation(sp[chosen], false, true, emptyPath));
+        StartCoroutine(pathToLocation(sp[chosen], false, true, path));
       }
     } else {
       if (carriedFood >= 10) {
@@ -2349,14 +2346,14 @@ public class meeple : MonoBehaviour {
       
       for(int i = 0; i < playerBuilder.beds.Count; i++) {
         if (builderUI.sleepableFurniture.Contains(playerBuilder.itemID[playerBuilder.beds[i].z, playerBuilder.beds[i].x, playerBuilder.beds[i].y])) {
-          bool belongs = true;
+          bool free = true;
           for(int j = 0; j < meeps.Count; j++) {
             if (cord.same(meeps[j].currentBed, playerBuilder.beds[i])) {
-              belongs = false;
+              free = false;
               break;
             }
           }
-          if (belongs) {
+          if (free) {
             sp.Add(playerBuilder.beds[i]);
           }
         }      
@@ -2372,43 +2369,43 @@ public class meeple : MonoBehaviour {
 
     if(sp.Count > 0 || playerBuilder.cellInRange(ownedBed)) {
       if(!playerBuilder.cellInRange(ownedBed)) {
-        List<cord> master = new List<cord>();
+        List<cord> preferred = new List<cord>();
         for(int i = 0; i < sp.Count; i++) {
           if (role == 7) {
             for(int j = 0; j < playerBuilder.desks.Count; j++) {
               if (playerBuilder.rooms[playerBuilder.roomID[sp[i].z, sp[i].x, sp[i].y]].Contains(playerBuilder.desks[j])) {
-                master.Add(sp[i]);
+                preferred.Add(sp[i]);
                 break;
               }
             }
           } else {
-            bool norm = true;
+            bool noDesk = true;
             for(int j = 0; j < playerBuilder.desks.Count; j++) {
               if (playerBuilder.rooms[playerBuilder.roomID[sp[i].z, sp[i].x, sp[i].y]].Contains(playerBuilder.desks[j])) {
-                norm = false;
+                noDesk = false;
                 break;
               }
             }
-            if (norm) {
-              master.Add(sp[i]);
+            if (noDesk) {
+              preferred.Add(sp[i]);
             }
           }
         }
 
         if (role == 7) {
-          for(int i = 0; i < master.Count; i++) {
+          for(int i = 0; i < preferred.Count; i++) {
             // privateBed is indexed in parallel with beds, so the same position is used to look it
             // up.
-            if (playerBuilder.privateBed[playerBuilder.beds.IndexOf(master[i])]) {
-              bool t = true;
+            if (playerBuilder.privateBed[playerBuilder.beds.IndexOf(preferred[i])]) {
+              bool unowned = true;
               for(int j = 0; j < meeps.Count; j++) {
-                if (meeps[j] != this && cord.same(meeps[j].ownedBed, master[i])) {
-                  t = false;
+                if (meeps[j] != this && cord.same(meeps[j].ownedBed, preferred[i])) {
+                  unowned = false;
                   break;
                 }
               }
-              if (t) {
-                ownedBed = master[i];
+              if (unowned) {
+                ownedBed = preferred[i];
                 break;
               }
             }
@@ -2417,12 +2414,12 @@ public class meeple : MonoBehaviour {
 
         if (!playerBuilder.cellInRange(ownedBed)) {
 
-          if (master.Count > 0) {
+          if (preferred.Count > 0) {
             sp.Clear();
-            sp.AddRange(master);
+            sp.AddRange(preferred);
           }
 
-          cord[] emptyPath = new cord[0];
+          cord[] path = new cord[0];
 
           int dist = cord.distance(sp[0], p);
           int chosen = 0;
@@ -2437,12 +2434,12 @@ public class meeple : MonoBehaviour {
                 // The lighter pathfinder is tried first when the simpler-pathfinding option is on.
                 // The full pathfinder is only run if it finds nothing.
                 if (options.simplerPathfinding) {
-                  emptyPath = pathfinding.getLightPath(p, sp[chosen], true, false);
+                  path = pathfinding.getLightPath(p, sp[chosen], true, false);
                 }
-                if (emptyPath.Length == 0) {
-                  emptyPath = pathfinding.getPath(p, sp[chosen], true, false);
+                if (path.Length == 0) {
+                  path = pathfinding.getPath(p, sp[chosen], true, false);
                 }
-                if (emptyPath.Length == 0) {
+                if (path.Length == 0) {
                   i = -1;
                   dist = int.MaxValue;
                   sp.RemoveAt(chosen);
@@ -2451,28 +2448,28 @@ public class meeple : MonoBehaviour {
               }
             }
           }
-          if (emptyPath.Length == 0) {
+          if (path.Length == 0) {
             StartCoroutine(goToSleep());
           } else {
             currentBed = new cord(sp[chosen], 0, 0, 0);
-            StartCoroutine(pathToLocation(sp[chosen], false, true, emptyPath));
+            StartCoroutine(pathToLocation(sp[chosen], false, true, path));
           }
         }
       }
 
       if (playerBuilder.cellInRange(ownedBed)) {
-        cord[] emptyPath = new cord[0];
+        cord[] path = new cord[0];
         if (options.simplerPathfinding) {
-          emptyPath = pathfinding.getLightPath(p, ownedBed, true, false);
+          path = pathfinding.getLightPath(p, ownedBed, true, false);
         }
-        if (emptyPath.Length == 0) {
-          emptyPath = pathfinding.getPath(p, ownedBed, true, false);
+        if (path.Length == 0) {
+          path = pathfinding.getPath(p, ownedBed, true, false);
         }
-        if (emptyPath.Length == 0) {
+        if (path.Length == 0) {
           StartCoroutine(goToSleep());
         } else {
           currentBed = new cord(ownedBed, 0, 0, 0);
-          StartCoroutine(pathToLocation(ownedBed, false, true, emptyPath));
+          StartCoroutine(pathToLocation(ownedBed, false, true, path));
         }
       }
     } else {
@@ -2520,22 +2517,22 @@ public class meeple : MonoBehaviour {
         cs[i] = sp[i];
       }
 
-      cord[] emptyPath = new cord[0];
+      cord[] path = new cord[0];
       if (!indoors || options.simplerPathfinding) {
-        emptyPath = pathfinding.getLightPath(p, cs, indoors, false);
+        path = pathfinding.getLightPath(p, cs, indoors, false);
       }
-      if (indoors && emptyPath.Length == 0) {
-        emptyPath = pathfinding.getPath(p, cs, indoors, false);
+      if (indoors && path.Length == 0) {
+        path = pathfinding.getPath(p, cs, indoors, false);
       }
 
       // Outdoors, an empty path still starts pathToLocation, which then retries with its own
       // search.
-      if (emptyPath.Length == 0 && isJob && indoors) {
+      if (path.Length == 0 && isJob && indoors) {
         dropTask("can't access airlock");
       } else {
         // chosen is never updated, so the first candidate is passed as the end point. The
         // precomputed path decides the actual route.
-        StartCoroutine(pathToLocation(sp[chosen], isJob, true, emptyPath));
+        StartCoroutine(pathToLocation(sp[chosen], isJob, true, path));
       }
     } else if (isJob) {
       dropTask("can't find airlock");
@@ -2555,7 +2552,7 @@ public class meeple : MonoBehaviour {
     }
     if (sp.Count > 0) {
 
-      cord[] emptyPath = new cord[0];
+      cord[] path = new cord[0];
 
       int dist = cord.distance(sp[0], p);
       int chosen = 0;
@@ -2566,8 +2563,8 @@ public class meeple : MonoBehaviour {
           chosen = i;
         }
         if (i == sp.Count - 1) {
-          emptyPath = pathfinding.getPath(p, sp[chosen], true, false);
-          if (emptyPath.Length == 0) {
+          path = pathfinding.getPath(p, sp[chosen], true, false);
+          if (path.Length == 0) {
             i = -1;
             dist = int.MaxValue;
             sp.RemoveAt(chosen);
@@ -2576,10 +2573,10 @@ public class meeple : MonoBehaviour {
         }
       }
 
-      if (emptyPath.Length == 0 && isJob) {
+      if (path.Length == 0 && isJob) {
         dropTask("can't find suitrack");
-      } else if (emptyPath.Length > 0) {
-        StartCoroutine(pathToLocation(sp[chosen], isJob, true, emptyPath));
+      } else if (path.Length > 0) {
+        StartCoroutine(pathToLocation(sp[chosen], isJob, true, path));
       }
     } else if (isJob) {
       dropTask("can't find suitrack");
@@ -2634,10 +2631,10 @@ public class meeple : MonoBehaviour {
       dropTask("can't find path");
       yield break;
     } else {
-      int filthMoves = 0;
+      int skippedCells = 0;
       // standOnCell false skips the last path cell, so the crew member stops beside the target.
       if (!standOnCell) {
-        filthMoves = 1;
+        skippedCells = 1;
       }
       
       if (path.Length > 0) {
@@ -2648,7 +2645,7 @@ public class meeple : MonoBehaviour {
           aud.clip = Resources.Load("Audio/Meeple/jetpack") as AudioClip;
           aud.Play();
         }
-        for(int i = 0; i < path.Length - filthMoves; i++) {
+        for(int i = 0; i < path.Length - skippedCells; i++) {
           if (indoors && !dead) {
 
             bool valid = false;
@@ -2729,7 +2726,7 @@ public class meeple : MonoBehaviour {
                 // and times advances by 2, so a cell takes 12 passes. Only the final pass (times
                 // 23) moves a single step, which keeps the total at one cell when the count lands
                 // on it exactly.
-                int twice = (int)Time.timeScale - 1;
+                int extraSteps = (int)Time.timeScale - 1;
                 float wait = 0.02f;
                 float xa = x;
                 float ya = y;
@@ -2754,7 +2751,7 @@ public class meeple : MonoBehaviour {
                 if (playerBuilder.self.camFollowID == meepID) {
                   playerBuilder.self.camUpdate();
                 }
-                times += twice;
+                times += extraSteps;
                 yield return new WaitForSeconds(wait);
               }
 
@@ -2838,7 +2835,7 @@ public class meeple : MonoBehaviour {
               bool validZ = false;
 
               for(int times = 0; times < 12; times++) {
-                int twice = (int)Time.timeScale - 1;
+                int extraSteps = (int)Time.timeScale - 1;
                 float wait = 0.02f;
                 float xa = x;
                 float ya = y;
@@ -2860,7 +2857,7 @@ public class meeple : MonoBehaviour {
                 if (playerBuilder.self.camFollowID == meepID) {
                   playerBuilder.self.camUpdate();
                 }
-                times += twice;
+                times += extraSteps;
                 yield return new WaitForSeconds(wait);
               }
 
@@ -2998,7 +2995,7 @@ public class meeple : MonoBehaviour {
     bool validZ = false;
 
     for(int times = 0; times < 12; times++) {
-      int twice = (int)Time.timeScale - 1;
+      int extraSteps = (int)Time.timeScale - 1;
       float wait = 0.02f;
       float xa = x;
       float ya = y;
@@ -3021,7 +3018,7 @@ public class meeple : MonoBehaviour {
       if (playerBuilder.self.camFollowID == meepID) {
         playerBuilder.self.camUpdate();
       }
-      times += twice;
+      times += extraSteps;
       yield return new WaitForSeconds(wait);
     }
 
@@ -3118,7 +3115,7 @@ public class meeple : MonoBehaviour {
   IEnumerator idleWalk() {
     if (inAction == false) {
       inAction = true;
-      int num = UnityEngine.Random.Range(1, 4);
+      int steps = UnityEngine.Random.Range(1, 4);
       List<int> options = new List<int>();
       if (indoors) {
         if (checkCellWalkable(p.z, p.x+1, p.y)) {
@@ -3190,7 +3187,7 @@ public class meeple : MonoBehaviour {
         aud.Play();
       }
 
-      for(int i = 0; i < num; i++) {
+      for(int i = 0; i < steps; i++) {
         if (indoors) {
           bool valid = false;
           cord it = new cord(p, tx, ty, tz);
@@ -3266,7 +3263,7 @@ public class meeple : MonoBehaviour {
             bool validZ = false;
 
             for(int times = 0; times < 24; times++) {
-              int twice = (int)Time.timeScale - 1;
+              int extraSteps = (int)Time.timeScale - 1;
               float wait = 0.02f;
               float xa = x;
               float ya = y;
@@ -3290,7 +3287,7 @@ public class meeple : MonoBehaviour {
               if (playerBuilder.self.camFollowID == meepID) {
                 playerBuilder.self.camUpdate();
               }
-              times += twice;
+              times += extraSteps;
               yield return new WaitForSeconds(wait);
             }
 
@@ -3371,7 +3368,7 @@ public class meeple : MonoBehaviour {
             bool validZ = false;
 
             for(int times = 0; times < 12; times++) {
-              int twice = (int)Time.timeScale - 1;
+              int extraSteps = (int)Time.timeScale - 1;
               float wait = 0.02f;
               float xa = x;
               float ya = y;
@@ -3393,7 +3390,7 @@ public class meeple : MonoBehaviour {
               if (playerBuilder.self.camFollowID == meepID) {
                 playerBuilder.self.camUpdate();
               }
-              times += twice;
+              times += extraSteps;
               yield return new WaitForSeconds(wait);
             }
 
@@ -3588,12 +3585,12 @@ public class meeple : MonoBehaviour {
 }
 
   /// <summary>
-  /// Adds num and clamps happiness to 0 to 100. Dropping below 0 increments breakCount, and any
+  /// Adds amount and clamps happiness to 0 to 100. Dropping below 0 increments breakCount, and any
   /// result above 0 resets it, so breakCount counts consecutive hits at rock bottom. A hit that
   /// lands exactly on 0 leaves breakCount unchanged.
   /// </summary>
-  public void mood(int num, string reason) {
-    happiness += num;
+  public void mood(int amount, string reason) {
+    happiness += amount;
     if (happiness > 100) {
       happiness = 100;
     } else if (happiness < 0) {
@@ -3603,12 +3600,12 @@ public class meeple : MonoBehaviour {
       breakCount = 0;
     }
 
-    if (num > 0) {
+    if (amount > 0) {
       // Zero counts as negative here, so a 0 change is listed without a '+' and shows green only
       // through its leading digit.
-      moodReasons.Add("+"+num.ToString() + " "+ reason);
+      moodReasons.Add("+"+amount.ToString() + " "+ reason);
     } else {
-      moodReasons.Add(num.ToString() + " "+ reason);
+      moodReasons.Add(amount.ToString() + " "+ reason);
     }
     // Only the 8 newest reasons are kept, matching the 8 panel lines.
     if (moodReasons.Count > 8) {
@@ -3670,17 +3667,17 @@ public class meeple : MonoBehaviour {
   public void spawnPoop() {
     if (indoors && !dead) {
       bool alreadyHas = false;
-      int num = 0;
+      int jobIndex = 0;
       for(int j = 0; j < jobs.Count; j++) {
         if (jobs[j].role == 5 && cord.same(jobs[j].pos, p)) {
           alreadyHas = true;
-          num = j;
+          jobIndex = j;
           break;
         }
       }
       if (alreadyHas) {
-        if (jobs[num].progress < 200) {
-          jobs[num].progress += 40;
+        if (jobs[jobIndex].progress < 200) {
+          jobs[jobIndex].progress += 40;
         }
       } else {
         // A new waste job starts at progress 40, below the 50 needed for the dirty-environment

@@ -5,16 +5,16 @@ using UnityEngine;
 public partial class playerBuilder : MonoBehaviour
 {
     // called whenever something changes in a cell, and updates its scaffolding graphics.
-    public void updateJobCell(int num1, int num2, int num3, bool unsuspend = false)
+    public void updateJobCell(int x, int y, int z, bool unsuspend = false)
     {
         // The job grid sits just in front of the cell sprite. Layers further in front are offset
         // from this value.
-        Vector3 pos = getCellPosition(num1, num2, num3);
+        Vector3 pos = getCellPosition(x, y, z);
         pos.z -= 0.011f;
 
-        // The arrays are indexed [z, x, y], so dimension 1 bounds x (num1), dimension 2 bounds y
-        // (num2) and dimension 0 bounds z (num3).
-        if (num1 >= 0 && num1 < cellID.GetLength(1) && num2 >= 0 && num2 < cellID.GetLength(2) && num3 >= 0 && num3 < cellID.GetLength(0))
+        // The arrays are indexed [z, x, y], so dimension 1 bounds x, dimension 2 bounds y and
+        // dimension 0 bounds z.
+        if (x >= 0 && x < cellID.GetLength(1) && y >= 0 && y < cellID.GetLength(2) && z >= 0 && z < cellID.GetLength(0))
         {
             bool hasJobHere = false;
             int jobSpot = 0;
@@ -22,7 +22,7 @@ public partial class playerBuilder : MonoBehaviour
             // the search, so a later job of any other role on the same cell wins over it.
             for (int i = 0; i < meeple.jobs.Count; i++)
             {
-                if (meeple.jobs[i].pos.z == num3 && meeple.jobs[i].pos.x == num1 && meeple.jobs[i].pos.y ==num2 && meeple.jobs[i].role !=6)
+                if (meeple.jobs[i].pos.z == z && meeple.jobs[i].pos.x == x && meeple.jobs[i].pos.y ==y && meeple.jobs[i].role !=6)
                 {
                     hasJobHere = true;
                     jobSpot = i;
@@ -40,11 +40,11 @@ public partial class playerBuilder : MonoBehaviour
             }
 
             // if there's no job grid there, create it.
-            if (jobTiles[num3, num1, num2] == null)
+            if (jobTiles[z, x, y] == null)
             {
-                jobTiles[num3, num1, num2] = Instantiate(jobGridPrefab, pos, Quaternion.identity);
-                jobRens[num3, num1, num2] = jobTiles[num3, num1, num2].GetComponent<SpriteRenderer>();
-                jobRens[num3, num1, num2].enabled = false;
+                jobTiles[z, x, y] = Instantiate(jobGridPrefab, pos, Quaternion.identity);
+                jobRens[z, x, y] = jobTiles[z, x, y].GetComponent<SpriteRenderer>();
+                jobRens[z, x, y].enabled = false;
             }
 
             // if player is adding a new job or changing one, do stuff
@@ -59,10 +59,10 @@ public partial class playerBuilder : MonoBehaviour
             // if there's no job grid graphic there, take it away.
             if (!hasJobHere|| meeple.jobs[jobSpot].role == 3 || meeple.jobs[jobSpot].role == 4 || meeple.jobs[jobSpot].role == 6)
             {
-                jobRens[num3, num1, num2].enabled = false;
-                if (scaffold[num3, num1, num2] != null)
+                jobRens[z, x, y].enabled = false;
+                if (scaffold[z, x, y] != null)
                 {
-                    scaffold[num3, num1, num2].SetActive(false);
+                    scaffold[z, x, y].SetActive(false);
                 }
             }
             else
@@ -72,85 +72,85 @@ public partial class playerBuilder : MonoBehaviour
                 {
                     // Role 5 markers go back to the plain cell position with a smaller offset,
                     // which drops the roof offset applied above.
-                    pos = getCellPosition(num1, num2, num3);
+                    pos = getCellPosition(x, y, z);
                     pos.z -= .001f;
-                    jobRens[num3, num1, num2].enabled = true;
+                    jobRens[z, x, y].enabled = true;
                     // Progress picks one of four stages: 1–40, 41–80, 81–120 and above 120. At
                     // progress 0 or below the sprite is left as it was.
                     if (meeple.jobs[jobSpot].progress > 120)
                     {
-                        jobRens[num3, num1, num2].sprite = sprites.poops[3];
+                        jobRens[z, x, y].sprite = sprites.poops[3];
                     }
                     else if (meeple.jobs[jobSpot].progress > 80)
                     {
-                        jobRens[num3, num1, num2].sprite = sprites.poops[2];
+                        jobRens[z, x, y].sprite = sprites.poops[2];
                     }
                     else if (meeple.jobs[jobSpot].progress > 40)
                     {
-                        jobRens[num3, num1, num2].sprite = sprites.poops[1];
+                        jobRens[z, x, y].sprite = sprites.poops[1];
                     }
                     else if (meeple.jobs[jobSpot].progress > 0)
                     {
-                        jobRens[num3, num1, num2].sprite = sprites.poops[0];
+                        jobRens[z, x, y].sprite = sprites.poops[0];
                     }
                 }
                 else if (meeple.jobs[jobSpot].newCell == 0 && meeple.jobs[jobSpot].role < 3)
                 {
                     int jobType = meeple.jobs[jobSpot].newCellType;
-                    jobRens[num3, num1, num2].enabled = true;
+                    jobRens[z, x, y].enabled = true;
                     // Assigned jobs take priority over the suspended colour. Idle, unsuspended job
                     // types 0 and 1 are white, and all other types use idleColor.
                     if (meeple.jobs[jobSpot].assigned > 0)
                     {
-                        jobRens[num3, num1, num2].color = assignedColor;
+                        jobRens[z, x, y].color = assignedColor;
                     }
                     else if (!meeple.jobs[jobSpot].suspended)
                     {
                         if (jobType == 0 || jobType == 1)
                         {
-                            jobRens[num3, num1, num2].color = Color.white;
+                            jobRens[z, x, y].color = Color.white;
                         }
                         else
                         {
-                            jobRens[num3, num1, num2].color = idleColor;
+                            jobRens[z, x, y].color = idleColor;
                         }
                     }
                     else if (meeple.jobs[jobSpot].suspended)
                     {
-                        jobRens[num3, num1, num2].color = suspendedColor;
+                        jobRens[z, x, y].color = suspendedColor;
                     }
                     // use the appropriate sprite
                     if (jobType == 0)
                     {
-                        jobRens[num3, num1, num2].sprite = workSelector;
+                        jobRens[z, x, y].sprite = workSelector;
                     }
                     else if (jobType == 1)
                     {
-                        jobRens[num3, num1, num2].sprite = workSelectorItem;
+                        jobRens[z, x, y].sprite = workSelectorItem;
                     }
                     else if (jobType == 2)
                     {
-                        jobRens[num3, num1, num2].sprite = salvageSelector;
+                        jobRens[z, x, y].sprite = salvageSelector;
                     }
                     // Once work has started (progress below startingProgress), the selector
                     // becomes transparent and the scaffold shows progress instead.
                     if (meeple.jobs[jobSpot].progress < meeple.jobs[jobSpot].startingProgress)
                     {
-                        jobRens[num3, num1, num2].color = Color.clear;
+                        jobRens[z, x, y].color = Color.clear;
                     }
                 }
                 // build scaffold graphics on top of grid
                 if (meeple.jobs[jobSpot].role != 5)
                 {
                     // At this point a job exists and its role is not 3, 4, 6 or 5.
-                    updateScaffold(num1, num2, num3, hasJobHere, meeple.jobs[jobSpot]);
+                    updateScaffold(x, y, z, hasJobHere, meeple.jobs[jobSpot]);
                 }
             }
 
 
             // pos is reassigned for role 5, so the tile is moved on every call, not only when it
             // is created.
-            jobTiles[num3, num1, num2].transform.position = pos;
+            jobTiles[z, x, y].transform.position = pos;
         }
     }
 
@@ -158,10 +158,10 @@ public partial class playerBuilder : MonoBehaviour
     /// Draws the scaffold sprite for a job's cell, plus the cells a furniture piece blocks. The
     /// keep argument is not read here.
     /// </summary>
-    public void updateScaffold(int num1, int num2, int num3, bool keep, job jobHere)
+    public void updateScaffold(int x, int y, int z, bool keep, job jobHere)
     {
         // initialize two things just in case
-        Vector3 pos = getCellPosition(num1, num2, num3);
+        Vector3 pos = getCellPosition(x, y, z);
         // The scaffold sits in front of the job grid, which is at -0.011. The roof offset matches
         // the one used for job markers.
         pos.z -= 0.005f;
@@ -171,14 +171,14 @@ public partial class playerBuilder : MonoBehaviour
         }
 
         // if it's not pointing at a scaffolding graphics setting, make one
-        if (scaffold[num3, num1, num2] == null)
+        if (scaffold[z, x, y] == null)
         {
-            scaffold[num3, num1, num2] = Instantiate(furniturePrefab, pos, Quaternion.identity);
-            scaffoldRens[num3, num1, num2] = scaffold[num3, num1, num2].GetComponent<SpriteRenderer>();
+            scaffold[z, x, y] = Instantiate(furniturePrefab, pos, Quaternion.identity);
+            scaffoldRens[z, x, y] = scaffold[z, x, y].GetComponent<SpriteRenderer>();
         }
 
         // set the position on top of the jobTile
-        scaffold[num3, num1, num2].transform.position = pos;
+        scaffold[z, x, y].transform.position = pos;
 
         // use a scale of 25% to get closer to the desired graphic
         int scale = (int)((jobHere.startingProgress - jobHere.progress) / (jobHere.startingProgress / 100f));
@@ -228,7 +228,7 @@ public partial class playerBuilder : MonoBehaviour
         else if (jobHere.newCellType == 2)
         {
             // glass
-            int cur = cellID[num3, num1, num2];
+            int cur = cellID[z, x, y];
             // don't do anything for the insulated glass cases - they don't cost materials
             if (cur > 4 && cur < 9)
             {
@@ -269,31 +269,31 @@ public partial class playerBuilder : MonoBehaviour
         if (set == -1)
         {
             // if there's no scaffold set, don't display it.
-            scaffoldRens[num3, num1, num2].sprite = null;
+            scaffoldRens[z, x, y].sprite = null;
             // Furniture with no scaffold stage yet shows a ghost preview instead. The ghost index
             // assumes 4 sprites per item, one per rotation, and newCell counts from 1. For
             // example, newCell 3 with rotation 2 uses ghost 10. The ghost is placed further
             // forward than the scaffold.
             if (jobHere.newCellType == 1)
             {
-                scaffoldRens[num3, num1, num2].sprite = sprites.ghosts[((jobHere.newCell - 1) * 4) + jobHere.rotation];
+                scaffoldRens[z, x, y].sprite = sprites.ghosts[((jobHere.newCell - 1) * 4) + jobHere.rotation];
                 pos.z -= 0.05f;
-                scaffold[num3, num1, num2].transform.position = pos;
+                scaffold[z, x, y].transform.position = pos;
             }
         }
         else
         {
-            scaffoldRens[num3, num1, num2].sprite = sprites.scaffolding[set];
+            scaffoldRens[z, x, y].sprite = sprites.scaffolding[set];
         }
 
         // turn it off if it's been complete for too long
         if (scale >= 100)
         {
-            scaffold[num3, num1, num2].SetActive(false);
+            scaffold[z, x, y].SetActive(false);
         }
         else
         {
-            scaffold[num3, num1, num2].SetActive(true);
+            scaffold[z, x, y].SetActive(true);
         }
 
         // I'm creating scaffolding over all blocked IDs to look better.
@@ -309,46 +309,46 @@ public partial class playerBuilder : MonoBehaviour
             {
                 if (ids[i] != -1 && ids[i] != 0 && ids[i] != 9 && ids[i] != 10 && ids[i] != 11)
                 {
-                    int x = 0;
-                    int y = 0;
+                    int dx = 0;
+                    int dy = 0;
                     // regardless of z offset is not handled
                     if (i == 0)
                     {
-                        x += 1;
-                        y -= 1;
+                        dx += 1;
+                        dy -= 1;
                     }
                     else if (i == 1)
                     {
-                        x += 1;
+                        dx += 1;
                     }
                     else if (i == 2)
                     {
-                        x += 1;
-                        y += 1;
+                        dx += 1;
+                        dy += 1;
                     }
                     else if (i == 3)
                     {
-                        y -= 1;
+                        dy -= 1;
                     }
                     else if (i == 4)
                     {
-                        y += 1;
+                        dy += 1;
                     }
                     else if (i == 5)
                     {
-                        x -= 1;
-                        y -= 1;
+                        dx -= 1;
+                        dy -= 1;
                     }
                     else if (i == 6)
                     {
-                        x -= 1;
+                        dx -= 1;
                     }
                     else if (i == 7)
                     {
-                        x -= 1;
-                        y += 1;
+                        dx -= 1;
+                        dy += 1;
                     }
-                    cord cor = new cord(jobHere.pos, x, y);
+                    cord cor = new cord(jobHere.pos, dx, dy);
                     neighbors.Add(cor);
                 }
             }

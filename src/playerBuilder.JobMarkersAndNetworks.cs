@@ -391,14 +391,14 @@ public partial class playerBuilder : MonoBehaviour
     }
 
     // OXYGEN - Oxygen is divided and lost to other rooms at a rate per cell to simulate diffusion.
-    public static void osmosisRooms(int num1, int num2)
+    public static void osmosisRooms(int roomA, int roomB)
     {
         // Room 0 is treated as open space. Any connection to it empties both rooms, and during the
         // tutorial it triggers the oxygen popup once.
-        if (num1 == 0 || num2 == 0)
+        if (roomA == 0 || roomB == 0)
         {
-            roomOxygen[num1] = 0;
-            roomOxygen[num2] = 0;
+            roomOxygen[roomA] = 0;
+            roomOxygen[roomB] = 0;
             if(tutorial.doingTutorial && !tutorial.showOxygen)
             {
                 tutorial.showOxygen = true;
@@ -408,28 +408,28 @@ public partial class playerBuilder : MonoBehaviour
         else
         {
             // the diffusion rate this takes depends on the percentage difference between them
-            float diff = Mathf.Abs((roomOxygen[num1] / (10 * rooms[num1].Count / 100f) - roomOxygen[num2] / (10 * rooms[num2].Count / 100f)) / 10f);
+            float diff = Mathf.Abs((roomOxygen[roomA] / (10 * rooms[roomA].Count / 100f) - roomOxygen[roomB] / (10 * rooms[roomB].Count / 100f)) / 10f);
             if (diff != 0)
             {
-                float totAir = (float)(roomOxygen[num1] + roomOxygen[num2]) / (rooms[num1].Count + rooms[num2].Count);
-                roomOxygen[num1] = (int)(((float)rooms[num1].Count) * totAir);
-                roomOxygen[num2] = (int)(((float)rooms[num2].Count) * totAir);
+                float totAir = (float)(roomOxygen[roomA] + roomOxygen[roomB]) / (rooms[roomA].Count + rooms[roomB].Count);
+                roomOxygen[roomA] = (int)(rooms[roomA].Count * totAir);
+                roomOxygen[roomB] = (int)(rooms[roomB].Count * totAir);
                 // Clamps each room to 0 .. 10 per cell.
-                if (roomOxygen[num1] < 0)
+                if (roomOxygen[roomA] < 0)
                 {
-                    roomOxygen[num1] = 0;
+                    roomOxygen[roomA] = 0;
                 }
-                if (roomOxygen[num1] > rooms[num1].Count * 10)
+                if (roomOxygen[roomA] > rooms[roomA].Count * 10)
                 {
-                    roomOxygen[num1] = rooms[num1].Count * 10;
+                    roomOxygen[roomA] = rooms[roomA].Count * 10;
                 }
-                if (roomOxygen[num2] < 0)
+                if (roomOxygen[roomB] < 0)
                 {
-                    roomOxygen[num2] = 0;
+                    roomOxygen[roomB] = 0;
                 }
-                if (roomOxygen[num2] > rooms[num2].Count * 10)
+                if (roomOxygen[roomB] > rooms[roomB].Count * 10)
                 {
-                    roomOxygen[num2] = rooms[num2].Count * 10;
+                    roomOxygen[roomB] = rooms[roomB].Count * 10;
                 }
             }
         }
@@ -440,25 +440,25 @@ public partial class playerBuilder : MonoBehaviour
     public void removeCellFromRoom(cord pos)
     {
         // The cell's roomID is left unchanged, so callers must reassign it.
-        int num = roomID[pos.z, pos.x, pos.y];
-        rooms[num].Remove(pos);
-        if (roomOxygen[num] < 0) roomOxygen[num] = 0;
+        int room = roomID[pos.z, pos.x, pos.y];
+        rooms[room].Remove(pos);
+        if (roomOxygen[room] < 0) roomOxygen[room] = 0;
     }
 
-    public void addCellToRoom(cord pos, int num)
+    public void addCellToRoom(cord pos, int room)
     {
         // Cells outside the main range are never put in a room. A cell already listed is not added
         // twice, and its roomID is not rewritten in that case.
         if (!cellInMainRange(pos)) return;
         bool ok = false;
-        for (int i = 0; i < rooms[num].Count; i++)
+        for (int i = 0; i < rooms[room].Count; i++)
         {
-            if (cord.same(pos, rooms[num][i])) ok = true;
+            if (cord.same(pos, rooms[room][i])) ok = true;
         }
         if (!ok)
         {
-            rooms[num].Add(pos);
-            roomID[pos.z, pos.x, pos.y] = num;
+            rooms[room].Add(pos);
+            roomID[pos.z, pos.x, pos.y] = room;
         }
     }
 
@@ -475,7 +475,7 @@ public partial class playerBuilder : MonoBehaviour
         pos = System.Array.FindAll(pos, cellInRange);
 
         // save the breath amount of air
-        float perc = (float)roomOxygen[roomTarget] / ((float)(rooms[roomTarget].Count * 10) * .01f) * .01f;
+        float perc = roomOxygen[roomTarget] / (rooms[roomTarget].Count * 10 * .01f) * .01f;
 
         // remove references to it from other cells
         for (int i = 0; i < pos.Length; i++)
@@ -508,10 +508,10 @@ public partial class playerBuilder : MonoBehaviour
         roomOxygen[roomTarget] = (int)((rooms[roomTarget].Count * 10) * perc);
         for (int i = 1; i < pos.Length; i++)
         {
-            int num = roomID[pos[i].z, pos[i].x, pos[i].y];
-            if (num != roomTarget)
+            int room = roomID[pos[i].z, pos[i].x, pos[i].y];
+            if (room != roomTarget)
             {
-                roomOxygen[num] = (int)((rooms[num].Count * 10) * perc);
+                roomOxygen[room] = (int)((rooms[room].Count * 10) * perc);
             }
         }
 
@@ -735,14 +735,14 @@ public partial class playerBuilder : MonoBehaviour
     /// Capacity is recounted from scratch, at 50 per high-power battery. For example, 3 batteries
     /// give 150.
     /// </summary>
-    private void updateHighCircuitCapacity(int num)
+    private void updateHighCircuitCapacity(int circuit)
     {
-        maxHighPower[num] = 0;
-        for (int i = 0; i < highCircuits[num].Count; i++)
+        maxHighPower[circuit] = 0;
+        for (int i = 0; i < highCircuits[circuit].Count; i++)
         {
-            if (builderUI.highBatteryFurniture.Contains(itemID[highCircuits[num][i].z, highCircuits[num][i].x, highCircuits[num][i].y]))
+            if (builderUI.highBatteryFurniture.Contains(itemID[highCircuits[circuit][i].z, highCircuits[circuit][i].x, highCircuits[circuit][i].y]))
             {
-                maxHighPower[num] += 50;
+                maxHighPower[circuit] += 50;
             }
         }
     }
@@ -750,14 +750,14 @@ public partial class playerBuilder : MonoBehaviour
     /// <summary>
     /// Capacity is recounted from scratch, at 100 per fuel processor on the line.
     /// </summary>
-    private void updateFuelCapacity(int num)
+    private void updateFuelCapacity(int line)
     {
-        maxFuel[num] = 0;
-        for (int i = 0; i < fuelLines[num].Count; i++)
+        maxFuel[line] = 0;
+        for (int i = 0; i < fuelLines[line].Count; i++)
         {
-            if (builderUI.fuelProcessor.Contains(itemID[fuelLines[num][i].z, fuelLines[num][i].x, fuelLines[num][i].y]))
+            if (builderUI.fuelProcessor.Contains(itemID[fuelLines[line][i].z, fuelLines[line][i].x, fuelLines[line][i].y]))
             {
-                maxFuel[num] += 100;
+                maxFuel[line] += 100;
             }
         }
     }
@@ -765,14 +765,14 @@ public partial class playerBuilder : MonoBehaviour
     /// <summary>
     /// Capacity is recounted from scratch, at 50 per battery on the circuit.
     /// </summary>
-    private void updateCircuitCapacity(int num)
+    private void updateCircuitCapacity(int circuit)
     {
-        maxPower[num] = 0;
-        for (int i = 0; i < circuits[num].Count; i++)
+        maxPower[circuit] = 0;
+        for (int i = 0; i < circuits[circuit].Count; i++)
         {
-            if (builderUI.batteryFurniture.Contains(itemID[circuits[num][i].z, circuits[num][i].x, circuits[num][i].y]))
+            if (builderUI.batteryFurniture.Contains(itemID[circuits[circuit][i].z, circuits[circuit][i].x, circuits[circuit][i].y]))
             {
-                maxPower[num] += 50;
+                maxPower[circuit] += 50;
             }
         }
     }
@@ -839,23 +839,23 @@ public partial class playerBuilder : MonoBehaviour
     /// Oxygen is added without clamping to capacity. Room numbers are not checked, so passing the
     /// same number twice would clear the room.
     /// </summary>
-    public void mergeRooms(int num1, int num2)
+    public void mergeRooms(int target, int source)
     {
-        roomOxygen[num1] += roomOxygen[num2];
-        for (int i = 0; i < rooms[num2].Count; i++)
+        roomOxygen[target] += roomOxygen[source];
+        for (int i = 0; i < rooms[source].Count; i++)
         {
-            // Contains keeps duplicate cells out of num1. The roomID loop then covers every cell
-            // of num2, including those already present.
-            if (!rooms[num1].Contains(rooms[num2][i]))
+            // Contains keeps duplicate cells out of target. The roomID loop then covers every cell
+            // of source, including those already present.
+            if (!rooms[target].Contains(rooms[source][i]))
             {
-                rooms[num1].Add(rooms[num2][i]);
+                rooms[target].Add(rooms[source][i]);
             }
         }
-        for (int i = 0; i < rooms[num2].Count; i++)
+        for (int i = 0; i < rooms[source].Count; i++)
         {
-            roomID[rooms[num2][i].z, rooms[num2][i].x, rooms[num2][i].y] = num1;
+            roomID[rooms[source][i].z, rooms[source][i].x, rooms[source][i].y] = target;
         }
-        rooms[num2].Clear();
+        rooms[source].Clear();
         int numEmpty = 0;
         for (int i = 0; i < rooms.Count; i++)
         {
@@ -868,28 +868,28 @@ public partial class playerBuilder : MonoBehaviour
         }
     }
 
-    public void mergeFuelLines(int num1, int num2)
+    public void mergeFuelLines(int target, int source)
     {
         // Merging a line into itself or into id 0 does nothing. The empty-slot check and capacity
         // update below still run.
-        if (num1 != num2 && num1 != 0 && num2 != 0)
+        if (target != source && target != 0 && source != 0)
         {
-            fuelAmount[num1] += fuelAmount[num2];
-            fuelAmount[num2] = 0;
-            // The recount happens only at the end, so the clamp adds num2's capacity to num1's.
-            if (fuelAmount[num1] > maxFuel[num1] + maxFuel[num2])
+            fuelAmount[target] += fuelAmount[source];
+            fuelAmount[source] = 0;
+            // The recount happens only at the end, so the clamp adds source's capacity to target's.
+            if (fuelAmount[target] > maxFuel[target] + maxFuel[source])
             {
-                fuelAmount[num1] = maxFuel[num1] + maxFuel[num2];
+                fuelAmount[target] = maxFuel[target] + maxFuel[source];
             }
-            for (int i = 0; i < fuelLines[num2].Count; i++)
+            for (int i = 0; i < fuelLines[source].Count; i++)
             {
-                fuellineID[fuelLines[num2][i].z, fuelLines[num2][i].x, fuelLines[num2][i].y] = num1;
+                fuellineID[fuelLines[source][i].z, fuelLines[source][i].x, fuelLines[source][i].y] = target;
             }
-            for (int i = 0; i < fuelLines[num2].Count; i++)
+            for (int i = 0; i < fuelLines[source].Count; i++)
             {
-                fuelLines[num1].Add(fuelLines[num2][i]);
+                fuelLines[target].Add(fuelLines[source][i]);
             }
-            fuelLines[num2].Clear();
+            fuelLines[source].Clear();
         }
         int count = 0;
         for (int i = 0; i < fuelLines.Count; i++)
@@ -903,29 +903,29 @@ public partial class playerBuilder : MonoBehaviour
         }
         else
         {
-            updateFuelCapacity(num1);
+            updateFuelCapacity(target);
         }
     }
 
-    public void mergeHighCircuits(int num1, int num2)
+    public void mergeHighCircuits(int target, int source)
     {
-        if (num1 != num2 && num1 != 0 && num2 != 0)
+        if (target != source && target != 0 && source != 0)
         {
-            highCircuitPower[num1] += highCircuitPower[num2];
-            highCircuitPower[num2] = 0;
-            if (highCircuitPower[num1] > maxHighPower[num1] + maxHighPower[num2])
+            highCircuitPower[target] += highCircuitPower[source];
+            highCircuitPower[source] = 0;
+            if (highCircuitPower[target] > maxHighPower[target] + maxHighPower[source])
             {
-                highCircuitPower[num1] = maxHighPower[num1] + maxHighPower[num2];
+                highCircuitPower[target] = maxHighPower[target] + maxHighPower[source];
             }
-            for (int i = 0; i < highCircuits[num2].Count; i++)
+            for (int i = 0; i < highCircuits[source].Count; i++)
             {
-                highCircuitID[highCircuits[num2][i].z, highCircuits[num2][i].x, highCircuits[num2][i].y] = num1;
+                highCircuitID[highCircuits[source][i].z, highCircuits[source][i].x, highCircuits[source][i].y] = target;
             }
-            for (int i = 0; i < highCircuits[num2].Count; i++)
+            for (int i = 0; i < highCircuits[source].Count; i++)
             {
-                highCircuits[num1].Add(highCircuits[num2][i]);
+                highCircuits[target].Add(highCircuits[source][i]);
             }
-            highCircuits[num2].Clear();
+            highCircuits[source].Clear();
         }
         int count = 0;
         for (int i = 0; i < highCircuits.Count; i++)
@@ -938,29 +938,29 @@ public partial class playerBuilder : MonoBehaviour
         }
         else
         {
-            updateHighCircuitCapacity(num1);
+            updateHighCircuitCapacity(target);
         }
     }
 
-    public void mergeCircuits(int num1, int num2)
+    public void mergeCircuits(int target, int source)
     {
-        if (num1 != num2 && num1 != 0 && num2 != 0)
+        if (target != source && target != 0 && source != 0)
         {
-            circuitPower[num1] += circuitPower[num2];
-            circuitPower[num2] = 0;
-            if (circuitPower[num1] > maxPower[num1] + maxPower[num2])
+            circuitPower[target] += circuitPower[source];
+            circuitPower[source] = 0;
+            if (circuitPower[target] > maxPower[target] + maxPower[source])
             {
-                circuitPower[num1] = maxPower[num1] + maxPower[num2];
+                circuitPower[target] = maxPower[target] + maxPower[source];
             }
-            for (int i = 0; i < circuits[num2].Count; i++)
+            for (int i = 0; i < circuits[source].Count; i++)
             {
-                circuitID[circuits[num2][i].z, circuits[num2][i].x, circuits[num2][i].y] = num1;
+                circuitID[circuits[source][i].z, circuits[source][i].x, circuits[source][i].y] = target;
             }
-            for (int i = 0; i < circuits[num2].Count; i++)
+            for (int i = 0; i < circuits[source].Count; i++)
             {
-                circuits[num1].Add(circuits[num2][i]);
+                circuits[target].Add(circuits[source][i]);
             }
-            circuits[num2].Clear();
+            circuits[source].Clear();
         }
         int count = 0;
         for (int i = 0; i < circuits.Count; i++)
@@ -973,7 +973,7 @@ public partial class playerBuilder : MonoBehaviour
         }
         else
         {
-            updateCircuitCapacity(num1);
+            updateCircuitCapacity(target);
         }
     }
 

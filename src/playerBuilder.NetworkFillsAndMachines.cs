@@ -23,17 +23,17 @@ public partial class playerBuilder : MonoBehaviour {
         highCircuitID = new int[32, 64, 64];
         // Only x and y from 16 to 47 are scanned, so wires outside that middle band are never
         // seeded by this rebuild.
-        for (int i = 0; i < cellID.GetLength(0); i++)
+        for (int z = 0; z < cellID.GetLength(0); z++)
         {
-            for (int j = 16; j < 48; j++)
+            for (int x = 16; x < 48; x++)
             {
-                for (int k = 16; k < 48; k++)
+                for (int y = 16; y < 48; y++)
                 {
                     // The ID check stops a cell already reached by an earlier flood fill from
                     // starting a second, duplicate circuit.
-                    if (builderUI.highEnergyFurniture.Contains(itemID[i, j, k])&&highCircuitID[i,j,k]==0)
+                    if (builderUI.highEnergyFurniture.Contains(itemID[z, x, y])&&highCircuitID[z,x,y]==0)
                     {
-                        collateHighCircuit(new cord(j, k, i));
+                        collateHighCircuit(new cord(x, y, z));
                     }
                 }
             }
@@ -51,15 +51,15 @@ public partial class playerBuilder : MonoBehaviour {
         fuelAmount.Add(0);
         maxFuel.Add(0);
         fuellineID = new int[32, 64, 64];
-        for (int i = 0; i < cellID.GetLength(0); i++)
+        for (int z = 0; z < cellID.GetLength(0); z++)
         {
-            for (int j = 16; j < 48; j++)
+            for (int x = 16; x < 48; x++)
             {
-                for (int k = 16; k < 48; k++)
+                for (int y = 16; y < 48; y++)
                 {
-                    if (builderUI.fuelfurniture.Contains(itemID[i, j, k]) && fuellineID[i, j, k] == 0)
+                    if (builderUI.fuelfurniture.Contains(itemID[z, x, y]) && fuellineID[z, x, y] == 0)
                     {
-                        collateFuel(new cord(j, k, i));
+                        collateFuel(new cord(x, y, z));
                     }
                 }
             }
@@ -67,12 +67,12 @@ public partial class playerBuilder : MonoBehaviour {
 
     }
     //HIGHLIGHTING
-    void showRoom(int num,float percent)
+    void showRoom(int room,float percent)
     {
         // percent is expected in 0..100. For example, 75 gives percG = 0.45 and percR = 0.15, so
         // the tint is (0.45, 0.3, 0.75). At 0 the room is fully red-shifted; at 100 it is fully
         // blue-shifted.
-        hoveringOnRoom = num;
+        hoveringOnRoom = room;
         // The counter runs from 0 to 40 and wraps. Breached tiles are bright for counts 21..40 and
         // dim for 0..20, so they blink once per 41 calls.
         repairFlashCount++;
@@ -82,11 +82,11 @@ public partial class playerBuilder : MonoBehaviour {
         }
         float percG = 0.6f * (percent * 0.01f);
         float percR = 0.6f * (1 - (percent * 0.01f));
-        for (int i = 0; i < rooms[num].Count; i++)
+        for (int i = 0; i < rooms[room].Count; i++)
         {
             // This builds a copy of the stored cell with zero offset. The grids are indexed [z, x,
             // y].
-            cord c = new cord(rooms[num][i],0,0,0);
+            cord c = new cord(rooms[room][i],0,0,0);
             Color col = new Color(0.3f + percR , 0.3f, 0.3f + percG, 1f);
             if (breachedTile[c.z, c.x, c.y])
             {
@@ -111,12 +111,12 @@ public partial class playerBuilder : MonoBehaviour {
 
         
     }
-    void showCircuit(int num)
+    void showCircuit(int circuit)
     {
-        hoveringOnCircuit = num;
-        for (int i = 0; i < circuits[num].Count; i++)
+        hoveringOnCircuit = circuit;
+        for (int i = 0; i < circuits[circuit].Count; i++)
         {
-            cord c = new cord(circuits[num][i], 0, 0, 0);
+            cord c = new cord(circuits[circuit][i], 0, 0, 0);
             Color col = new Color(0.9f, 0.6f, 0.4f, 1f);
             // A circuit cell can hold a conducting item, a conducting tile, or both. Each is
             // tinted only if it conducts, so non-wire items on a powered floor keep their colour.
@@ -134,12 +134,12 @@ public partial class playerBuilder : MonoBehaviour {
             }
         }
     }
-    void showHighCircuit(int num)
+    void showHighCircuit(int circuit)
     {
-        hoveringOnHighCircuit = num;
-        for (int i = 0; i < highCircuits[num].Count; i++)
+        hoveringOnHighCircuit = circuit;
+        for (int i = 0; i < highCircuits[circuit].Count; i++)
         {
-            cord c = new cord(highCircuits[num][i], 0, 0, 0);
+            cord c = new cord(highCircuits[circuit][i], 0, 0, 0);
             Color col = new Color(0.2f, 0.4f, 0.9f, 1f);
             if (builderUI.highEnergyFurniture.Contains(itemID[c.z, c.x, c.y]))
             {
@@ -148,12 +148,12 @@ public partial class playerBuilder : MonoBehaviour {
             }
         }
     }
-    void showFuelLine(int num)
+    void showFuelLine(int line)
     {
-        hoveringOnFuelLine = num;
-        for (int i = 0; i < fuelLines[num].Count; i++)
+        hoveringOnFuelLine = line;
+        for (int i = 0; i < fuelLines[line].Count; i++)
         {
-            cord c = new cord(fuelLines[num][i], 0, 0, 0);
+            cord c = new cord(fuelLines[line][i], 0, 0, 0);
             Color col = new Color(0.8f, 0.1f, 0.8f, 1f);
             if (builderUI.fuelfurniture.Contains(itemID[c.z, c.x, c.y]))
             {
@@ -162,15 +162,15 @@ public partial class playerBuilder : MonoBehaviour {
             }
         }
     }
-    void hideRoom(int num)
+    void hideRoom(int room)
     {
         hoveringOnRoom = -1;
         // Clearing currentRoom together with the hover index leaves no room selected once the
         // highlight is removed.
         currentRoom = 0;
-        for (int i = 0; i < rooms[num].Count; i++)
+        for (int i = 0; i < rooms[room].Count; i++)
         {
-            cord c = new cord(rooms[num][i],0,0,0);
+            cord c = new cord(rooms[room][i],0,0,0);
             Color col = Color.white;
             col.a = tileRens[c.z, c.x, c.y].color.a;
             tileRens[c.z, c.x, c.y].color = col;
@@ -178,13 +178,13 @@ public partial class playerBuilder : MonoBehaviour {
             roofRens[c.z, c.x, c.y].color = col;
         }
     }
-    void hideCircuit(int num)
+    void hideCircuit(int circuit)
     {
         hoveringOnCircuit = -1;
         currentCircuit = 0;
-        for (int i = 0; i < circuits[num].Count; i++)
+        for (int i = 0; i < circuits[circuit].Count; i++)
         {
-            cord c = new cord(circuits[num][i], 0, 0, 0);
+            cord c = new cord(circuits[circuit][i], 0, 0, 0);
             // Color.white restores the untinted sprite. The tests must match showCircuit so
             // exactly the renderers that were tinted are reset.
             Color col = Color.white;
@@ -202,13 +202,13 @@ public partial class playerBuilder : MonoBehaviour {
             }
         }
     }
-    void hideHighCircuit(int num)
+    void hideHighCircuit(int circuit)
     {
         hoveringOnHighCircuit = -1;
         currentHighCircuit = 0;
-        for (int i = 0; i < highCircuits[num].Count; i++)
+        for (int i = 0; i < highCircuits[circuit].Count; i++)
         {
-            cord c = new cord(highCircuits[num][i], 0, 0, 0);
+            cord c = new cord(highCircuits[circuit][i], 0, 0, 0);
             Color col = Color.white;
             if (builderUI.highEnergyFurniture.Contains(itemID[c.z, c.x, c.y]))
             {
@@ -217,13 +217,13 @@ public partial class playerBuilder : MonoBehaviour {
             }
         }
     }
-    void hideFuelLine(int num)
+    void hideFuelLine(int line)
     {
         hoveringOnFuelLine = -1;
         currentFuelLine = 0;
-        for (int i = 0; i < fuelLines[num].Count; i++)
+        for (int i = 0; i < fuelLines[line].Count; i++)
         {
-            cord c = new cord(fuelLines[num][i], 0, 0, 0);
+            cord c = new cord(fuelLines[line][i], 0, 0, 0);
             Color col = Color.white;
             if (builderUI.fuelfurniture.Contains(itemID[c.z, c.x, c.y]))
             {
@@ -442,7 +442,7 @@ public partial class playerBuilder : MonoBehaviour {
     }
 
 
-    void collateFuel(cord start, int reuseCircuitID = 0)
+    void collateFuel(cord start, int reuseLineID = 0)
     {
         if (builderUI.fuelfurniture.Contains(itemID[start.z, start.x, start.y])) //must be a fuel line furniture to do this
         {
@@ -455,9 +455,9 @@ public partial class playerBuilder : MonoBehaviour {
             // A new line takes the next index. A reused number must already exist in fuelLines,
             // fuelAmount and maxFuel.
             int linNum = fuelLines.Count;
-            if (reuseCircuitID != 0) //manual setting of fuel line number
+            if (reuseLineID != 0) //manual setting of fuel line number
             {
-                linNum = reuseCircuitID;
+                linNum = reuseLineID;
             }
             else //create new space in array
             {
@@ -618,7 +618,7 @@ public partial class playerBuilder : MonoBehaviour {
             playerSet = true;
         }
         bool jobHere = false;
-        int jobCount = 0;
+        int jobIndex = 0;
         for (int i = 0; i < meeple.jobs.Count; i++)
         {
             // Jobs with role 5 or 6 are ignored here. So a cell that only has such a job still
@@ -626,32 +626,32 @@ public partial class playerBuilder : MonoBehaviour {
             if((meeple.jobs[i].pos.z == pos.z && meeple.jobs[i].pos.x == pos.x && meeple.jobs[i].pos.y == pos.y)&& meeple.jobs[i].role != 5 && meeple.jobs[i].role != 6)//run through jobs list to determine if there is a job already at pos that is not deconstruct or strip
             {
                 jobHere = true;
-                jobCount = i;
+                jobIndex = i;
                 break;
             }
         }
         // cellType 3 is a cancel request. Only jobs with a role below 3 can be cancelled this way.
-        if(jobHere && cellType == 3 && meeple.jobs[jobCount].role <3)//take away job on this space if this is a cancel request and the role is less than three
+        if(jobHere && cellType == 3 && meeple.jobs[jobIndex].role <3)//take away job on this space if this is a cancel request and the role is less than three
         {
             // Only role 2 jobs paid resources up front, so only they are refunded. Vacuum jobs
             // (role 1) were never charged.
-            if (meeple.jobs[jobCount].role == 2)//cancelling a helping job, return expenses
+            if (meeple.jobs[jobIndex].role == 2)//cancelling a helping job, return expenses
             {
                 for (int i = 0; i < inventory.inv.Length; i++)
                 {
                     // The refund must use the recipe table the job was charged from: tiles for
                     // newCellType 0, items for 1.
-                    if(meeple.jobs[jobCount].newCellType == 0)
+                    if(meeple.jobs[jobIndex].newCellType == 0)
                     {
-                        inventory.editItem(i, builderUI.tileRecipes[meeple.jobs[jobCount].newCell,i]);
+                        inventory.editItem(i, builderUI.tileRecipes[meeple.jobs[jobIndex].newCell,i]);
                     }                    
-                    else if (meeple.jobs[jobCount].newCellType == 1)
+                    else if (meeple.jobs[jobIndex].newCellType == 1)
                     {
-                        inventory.editItem(i, builderUI.itemRecipes[meeple.jobs[jobCount].newCell, i]);
+                        inventory.editItem(i, builderUI.itemRecipes[meeple.jobs[jobIndex].newCell, i]);
                     }
                 }
             }
-            meeple.cancelTask(jobCount);            
+            meeple.cancelTask(jobIndex);            
         }
         else if(!jobHere && cellType != 3 && buildable)//do not add a job that interferes with an existing job, the job must be buildable
         {
@@ -718,8 +718,7 @@ public partial class playerBuilder : MonoBehaviour {
                         }
                     }
                 }
-                job newJob = new job(pos, jobRole, jobTime, cellChange, cellType, rot);
-                meeple.jobs.Add(newJob);
+                meeple.jobs.Add(new job(pos, jobRole, jobTime, cellChange, cellType, rot));
                 tutorial.self.addProgress(4);
             }
             else if (playerSet)
@@ -732,20 +731,19 @@ public partial class playerBuilder : MonoBehaviour {
         updateJobCell(pos.x, pos.y, pos.z, false);
     }
 
-    void updateItem(int num1, int num2, int num3)
+    void updateItem(int x, int y, int z)
     {
         // Arguments are (x, y, z) while the arrays are [z, x, y]. An emptied cell only deactivates
         // its object so it can be reused later.
-        if (itemID[num3, num1, num2] == 0)//set to deactivate, no actual item the player can interact with selected here
+        if (itemID[z, x, y] == 0)//set to deactivate, no actual item the player can interact with selected here
         {
-            if (items[num3, num1, num2] != null)
+            if (items[z, x, y] != null)
             {
-                items[num3, num1, num2].SetActive(false);
-                cord c = new cord(num1, num2, num3);
+                items[z, x, y].SetActive(false);
+                cord c = new cord(x, y, z);
                 // airlocks and tradeDock are parallel lists, so both must lose the same index or
                 // later entries will mismatch.
-                bool b = airlocks.Contains(c);
-                if (b)
+                if (airlocks.Contains(c))
                 {
                     int id = airlocks.IndexOf(c);
                     airlocks.RemoveAt(id);
@@ -755,79 +753,78 @@ public partial class playerBuilder : MonoBehaviour {
         }
         else
         {
-            Vector3 pos = getCellPosition(num1, num2, num3);
+            Vector3 pos = getCellPosition(x, y, z);
             // These small z offsets order sprites on the same cell. Wall items in rotations 0 and
             // 3 and outdoor items while the roof is shown each get their own depth.
             pos.z -= 0.004f;
-            if (!builderUI.nonwallFurniture.Contains(itemID[num3, num1, num2]))
+            if (!builderUI.nonwallFurniture.Contains(itemID[z, x, y]))
             {
-                if (itemRotation[num3,num1,num2] == 0 || itemRotation[num3,num1,num2] == 3)
+                if (itemRotation[z,x,y] == 0 || itemRotation[z,x,y] == 3)
                 {
                     pos.z -= 0.002f;
                 }
             }
-            if (builderUI.outdoorFurniture.Contains(itemID[num3, num1, num2]) && showRoof)//send things to back when in outdoor mode, this is distinct from simply being an in door aspect, windows may be seen over or under a roof.
+            if (builderUI.outdoorFurniture.Contains(itemID[z, x, y]) && showRoof)//send things to back when in outdoor mode, this is distinct from simply being an in door aspect, windows may be seen over or under a roof.
             {
                 pos.z -= 0.05f;
             }
 
             //new substance is not placed, either make a new one or reactivate one
-            if (items[num3, num1, num2] == null)
+            if (items[z, x, y] == null)
             {
 
-                items[num3, num1, num2] = Instantiate(furniturePrefab, pos, Quaternion.identity);
-                itemRens[num3, num1, num2] = items[num3, num1, num2].GetComponent<SpriteRenderer>();
-                itemAnims[num3, num1, num2] = items[num3, num1, num2].GetComponent<Animator>();
+                items[z, x, y] = Instantiate(furniturePrefab, pos, Quaternion.identity);
+                itemRens[z, x, y] = items[z, x, y].GetComponent<SpriteRenderer>();
+                itemAnims[z, x, y] = items[z, x, y].GetComponent<Animator>();
 
             }
             else
             {
-                items[num3, num1, num2].SetActive(true);
+                items[z, x, y].SetActive(true);
             }
-            items[num3, num1, num2].transform.position = pos;
-            setItemAnimator(num1, num2, num3);
+            items[z, x, y].transform.position = pos;
+            setItemAnimator(x, y, z);
             // Item ID 2 is the only item that also changes its cell, so only it triggers a cell
             // refresh.
-            if (itemID[num3, num1, num2] == 2)//windows index as changing floors but this only applies to windows, all other items, even terminals and doors do not do this, hence a special index just for them
+            if (itemID[z, x, y] == 2)//windows index as changing floors but this only applies to windows, all other items, even terminals and doors do not do this, hence a special index just for them
             {
-                updateCell(num1, num2, num3, false);
+                updateCell(x, y, z, false);
             }
-            setItemTransparency(new cord(num1, num2, num3));
+            setItemTransparency(new cord(x, y, z));
             //circuit reset
-            if (builderUI.powerFurniture.Contains(itemID[num3, num1, num2])||builderUI.conductableFurniture.Contains(itemID[num3,num1,num2]))//this is a conducting furniture (or power furniture, which also conducts)
+            if (builderUI.powerFurniture.Contains(itemID[z, x, y])||builderUI.conductableFurniture.Contains(itemID[z,x,y]))//this is a conducting furniture (or power furniture, which also conducts)
             {
-                addCellToCircuit(new cord(num1,num2,num3));
-                setWireSprite(num1,num2,num3);
+                addCellToCircuit(new cord(x,y,z));
+                setWireSprite(x,y,z);
             }
-            if (builderUI.highEnergyFurniture.Contains(itemID[num3, num1, num2]))//this is a high energy furniture
+            if (builderUI.highEnergyFurniture.Contains(itemID[z, x, y]))//this is a high energy furniture
             {
-                addCellToHighCircuit(new cord(num1, num2, num3));
-                setLargeWireSprite(num1, num2, num3);
+                addCellToHighCircuit(new cord(x, y, z));
+                setLargeWireSprite(x, y, z);
             }
-            if (builderUI.fuelfurniture.Contains(itemID[num3, num1, num2]))
+            if (builderUI.fuelfurniture.Contains(itemID[z, x, y]))
             {
-                addCellToFuelLine(new cord(num1, num2, num3));
-                setFuelLineSprite(num1, num2, num3);
+                addCellToFuelLine(new cord(x, y, z));
+                setFuelLineSprite(x, y, z);
             }
             // The creating flags stop a second coroutine from starting on a cell that already runs
             // one. Each coroutine clears its flag when its item is gone.
-            if (builderUI.foodUnits.Contains(itemID[num3, num1, num2])&&!creatingFood[num3,num1,num2])//create food rations
+            if (builderUI.foodUnits.Contains(itemID[z, x, y])&&!creatingFood[z,x,y])//create food rations
             {
-                creatingFood[num3, num1, num2] = true;
-                StartCoroutine(foodUnit(new cord(num1, num2, num3)));
+                creatingFood[z, x, y] = true;
+                StartCoroutine(foodUnit(new cord(x, y, z)));
             }
-            if (builderUI.oxygenUnits.Contains(itemID[num3, num1, num2]) && !creatingOxygen[num3, num1, num2])//create oxygen
+            if (builderUI.oxygenUnits.Contains(itemID[z, x, y]) && !creatingOxygen[z, x, y])//create oxygen
             {
-                creatingOxygen[num3, num1, num2] = true;
-                StartCoroutine(oxygenUnit(new cord(num1, num2, num3)));
+                creatingOxygen[z, x, y] = true;
+                StartCoroutine(oxygenUnit(new cord(x, y, z)));
             }
-            if (builderUI.airlockEntrancefurniture.Contains(itemID[num3, num1, num2]))
+            if (builderUI.airlockEntrancefurniture.Contains(itemID[z, x, y]))
             {
-                cord c = new cord(num1, num2, num3);
-                bool b = airlocks.Contains(c);
+                cord c = new cord(x, y, z);
                 // The Contains check keeps airlocks free of duplicates, which keeps it aligned
                 // with tradeDock.
-                if (!b)
+                if (!airlocks.Contains(c))
                 {
                     airlocks.Add(c);
                     tradeDock.Add(false);
@@ -836,16 +833,16 @@ public partial class playerBuilder : MonoBehaviour {
         }
         // The no-power icon is hidden whenever the item here no longer uses power, including when
         // the cell has just been emptied.
-        if(!builderUI.powerUsingFurniture.Contains(itemID[num3,num1,num2]) && powerIcons[num3,num1,num2] != null && powerIcons[num3,num1,num2].activeSelf)
+        if(!builderUI.powerUsingFurniture.Contains(itemID[z,x,y]) && powerIcons[z,x,y] != null && powerIcons[z,x,y].activeSelf)
         {
-            powerIcons[num3, num1, num2].SetActive(false);
+            powerIcons[z, x, y].SetActive(false);
         }
         // This runs on both branches, but it only starts when the cell holds a converter that is
         // not already converting.
-        if (!creatingHighPower[num3, num1, num2] && builderUI.energyConverter.Contains(itemID[num3, num1, num2]))
+        if (!creatingHighPower[z, x, y] && builderUI.energyConverter.Contains(itemID[z, x, y]))
         {
-            creatingHighPower[num3, num1, num2] = true;
-            StartCoroutine(transformer(new cord(num1, num2, num3)));
+            creatingHighPower[z, x, y] = true;
+            StartCoroutine(transformer(new cord(x, y, z)));
         }
     }
     //support functions for furniture

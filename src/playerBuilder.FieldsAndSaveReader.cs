@@ -122,7 +122,7 @@ public partial class playerBuilder : MonoBehaviour
 		meteorTimer = dataController.data.meteorTimer;
 
 		//set cells
-		int dopes = 0;
+		int workSinceYield = 0;
 		// Cell lists are parallel: cellxcord, cellycord, cellzcord and cellID share an index and
 		// must have equal length.
 		for (int q = 0; q < dataController.data.cellID.Count; q++)
@@ -134,15 +134,15 @@ public partial class playerBuilder : MonoBehaviour
 			if (q < dataController.data.cellbreached.Count)
 				breachedTile[dataController.data.cellzcord[q], dataController.data.cellxcord[q], dataController.data.cellycord[q]] = dataController.data.cellbreached[q];
 
-			dopes++;
+			workSinceYield++;
 			// Yield budget: a type-5 cell costs 1 and any other cost 8, so the loop yields once
 			// the total passes 21, about every three non-5 cells.
 			if (cellID[dataController.data.cellzcord[q], dataController.data.cellxcord[q], dataController.data.cellycord[q]] != 5)
-				dopes += 7;
+				workSinceYield += 7;
 			
-			if (dopes > 21)
+			if (workSinceYield > 21)
 			{
-				dopes = 0;
+				workSinceYield = 0;
 				yield return null;
 			}
 		}//end of cell making
@@ -153,12 +153,12 @@ public partial class playerBuilder : MonoBehaviour
 		{
 			CommissionItemChange(dataController.data.itemxcord[q], dataController.data.itemycord[q], dataController.data.itemzcord[q], dataController.data.itemID[q], dataController.data.itemRotation[q], true);
 
-			dopes++;
-			// dopes carries over from the cell loop, so the first item yield may come sooner than
-			// 13 items.
-			if (dopes > 12)
+			workSinceYield++;
+			// workSinceYield carries over from the cell loop, so the first item yield may come
+			// sooner than 13 items.
+			if (workSinceYield > 12)
 			{
-				dopes = 0;
+				workSinceYield = 0;
 				yield return null;
 			}
 		}//end of item making!
@@ -194,37 +194,37 @@ public partial class playerBuilder : MonoBehaviour
 		//spawn meeps
 		for (int q = 0; q < dataController.data.meepjob.Count; q++)
 		{
-			cord pos3 = new cord(dataController.data.meepxcord[q], dataController.data.meepycord[q], dataController.data.meepzcord[q]);
+			cord cell = new cord(dataController.data.meepxcord[q], dataController.data.meepycord[q], dataController.data.meepzcord[q]);
 
-			Vector3 pos2 = getCellPosition(pos3.x, pos3.y, pos3.z);
-			pos2.z -= 0.005f;
-			GameObject temp = Instantiate(meeplePrefab, pos2, Quaternion.identity);
+			Vector3 worldPos = getCellPosition(cell.x, cell.y, cell.z);
+			worldPos.z -= 0.005f;
+			GameObject meepObject = Instantiate(meeplePrefab, worldPos, Quaternion.identity);
 
-			meeple tempscript = temp.GetComponent<meeple>();
-			tempscript.p.x = pos3.x;
-			tempscript.p.y = pos3.y;
-			tempscript.p.z = pos3.z;
+			meeple meep = meepObject.GetComponent<meeple>();
+			meep.p.x = cell.x;
+			meep.p.y = cell.y;
+			meep.p.z = cell.z;
 
-			tempscript.currentJob = dataController.data.meepjob[q];
-			tempscript.role = dataController.data.meeprole[q];
-			tempscript.suited = dataController.data.meepSuited[q];
-			tempscript.indoors = dataController.data.meepIndoors[q];
-			tempscript.oxygen = dataController.data.meepOxygen[q];
-			tempscript.meepName = dataController.data.meepName[q];
-			tempscript.happiness = dataController.data.meepMood[q];
+			meep.currentJob = dataController.data.meepjob[q];
+			meep.role = dataController.data.meeprole[q];
+			meep.suited = dataController.data.meepSuited[q];
+			meep.indoors = dataController.data.meepIndoors[q];
+			meep.oxygen = dataController.data.meepOxygen[q];
+			meep.meepName = dataController.data.meepName[q];
+			meep.happiness = dataController.data.meepMood[q];
 			// Older saves may lack mood reasons; the eight reason lists are read together, so when
 			// reason 0 has an entry the other seven must too.
 			if (dataController.data.meepMoodReason0.Count > q)
 			{
-				tempscript.moodReasons.Clear();
-				tempscript.moodReasons.Add(dataController.data.meepMoodReason0[q]);
-				tempscript.moodReasons.Add(dataController.data.meepMoodReason1[q]);
-				tempscript.moodReasons.Add(dataController.data.meepMoodReason2[q]);
-				tempscript.moodReasons.Add(dataController.data.meepMoodReason3[q]);
-				tempscript.moodReasons.Add(dataController.data.meepMoodReason4[q]);
-				tempscript.moodReasons.Add(dataController.data.meepMoodReason5[q]);
-				tempscript.moodReasons.Add(dataController.data.meepMoodReason6[q]);
-				tempscript.moodReasons.Add(dataController.data.meepMoodReason7[q]);
+				meep.moodReasons.Clear();
+				meep.moodReasons.Add(dataController.data.meepMoodReason0[q]);
+				meep.moodReasons.Add(dataController.data.meepMoodReason1[q]);
+				meep.moodReasons.Add(dataController.data.meepMoodReason2[q]);
+				meep.moodReasons.Add(dataController.data.meepMoodReason3[q]);
+				meep.moodReasons.Add(dataController.data.meepMoodReason4[q]);
+				meep.moodReasons.Add(dataController.data.meepMoodReason5[q]);
+				meep.moodReasons.Add(dataController.data.meepMoodReason6[q]);
+				meep.moodReasons.Add(dataController.data.meepMoodReason7[q]);
 			}
 			yield return null;
 		}
@@ -364,41 +364,41 @@ public partial class playerBuilder : MonoBehaviour
 	/// Rolls against chance percent (0 to 99 &lt; chance); a chance of 0 never breaks a tile, and
 	/// 100 always breaks a non-empty one.
 	/// </summary>
-	public IEnumerator destroyCell(int i, int j, int k, int chance)
+	public IEnumerator destroyCell(int x, int y, int z, int chance)
 	{
-		int dizzis = UnityEngine.Random.Range(0,100);
-		if (dizzis < chance && cellID[k, i, j] > 0)
+		int roll = UnityEngine.Random.Range(0,100);
+		if (roll < chance && cellID[z, x, y] > 0)
 		{
-			Vector3 pos2 = getCellPosition(i, j, k);
+			Vector3 pos = getCellPosition(x, y, z);
 			// Debris spawns in front of the camera so it draws over the station.
-			pos2.z = Camera.main.transform.position.z + 5f;
-			if (cellID[k, i, j] == 1 || cellID[k, i, j] == 2)
+			pos.z = Camera.main.transform.position.z + 5f;
+			if (cellID[z, x, y] == 1 || cellID[z, x, y] == 2)
 			{
-				builderUI.self.spawnChunks(pos2, 0, 0);
+				builderUI.self.spawnChunks(pos, 0, 0);
 			}
-			else if (cellID[k, i, j] == 5)
+			else if (cellID[z, x, y] == 5)
 			{
-				builderUI.self.spawnChunks(pos2, 1, 0);
+				builderUI.self.spawnChunks(pos, 1, 0);
 			}
-			else if (cellID[k, i, j] == 7)
+			else if (cellID[z, x, y] == 7)
 			{
-				builderUI.self.spawnChunks(pos2, 2, 0);
+				builderUI.self.spawnChunks(pos, 2, 0);
 			}
-			else if (cellID[k, i, j] == 6)
+			else if (cellID[z, x, y] == 6)
 			{
-				builderUI.self.spawnChunks(pos2, 3, 0);
+				builderUI.self.spawnChunks(pos, 3, 0);
 			}
-			else if (cellID[k, i, j] == 8)
+			else if (cellID[z, x, y] == 8)
 			{
-				builderUI.self.spawnChunks(pos2, 4, 0);
+				builderUI.self.spawnChunks(pos, 4, 0);
 			}
 			
-			cord tempCord = new cord(i, j, k);
+			cord cell = new cord(x, y, z);
 			for (int c = meeple.meeps.Count - 1; c >= 0; c--)
 			{
 				// Crew on or next to the broken tile, diagonals included, are flung out if
 				// unsuited; suited crew just count as outdoors.
-				if (cord.sameOrAdjacentOrDiagonal(meeple.meeps[c].p, tempCord))
+				if (cord.sameOrAdjacentOrDiagonal(meeple.meeps[c].p, cell))
 				{
 					if (!meeple.meeps[c].suited)
 					{
@@ -411,78 +411,78 @@ public partial class playerBuilder : MonoBehaviour
 				}
 			}
 			// Only tile types below 5 have their job cancelled here.
-			if (cellID[k, i, j] < 5)
+			if (cellID[z, x, y] < 5)
 			{
 				for (int c = 0; c < meeple.jobs.Count; c++)
 				{
 					// cancelTask removes the job, so the overlay is refreshed on this cell itself.
-					if (cord.same(meeple.jobs[c].pos, tempCord))
+					if (cord.same(meeple.jobs[c].pos, cell))
 					{
 						meeple.cancelTask(c);
-						updateJobCell(i, j, k, false);
+						updateJobCell(x, y, z, false);
 						break;
 					}
 				}
 			}
 			// A cell ID of -1 clears the tile; any item on it is removed too.
-			CommissionCellChange(i, j, k, -1);
-			if (itemID[k, i, j] != 0)
+			CommissionCellChange(x, y, z, -1);
+			if (itemID[z, x, y] != 0)
 			{
-				CommissionItemChange(i, j, k, -1, 0, true);
+				CommissionItemChange(x, y, z, -1, 0, true);
 			}
-			breachedTile[k, i, j] = false;
+			breachedTile[z, x, y] = false;
 
 			yield return new WaitForSeconds(0.05f);
 
 			// Adjacency slots 1, 3, 4, 6 are the x+1, y-1, y+1, x-1 neighbours, and 8 and 9 are
 			// the layer above and below.
-			bool[] adjacents = GetAdjacentCells(i, j, k, false);
+			bool[] adjacents = GetAdjacentCells(x, y, z, false);
 			if (adjacents[1])
 			{
-				breachedTile[k, i+1, j] = true;
+				breachedTile[z, x+1, y] = true;
 				// Each spread divides the chance by 1.2 with truncation, e.g. 50 → 41 → 34, so a
 				// breach dies out after a few rings.
-				StartCoroutine(destroyCell(i + 1, j, k, (int)(chance / 1.2f)));
+				StartCoroutine(destroyCell(x + 1, y, z, (int)(chance / 1.2f)));
 			}
 			// Short delays stagger neighbour breaks so they show one after another.
 			yield return new WaitForSeconds(0.01f);
 			if (adjacents[3])
 			{
-				breachedTile[k, i, j-1] = true;
-				StartCoroutine(destroyCell(i, j - 1, k, (int)(chance / 1.2f)));
+				breachedTile[z, x, y-1] = true;
+				StartCoroutine(destroyCell(x, y - 1, z, (int)(chance / 1.2f)));
 			}
 			yield return new WaitForSeconds(0.01f);
 			if (adjacents[4])
 			{
-				breachedTile[k, i, j+1] = true;
-				StartCoroutine(destroyCell(i, j + 1, k, (int)(chance / 1.2f)));
+				breachedTile[z, x, y+1] = true;
+				StartCoroutine(destroyCell(x, y + 1, z, (int)(chance / 1.2f)));
 			}
 			yield return new WaitForSeconds(0.01f);
 			if (adjacents[6])
 			{
-				breachedTile[k, i-1, j] = true;
-				StartCoroutine(destroyCell(i - 1, j, k, (int)(chance / 1.2f)));
+				breachedTile[z, x-1, y] = true;
+				StartCoroutine(destroyCell(x - 1, y, z, (int)(chance / 1.2f)));
 			}
 			yield return new WaitForSeconds(0.01f);
 			if (adjacents[8])
 			{
-				breachedTile[k+1, i, j] = true;
-				StartCoroutine(destroyCell(i, j, k + 1, (int)(chance / 1.2f)));
+				breachedTile[z+1, x, y] = true;
+				StartCoroutine(destroyCell(x, y, z + 1, (int)(chance / 1.2f)));
 			}
 			if (adjacents[9])
 			{
-				breachedTile[k-1, i, j] = true;
-				StartCoroutine(destroyCell(i, j, k - 1, (int)(chance / 1.2f)));
+				breachedTile[z-1, x, y] = true;
+				StartCoroutine(destroyCell(x, y, z - 1, (int)(chance / 1.2f)));
 			}
 		}
 		else
 		{
-			cord tempCord = new cord(i, j, k);
+			cord cell = new cord(x, y, z);
 			// A roll that fails, or an empty cell, still vents the room holding this tile: its
 			// oxygen drops to 0 and it is marked breached.
 			for (int r = 0; r < rooms.Count; r++)
 			{
-				if (rooms[r].Contains(tempCord))
+				if (rooms[r].Contains(cell))
 				{
 					roomOxygen[r] = 0;
 					roomIsBreached[r] = true;

@@ -239,22 +239,22 @@ public class terrainGenerator : MonoBehaviour
 
 
     /// <summary>
-    /// The third parameter is used directly as the z origin, not as a window width. The origin is
+    /// Unlike the window methods, the arguments are the origin itself, z included. The origin is
     /// jittered by -2..2 in x and y and -1..1 in z. Only cells inside the map are written, and
     /// occupancy is not checked.
     /// </summary>
-    static void generateScrap(int minx, int miny, int max)
+    static void generateScrap(int x, int y, int z)
     {
-        cord c1 = new cord(minx, miny, max);
-        cord c2 = new cord(Random.Range(-2, 3), Random.Range(-2, 3), Random.Range(-1, 2));
+        cord origin = new cord(x, y, z);
+        cord jitter = new cord(Random.Range(-2, 3), Random.Range(-2, 3), Random.Range(-1, 2));
         int k = Random.Range(0, scrapShape.Count);
         for (int j = 0; j < scrapShape[k].Count; j++)
         {
-            if (checkInRange(c1.x + c2.x + scrapShape[k][j].x, c1.y + c2.y + scrapShape[k][j].y, c1.z + c2.z + scrapShape[k][j].z))
+            if (checkInRange(origin.x + jitter.x + scrapShape[k][j].x, origin.y + jitter.y + scrapShape[k][j].y, origin.z + jitter.z + scrapShape[k][j].z))
             {
-                dataController.data.cellxcord.Add(c1.x + c2.x + scrapShape[k][j].x);
-                dataController.data.cellycord.Add(c1.y + c2.y + scrapShape[k][j].y);
-                dataController.data.cellzcord.Add(c1.z + c2.z + scrapShape[k][j].z);
+                dataController.data.cellxcord.Add(origin.x + jitter.x + scrapShape[k][j].x);
+                dataController.data.cellycord.Add(origin.y + jitter.y + scrapShape[k][j].y);
+                dataController.data.cellzcord.Add(origin.z + jitter.z + scrapShape[k][j].z);
                 // The ID comes from the same row and index as the shape offset, which keeps the
                 // two tables aligned.
                 dataController.data.cellID.Add(scrapID[k][j]);
@@ -268,20 +268,20 @@ public class terrainGenerator : MonoBehaviour
     static void generateAsteroid(int minx, int miny, int max)
     {
         int n = Random.Range(9, 15);
-        cord max3 = new cord(Random.Range(minx,minx+max), Random.Range(miny, miny + max), Random.Range(6, 26));
+        cord centre = new cord(Random.Range(minx,minx+max), Random.Range(miny, miny + max), Random.Range(6, 26));
         for (int i = 0; i < n; i++)
         {
             // Piece jitter is -2..2 in x and y but -2..1 in z, because the upper bound is
             // exclusive.
-            cord c1 = new cord(Random.Range(-2, 3), Random.Range(-2, 3), Random.Range(-2, 2));
+            cord jitter = new cord(Random.Range(-2, 3), Random.Range(-2, 3), Random.Range(-2, 2));
             int k = Random.Range(0,blocks.Count);
             for (int j = 0; j < blocks[k].Count; j++)
             {
-                if (checkInRange(max3.x + c1.x + blocks[k][j].x, max3.y + c1.y + blocks[k][j].y, max3.z + c1.z + blocks[k][j].z))
+                if (checkInRange(centre.x + jitter.x + blocks[k][j].x, centre.y + jitter.y + blocks[k][j].y, centre.z + jitter.z + blocks[k][j].z))
                 {
-                    dataController.data.cellxcord.Add(max3.x + c1.x + blocks[k][j].x);
-                    dataController.data.cellycord.Add(max3.y + c1.y + blocks[k][j].y);
-                    dataController.data.cellzcord.Add(max3.z + c1.z + blocks[k][j].z);
+                    dataController.data.cellxcord.Add(centre.x + jitter.x + blocks[k][j].x);
+                    dataController.data.cellycord.Add(centre.y + jitter.y + blocks[k][j].y);
+                    dataController.data.cellzcord.Add(centre.z + jitter.z + blocks[k][j].z);
                     // Asteroid rock always uses cell ID 5. Only the map bounds are checked here,
                     // not occupancy.
                     dataController.data.cellID.Add(5);
@@ -299,19 +299,19 @@ public class terrainGenerator : MonoBehaviour
     /// </summary>
     static void generateMatrix(int type, int minx, int miny, int max, float spread = 1.45f)
     {
-        cord c1 = new cord(Random.Range(minx, minx+max), Random.Range(miny, miny + max), Random.Range(14,22));
+        cord seed = new cord(Random.Range(minx, minx+max), Random.Range(miny, miny + max), Random.Range(14,22));
         if(Random.Range(0,100) < 35)
         {
-            generateScrap(c1.x, c1.y, c1.z);
+            generateScrap(seed.x, seed.y, seed.z);
             if(Random.Range(0, 100) < 25)
             {
-                generateScrap(c1.x, c1.y, c1.z);
+                generateScrap(seed.x, seed.y, seed.z);
             }
         }
 
         // Starting at chance 100 guarantees the seed cell passes, since Range(0, 100) never
         // reaches 100.
-        matrixBranch(type, c1.x, c1.y, c1.z, 100, spread);
+        matrixBranch(type, seed.x, seed.y, seed.z, 100, spread);
     }
 
     /// <summary>
@@ -320,7 +320,7 @@ public class terrainGenerator : MonoBehaviour
     /// </summary>
     static void generateMatrix( int minx, int miny, int max, float spread = 1.45f)
     {
-        cord c1 = new cord(Random.Range(minx, minx+max), Random.Range(miny, miny + max), Random.Range(14,22));
+        cord seed = new cord(Random.Range(minx, minx+max), Random.Range(miny, miny + max), Random.Range(14,22));
 
         int type = Random.Range(0, 100);
         if (type < 10)
@@ -333,15 +333,15 @@ public class terrainGenerator : MonoBehaviour
             type = 5;
         if (Random.Range(0, 100) < 35)
         {
-            generateScrap(c1.x, c1.y, c1.z);
+            generateScrap(seed.x, seed.y, seed.z);
             if (Random.Range(0, 100) < 25)
             {
-                generateScrap(c1.x, c1.y, c1.z);
+                generateScrap(seed.x, seed.y, seed.z);
             }
 
         }
 
-        matrixBranch(type, c1.x, c1.y, c1.z, 100, spread);
+        matrixBranch(type, seed.x, seed.y, seed.z, 100, spread);
     }
 
     
@@ -351,7 +351,7 @@ public class terrainGenerator : MonoBehaviour
     /// spread and truncated. With spread 1.45 the chance runs 100 → 68 → 46 → 31 → 21 → 14 → 9 → 6
     /// → 4 → 2 → 1 → 0. At 0 the test n &lt; 0 always fails, which is what ends the recursion.
     /// </summary>
-    static void matrixBranch(int type,int num1, int num2, int num3, int chance, float spread)
+    static void matrixBranch(int type,int x, int y, int z, int chance, float spread)
     {
         int n = Random.Range(0, 100);
         if(n < chance)
@@ -359,22 +359,22 @@ public class terrainGenerator : MonoBehaviour
 
             // Recursion continues even when this cell is out of range or taken, so a vein can
             // reach past occupied cells.
-            if (checkCellAvailable(num1, num2, num3))
+            if (checkCellAvailable(x, y, z))
             {
-                dataController.data.cellxcord.Add(num1);
-                dataController.data.cellycord.Add(num2);
-                dataController.data.cellzcord.Add(num3);
+                dataController.data.cellxcord.Add(x);
+                dataController.data.cellycord.Add(y);
+                dataController.data.cellzcord.Add(z);
                 dataController.data.cellID.Add(type);
             }
 
-            matrixBranch(type, num1 + 1, num2, num3, (int)(chance / spread), spread);
-            matrixBranch(type, num1 - 1, num2, num3, (int)(chance / spread), spread);
-            matrixBranch(type, num1, num2 + 1, num3, (int)(chance / spread), spread);
-            matrixBranch(type, num1, num2 - 1, num3, (int)(chance / spread), spread);
+            matrixBranch(type, x + 1, y, z, (int)(chance / spread), spread);
+            matrixBranch(type, x - 1, y, z, (int)(chance / spread), spread);
+            matrixBranch(type, x, y + 1, z, (int)(chance / spread), spread);
+            matrixBranch(type, x, y - 1, z, (int)(chance / spread), spread);
 
 
-            matrixBranch(type, num1, num2, num3+1, (int)(chance / spread), spread);
-            matrixBranch(type, num1, num2, num3-1, (int)(chance / spread), spread);
+            matrixBranch(type, x, y, z+1, (int)(chance / spread), spread);
+            matrixBranch(type, x, y, z-1, (int)(chance / spread), spread);
 
         }
     }
@@ -397,16 +397,16 @@ public class terrainGenerator : MonoBehaviour
     /// Scans every placed cell, so the cost grows linearly with the map. A matching cell whose ID
     /// is 0 still counts as free.
     /// </summary>
-    static bool checkCellAvailable(int num1, int num2, int num3)
+    static bool checkCellAvailable(int x, int y, int z)
     {
-        bool cellAvailable = checkInRange(num1,num2,num3);
+        bool cellAvailable = checkInRange(x,y,z);
         if (cellAvailable)
         {
             for (int i = 0; i < dataController.data.cellID.Count; i++)
 
             {
-                if (dataController.data.cellxcord[i] == num1 && dataController.data.cellycord[i] == num2
-               && dataController.data.cellzcord[i] == num3 && dataController.data.cellID[i] != 0)
+                if (dataController.data.cellxcord[i] == x && dataController.data.cellycord[i] == y
+               && dataController.data.cellzcord[i] == z && dataController.data.cellID[i] != 0)
                     cellAvailable = false;
             }
         }

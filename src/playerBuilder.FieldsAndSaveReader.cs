@@ -194,37 +194,37 @@ public partial class playerBuilder : MonoBehaviour
 		//spawn meeps
 		for (int q = 0; q < dataController.data.meepjob.Count; q++)
 		{
-			cord cell = new cord(dataController.data.meepxcord[q], dataController.data.meepycord[q], dataController.data.meepzcord[q]);
+			cord pos3 = new cord(dataController.data.meepxcord[q], dataController.data.meepycord[q], dataController.data.meepzcord[q]);
 
-			Vector3 worldPos = getCellPosition(cell.x, cell.y, cell.z);
-			worldPos.z -= 0.005f;
-			GameObject meepObject = Instantiate(meeplePrefab, worldPos, Quaternion.identity);
+			Vector3 pos2 = getCellPosition(pos3.x, pos3.y, pos3.z);
+			pos2.z -= 0.005f;
+			GameObject temp = Instantiate(meeplePrefab, pos2, Quaternion.identity);
 
-			meeple meep = meepObject.GetComponent<meeple>();
-			meep.p.x = cell.x;
-			meep.p.y = cell.y;
-			meep.p.z = cell.z;
+			meeple tempscript = temp.GetComponent<meeple>();
+			tempscript.p.x = pos3.x;
+			tempscript.p.y = pos3.y;
+			tempscript.p.z = pos3.z;
 
-			meep.currentJob = dataController.data.meepjob[q];
-			meep.role = dataController.data.meeprole[q];
-			meep.suited = dataController.data.meepSuited[q];
-			meep.indoors = dataController.data.meepIndoors[q];
-			meep.oxygen = dataController.data.meepOxygen[q];
-			meep.meepName = dataController.data.meepName[q];
-			meep.happiness = dataController.data.meepMood[q];
+			tempscript.currentJob = dataController.data.meepjob[q];
+			tempscript.role = dataController.data.meeprole[q];
+			tempscript.suited = dataController.data.meepSuited[q];
+			tempscript.indoors = dataController.data.meepIndoors[q];
+			tempscript.oxygen = dataController.data.meepOxygen[q];
+			tempscript.meepName = dataController.data.meepName[q];
+			tempscript.happiness = dataController.data.meepMood[q];
 			// Older saves may lack mood reasons; the eight reason lists are read together, so when
 			// reason 0 has an entry the other seven must too.
 			if (dataController.data.meepMoodReason0.Count > q)
 			{
-				meep.moodReasons.Clear();
-				meep.moodReasons.Add(dataController.data.meepMoodReason0[q]);
-				meep.moodReasons.Add(dataController.data.meepMoodReason1[q]);
-				meep.moodReasons.Add(dataController.data.meepMoodReason2[q]);
-				meep.moodReasons.Add(dataController.data.meepMoodReason3[q]);
-				meep.moodReasons.Add(dataController.data.meepMoodReason4[q]);
-				meep.moodReasons.Add(dataController.data.meepMoodReason5[q]);
-				meep.moodReasons.Add(dataController.data.meepMoodReason6[q]);
-				meep.moodReasons.Add(dataController.data.meepMoodReason7[q]);
+				tempscript.moodReasons.Clear();
+				tempscript.moodReasons.Add(dataController.data.meepMoodReason0[q]);
+				tempscript.moodReasons.Add(dataController.data.meepMoodReason1[q]);
+				tempscript.moodReasons.Add(dataController.data.meepMoodReason2[q]);
+				tempscript.moodReasons.Add(dataController.data.meepMoodReason3[q]);
+				tempscript.moodReasons.Add(dataController.data.meepMoodReason4[q]);
+				tempscript.moodReasons.Add(dataController.data.meepMoodReason5[q]);
+				tempscript.moodReasons.Add(dataController.data.meepMoodReason6[q]);
+				tempscript.moodReasons.Add(dataController.data.meepMoodReason7[q]);
 			}
 			yield return null;
 		}

@@ -23,17 +23,17 @@ public partial class playerBuilder : MonoBehaviour {
         highCircuitID = new int[32, 64, 64];
         // Only x and y from 16 to 47 are scanned, so wires outside that middle band are never
         // seeded by this rebuild.
-        for (int z = 0; z < cellID.GetLength(0); z++)
+        for (int i = 0; i < cellID.GetLength(0); i++)
         {
-            for (int x = 16; x < 48; x++)
+            for (int j = 16; j < 48; j++)
             {
-                for (int y = 16; y < 48; y++)
+                for (int k = 16; k < 48; k++)
                 {
                     // The ID check stops a cell already reached by an earlier flood fill from
                     // starting a second, duplicate circuit.
-                    if (builderUI.highEnergyFurniture.Contains(itemID[z, x, y])&&highCircuitID[z,x,y]==0)
+                    if (builderUI.highEnergyFurniture.Contains(itemID[i, j, k])&&highCircuitID[i,j,k]==0)
                     {
-                        collateHighCircuit(new cord(x, y, z));
+                        collateHighCircuit(new cord(j, k, i));
                     }
                 }
             }
@@ -51,15 +51,15 @@ public partial class playerBuilder : MonoBehaviour {
         fuelAmount.Add(0);
         maxFuel.Add(0);
         fuellineID = new int[32, 64, 64];
-        for (int z = 0; z < cellID.GetLength(0); z++)
+        for (int i = 0; i < cellID.GetLength(0); i++)
         {
-            for (int x = 16; x < 48; x++)
+            for (int j = 16; j < 48; j++)
             {
-                for (int y = 16; y < 48; y++)
+                for (int k = 16; k < 48; k++)
                 {
-                    if (builderUI.fuelfurniture.Contains(itemID[z, x, y]) && fuellineID[z, x, y] == 0)
+                    if (builderUI.fuelfurniture.Contains(itemID[i, j, k]) && fuellineID[i, j, k] == 0)
                     {
-                        collateFuel(new cord(x, y, z));
+                        collateFuel(new cord(j, k, i));
                     }
                 }
             }
@@ -67,12 +67,12 @@ public partial class playerBuilder : MonoBehaviour {
 
     }
     //HIGHLIGHTING
-    void showRoom(int room,float percent)
+    void showRoom(int num,float percent)
     {
         // percent is expected in 0..100. For example, 75 gives percG = 0.45 and percR = 0.15, so
         // the tint is (0.45, 0.3, 0.75). At 0 the room is fully red-shifted; at 100 it is fully
         // blue-shifted.
-        hoveringOnRoom = room;
+        hoveringOnRoom = num;
         // The counter runs from 0 to 40 and wraps. Breached tiles are bright for counts 21..40 and
         // dim for 0..20, so they blink once per 41 calls.
         repairFlashCount++;
@@ -82,11 +82,11 @@ public partial class playerBuilder : MonoBehaviour {
         }
         float percG = 0.6f * (percent * 0.01f);
         float percR = 0.6f * (1 - (percent * 0.01f));
-        for (int i = 0; i < rooms[room].Count; i++)
+        for (int i = 0; i < rooms[num].Count; i++)
         {
             // This builds a copy of the stored cell with zero offset. The grids are indexed [z, x,
             // y].
-            cord c = new cord(rooms[room][i],0,0,0);
+            cord c = new cord(rooms[num][i],0,0,0);
             Color col = new Color(0.3f + percR , 0.3f, 0.3f + percG, 1f);
             if (breachedTile[c.z, c.x, c.y])
             {
@@ -111,12 +111,12 @@ public partial class playerBuilder : MonoBehaviour {
 
         
     }
-    void showCircuit(int circuit)
+    void showCircuit(int num)
     {
-        hoveringOnCircuit = circuit;
-        for (int i = 0; i < circuits[circuit].Count; i++)
+        hoveringOnCircuit = num;
+        for (int i = 0; i < circuits[num].Count; i++)
         {
-            cord c = new cord(circuits[circuit][i], 0, 0, 0);
+            cord c = new cord(circuits[num][i], 0, 0, 0);
             Color col = new Color(0.9f, 0.6f, 0.4f, 1f);
             // A circuit cell can hold a conducting item, a conducting tile, or both. Each is
             // tinted only if it conducts, so non-wire items on a powered floor keep their colour.
@@ -134,12 +134,12 @@ public partial class playerBuilder : MonoBehaviour {
             }
         }
     }
-    void showHighCircuit(int circuit)
+    void showHighCircuit(int num)
     {
-        hoveringOnHighCircuit = circuit;
-        for (int i = 0; i < highCircuits[circuit].Count; i++)
+        hoveringOnHighCircuit = num;
+        for (int i = 0; i < highCircuits[num].Count; i++)
         {
-            cord c = new cord(highCircuits[circuit][i], 0, 0, 0);
+            cord c = new cord(highCircuits[num][i], 0, 0, 0);
             Color col = new Color(0.2f, 0.4f, 0.9f, 1f);
             if (builderUI.highEnergyFurniture.Contains(itemID[c.z, c.x, c.y]))
             {
@@ -148,12 +148,12 @@ public partial class playerBuilder : MonoBehaviour {
             }
         }
     }
-    void showFuelLine(int line)
+    void showFuelLine(int num)
     {
-        hoveringOnFuelLine = line;
-        for (int i = 0; i < fuelLines[line].Count; i++)
+        hoveringOnFuelLine = num;
+        for (int i = 0; i < fuelLines[num].Count; i++)
         {
-            cord c = new cord(fuelLines[line][i], 0, 0, 0);
+            cord c = new cord(fuelLines[num][i], 0, 0, 0);
             Color col = new Color(0.8f, 0.1f, 0.8f, 1f);
             if (builderUI.fuelfurniture.Contains(itemID[c.z, c.x, c.y]))
             {
@@ -162,15 +162,15 @@ public partial class playerBuilder : MonoBehaviour {
             }
         }
     }
-    void hideRoom(int room)
+    void hideRoom(int num)
     {
         hoveringOnRoom = -1;
         // Clearing currentRoom together with the hover index leaves no room selected once the
         // highlight is removed.
         currentRoom = 0;
-        for (int i = 0; i < rooms[room].Count; i++)
+        for (int i = 0; i < rooms[num].Count; i++)
         {
-            cord c = new cord(rooms[room][i],0,0,0);
+            cord c = new cord(rooms[num][i],0,0,0);
             Color col = Color.white;
             col.a = tileRens[c.z, c.x, c.y].color.a;
             tileRens[c.z, c.x, c.y].color = col;
@@ -178,13 +178,13 @@ public partial class playerBuilder : MonoBehaviour {
             roofRens[c.z, c.x, c.y].color = col;
         }
     }
-    void hideCircuit(int circuit)
+    void hideCircuit(int num)
     {
         hoveringOnCircuit = -1;
         currentCircuit = 0;
-        for (int i = 0; i < circuits[circuit].Count; i++)
+        for (int i = 0; i < circuits[num].Count; i++)
         {
-            cord c = new cord(circuits[circuit][i], 0, 0, 0);
+            cord c = new cord(circuits[num][i], 0, 0, 0);
             // Color.white restores the untinted sprite. The tests must match showCircuit so
             // exactly the renderers that were tinted are reset.
             Color col = Color.white;
@@ -202,13 +202,13 @@ public partial class playerBuilder : MonoBehaviour {
             }
         }
     }
-    void hideHighCircuit(int circuit)
+    void hideHighCircuit(int num)
     {
         hoveringOnHighCircuit = -1;
         currentHighCircuit = 0;
-        for (int i = 0; i < highCircuits[circuit].Count; i++)
+        for (int i = 0; i < highCircuits[num].Count; i++)
         {
-            cord c = new cord(highCircuits[circuit][i], 0, 0, 0);
+            cord c = new cord(highCircuits[num][i], 0, 0, 0);
             Color col = Color.white;
             if (builderUI.highEnergyFurniture.Contains(itemID[c.z, c.x, c.y]))
             {
@@ -217,13 +217,13 @@ public partial class playerBuilder : MonoBehaviour {
             }
         }
     }
-    void hideFuelLine(int line)
+    void hideFuelLine(int num)
     {
         hoveringOnFuelLine = -1;
         currentFuelLine = 0;
-        for (int i = 0; i < fuelLines[line].Count; i++)
+        for (int i = 0; i < fuelLines[num].Count; i++)
         {
-            cord c = new cord(fuelLines[line][i], 0, 0, 0);
+            cord c = new cord(fuelLines[num][i], 0, 0, 0);
             Color col = Color.white;
             if (builderUI.fuelfurniture.Contains(itemID[c.z, c.x, c.y]))
             {

@@ -239,22 +239,22 @@ public class terrainGenerator : MonoBehaviour
 
 
     /// <summary>
-    /// Unlike the window methods, the arguments are the origin itself, z included. The origin is
+    /// The third parameter is used directly as the z origin, not as a window width. The origin is
     /// jittered by -2..2 in x and y and -1..1 in z. Only cells inside the map are written, and
     /// occupancy is not checked.
     /// </summary>
     static void generateScrap(int x, int y, int z)
     {
-        cord origin = new cord(x, y, z);
-        cord jitter = new cord(Random.Range(-2, 3), Random.Range(-2, 3), Random.Range(-1, 2));
+        cord c1 = new cord(x, y, z);
+        cord c2 = new cord(Random.Range(-2, 3), Random.Range(-2, 3), Random.Range(-1, 2));
         int k = Random.Range(0, scrapShape.Count);
         for (int j = 0; j < scrapShape[k].Count; j++)
         {
-            if (checkInRange(origin.x + jitter.x + scrapShape[k][j].x, origin.y + jitter.y + scrapShape[k][j].y, origin.z + jitter.z + scrapShape[k][j].z))
+            if (checkInRange(c1.x + c2.x + scrapShape[k][j].x, c1.y + c2.y + scrapShape[k][j].y, c1.z + c2.z + scrapShape[k][j].z))
             {
-                dataController.data.cellxcord.Add(origin.x + jitter.x + scrapShape[k][j].x);
-                dataController.data.cellycord.Add(origin.y + jitter.y + scrapShape[k][j].y);
-                dataController.data.cellzcord.Add(origin.z + jitter.z + scrapShape[k][j].z);
+                dataController.data.cellxcord.Add(c1.x + c2.x + scrapShape[k][j].x);
+                dataController.data.cellycord.Add(c1.y + c2.y + scrapShape[k][j].y);
+                dataController.data.cellzcord.Add(c1.z + c2.z + scrapShape[k][j].z);
                 // The ID comes from the same row and index as the shape offset, which keeps the
                 // two tables aligned.
                 dataController.data.cellID.Add(scrapID[k][j]);
@@ -299,19 +299,19 @@ public class terrainGenerator : MonoBehaviour
     /// </summary>
     static void generateMatrix(int type, int minx, int miny, int max, float spread = 1.45f)
     {
-        cord seed = new cord(Random.Range(minx, minx+max), Random.Range(miny, miny + max), Random.Range(14,22));
+        cord c1 = new cord(Random.Range(minx, minx+max), Random.Range(miny, miny + max), Random.Range(14,22));
         if(Random.Range(0,100) < 35)
         {
-            generateScrap(seed.x, seed.y, seed.z);
+            generateScrap(c1.x, c1.y, c1.z);
             if(Random.Range(0, 100) < 25)
             {
-                generateScrap(seed.x, seed.y, seed.z);
+                generateScrap(c1.x, c1.y, c1.z);
             }
         }
 
         // Starting at chance 100 guarantees the seed cell passes, since Range(0, 100) never
         // reaches 100.
-        matrixBranch(type, seed.x, seed.y, seed.z, 100, spread);
+        matrixBranch(type, c1.x, c1.y, c1.z, 100, spread);
     }
 
     /// <summary>
@@ -320,7 +320,7 @@ public class terrainGenerator : MonoBehaviour
     /// </summary>
     static void generateMatrix( int minx, int miny, int max, float spread = 1.45f)
     {
-        cord seed = new cord(Random.Range(minx, minx+max), Random.Range(miny, miny + max), Random.Range(14,22));
+        cord c1 = new cord(Random.Range(minx, minx+max), Random.Range(miny, miny + max), Random.Range(14,22));
 
         int type = Random.Range(0, 100);
         if (type < 10)
@@ -333,15 +333,15 @@ public class terrainGenerator : MonoBehaviour
             type = 5;
         if (Random.Range(0, 100) < 35)
         {
-            generateScrap(seed.x, seed.y, seed.z);
+            generateScrap(c1.x, c1.y, c1.z);
             if (Random.Range(0, 100) < 25)
             {
-                generateScrap(seed.x, seed.y, seed.z);
+                generateScrap(c1.x, c1.y, c1.z);
             }
 
         }
 
-        matrixBranch(type, seed.x, seed.y, seed.z, 100, spread);
+        matrixBranch(type, c1.x, c1.y, c1.z, 100, spread);
     }
 
     

@@ -154,8 +154,8 @@ public partial class playerBuilder : MonoBehaviour
 			CommissionItemChange(dataController.data.itemxcord[q], dataController.data.itemycord[q], dataController.data.itemzcord[q], dataController.data.itemID[q], dataController.data.itemRotation[q], true);
 
 			workSinceYield++;
-			// workSinceYield carries over from the cell loop, so the first item yield may come
-			// sooner than 13 items.
+			// workSinceYield carries over from the cell loop, so the first item yield may come sooner than
+			// 13 items.
 			if (workSinceYield > 12)
 			{
 				workSinceYield = 0;

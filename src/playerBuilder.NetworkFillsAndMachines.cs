@@ -743,7 +743,8 @@ public partial class playerBuilder : MonoBehaviour {
                 cord c = new cord(x, y, z);
                 // airlocks and tradeDock are parallel lists, so both must lose the same index or
                 // later entries will mismatch.
-                if (airlocks.Contains(c))
+                bool b = airlocks.Contains(c);
+                if (b)
                 {
                     int id = airlocks.IndexOf(c);
                     airlocks.RemoveAt(id);
@@ -822,9 +823,10 @@ public partial class playerBuilder : MonoBehaviour {
             if (builderUI.airlockEntrancefurniture.Contains(itemID[z, x, y]))
             {
                 cord c = new cord(x, y, z);
+                bool b = airlocks.Contains(c);
                 // The Contains check keeps airlocks free of duplicates, which keeps it aligned
                 // with tradeDock.
-                if (!airlocks.Contains(c))
+                if (!b)
                 {
                     airlocks.Add(c);
                     tradeDock.Add(false);

@@ -243,9 +243,9 @@ public class terrainGenerator : MonoBehaviour
     /// jittered by -2..2 in x and y and -1..1 in z. Only cells inside the map are written, and
     /// occupancy is not checked.
     /// </summary>
-    static void generateScrap(int minx, int miny, int max)
+    static void generateScrap(int x, int y, int z)
     {
-        cord c1 = new cord(minx, miny, max);
+        cord c1 = new cord(x, y, z);
         cord c2 = new cord(Random.Range(-2, 3), Random.Range(-2, 3), Random.Range(-1, 2));
         int k = Random.Range(0, scrapShape.Count);
         for (int j = 0; j < scrapShape[k].Count; j++)
@@ -268,20 +268,20 @@ public class terrainGenerator : MonoBehaviour
     static void generateAsteroid(int minx, int miny, int max)
     {
         int n = Random.Range(9, 15);
-        cord max3 = new cord(Random.Range(minx,minx+max), Random.Range(miny, miny + max), Random.Range(6, 26));
+        cord centre = new cord(Random.Range(minx,minx+max), Random.Range(miny, miny + max), Random.Range(6, 26));
         for (int i = 0; i < n; i++)
         {
             // Piece jitter is -2..2 in x and y but -2..1 in z, because the upper bound is
             // exclusive.
-            cord c1 = new cord(Random.Range(-2, 3), Random.Range(-2, 3), Random.Range(-2, 2));
+            cord jitter = new cord(Random.Range(-2, 3), Random.Range(-2, 3), Random.Range(-2, 2));
             int k = Random.Range(0,blocks.Count);
             for (int j = 0; j < blocks[k].Count; j++)
             {
-                if (checkInRange(max3.x + c1.x + blocks[k][j].x, max3.y + c1.y + blocks[k][j].y, max3.z + c1.z + blocks[k][j].z))
+                if (checkInRange(centre.x + jitter.x + blocks[k][j].x, centre.y + jitter.y + blocks[k][j].y, centre.z + jitter.z + blocks[k][j].z))
                 {
-                    dataController.data.cellxcord.Add(max3.x + c1.x + blocks[k][j].x);
-                    dataController.data.cellycord.Add(max3.y + c1.y + blocks[k][j].y);
-                    dataController.data.cellzcord.Add(max3.z + c1.z + blocks[k][j].z);
+                    dataController.data.cellxcord.Add(centre.x + jitter.x + blocks[k][j].x);
+                    dataController.data.cellycord.Add(centre.y + jitter.y + blocks[k][j].y);
+                    dataController.data.cellzcord.Add(centre.z + jitter.z + blocks[k][j].z);
                     // Asteroid rock always uses cell ID 5. Only the map bounds are checked here,
                     // not occupancy.
                     dataController.data.cellID.Add(5);
@@ -351,7 +351,7 @@ public class terrainGenerator : MonoBehaviour
     /// spread and truncated. With spread 1.45 the chance runs 100 → 68 → 46 → 31 → 21 → 14 → 9 → 6
     /// → 4 → 2 → 1 → 0. At 0 the test n &lt; 0 always fails, which is what ends the recursion.
     /// </summary>
-    static void matrixBranch(int type,int num1, int num2, int num3, int chance, float spread)
+    static void matrixBranch(int type,int x, int y, int z, int chance, float spread)
     {
         int n = Random.Range(0, 100);
         if(n < chance)
@@ -359,22 +359,22 @@ public class terrainGenerator : MonoBehaviour
 
             // Recursion continues even when this cell is out of range or taken, so a vein can
             // reach past occupied cells.
-            if (checkCellAvailable(num1, num2, num3))
+            if (checkCellAvailable(x, y, z))
             {
-                dataController.data.cellxcord.Add(num1);
-                dataController.data.cellycord.Add(num2);
-                dataController.data.cellzcord.Add(num3);
+                dataController.data.cellxcord.Add(x);
+                dataController.data.cellycord.Add(y);
+                dataController.data.cellzcord.Add(z);
                 dataController.data.cellID.Add(type);
             }
 
-            matrixBranch(type, num1 + 1, num2, num3, (int)(chance / spread), spread);
-            matrixBranch(type, num1 - 1, num2, num3, (int)(chance / spread), spread);
-            matrixBranch(type, num1, num2 + 1, num3, (int)(chance / spread), spread);
-            matrixBranch(type, num1, num2 - 1, num3, (int)(chance / spread), spread);
+            matrixBranch(type, x + 1, y, z, (int)(chance / spread), spread);
+            matrixBranch(type, x - 1, y, z, (int)(chance / spread), spread);
+            matrixBranch(type, x, y + 1, z, (int)(chance / spread), spread);
+            matrixBranch(type, x, y - 1, z, (int)(chance / spread), spread);
 
 
-            matrixBranch(type, num1, num2, num3+1, (int)(chance / spread), spread);
-            matrixBranch(type, num1, num2, num3-1, (int)(chance / spread), spread);
+            matrixBranch(type, x, y, z+1, (int)(chance / spread), spread);
+            matrixBranch(type, x, y, z-1, (int)(chance / spread), spread);
 
         }
     }
@@ -397,16 +397,16 @@ public class terrainGenerator : MonoBehaviour
     /// Scans every placed cell, so the cost grows linearly with the map. A matching cell whose ID
     /// is 0 still counts as free.
     /// </summary>
-    static bool checkCellAvailable(int num1, int num2, int num3)
+    static bool checkCellAvailable(int x, int y, int z)
     {
-        bool cellAvailable = checkInRange(num1,num2,num3);
+        bool cellAvailable = checkInRange(x,y,z);
         if (cellAvailable)
         {
             for (int i = 0; i < dataController.data.cellID.Count; i++)
 
             {
-                if (dataController.data.cellxcord[i] == num1 && dataController.data.cellycord[i] == num2
-               && dataController.data.cellzcord[i] == num3 && dataController.data.cellID[i] != 0)
+                if (dataController.data.cellxcord[i] == x && dataController.data.cellycord[i] == y
+               && dataController.data.cellzcord[i] == z && dataController.data.cellID[i] != 0)
                     cellAvailable = false;
             }
         }

@@ -5,16 +5,16 @@ using UnityEngine;
 public partial class playerBuilder : MonoBehaviour
 {
     // called whenever something changes in a cell, and updates its scaffolding graphics.
-    public void updateJobCell(int num1, int num2, int num3, bool unsuspend = false)
+    public void updateJobCell(int x, int y, int z, bool unsuspend = false)
     {
         // The job grid sits just in front of the cell sprite. Layers further in front are offset
         // from this value.
-        Vector3 pos = getCellPosition(num1, num2, num3);
+        Vector3 pos = getCellPosition(x, y, z);
         pos.z -= 0.011f;
 
-        // The arrays are indexed [z, x, y], so dimension 1 bounds x (num1), dimension 2 bounds y
-        // (num2) and dimension 0 bounds z (num3).
-        if (num1 >= 0 && num1 < cellID.GetLength(1) && num2 >= 0 && num2 < cellID.GetLength(2) && num3 >= 0 && num3 < cellID.GetLength(0))
+        // The arrays are indexed [z, x, y], so dimension 1 bounds x, dimension 2 bounds y and
+        // dimension 0 bounds z.
+        if (x >= 0 && x < cellID.GetLength(1) && y >= 0 && y < cellID.GetLength(2) && z >= 0 && z < cellID.GetLength(0))
         {
             bool hasJobHere = false;
             int jobSpot = 0;
@@ -22,7 +22,7 @@ public partial class playerBuilder : MonoBehaviour
             // the search, so a later job of any other role on the same cell wins over it.
             for (int i = 0; i < meeple.jobs.Count; i++)
             {
-                if (meeple.jobs[i].pos.z == num3 && meeple.jobs[i].pos.x == num1 && meeple.jobs[i].pos.y ==num2 && meeple.jobs[i].role !=6)
+                if (meeple.jobs[i].pos.z == z && meeple.jobs[i].pos.x == x && meeple.jobs[i].pos.y ==y && meeple.jobs[i].role !=6)
                 {
                     hasJobHere = true;
                     jobSpot = i;
@@ -40,11 +40,11 @@ public partial class playerBuilder : MonoBehaviour
             }
 
             // if there's no job grid there, create it.
-            if (jobTiles[num3, num1, num2] == null)
+            if (jobTiles[z, x, y] == null)
             {
-                jobTiles[num3, num1, num2] = Instantiate(jobGridPrefab, pos, Quaternion.identity);
-                jobRens[num3, num1, num2] = jobTiles[num3, num1, num2].GetComponent<SpriteRenderer>();
-                jobRens[num3, num1, num2].enabled = false;
+                jobTiles[z, x, y] = Instantiate(jobGridPrefab, pos, Quaternion.identity);
+                jobRens[z, x, y] = jobTiles[z, x, y].GetComponent<SpriteRenderer>();
+                jobRens[z, x, y].enabled = false;
             }
 
             // if player is adding a new job or changing one, do stuff
@@ -59,10 +59,10 @@ public partial class playerBuilder : MonoBehaviour
             // if there's no job grid graphic there, take it away.
             if (!hasJobHere|| meeple.jobs[jobSpot].role == 3 || meeple.jobs[jobSpot].role == 4 || meeple.jobs[jobSpot].role == 6)
             {
-                jobRens[num3, num1, num2].enabled = false;
-                if (scaffold[num3, num1, num2] != null)
+                jobRens[z, x, y].enabled = false;
+                if (scaffold[z, x, y] != null)
                 {
-                    scaffold[num3, num1, num2].SetActive(false);
+                    scaffold[z, x, y].SetActive(false);
                 }
             }
             else
@@ -72,85 +72,85 @@ public partial class playerBuilder : MonoBehaviour
                 {
                     // Role 5 markers go back to the plain cell position with a smaller offset,
                     // which drops the roof offset applied above.
-                    pos = getCellPosition(num1, num2, num3);
+                    pos = getCellPosition(x, y, z);
                     pos.z -= .001f;
-                    jobRens[num3, num1, num2].enabled = true;
+                    jobRens[z, x, y].enabled = true;
                     // Progress picks one of four stages: 1–40, 41–80, 81–120 and above 120. At
                     // progress 0 or below the sprite is left as it was.
                     if (meeple.jobs[jobSpot].progress > 120)
                     {
-                        jobRens[num3, num1, num2].sprite = sprites.poops[3];
+                        jobRens[z, x, y].sprite = sprites.poops[3];
                     }
                     else if (meeple.jobs[jobSpot].progress > 80)
                     {
-                        jobRens[num3, num1, num2].sprite = sprites.poops[2];
+                        jobRens[z, x, y].sprite = sprites.poops[2];
                     }
                     else if (meeple.jobs[jobSpot].progress > 40)
                     {
-                        jobRens[num3, num1, num2].sprite = sprites.poops[1];
+                        jobRens[z, x, y].sprite = sprites.poops[1];
                     }
                     else if (meeple.jobs[jobSpot].progress > 0)
                     {
-                        jobRens[num3, num1, num2].sprite = sprites.poops[0];
+                        jobRens[z, x, y].sprite = sprites.poops[0];
                     }
                 }
                 else if (meeple.jobs[jobSpot].newCell == 0 && meeple.jobs[jobSpot].role < 3)
                 {
                     int jobType = meeple.jobs[jobSpot].newCellType;
-                    jobRens[num3, num1, num2].enabled = true;
+                    jobRens[z, x, y].enabled = true;
                     // Assigned jobs take priority over the suspended colour. Idle, unsuspended job
                     // types 0 and 1 are white, and all other types use idleColor.
                     if (meeple.jobs[jobSpot].assigned > 0)
                     {
-                        jobRens[num3, num1, num2].color = assignedColor;
+                        jobRens[z, x, y].color = assignedColor;
                     }
                     else if (!meeple.jobs[jobSpot].suspended)
                     {
                         if (jobType == 0 || jobType == 1)
                         {
-                            jobRens[num3, num1, num2].color = Color.white;
+                            jobRens[z, x, y].color = Color.white;
                         }
                         else
                         {
-                            jobRens[num3, num1, num2].color = idleColor;
+                            jobRens[z, x, y].color = idleColor;
                         }
                     }
                     else if (meeple.jobs[jobSpot].suspended)
                     {
-                        jobRens[num3, num1, num2].color = suspendedColor;
+                        jobRens[z, x, y].color = suspendedColor;
                     }
                     // use the appropriate sprite
                     if (jobType == 0)
                     {
-                        jobRens[num3, num1, num2].sprite = workSelector;
+                        jobRens[z, x, y].sprite = workSelector;
                     }
                     else if (jobType == 1)
                     {
-                        jobRens[num3, num1, num2].sprite = workSelectorItem;
+                        jobRens[z, x, y].sprite = workSelectorItem;
                     }
                     else if (jobType == 2)
                     {
-                        jobRens[num3, num1, num2].sprite = salvageSelector;
+                        jobRens[z, x, y].sprite = salvageSelector;
                     }
                     // Once work has started (progress below startingProgress), the selector
                     // becomes transparent and the scaffold shows progress instead.
                     if (meeple.jobs[jobSpot].progress < meeple.jobs[jobSpot].startingProgress)
                     {
-                        jobRens[num3, num1, num2].color = Color.clear;
+                        jobRens[z, x, y].color = Color.clear;
                     }
                 }
                 // build scaffold graphics on top of grid
                 if (meeple.jobs[jobSpot].role != 5)
                 {
                     // At this point a job exists and its role is not 3, 4, 6 or 5.
-                    updateScaffold(num1, num2, num3, hasJobHere, meeple.jobs[jobSpot]);
+                    updateScaffold(x, y, z, hasJobHere, meeple.jobs[jobSpot]);
                 }
             }
 
 
             // pos is reassigned for role 5, so the tile is moved on every call, not only when it
             // is created.
-            jobTiles[num3, num1, num2].transform.position = pos;
+            jobTiles[z, x, y].transform.position = pos;
         }
     }
 
@@ -158,10 +158,10 @@ public partial class playerBuilder : MonoBehaviour
     /// Draws the scaffold sprite for a job's cell, plus the cells a furniture piece blocks. The
     /// keep argument is not read here.
     /// </summary>
-    public void updateScaffold(int num1, int num2, int num3, bool keep, job jobHere)
+    public void updateScaffold(int x, int y, int z, bool keep, job jobHere)
     {
         // initialize two things just in case
-        Vector3 pos = getCellPosition(num1, num2, num3);
+        Vector3 pos = getCellPosition(x, y, z);
         // The scaffold sits in front of the job grid, which is at -0.011. The roof offset matches
         // the one used for job markers.
         pos.z -= 0.005f;
@@ -171,14 +171,14 @@ public partial class playerBuilder : MonoBehaviour
         }
 
         // if it's not pointing at a scaffolding graphics setting, make one
-        if (scaffold[num3, num1, num2] == null)
+        if (scaffold[z, x, y] == null)
         {
-            scaffold[num3, num1, num2] = Instantiate(furniturePrefab, pos, Quaternion.identity);
-            scaffoldRens[num3, num1, num2] = scaffold[num3, num1, num2].GetComponent<SpriteRenderer>();
+            scaffold[z, x, y] = Instantiate(furniturePrefab, pos, Quaternion.identity);
+            scaffoldRens[z, x, y] = scaffold[z, x, y].GetComponent<SpriteRenderer>();
         }
 
         // set the position on top of the jobTile
-        scaffold[num3, num1, num2].transform.position = pos;
+        scaffold[z, x, y].transform.position = pos;
 
         // use a scale of 25% to get closer to the desired graphic
         int scale = (int)((jobHere.startingProgress - jobHere.progress) / (jobHere.startingProgress / 100f));
@@ -228,7 +228,7 @@ public partial class playerBuilder : MonoBehaviour
         else if (jobHere.newCellType == 2)
         {
             // glass
-            int cur = cellID[num3, num1, num2];
+            int cur = cellID[z, x, y];
             // don't do anything for the insulated glass cases - they don't cost materials
             if (cur > 4 && cur < 9)
             {
@@ -269,31 +269,31 @@ public partial class playerBuilder : MonoBehaviour
         if (set == -1)
         {
             // if there's no scaffold set, don't display it.
-            scaffoldRens[num3, num1, num2].sprite = null;
+            scaffoldRens[z, x, y].sprite = null;
             // Furniture with no scaffold stage yet shows a ghost preview instead. The ghost index
             // assumes 4 sprites per item, one per rotation, and newCell counts from 1. For
             // example, newCell 3 with rotation 2 uses ghost 10. The ghost is placed further
             // forward than the scaffold.
             if (jobHere.newCellType == 1)
             {
-                scaffoldRens[num3, num1, num2].sprite = sprites.ghosts[((jobHere.newCell - 1) * 4) + jobHere.rotation];
+                scaffoldRens[z, x, y].sprite = sprites.ghosts[((jobHere.newCell - 1) * 4) + jobHere.rotation];
                 pos.z -= 0.05f;
-                scaffold[num3, num1, num2].transform.position = pos;
+                scaffold[z, x, y].transform.position = pos;
             }
         }
         else
         {
-            scaffoldRens[num3, num1, num2].sprite = sprites.scaffolding[set];
+            scaffoldRens[z, x, y].sprite = sprites.scaffolding[set];
         }
 
         // turn it off if it's been complete for too long
         if (scale >= 100)
         {
-            scaffold[num3, num1, num2].SetActive(false);
+            scaffold[z, x, y].SetActive(false);
         }
         else
         {
-            scaffold[num3, num1, num2].SetActive(true);
+            scaffold[z, x, y].SetActive(true);
         }
 
         // I'm creating scaffolding over all blocked IDs to look better.
@@ -309,46 +309,46 @@ public partial class playerBuilder : MonoBehaviour
             {
                 if (ids[i] != -1 && ids[i] != 0 && ids[i] != 9 && ids[i] != 10 && ids[i] != 11)
                 {
-                    int x = 0;
-                    int y = 0;
+                    int dx = 0;
+                    int dy = 0;
                     // regardless of z offset is not handled
                     if (i == 0)
                     {
-                        x += 1;
-                        y -= 1;
+                        dx += 1;
+                        dy -= 1;
                     }
                     else if (i == 1)
                     {
-                        x += 1;
+                        dx += 1;
                     }
                     else if (i == 2)
                     {
-                        x += 1;
-                        y += 1;
+                        dx += 1;
+                        dy += 1;
                     }
                     else if (i == 3)
                     {
-                        y -= 1;
+                        dy -= 1;
                     }
                     else if (i == 4)
                     {
-                        y += 1;
+                        dy += 1;
                     }
                     else if (i == 5)
                     {
-                        x -= 1;
-                        y -= 1;
+                        dx -= 1;
+                        dy -= 1;
                     }
                     else if (i == 6)
                     {
-                        x -= 1;
+                        dx -= 1;
                     }
                     else if (i == 7)
                     {
-                        x -= 1;
-                        y += 1;
+                        dx -= 1;
+                        dy += 1;
                     }
-                    cord cor = new cord(jobHere.pos, x, y);
+                    cord cor = new cord(jobHere.pos, dx, dy);
                     neighbors.Add(cor);
                 }
             }
@@ -391,14 +391,14 @@ public partial class playerBuilder : MonoBehaviour
     }
 
     // OXYGEN - Oxygen is divided and lost to other rooms at a rate per cell to simulate diffusion.
-    public static void osmosisRooms(int num1, int num2)
+    public static void osmosisRooms(int roomA, int roomB)
     {
         // Room 0 is treated as open space. Any connection to it empties both rooms, and during the
         // tutorial it triggers the oxygen popup once.
-        if (num1 == 0 || num2 == 0)
+        if (roomA == 0 || roomB == 0)
         {
-            roomOxygen[num1] = 0;
-            roomOxygen[num2] = 0;
+            roomOxygen[roomA] = 0;
+            roomOxygen[roomB] = 0;
             if(tutorial.doingTutorial && !tutorial.showOxygen)
             {
                 tutorial.showOxygen = true;
@@ -408,28 +408,28 @@ public partial class playerBuilder : MonoBehaviour
         else
         {
             // the diffusion rate this takes depends on the percentage difference between them
-            float diff = Mathf.Abs((roomOxygen[num1] / (10 * rooms[num1].Count / 100f) - roomOxygen[num2] / (10 * rooms[num2].Count / 100f)) / 10f);
+            float diff = Mathf.Abs((roomOxygen[roomA] / (10 * rooms[roomA].Count / 100f) - roomOxygen[roomB] / (10 * rooms[roomB].Count / 100f)) / 10f);
             if (diff != 0)
             {
-                float totAir = (float)(roomOxygen[num1] + roomOxygen[num2]) / (rooms[num1].Count + rooms[num2].Count);
-                roomOxygen[num1] = (int)(((float)rooms[num1].Count) * totAir);
-                roomOxygen[num2] = (int)(((float)rooms[num2].Count) * totAir);
+                float totAir = (float)(roomOxygen[roomA] + roomOxygen[roomB]) / (rooms[roomA].Count + rooms[roomB].Count);
+                roomOxygen[roomA] = (int)(rooms[roomA].Count * totAir);
+                roomOxygen[roomB] = (int)(rooms[roomB].Count * totAir);
                 // Clamps each room to 0 .. 10 per cell.
-                if (roomOxygen[num1] < 0)
+                if (roomOxygen[roomA] < 0)
                 {
-                    roomOxygen[num1] = 0;
+                    roomOxygen[roomA] = 0;
                 }
-                if (roomOxygen[num1] > rooms[num1].Count * 10)
+                if (roomOxygen[roomA] > rooms[roomA].Count * 10)
                 {
-                    roomOxygen[num1] = rooms[num1].Count * 10;
+                    roomOxygen[roomA] = rooms[roomA].Count * 10;
                 }
-                if (roomOxygen[num2] < 0)
+                if (roomOxygen[roomB] < 0)
                 {
-                    roomOxygen[num2] = 0;
+                    roomOxygen[roomB] = 0;
                 }
-                if (roomOxygen[num2] > rooms[num2].Count * 10)
+                if (roomOxygen[roomB] > rooms[roomB].Count * 10)
                 {
-                    roomOxygen[num2] = rooms[num2].Count * 10;
+                    roomOxygen[roomB] = rooms[roomB].Count * 10;
                 }
             }
         }
@@ -440,25 +440,25 @@ public partial class playerBuilder : MonoBehaviour
     public void removeCellFromRoom(cord pos)
     {
         // The cell's roomID is left unchanged, so callers must reassign it.
-        int num = roomID[pos.z, pos.x, pos.y];
-        rooms[num].Remove(pos);
-        if (roomOxygen[num] < 0) roomOxygen[num] = 0;
+        int room = roomID[pos.z, pos.x, pos.y];
+        rooms[room].Remove(pos);
+        if (roomOxygen[room] < 0) roomOxygen[room] = 0;
     }
 
-    public void addCellToRoom(cord pos, int num)
+    public void addCellToRoom(cord pos, int room)
     {
         // Cells outside the main range are never put in a room. A cell already listed is not added
         // twice, and its roomID is not rewritten in that case.
         if (!cellInMainRange(pos)) return;
         bool ok = false;
-        for (int i = 0; i < rooms[num].Count; i++)
+        for (int i = 0; i < rooms[room].Count; i++)
         {
-            if (cord.same(pos, rooms[num][i])) ok = true;
+            if (cord.same(pos, rooms[room][i])) ok = true;
         }
         if (!ok)
         {
-            rooms[num].Add(pos);
-            roomID[pos.z, pos.x, pos.y] = num;
+            rooms[room].Add(pos);
+            roomID[pos.z, pos.x, pos.y] = room;
         }
     }
 
@@ -475,7 +475,7 @@ public partial class playerBuilder : MonoBehaviour
         pos = System.Array.FindAll(pos, cellInRange);
 
         // save the breath amount of air
-        float perc = (float)roomOxygen[roomTarget] / ((float)(rooms[roomTarget].Count * 10) * .01f) * .01f;
+        float perc = roomOxygen[roomTarget] / (rooms[roomTarget].Count * 10 * .01f) * .01f;
 
         // remove references to it from other cells
         for (int i = 0; i < pos.Length; i++)
@@ -508,10 +508,10 @@ public partial class playerBuilder : MonoBehaviour
         roomOxygen[roomTarget] = (int)((rooms[roomTarget].Count * 10) * perc);
         for (int i = 1; i < pos.Length; i++)
         {
-            int num = roomID[pos[i].z, pos[i].x, pos[i].y];
-            if (num != roomTarget)
+            int room = roomID[pos[i].z, pos[i].x, pos[i].y];
+            if (room != roomTarget)
             {
-                roomOxygen[num] = (int)((rooms[num].Count * 10) * perc);
+                roomOxygen[room] = (int)((rooms[room].Count * 10) * perc);
             }
         }
 
@@ -735,14 +735,14 @@ public partial class playerBuilder : MonoBehaviour
     /// Capacity is recounted from scratch, at 50 per high-power battery. For example, 3 batteries
     /// give 150.
     /// </summary>
-    private void updateHighCircuitCapacity(int num)
+    private void updateHighCircuitCapacity(int circuit)
     {
-        maxHighPower[num] = 0;
-        for (int i = 0; i < highCircuits[num].Count; i++)
+        maxHighPower[circuit] = 0;
+        for (int i = 0; i < highCircuits[circuit].Count; i++)
         {
-            if (builderUI.highBatteryFurniture.Contains(itemID[highCircuits[num][i].z, highCircuits[num][i].x, highCircuits[num][i].y]))
+            if (builderUI.highBatteryFurniture.Contains(itemID[highCircuits[circuit][i].z, highCircuits[circuit][i].x, highCircuits[circuit][i].y]))
             {
-                maxHighPower[num] += 50;
+                maxHighPower[circuit] += 50;
             }
         }
     }
@@ -750,14 +750,14 @@ public partial class playerBuilder : MonoBehaviour
     /// <summary>
     /// Capacity is recounted from scratch, at 100 per fuel processor on the line.
     /// </summary>
-    private void updateFuelCapacity(int num)
+    private void updateFuelCapacity(int line)
     {
-        maxFuel[num] = 0;
-        for (int i = 0; i < fuelLines[num].Count; i++)
+        maxFuel[line] = 0;
+        for (int i = 0; i < fuelLines[line].Count; i++)
         {
-            if (builderUI.fuelProcessor.Contains(itemID[fuelLines[num][i].z, fuelLines[num][i].x, fuelLines[num][i].y]))
+            if (builderUI.fuelProcessor.Contains(itemID[fuelLines[line][i].z, fuelLines[line][i].x, fuelLines[line][i].y]))
             {
-                maxFuel[num] += 100;
+                maxFuel[line] += 100;
             }
         }
     }
@@ -765,14 +765,14 @@ public partial class playerBuilder : MonoBehaviour
     /// <summary>
     /// Capacity is recounted from scratch, at 50 per battery on the circuit.
     /// </summary>
-    private void updateCircuitCapacity(int num)
+    private void updateCircuitCapacity(int circuit)
     {
-        maxPower[num] = 0;
-        for (int i = 0; i < circuits[num].Count; i++)
+        maxPower[circuit] = 0;
+        for (int i = 0; i < circuits[circuit].Count; i++)
         {
-            if (builderUI.batteryFurniture.Contains(itemID[circuits[num][i].z, circuits[num][i].x, circuits[num][i].y]))
+            if (builderUI.batteryFurniture.Contains(itemID[circuits[circuit][i].z, circuits[circuit][i].x, circuits[circuit][i].y]))
             {
-                maxPower[num] += 50;
+                maxPower[circuit] += 50;
             }
         }
     }
@@ -839,23 +839,23 @@ public partial class playerBuilder : MonoBehaviour
     /// Oxygen is added without clamping to capacity. Room numbers are not checked, so passing the
     /// same number twice would clear the room.
     /// </summary>
-    public void mergeRooms(int num1, int num2)
+    public void mergeRooms(int target, int source)
     {
-        roomOxygen[num1] += roomOxygen[num2];
-        for (int i = 0; i < rooms[num2].Count; i++)
+        roomOxygen[target] += roomOxygen[source];
+        for (int i = 0; i < rooms[source].Count; i++)
         {
-            // Contains keeps duplicate cells out of num1. The roomID loop then covers every cell
-            // of num2, including those already present.
-            if (!rooms[num1].Contains(rooms[num2][i]))
+            // Contains keeps duplicate cells out of target. The roomID loop then covers every cell
+            // of source, including those already present.
+            if (!rooms[target].Contains(rooms[source][i]))
             {
-                rooms[num1].Add(rooms[num2][i]);
+                rooms[target].Add(rooms[source][i]);
             }
         }
-        for (int i = 0; i < rooms[num2].Count; i++)
+        for (int i = 0; i < rooms[source].Count; i++)
         {
-            roomID[rooms[num2][i].z, rooms[num2][i].x, rooms[num2][i].y] = num1;
+            roomID[rooms[source][i].z, rooms[source][i].x, rooms[source][i].y] = target;
         }
-        rooms[num2].Clear();
+        rooms[source].Clear();
         int numEmpty = 0;
         for (int i = 0; i < rooms.Count; i++)
         {
@@ -868,28 +868,28 @@ public partial class playerBuilder : MonoBehaviour
         }
     }
 
-    public void mergeFuelLines(int num1, int num2)
+    public void mergeFuelLines(int target, int source)
     {
         // Merging a line into itself or into id 0 does nothing. The empty-slot check and capacity
         // update below still run.
-        if (num1 != num2 && num1 != 0 && num2 != 0)
+        if (target != source && target != 0 && source != 0)
         {
-            fuelAmount[num1] += fuelAmount[num2];
-            fuelAmount[num2] = 0;
-            // The recount happens only at the end, so the clamp adds num2's capacity to num1's.
-            if (fuelAmount[num1] > maxFuel[num1] + maxFuel[num2])
+            fuelAmount[target] += fuelAmount[source];
+            fuelAmount[source] = 0;
+            // The recount happens only at the end, so the clamp adds source's capacity to target's.
+            if (fuelAmount[target] > maxFuel[target] + maxFuel[source])
             {
-                fuelAmount[num1] = maxFuel[num1] + maxFuel[num2];
+                fuelAmount[target] = maxFuel[target] + maxFuel[source];
             }
-            for (int i = 0; i < fuelLines[num2].Count; i++)
+            for (int i = 0; i < fuelLines[source].Count; i++)
             {
-                fuellineID[fuelLines[num2][i].z, fuelLines[num2][i].x, fuelLines[num2][i].y] = num1;
+                fuellineID[fuelLines[source][i].z, fuelLines[source][i].x, fuelLines[source][i].y] = target;
             }
-            for (int i = 0; i < fuelLines[num2].Count; i++)
+            for (int i = 0; i < fuelLines[source].Count; i++)
             {
-                fuelLines[num1].Add(fuelLines[num2][i]);
+                fuelLines[target].Add(fuelLines[source][i]);
             }
-            fuelLines[num2].Clear();
+            fuelLines[source].Clear();
         }
         int count = 0;
         for (int i = 0; i < fuelLines.Count; i++)
@@ -903,29 +903,29 @@ public partial class playerBuilder : MonoBehaviour
         }
         else
         {
-            updateFuelCapacity(num1);
+            updateFuelCapacity(target);
         }
     }
 
-    public void mergeHighCircuits(int num1, int num2)
+    public void mergeHighCircuits(int target, int source)
     {
-        if (num1 != num2 && num1 != 0 && num2 != 0)
+        if (target != source && target != 0 && source != 0)
         {
-            highCircuitPower[num1] += highCircuitPower[num2];
-            highCircuitPower[num2] = 0;
-            if (highCircuitPower[num1] > maxHighPower[num1] + maxHighPower[num2])
+            highCircuitPower[target] += highCircuitPower[source];
+            highCircuitPower[source] = 0;
+            if (highCircuitPower[target] > maxHighPower[target] + maxHighPower[source])
             {
-                highCircuitPower[num1] = maxHighPower[num1] + maxHighPower[num2];
+                highCircuitPower[target] = maxHighPower[target] + maxHighPower[source];
             }
-            for (int i = 0; i < highCircuits[num2].Count; i++)
+            for (int i = 0; i < highCircuits[source].Count; i++)
             {
-                highCircuitID[highCircuits[num2][i].z, highCircuits[num2][i].x, highCircuits[num2][i].y] = num1;
+                highCircuitID[highCircuits[source][i].z, highCircuits[source][i].x, highCircuits[source][i].y] = target;
             }
-            for (int i = 0; i < highCircuits[num2].Count; i++)
+            for (int i = 0; i < highCircuits[source].Count; i++)
             {
-                highCircuits[num1].Add(highCircuits[num2][i]);
+                highCircuits[target].Add(highCircuits[source][i]);
             }
-            highCircuits[num2].Clear();
+            highCircuits[source].Clear();
         }
         int count = 0;
         for (int i = 0; i < highCircuits.Count; i++)
@@ -938,29 +938,29 @@ public partial class playerBuilder : MonoBehaviour
         }
         else
         {
-            updateHighCircuitCapacity(num1);
+            updateHighCircuitCapacity(target);
         }
     }
 
-    public void mergeCircuits(int num1, int num2)
+    public void mergeCircuits(int target, int source)
     {
-        if (num1 != num2 && num1 != 0 && num2 != 0)
+        if (target != source && target != 0 && source != 0)
         {
-            circuitPower[num1] += circuitPower[num2];
-            circuitPower[num2] = 0;
-            if (circuitPower[num1] > maxPower[num1] + maxPower[num2])
+            circuitPower[target] += circuitPower[source];
+            circuitPower[source] = 0;
+            if (circuitPower[target] > maxPower[target] + maxPower[source])
             {
-                circuitPower[num1] = maxPower[num1] + maxPower[num2];
+                circuitPower[target] = maxPower[target] + maxPower[source];
             }
-            for (int i = 0; i < circuits[num2].Count; i++)
+            for (int i = 0; i < circuits[source].Count; i++)
             {
-                circuitID[circuits[num2][i].z, circuits[num2][i].x, circuits[num2][i].y] = num1;
+                circuitID[circuits[source][i].z, circuits[source][i].x, circuits[source][i].y] = target;
             }
-            for (int i = 0; i < circuits[num2].Count; i++)
+            for (int i = 0; i < circuits[source].Count; i++)
             {
-                circuits[num1].Add(circuits[num2][i]);
+                circuits[target].Add(circuits[source][i]);
             }
-            circuits[num2].Clear();
+            circuits[source].Clear();
         }
         int count = 0;
         for (int i = 0; i < circuits.Count; i++)
@@ -973,7 +973,7 @@ public partial class playerBuilder : MonoBehaviour
         }
         else
         {
-            updateCircuitCapacity(num1);
+            updateCircuitCapacity(target);
         }
     }
 

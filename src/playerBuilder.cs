@@ -143,9 +143,9 @@ public partial class playerBuilder : MonoBehaviour {
             // cells, the check below skips the strike.
             if (rooms[selectedRoom].Count == 0) {
                 List<int> roomSpots = new List<int>{};
-                for (int x = 0; x < rooms.Count; x++) {
-                    if (rooms[x].Count > 0) {
-                        roomSpots.Add(x);
+                for (int room = 0; room < rooms.Count; room++) {
+                    if (rooms[room].Count > 0) {
+                        roomSpots.Add(room);
                     }
                 }
                 if (roomSpots.Count > 0) {
@@ -434,7 +434,7 @@ public partial class playerBuilder : MonoBehaviour {
                     // axes.
                     if (placingType == 0 && placingNumber != 0 && // place base cells
                         p.x >= 16 && p.x < 48 && p.y >= 16 && p.y < 48) {
-                        int num = placingNumber;
+                        int newCell = placingNumber;
                         if (cellID[p.z, p.x, p.y] == 0) {
                             if (!jobTasking) {
                                 cellID[p.z, p.x, p.y] = placingNumber;
@@ -447,14 +447,14 @@ public partial class playerBuilder : MonoBehaviour {
                             placing = true;
                         } else {
                             if (!jobTasking) {
-                                num = 0;
+                                newCell = 0;
                             } else {
                                 addJob(new cord(p.x, p.y, p.z), placingNumber, placingType, -1);
                             }
                             placing = false;
                         }
                         if (!jobTasking) {
-                            CommissionCellChange(p.x, p.y, p.z, num);
+                            CommissionCellChange(p.x, p.y, p.z, newCell);
                         }
                         // The last edited cell is remembered so that holding the button acts only
                         // when the pointer enters a new cell.
@@ -463,7 +463,6 @@ public partial class playerBuilder : MonoBehaviour {
                         lastz = p.z;
                     } else if (placingType == 1 && // place furniture
                         p.x >= 16 && p.x < 48 && p.y >= 16 && p.y < 48) {
-                        int num = 0;
                         if (itemID[p.z, p.x, p.y] == 0) {
                             if (!jobTasking) {
                                 CommissionItemChange(p.x, p.y, p.z, placingNumber, rotation, true);
@@ -473,7 +472,7 @@ public partial class playerBuilder : MonoBehaviour {
                             placing = true;
                         } else {
                             if (!jobTasking) {
-                                CommissionItemChange(p.x, p.y, p.z, num, rotation, true);
+                                CommissionItemChange(p.x, p.y, p.z, 0, rotation, true);
                             }
                             placing = false;
                         }
@@ -498,7 +497,7 @@ public partial class playerBuilder : MonoBehaviour {
                     // While the button is held, nothing happens until the pointer moves to a
                     // different cell. This stops the same cell from being queued every frame.
                     if (lastx != p.x || lasty != p.y || lastz != p.z) {
-                        int num = placingNumber;
+                        int newCell = placingNumber;
                         if (placingType == 0 && placingNumber != 0 && // place base cells
                             p.x >= 16 && p.x < 48 && p.y >= 16 && p.y < 48) {
                             // In paint mode, cells already of the chosen type are skipped.
@@ -509,13 +508,13 @@ public partial class playerBuilder : MonoBehaviour {
                                 }
                             } else if (placing == false) {
                                 if (!jobTasking) {
-                                    num = 0;
+                                    newCell = 0;
                                 } else {
                                     addJob(new cord(p.x, p.y, p.z), placingNumber, placingType, -1);
                                 }
                             }
                             if (!jobTasking) {
-                                CommissionCellChange(p.x, p.y, p.z, num);
+                                CommissionCellChange(p.x, p.y, p.z, newCell);
                             }
                             lastx = p.x;
                             lasty = p.y;
@@ -669,9 +668,9 @@ public partial class playerBuilder : MonoBehaviour {
 
             if (!jobTasking) {
                 if (Input.GetKeyDown(KeyCode.P)) {
-                    for (int x = 0; x < meeple.meeps.Count; x++)
+                    for (int i = 0; i < meeple.meeps.Count; i++)
                     {
-                        meeple.meeps[x].spawnPoop();
+                        meeple.meeps[i].spawnPoop();
                     }
                 }
             }
@@ -687,47 +686,46 @@ public partial class playerBuilder : MonoBehaviour {
     /// Same placement rules as a mouse click, applied at an arbitrary position. A rot of -1 means
     /// use the current rotation.
     /// </summary>
-    public void tryMouseDown(cord pos, int type, int num, int rot = -1) {
+    public void tryMouseDown(cord pos, int type, int id, int rot = -1) {
         if (rot == -1) {
             rot = rotation;
         }
-        if (type == 0 && num != 0 && // place base cells
+        if (type == 0 && id != 0 && // place base cells
             pos.x >= 16 && pos.x < 48 && pos.y >= 16 && pos.y < 48) {
-            int cellNum = num;
-            if (cellID[pos.z, pos.x, pos.y] != num) {
+            int newCell = id;
+            if (cellID[pos.z, pos.x, pos.y] != id) {
                 if (!jobTasking) {
-                    cellID[pos.z, pos.x, pos.y] = num;
+                    cellID[pos.z, pos.x, pos.y] = id;
                 } else {
-                    addJob(new cord(pos.x, pos.y, pos.z), num, type, rot);
+                    addJob(new cord(pos.x, pos.y, pos.z), id, type, rot);
                 }
                 placing = true;
             } else {
                 if (!jobTasking) {
-                    cellNum = 0;
+                    newCell = 0;
                 } else {
-                    addJob(new cord(pos.x, pos.y, pos.z), num, type, rot);
+                    addJob(new cord(pos.x, pos.y, pos.z), id, type, rot);
                 }
                 placing = false;
             }
             if (!jobTasking) {
-                CommissionCellChange(pos.x, pos.y, pos.z, cellNum);
+                CommissionCellChange(pos.x, pos.y, pos.z, newCell);
             }
             lastx = pos.x;
             lasty = pos.y;
             lastz = pos.z;
         } else if (type == 1 && // place furniture
             pos.x >= 16 && pos.x < 48 && pos.y >= 16 && pos.y < 48) {
-            int furnNum = 0;
             if (itemID[pos.z, pos.x, pos.y] == 0) {
                 if (!jobTasking) {
-                    CommissionItemChange(pos.x, pos.y, pos.z, num, rot, true);
+                    CommissionItemChange(pos.x, pos.y, pos.z, id, rot, true);
                 } else {
-                    addJob(new cord(pos.x, pos.y, pos.z), num, type, rot);
+                    addJob(new cord(pos.x, pos.y, pos.z), id, type, rot);
                 }
                 placing = true;
             } else {
                 if (!jobTasking) {
-                    CommissionItemChange(pos.x, pos.y, pos.z, furnNum, rot, true);
+                    CommissionItemChange(pos.x, pos.y, pos.z, 0, rot, true);
                 }
                 placing = false;
             }

@@ -10,15 +10,15 @@ public partial class playerBuilder : MonoBehaviour
         {
             showRoof = !showRoof;
         }
-        for (int x = 0; x < roofRens.GetLength(0); x++)
+        for (int z = 0; z < roofRens.GetLength(0); z++)
         {
-            for (int y = 0; y < roofRens.GetLength(1); y++)
+            for (int x = 0; x < roofRens.GetLength(1); x++)
             {
-                for (int z = 0; z < roofRens.GetLength(2); z++)
+                for (int y = 0; y < roofRens.GetLength(2); y++)
                 {
-                    if (roofRens[x, y, z] != null)
+                    if (roofRens[z, x, y] != null)
                     {
-                        roofRens[x, y, z].enabled = showRoof;
+                        roofRens[z, x, y].enabled = showRoof;
                     }
                 }
             }
@@ -41,15 +41,15 @@ public partial class playerBuilder : MonoBehaviour
                 }
             }
 
-            for (int a = 0; a < itemID.GetLength(0); a++)
+            for (int z = 0; z < itemID.GetLength(0); z++)
             {
-                for (int b = 0;b < itemID.GetLength(1); b++)
+                for (int x = 0;x < itemID.GetLength(1); x++)
                 {
-                    for (int c = 0; c < itemID.GetLength(2); c++)
+                    for (int y = 0; y < itemID.GetLength(2); y++)
                     {
-                        if (builderUI.outdoorFurniture.Contains(itemID[a, b, c]) && items[a, b,c] != null)
+                        if (builderUI.outdoorFurniture.Contains(itemID[z, x, y]) && items[z, x,y] != null)
                         {
-                            Vector3 pos = items[a, b, c].transform.position;
+                            Vector3 pos = items[z, x, y].transform.position;
                             if (showRoof)
                             {
                                 pos.z -= 0.05f;
@@ -59,11 +59,11 @@ public partial class playerBuilder : MonoBehaviour
                                 pos.z += 0.05f;
                             }
 
-                            items[a, b, c].transform.position = pos;
+                            items[z, x, y].transform.position = pos;
                         }
-                        if (scaffold[a,b,c] != null)
+                        if (scaffold[z,x,y] != null)
                         {
-                            Vector3 pos = scaffold[a, b, c].transform.position;
+                            Vector3 pos = scaffold[z, x, y].transform.position;
                             if (showRoof)
                             {
                                 pos.z -= 0.05f;
@@ -73,11 +73,11 @@ public partial class playerBuilder : MonoBehaviour
                                 pos.z += 0.05f;
                             }
 
-                            scaffold[a, b, c].transform.position = pos;
+                            scaffold[z, x, y].transform.position = pos;
                         }
-                        if (jobTiles[a, b, c] != null)
+                        if (jobTiles[z, x, y] != null)
                         {
-                            Vector3 pos = jobTiles[a, b, c].transform.position;
+                            Vector3 pos = jobTiles[z, x, y].transform.position;
                             if (showRoof)
                             {
                                 pos.z -= 0.05f;
@@ -87,7 +87,7 @@ public partial class playerBuilder : MonoBehaviour
                                 pos.z += 0.05f;
                             }
 
-                            jobTiles[a, b, c].transform.position = pos;
+                            jobTiles[z, x, y].transform.position = pos;
                         }
                     }
                 }
@@ -107,30 +107,30 @@ public partial class playerBuilder : MonoBehaviour
             highlighterRen.sprite = normalSelector;
         }
     }
-    public void  setLayer(int num)
+    public void  setLayer(int layer)
     {
-        if (num < cellID.GetLength(0) && num >= 0)
+        if (layer < cellID.GetLength(0) && layer >= 0)
         {
-            p.z = num;
+            p.z = layer;
             changeLayer(0);
         }
     }
-    public void changeLayer(int num)
+    public void changeLayer(int layerChange)
     {
         // Only a move off the bottom floor goes up, only a move off the top floor goes down,
-        // middle floors move either way, and num 0 always passes so setLayer can refresh the
-        // current floor. A call that would leave the floor range does nothing at all, not even the
-        // fade refresh.
-        if (p.z==0 && num==1 || p.z==cellID.GetLength(0)-1 && num==-1||p.z<cellID.GetLength(0)-1 && p.z>0 || num==0)
+        // middle floors move either way, and layerChange 0 always passes so setLayer can refresh
+        // the current floor. A call that would leave the floor range does nothing at all, not even
+        // the fade refresh.
+        if (p.z==0 && layerChange==1 || p.z==cellID.GetLength(0)-1 && layerChange==-1||p.z<cellID.GetLength(0)-1 && p.z>0 || layerChange==0)
         {
-            p.z += num;
+            p.z += layerChange;
             Vector3 pos = Camera.main.transform.position;
             if (!camFollow)
             {
                 // With camFollow off the camera shifts by zdiff per floor moved, and its depth is
                 // set to -11 minus the floor, so each floor up pulls it one unit closer to the
                 // viewer.
-                pos.y += zdiff * num;
+                pos.y += zdiff * layerChange;
                 pos.z =-11+-1*p.z;
                 Camera.main.transform.position = pos;
             }
@@ -146,53 +146,53 @@ public partial class playerBuilder : MonoBehaviour
             // floor.
             pos.z = 0.99f + -1*p.z;
             highlighter.transform.position = pos;
-            for (int i = 0; i < tileRens.GetLength(1); i++)
+            for (int x = 0; x < tileRens.GetLength(1); x++)
             {
-                for (int i2 = 0; i2 < tileRens.GetLength(2); i2++)
+                for (int y = 0; y < tileRens.GetLength(2); y++)
                 {
                     // Everything on the current floor is reset to fully opaque before the floors
                     // above and below are faded.
                     Color col = new Color(1, 1, 1, 1);
-                    if (tiles[p.z,i,i2] != null)
+                    if (tiles[p.z,x,y] != null)
                     {
-                        if (cellID[p.z, i, i2] != 0)
+                        if (cellID[p.z, x, y] != 0)
                         {
-                            tileRens[p.z, i, i2].color = col;
-                            roofRens[p.z, i, i2].color = col;
+                            tileRens[p.z, x, y].color = col;
+                            roofRens[p.z, x, y].color = col;
                         }
                     }
-                    if (items[p.z,i,i2]!=null)
+                    if (items[p.z,x,y]!=null)
                     {
-                        if (itemRens[p.z,i,i2]!=null)
+                        if (itemRens[p.z,x,y]!=null)
                         { 
-                            itemRens[p.z, i, i2].color = col;
+                            itemRens[p.z, x, y].color = col;
                         }
                     }
-                    if (jobTiles[p.z,i,i2]!=null)
+                    if (jobTiles[p.z,x,y]!=null)
                     {
-                        Color jobColor = jobRens[p.z, i, i2].color;
+                        Color jobColor = jobRens[p.z, x, y].color;
                         jobColor.a = 1f;
-                        jobRens[p.z, i, i2].color = jobColor;
+                        jobRens[p.z, x, y].color = jobColor;
                     }
-                    if (scaffoldRens[p.z,i,i2] != null)
+                    if (scaffoldRens[p.z,x,y] != null)
                     {
-                        Color sColor = scaffoldRens[p.z, i, i2].color;
+                        Color sColor = scaffoldRens[p.z, x, y].color;
                         sColor.a = 1;
-                        scaffoldRens[p.z, i, i2].color = sColor;
+                        scaffoldRens[p.z, x, y].color = sColor;
                     }
                 }
                 // Meeple transparency is refreshed once for every row of the floor, because this
                 // loop sits inside the row loop.
-                for (int i2=0;i2<meeple.meeps.Count;i2++)
+                for (int i=0;i<meeple.meeps.Count;i++)
                 {
-                    meeple.meeps[i2].setTransparency();
+                    meeple.meeps[i].setTransparency();
                 }
             }
             // Floors below fade by 0.1 per floor, for example three floors down gives an alpha of
             // 1 - 0.3 = 0.7. In placing mode 2 they fade by 0.4 per floor but stop at 0.2, so two
             // floors down gives 0.2 instead of 0.2 and five floors down gives 0.2 instead of -1.0.
             // The alpha never drops below 0.05.
-            for (int i = p.z - 1; i > -1; i--)
+            for (int z = p.z - 1; z > -1; z--)
             {
 
                 float m = 0.1f;
@@ -200,7 +200,7 @@ public partial class playerBuilder : MonoBehaviour
                 {
                     m = 0.4f;
                 }
-                float c = 1-((p.z-i) * m);
+                float c = 1-((p.z-z) * m);
                 if (placingType==2 && c<0.2f && c>-3)
                 {
                     c = 0.2f;
@@ -209,9 +209,9 @@ public partial class playerBuilder : MonoBehaviour
                 {
                     c = 0.05f;
                 }
-                for (int i2 = 0; i2 < tileRens.GetLength(1); i2++)
+                for (int x = 0; x < tileRens.GetLength(1); x++)
                 {
-                    for (int i3 = 0; i3 < tileRens.GetLength(2); i3++)
+                    for (int y = 0; y < tileRens.GetLength(2); y++)
                     {
                         Color col = new Color(1, 1, 1, c);
                         // A view setting of 1 shows the lower floors fully and 2 hides them,
@@ -226,57 +226,57 @@ public partial class playerBuilder : MonoBehaviour
                         }
                         // A cell with neither a tile nor an item keeps its old colour, and a tile
                         // renderer with no roof renderer would throw on the next line.
-                        if (cellID[i, i2, i3] != 0 || itemID[i, i2, i3] != 0)
+                        if (cellID[z, x, y] != 0 || itemID[z, x, y] != 0)
                         {
-                            if (tileRens[i, i2, i3] != null)
+                            if (tileRens[z, x, y] != null)
                             {
-                                tileRens[i, i2, i3].color = col;
-                                roofRens[i, i2, i3].color = col;
+                                tileRens[z, x, y].color = col;
+                                roofRens[z, x, y].color = col;
                             }
-                            if (itemRens[i, i2, i3] != null)
+                            if (itemRens[z, x, y] != null)
                             {
-                                itemRens[i, i2, i3].color = col;
+                                itemRens[z, x, y].color = col;
                             }
                         }
-                        if (jobTiles[i,i2,i3]!=null)
+                        if (jobTiles[z,x,y]!=null)
                         {
-                                Color jobColor = jobRens[i, i2, i3].color;
+                                Color jobColor = jobRens[z, x, y].color;
                                 // Job markers below start at 0.4 and fade 0.05 per floor, so one
                                 // floor down gives 0.35. The value is not clamped, so from nine
                                 // floors down it goes to zero or below.
-                                jobColor.a = 0.4f-((p.z - i) * 0.05f);
+                                jobColor.a = 0.4f-((p.z - z) * 0.05f);
                             if (viewSettingBot == 1)
                             {
-                                jobColor = jobRens[i, i2, i3].color;
+                                jobColor = jobRens[z, x, y].color;
                                 jobColor.a = 1;
                             }
                             else if (viewSettingBot == 2)
                             {
-                                jobColor = jobRens[i, i2, i3].color;
+                                jobColor = jobRens[z, x, y].color;
                                 jobColor.a = 0;
                             }
-                            jobRens[i, i2, i3].color = jobColor;
+                            jobRens[z, x, y].color = jobColor;
 
                         }
                         //This updates the transparency of the scaffolding.
-                        if (scaffoldRens[i,i2,i3]!=null)
+                        if (scaffoldRens[z,x,y]!=null)
                         {
-                            Color scaffoldCol = scaffoldRens[i, i2, i3].color;
+                            Color scaffoldCol = scaffoldRens[z, x, y].color;
                             // Scaffolding below fades 0.05 per floor from full opacity, so it
                             // stays more visible than tiles do. For example four floors down gives
                             // 0.8.
-                            scaffoldCol.a = 1-((p.z - i) * 0.05f);
+                            scaffoldCol.a = 1-((p.z - z) * 0.05f);
                             if (viewSettingBot == 1)
                             {
-                                scaffoldCol = scaffoldRens[i, i2, i3].color;
+                                scaffoldCol = scaffoldRens[z, x, y].color;
                                 scaffoldCol.a = 1;
                             }
                             else if (viewSettingBot == 2)
                             {
-                                scaffoldCol = scaffoldRens[i, i2, i3].color;
+                                scaffoldCol = scaffoldRens[z, x, y].color;
                                 scaffoldCol.a = 0;
                             }
-                            scaffoldRens[i, i2, i3].color = scaffoldCol;
+                            scaffoldRens[z, x, y].color = scaffoldCol;
                         }
                     }
                 }
@@ -284,7 +284,7 @@ public partial class playerBuilder : MonoBehaviour
             // Floors above start from 0.25 and lose 0.1 per floor, so one floor up gives 0.15 and
             // three floors up gives 0.025, the minimum. In placing mode 2 every floor above is
             // raised to 0.2, because the result is always below 0.2.
-            for (int i = p.z+1; i < tileRens.GetLength(0); i++)
+            for (int z = p.z+1; z < tileRens.GetLength(0); z++)
             {
 
                 float m = 0.1f;
@@ -292,7 +292,7 @@ public partial class playerBuilder : MonoBehaviour
                 {
                     m = 0.4f;
                 }
-                float c = 0.25f - ((i-p.z) * m);
+                float c = 0.25f - ((z-p.z) * m);
                 if (placingType == 2 && c < 0.2f && c > -3)
                 {
                     c = 0.2f;
@@ -301,9 +301,9 @@ public partial class playerBuilder : MonoBehaviour
                 {
                     c = 0.025f;
                 }
-                for (int i2 = 0; i2 < tileRens.GetLength(1); i2++)
+                for (int x = 0; x < tileRens.GetLength(1); x++)
                 {
-                    for (int i3 = 0; i3 < tileRens.GetLength(2); i3++)
+                    for (int y = 0; y < tileRens.GetLength(2); y++)
                     {
                         Color col = new Color(1, 1, 1, c);
                         if (viewSettingTop == 1)
@@ -314,53 +314,53 @@ public partial class playerBuilder : MonoBehaviour
                         {
                             col = new Color(1, 1, 1, 0);
                         }
-                        if (cellID[i, i2, i3] != 0 || itemID[i,i2,i3]!=0)
+                        if (cellID[z, x, y] != 0 || itemID[z,x,y]!=0)
                         {
-                            if (tileRens[i, i2, i3] != null)
+                            if (tileRens[z, x, y] != null)
                             {
-                                tileRens[i, i2, i3].color = col;
-                                roofRens[i, i2, i3].color = col;
+                                tileRens[z, x, y].color = col;
+                                roofRens[z, x, y].color = col;
                             }
-                            if (itemRens[i, i2, i3] != null)
+                            if (itemRens[z, x, y] != null)
                             {
-                                itemRens[i, i2, i3].color = col;
+                                itemRens[z, x, y].color = col;
                             }
                         }
-                        if (jobTiles[i,i2,i3]!=null)
+                        if (jobTiles[z,x,y]!=null)
                         {
-                            Color jobColor = jobRens[i, i2, i3].color;
+                            Color jobColor = jobRens[z, x, y].color;
                             // Job markers above use the same 0.4 start as below, so a marker one
                             // floor up (0.35) is more opaque than the tiles there (0.15).
-                            jobColor.a = 0.4f - ((i - p.z) * 0.05f);
+                            jobColor.a = 0.4f - ((z - p.z) * 0.05f);
                             if (viewSettingTop == 1)
                             {
-                                jobColor = jobRens[i, i2, i3].color;
+                                jobColor = jobRens[z, x, y].color;
                                 jobColor.a = 1;
                             }
                             else if (viewSettingTop == 2)
                             {
-                                jobColor = jobRens[i, i2, i3].color;
+                                jobColor = jobRens[z, x, y].color;
                                 jobColor.a = 0;
                             }
-                            jobRens[i, i2, i3].color = jobColor;
+                            jobRens[z, x, y].color = jobColor;
                         }
-                        if (scaffoldRens[i, i2, i3] != null)
+                        if (scaffoldRens[z, x, y] != null)
                         {
-                            Color scaffoldCol = scaffoldRens[i, i2, i3].color;
+                            Color scaffoldCol = scaffoldRens[z, x, y].color;
                             // Scaffolding above starts at 0.3 and loses 0.05 per floor, with no
                             // lower limit.
-                            scaffoldCol.a = 0.3f-((i - p.z) * 0.05f);
+                            scaffoldCol.a = 0.3f-((z - p.z) * 0.05f);
                             if (viewSettingTop == 1)
                             {
-                                scaffoldCol = scaffoldRens[i, i2, i3].color;
+                                scaffoldCol = scaffoldRens[z, x, y].color;
                                 scaffoldCol.a = 1f;
                             }
                             else if (viewSettingTop == 2)
                             {
-                                scaffoldCol = scaffoldRens[i, i2, i3].color;
+                                scaffoldCol = scaffoldRens[z, x, y].color;
                                 scaffoldCol.a = 0;
                             }
-                            scaffoldRens[i, i2, i3].color = scaffoldCol;
+                            scaffoldRens[z, x, y].color = scaffoldCol;
                         }
                     }
                 }
@@ -448,20 +448,20 @@ public partial class playerBuilder : MonoBehaviour
             }
         }
     }
-    public void setTraderTransparency(int num)
+    public void setTraderTransparency(int ship)
     {
         // An out-of-range, destroyed or inactive ship is skipped, so it is safe to loop over every
         // index.
-        if (num < trader.ships.Count && trader.ships[num]!=null && trader.ships[num].gameObject.activeSelf)
+        if (ship < trader.ships.Count && trader.ships[ship]!=null && trader.ships[ship].gameObject.activeSelf)
         { 
             Color col = Color.white;
-            if (p.z!=trader.ships[num].zlevel)
+            if (p.z!=trader.ships[ship].zlevel)
             {
                 // A ship loses 0.2 alpha per floor of distance. A ship above the current floor
                 // loses a further 0.2, so one floor up gives 0.6 and one floor down gives 0.8.
-                col.a -= (Mathf.Abs((p.z-trader.ships[num].zlevel))*0.2f);
+                col.a -= (Mathf.Abs((p.z-trader.ships[ship].zlevel))*0.2f);
             }
-            if (p.z<trader.ships[num].zlevel)
+            if (p.z<trader.ships[ship].zlevel)
             {
                 col.a-=0.2f;
                 if (viewSettingTop==1)
@@ -473,7 +473,7 @@ public partial class playerBuilder : MonoBehaviour
                     col.a = 0;
                 }
             }
-            else if (p.z>trader.ships[num].zlevel)
+            else if (p.z>trader.ships[ship].zlevel)
             {
                 if (viewSettingBot == 1)
                 {
@@ -484,21 +484,21 @@ public partial class playerBuilder : MonoBehaviour
                     col.a = 0;
                 }
             }
-            trader.ships[num].ren.color = col;
-            trader.ships[num].animren.color = col;
+            trader.ships[ship].ren.color = col;
+            trader.ships[ship].animren.color = col;
         }
     }
     /// <summary>
-    /// Here num3 is the floor and num1, num2 are the x and y indices, which is why the array is
-    /// indexed as [num3, num1, num2]. Both the tile and roof renderers must exist at that cell.
+    /// Here z is the floor and x, y the cell on it, which is why the array is indexed as
+    /// [z, x, y]. Both the tile and roof renderers must exist at that cell.
     /// </summary>
-    void setTileTransparency(int num1,int num2,int num3)
+    void setTileTransparency(int x,int y,int z)
     {
-        if (num3 > p.z)
+        if (z > p.z)
         {
             // This uses changeLayer's fade without the placing-mode and minimum-alpha rules, so
             // four floors up gives an alpha of -0.15.
-            Color col = new Color(1f, 1f, 1f, 0.25f - ((num3 - p.z) * 0.1f));
+            Color col = new Color(1f, 1f, 1f, 0.25f - ((z - p.z) * 0.1f));
             if (viewSettingTop == 1)
             {
                 col = new Color(1, 1, 1, 1);
@@ -507,12 +507,12 @@ public partial class playerBuilder : MonoBehaviour
             {
                 col = new Color(1, 1, 1, 0);
             }
-            tileRens[num3, num1, num2].color = col;
-            roofRens[num3, num1, num2].color = col;
+            tileRens[z, x, y].color = col;
+            roofRens[z, x, y].color = col;
         }
-        else if (num3 < p.z)
+        else if (z < p.z)
         {
-            Color col = new Color(1f, 1f, 1f, 1f - ((p.z - num3) * 0.1f));
+            Color col = new Color(1f, 1f, 1f, 1f - ((p.z - z) * 0.1f));
             if (viewSettingBot == 1)
             {
                 col = new Color(1, 1, 1, 1);
@@ -521,32 +521,32 @@ public partial class playerBuilder : MonoBehaviour
             {
                 col = new Color(1, 1, 1, 0);
             }
-            tileRens[num3, num1, num2].color = col;
-            roofRens[num3, num1, num2].color = col;
+            tileRens[z, x, y].color = col;
+            roofRens[z, x, y].color = col;
         }
-        else if (num3 == p.z)
+        else if (z == p.z)
         {
-            tileRens[num3, num1, num2].color = Color.white;
-            roofRens[num3, num1, num2].color = Color.white;
+            tileRens[z, x, y].color = Color.white;
+            roofRens[z, x, y].color = Color.white;
         }
     }
     /// <summary>
     /// A newCell of -1 means the cell is being cleared for building. It becomes 0 with no refund
     /// and no breach reset, and updateCell is passed false.
     /// </summary>
-    void CommissionCellChange(int num1, int num2, int num3, int newCell)
+    void CommissionCellChange(int x, int y, int z, int newCell)
     {
-        bool isBuiliding = false;
+        bool isBuilding = false;
         if (newCell==-1)
         {
             newCell = 0;
-            isBuiliding = true;
+            isBuilding = true;
         }
-        int oldCellID = cellID[num3, num1, num2];
-        cellID[num3, num1, num2] = newCell;
+        int oldCellID = cellID[z, x, y];
+        cellID[z, x, y] = newCell;
         // Only cell IDs 1 to 4 refund their recipe, and a cell cleared for building never does, so
         // tileRecipes only needs rows for those IDs.
-        if (newCell == 0 && oldCellID != 0 && oldCellID < 5 && !isBuiliding)
+        if (newCell == 0 && oldCellID != 0 && oldCellID < 5 && !isBuilding)
         {
             for (int i = 0; i < inventory.inv.Length; i++)
             {
@@ -556,15 +556,15 @@ public partial class playerBuilder : MonoBehaviour
         //These two lines make sure that when you kill or replace a conductive or powered tile, the entire network is recalculated.
         if (builderUI.powerProducingTile.Contains(oldCellID) || builderUI.conductableTile.Contains(oldCellID))
         {
-            removeCellFromCircuit(new cord(num1,num2,num3));
+            removeCellFromCircuit(new cord(x,y,z));
         }
         // splitRoom takes each part's share of the air while the cell still counts in its room,
         // then checks the cell itself and its six neighbours, including up and down, to see
         // whether the room has come apart.
-        if (newCell==0 && roomID[num3,num1,num2]!=0)
+        if (newCell==0 && roomID[z,x,y]!=0)
         {
             cord[] c1 = new cord[7];
-            cord c = new cord(num1, num2, num3);
+            cord c = new cord(x, y, z);
             c1[0] = new cord(c, 0, 0, 0);
             c1[1] = new cord(c, 1, 0, 0);
             c1[2] = new cord(c, -1, 0, 0);
@@ -574,7 +574,7 @@ public partial class playerBuilder : MonoBehaviour
             c1[6] = new cord(c, 0, 0, -1);
             splitRoom(c1);
         }
-        else if (!loading && builderUI.interiorTiles.Contains(cellID[num3, num1, num2]))
+        else if (!loading && builderUI.interiorTiles.Contains(cellID[z, x, y]))
         {
             #region Tutorial Tasking
             if (tutorial.doingTutorial)
@@ -592,7 +592,7 @@ public partial class playerBuilder : MonoBehaviour
                 }
             }
             #endregion
-            cord c = new cord(num1, num2, num3);
+            cord c = new cord(x, y, z);
             List<cord> relevantCords = new List<cord>();
             List<int> numbersToCheck = new List<int>();
             relevantCords.Add(new cord(c, 1, 0, 0));
@@ -625,7 +625,7 @@ public partial class playerBuilder : MonoBehaviour
                             numbersToCheck.Add(roomID[relevantCords[i].z, relevantCords[i].x, relevantCords[i].y]);
                         }
                     }
-                    if (!isBuiliding)
+                    if (!isBuilding)
                     {
                         breachedTile[relevantCords[i].z, relevantCords[i].x, relevantCords[i].y] = false;
                     }
@@ -667,9 +667,9 @@ public partial class playerBuilder : MonoBehaviour
             }
             // roomIndex stays 0 when a new room was created, so the breach check below then scans
             // the placeholder list instead of the new room.
-            if (!isBuiliding)
+            if (!isBuilding)
             {
-                breachedTile[num3, num1, num2] = false;
+                breachedTile[z, x, y] = false;
                 bool breacheable = true;
                 // The room is marked as no longer breached only if none of its cells is still
                 // breached.
@@ -688,25 +688,25 @@ public partial class playerBuilder : MonoBehaviour
             }
         }
         // updateCell is always called last, after the room and circuit data are updated.
-        if (!isBuiliding)
+        if (!isBuilding)
         {
-            updateCell(num1, num2, num3, true);
+            updateCell(x, y, z, true);
         }
         else
         {
-            updateCell(num1, num2, num3, false);
+            updateCell(x, y, z, false);
         }
     }
     /// <summary>
     /// A newItem of -1 means clearing for building. firstCall is false on recursive calls for the
     /// extra tiles a large piece of furniture covers, so those calls don't spread further.
     /// </summary>
-    void CommissionItemChange(int num1, int num2, int num3, int newItem, int rot, bool firstCall = true)
+    void CommissionItemChange(int x, int y, int z, int newItem, int rot, bool firstCall = true)
     {
        
         bool recTileAffected = false;
         bool isBuilding = false;
-        int oldItemID = itemID[num3, num1, num2];
+        int oldItemID = itemID[z, x, y];
         if (newItem==-1)
         {
             newItem = 0;
@@ -779,7 +779,7 @@ public partial class playerBuilder : MonoBehaviour
                 rot -= 4;
             }
         }
-        if (newItem == 0 && itemID[num3, num1, num2] > 0)
+        if (newItem == 0 && itemID[z, x, y] > 0)
         {
             //Add resources to player inventory, decreased by 20%
             if (!isBuilding)
@@ -787,29 +787,29 @@ public partial class playerBuilder : MonoBehaviour
                 for (int i = 0; i < inventory.inv.Length; i++)
                 {
                     // Removal refunds 80% of the recipe, cast to int, so a cost of 3 returns 2.
-                    inventory.editItem(i, (int)(builderUI.itemRecipes[itemID[num3, num1, num2], i] * 0.80f));
+                    inventory.editItem(i, (int)(builderUI.itemRecipes[itemID[z, x, y], i] * 0.80f));
                 }
             }
-            if (itemID[num3, num1, num2] == 23 || itemID[num3, num1, num2] == 24 || itemID[num3, num1, num2] == 25)
+            if (itemID[z, x, y] == 23 || itemID[z, x, y] == 24 || itemID[z, x, y] == 25)
             {
                 for (int i = 0; i < meeple.jobs.Count; i++)
                 {
-                    if (meeple.jobs[i].role == 6 && cord.same(meeple.jobs[i].pos, new cord(num1, num2, num3)))
+                    if (meeple.jobs[i].role == 6 && cord.same(meeple.jobs[i].pos, new cord(x, y, z)))
                     {
                         meeple.cancelTask(i);
                         break;
                     }
                 }
             }
-            if (builderUI.shieldGenerator.Contains(itemID[num3,num1,num2]))
+            if (builderUI.shieldGenerator.Contains(itemID[z,x,y]))
             {
-                shieldGenerators.Remove(new cord(num1, num2, num3));
+                shieldGenerators.Remove(new cord(x, y, z));
                 shieldPowerMax = shieldGenerators.Count * 100;
             }
-            playerBuilder.stationValue -= builderUI.itemStatusValue[itemID[num3, num1, num2]];
-            if (itemID[num3,num1,num2]==14 || itemID[num3,num1,num2]==15)
+            playerBuilder.stationValue -= builderUI.itemStatusValue[itemID[z, x, y]];
+            if (itemID[z,x,y]==14 || itemID[z,x,y]==15)
             {
-                cord c = new cord(num1, num2, num3);
+                cord c = new cord(x, y, z);
                 for (int i=0;i<builderUI.refineries.Count;i++)
                 {
                     if (cord.same(c, builderUI.refineries[i]))
@@ -819,9 +819,9 @@ public partial class playerBuilder : MonoBehaviour
                     }
                 }
             }
-            if (builderUI.sleepableFurniture.Contains(itemID[num3, num1, num2]))
+            if (builderUI.sleepableFurniture.Contains(itemID[z, x, y]))
             {
-                cord c = new cord(num1, num2, num3);
+                cord c = new cord(x, y, z);
                 if (beds.Contains(c))
                 {
                     int i = beds.IndexOf(c);
@@ -829,33 +829,33 @@ public partial class playerBuilder : MonoBehaviour
                     privateBed.RemoveAt(i);
                 }
             }
-            if (builderUI.seatFurniture.Contains(itemID[num3, num1, num2]))
+            if (builderUI.seatFurniture.Contains(itemID[z, x, y]))
             {
-                cord c = new cord(num1, num2, num3);
+                cord c = new cord(x, y, z);
                 if (seating.Contains(c))
                 {
                     seating.Remove(c);
                 }
             }
-            if (builderUI.suitableFurniture.Contains(itemID[num3, num1, num2]))
+            if (builderUI.suitableFurniture.Contains(itemID[z, x, y]))
             {
-                cord c = new cord(num1, num2, num3);
+                cord c = new cord(x, y, z);
                 if (suits.Contains(c))
                 {
                     suits.Remove(c);
                 }
             }
-            if (builderUI.deskFurniture.Contains(itemID[num3, num1, num2]))
+            if (builderUI.deskFurniture.Contains(itemID[z, x, y]))
             {
-                cord c = new cord(num1, num2, num3);
+                cord c = new cord(x, y, z);
                 if (desks.Contains(c))
                 {
                     desks.Remove(c);
                 }
             }
-            if (itemID[num3,num1,num2]==26 || itemID[num3,num1,num2]==27)
+            if (itemID[z,x,y]==26 || itemID[z,x,y]==27)
             {
-                cord c = new cord(num1, num2, num3);
+                cord c = new cord(x, y, z);
                 for (int i=0;i<builderUI.researchers.Count;i++)
                 {
                     if (cord.same(c,builderUI.researchers[i]))
@@ -865,43 +865,43 @@ public partial class playerBuilder : MonoBehaviour
                     }
                 }
             }
-            if (itemID[num3,num1,num2]==2 && !isBuilding)
+            if (itemID[z,x,y]==2 && !isBuilding)
             {
                 recTileAffected = true;
             }
             // IndexOf returns -1 when the cord is missing, and RemoveAt(-1) throws, so every
             // airlock item must have an entry in airlocks. tradeDock shares its index, so the two
             // lists must stay the same length.
-            if (itemID[num3,num1,num2]==3)
+            if (itemID[z,x,y]==3)
             {
-                int a = airlocks.IndexOf(new cord(num1, num2, num3));
-                airlocks.RemoveAt(a);
-                tradeDock.RemoveAt(a);
+                int airlock = airlocks.IndexOf(new cord(x, y, z));
+                airlocks.RemoveAt(airlock);
+                tradeDock.RemoveAt(airlock);
             }
             // The old ID is cleared before its neighbours are checked, and any two different rooms
             // touching the cell are merged.
-            if (itemID[num3,num1,num2]==1)
+            if (itemID[z,x,y]==1)
             {
-                itemID[num3, num1, num2] = newItem;
+                itemID[z, x, y] = newItem;
                 cord[] c = new cord[5];
-                cord c1 = new cord(num1, num2, num3);
+                cord c1 = new cord(x, y, z);
                 c[0] = new cord(c1, 0, 0, 0);
                 c[1] = new cord(c1, 1, 0, 0);
                 c[2] = new cord(c1, -1, 0, 0);
                 c[3] = new cord(c1, 0, 1, 0);
                 c[4] = new cord(c1, 0, -1, 0);
-                int motheroom = 0;
+                int motherRoom = 0;
                 for (int i = 0; i < c.Length; i++)
                 {
                     if (cellInRange(c[i]) && roomID[c[i].z, c[i].x, c[i].y] != 0)
                     {
-                        if (motheroom == 0)
+                        if (motherRoom == 0)
                         {
-                            motheroom = roomID[c[i].z, c[i].x, c[i].y];
+                            motherRoom = roomID[c[i].z, c[i].x, c[i].y];
                         }
-                        else if (roomID[c[i].z, c[i].x, c[i].y] != motheroom)
+                        else if (roomID[c[i].z, c[i].x, c[i].y] != motherRoom)
                         {
-                            mergeRooms(motheroom, roomID[c[i].z, c[i].x, c[i].y]);
+                            mergeRooms(motherRoom, roomID[c[i].z, c[i].x, c[i].y]);
                         }
                     }
                 }
@@ -909,44 +909,44 @@ public partial class playerBuilder : MonoBehaviour
             // The extra tiles covered by the old furniture are found from its stored rotation and
             // cleared. Index 0 to 7 stand for offsets (+1,-1), (+1,0), (+1,+1), (0,-1), (0,+1),
             // (-1,-1), (-1,0), (-1,+1) in x and y.
-            if (firstCall == true && itemID[num3, num1, num2] > 0)
+            if (firstCall == true && itemID[z, x, y] > 0)
             {
-                int[] ids = furniture.getBlockedIDs(itemID[num3, num1, num2], itemRotation[num3, num1, num2]);
+                int[] ids = furniture.getBlockedIDs(itemID[z, x, y], itemRotation[z, x, y]);
                 for (int i = 0; i < ids.Length; i++)
                 {
                     if (ids[i] != -1)
                     {
                         if (i == 0)
                         {
-                            CommissionItemChange(num1 + 1, num2 - 1, num3, 0, rot, false);
+                            CommissionItemChange(x + 1, y - 1, z, 0, rot, false);
                         }
                         else if (i == 1)
                         {
-                            CommissionItemChange(num1 + 1, num2 + 0, num3, 0, rot, false);
+                            CommissionItemChange(x + 1, y + 0, z, 0, rot, false);
                         }
                         else if (i == 2)
                         {
-                            CommissionItemChange(num1 + 1, num2 + 1, num3, 0, rot, false);
+                            CommissionItemChange(x + 1, y + 1, z, 0, rot, false);
                         }
                         else if (i == 3)
                         {
-                            CommissionItemChange(num1 + 0, num2 - 1, num3, 0, rot, false);
+                            CommissionItemChange(x + 0, y - 1, z, 0, rot, false);
                         }
                         else if (i == 4)
                         {
-                            CommissionItemChange(num1 + 0, num2 + 1, num3, 0, rot, false);
+                            CommissionItemChange(x + 0, y + 1, z, 0, rot, false);
                         }
                         else if (i == 5)
                         {
-                            CommissionItemChange(num1 - 1, num2 - 1, num3, 0, rot, false);
+                            CommissionItemChange(x - 1, y - 1, z, 0, rot, false);
                         }
                         else if (i == 6)
                         {
-                            CommissionItemChange(num1 - 1, num2 + 0, num3, 0, rot, false);
+                            CommissionItemChange(x - 1, y + 0, z, 0, rot, false);
                         }
                         else if (i == 7)
                         {
-                            CommissionItemChange(num1 - 1, num2 + 1, num3, 0, rot, false);
+                            CommissionItemChange(x - 1, y + 1, z, 0, rot, false);
                         }
                     }
                 }
@@ -955,7 +955,7 @@ public partial class playerBuilder : MonoBehaviour
         bool storageAffected = false;
         // Placement bookkeeping runs only when the cell is empty at this point, which is also true
         // right after a removal above.
-        if (itemID[num3, num1, num2] == 0)
+        if (itemID[z, x, y] == 0)
         {
             if (newItem == 8 || newItem == 12)
             {
@@ -963,15 +963,15 @@ public partial class playerBuilder : MonoBehaviour
             }
             if (newItem == 14 || newItem == 15)
             {
-                builderUI.refineries.Add(new cord(num1, num2, num3));
+                builderUI.refineries.Add(new cord(x, y, z));
             }
             if (newItem==26 || newItem==27)
             {
-                builderUI.researchers.Add(new cord(num1, num2, num3));
+                builderUI.researchers.Add(new cord(x, y, z));
             }
             if (builderUI.shieldGenerator.Contains(newItem))
             {
-                cord c = new cord(num1, num2, num3);
+                cord c = new cord(x, y, z);
                 shieldGenerators.Add(c);
                 // Each shield generator adds 100 to the maximum, so three of them give 300.
                 shieldPowerMax = shieldGenerators.Count * 100;
@@ -990,47 +990,47 @@ public partial class playerBuilder : MonoBehaviour
                 {
                     if (i == 0)
                     {
-                        CommissionItemChange(num1 + 1, num2 - 1, num3, ids[i], rot, false);
+                        CommissionItemChange(x + 1, y - 1, z, ids[i], rot, false);
                     }
                     else if (i == 1)
                     {
-                        CommissionItemChange(num1 + 1, num2 + 0, num3, ids[i], rot, false);
+                        CommissionItemChange(x + 1, y + 0, z, ids[i], rot, false);
                     }
                     else if (i == 2)
                     {
-                        CommissionItemChange(num1 + 1, num2 + 1, num3, ids[i], rot, false);
+                        CommissionItemChange(x + 1, y + 1, z, ids[i], rot, false);
                     }
                     else if (i == 3)
                     {
-                        CommissionItemChange(num1 + 0, num2 - 1, num3, ids[i], rot, false);
+                        CommissionItemChange(x + 0, y - 1, z, ids[i], rot, false);
                     }
                     else if (i == 4)
                     {
-                        CommissionItemChange(num1 + 0, num2 + 1, num3, ids[i], rot, false);
+                        CommissionItemChange(x + 0, y + 1, z, ids[i], rot, false);
                     }
                     else if (i == 5)
                     {
-                        CommissionItemChange(num1 - 1, num2 - 1, num3, ids[i], rot, false);
+                        CommissionItemChange(x - 1, y - 1, z, ids[i], rot, false);
                     }
                     else if (i == 6)
                     {
-                        CommissionItemChange(num1 - 1, num2 + 0, num3, ids[i], rot, false);
+                        CommissionItemChange(x - 1, y + 0, z, ids[i], rot, false);
                     }
                     else if (i == 7)
                     {
-                        CommissionItemChange(num1 - 1, num2 + 1, num3, ids[i], rot, false);
+                        CommissionItemChange(x - 1, y + 1, z, ids[i], rot, false);
                     }
                 }
             }
         }
         // The new ID and rotation are written only after all removal work, because that work reads
         // the old itemID.
-        itemID[num3, num1, num2] = newItem;
-        itemRotation[num3, num1, num2] = rot;
-        updateItem(num1, num2, num3);
+        itemID[z, x, y] = newItem;
+        itemRotation[z, x, y] = rot;
+        updateItem(x, y, z);
         if (recTileAffected)
         {
-            updateCell(num1, num2, num3, true);
+            updateCell(x, y, z, true);
         }
         // Circuit, fuel and storage changes are handled after the item is gone, so recalculation
         // does not see it.
@@ -1042,15 +1042,15 @@ public partial class playerBuilder : MonoBehaviour
             }
             if (builderUI.powerFurniture.Contains(oldItemID) || builderUI.conductableFurniture.Contains(oldItemID))
             {
-                removeCellFromCircuit(new cord(num1, num2, num3));
+                removeCellFromCircuit(new cord(x, y, z));
             }
             if (builderUI.highEnergyFurniture.Contains(oldItemID))
             {
-                removeCellFromHighCircuit(new cord(num1, num2, num3));
+                removeCellFromHighCircuit(new cord(x, y, z));
             }
             if (builderUI.fuelfurniture.Contains(oldItemID))
             {
-                removeCellFromFuelLine(new cord(num1, num2, num3));
+                removeCellFromFuelLine(new cord(x, y, z));
             }
         }
         if (storageAffected)
@@ -1060,12 +1060,12 @@ public partial class playerBuilder : MonoBehaviour
         // Placing item 21 refreshes any item of ID 1 at +x or +y.
         if (newItem==21)
         {
-            cord c = new cord(num1+1, num2, num3);
+            cord c = new cord(x+1, y, z);
             if (cellInRange(c) && itemID[c.z,c.x,c.y]==1)
             {
                 updateItem(c.x, c.y, c.z);
             }
-            c = new cord(num1, num2 + 1, num3);
+            c = new cord(x, y + 1, z);
             if (cellInRange(c) && itemID[c.z, c.x, c.y] == 1)
             {
                 updateItem(c.x, c.y, c.z);
@@ -1073,24 +1073,23 @@ public partial class playerBuilder : MonoBehaviour
         }
         if(newItem==23)
         {
-            bool a = false;
+            bool hasJob = false;
             for (int i=0;i<meeple.jobs.Count;i++)
             {
-                if (meeple.jobs[i].role==6 && cord.same(meeple.jobs[i].pos,new cord(num1,num2,num3)))
+                if (meeple.jobs[i].role==6 && cord.same(meeple.jobs[i].pos,new cord(x,y,z)))
                 {
-                    a = true;
+                    hasJob = true;
                 }
             }
             // Only one role-6 job exists per tile. It is not created while loading.
-            if (!a && newItem==23 && !loading)
+            if (!hasJob && newItem==23 && !loading)
             {
-                job j = new job(new cord(num1, num2, num3), 6, 2, 24, 1, 0);
-                meeple.jobs.Add(j);
+                meeple.jobs.Add(new job(new cord(x, y, z), 6, 2, 24, 1, 0));
             }
         }
         if (builderUI.seatFurniture.Contains(newItem) || builderUI.tableFurniture.Contains(newItem) || newItem==22)
         {
-            cord c = new cord(num1, num2, num3);
+            cord c = new cord(x, y, z);
             for (int i=0;i<rooms.Count;i++)
             {
                 if (rooms[i].Contains(c))
@@ -1102,32 +1101,31 @@ public partial class playerBuilder : MonoBehaviour
         }
         if (builderUI.seatFurniture.Contains(newItem))
         {
-            seating.Add(new cord(num1, num2, num3));
+            seating.Add(new cord(x, y, z));
         }
         if (builderUI.suitableFurniture.Contains(newItem))
         {
-            suits.Add(new cord(num1, num2, num3));
+            suits.Add(new cord(x, y, z));
         }
         if (builderUI.sleepableFurniture.Contains(newItem))
         {
-            beds.Add(new cord(num1, num2, num3));
+            beds.Add(new cord(x, y, z));
             privateBed.Add(false);
         }
         if (builderUI.deskFurniture.Contains(newItem))
         {
-            desks.Add(new cord(num1, num2, num3));
+            desks.Add(new cord(x, y, z));
         }
         if (newItem==25 && !loading)
         {
-            job j = new job(new cord(num1, num2, num3), 6, 2, 25, 1, 0);
-            meeple.jobs.Add(j);
+            meeple.jobs.Add(new job(new cord(x, y, z), 6, 2, 25, 1, 0));
         }
         // Placing item 1 in a room may split it, so the cell and its six neighbours are checked
         // again.
-        if (newItem==1 && !loading && roomID[num3, num1, num2] != 0)
+        if (newItem==1 && !loading && roomID[z, x, y] != 0)
         {
             cord[] c1 = new cord[7];
-            cord c = new cord(num1, num2, num3);
+            cord c = new cord(x, y, z);
             c1[0] = new cord(c, 0, 0, 0);
             c1[1] = new cord(c, 1, 0, 0);
             c1[2] = new cord(c, -1, 0, 0);

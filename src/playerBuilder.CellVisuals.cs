@@ -7,80 +7,80 @@ public partial class playerBuilder : MonoBehaviour {
 
     //update CELL VISUALS
     //this code is massive.. I know/.
-    private void updateCell(int num1, int num2, int num3, bool updateAdjacents)
+    private void updateCell(int x, int y, int z, bool updateAdjacents)
     {
-        // Arrays are indexed [layer, x, y]: num3 is the layer and num1, num2 the grid position, so
-        // every lookup here swaps the argument order.
-        if (cellID[num3, num1, num2] == 0) // if it doesnt exist (0 = air)
+        // Arrays are indexed [layer, x, y]: z is the layer and x, y the grid position, so every
+        // lookup here swaps the argument order.
+        if (cellID[z, x, y] == 0) // if it doesnt exist (0 = air)
         {
             // An air cell that was never instantiated has nothing to hide, so there is nothing to
             // do and adjacents are not refreshed either.
-            if (tiles[num3, num1, num2] != null) // if there is actually a cell
+            if (tiles[z, x, y] != null) // if there is actually a cell
             {
-                tiles[num3, num1, num2].SetActive(false); // then just set it to false
-                if (updateAdjacents) { updateAdjacentCells(num1, num2, num3); }
+                tiles[z, x, y].SetActive(false); // then just set it to false
+                if (updateAdjacents) { updateAdjacentCells(x, y, z); }
             }
         }
-        else if(!breachedTile[num3,num1,num2])
+        else if(!breachedTile[z,x,y])
         {
             // Tile objects are created lazily on first use and then only toggled active, so tiles,
             // tileRens and roofRens must stay filled together for any non-air cell.
-            if (tiles[num3, num1, num2] == null)
+            if (tiles[z, x, y] == null)
             {
-                Vector3 pos = getCellPosition(num1, num2, num3);
-                tiles[num3, num1, num2] = Instantiate(tilePrefabs, pos, Quaternion.identity);
-                tileRens[num3, num1, num2] = tiles[num3, num1, num2].GetComponent<SpriteRenderer>();
+                Vector3 pos = getCellPosition(x, y, z);
+                tiles[z, x, y] = Instantiate(tilePrefabs, pos, Quaternion.identity);
+                tileRens[z, x, y] = tiles[z, x, y].GetComponent<SpriteRenderer>();
                 // The roof renderer is taken from the first child of the tile prefab; reordering
                 // the prefab's children breaks every roof lookup.
-                roofRens[num3, num1, num2] = tiles[num3, num1, num2].transform.GetChild(0).GetComponent<SpriteRenderer>();
+                roofRens[z, x, y] = tiles[z, x, y].transform.GetChild(0).GetComponent<SpriteRenderer>();
                 
                 // A new tile has to pick up the current roof visibility here, since tiles created
                 // after the roof toggle would otherwise ignore it.
-                if (!showRoof) { roofRens[num3, num1, num2].enabled = false; }
-                else { roofRens[num3, num1, num2].enabled = true; }
+                if (!showRoof) { roofRens[z, x, y].enabled = false; }
+                else { roofRens[z, x, y].enabled = true; }
 
             }
             else
             {
-                tiles[num3, num1, num2].SetActive(true);
+                tiles[z, x, y].SetActive(true);
             }
 
             // The sprite is set before the adjacents are refreshed so neighbours that read this
             // cell see its new state.
-            setTileSprite(num1, num2, num3, false);
-            if (updateAdjacents) { updateAdjacentCells(num1, num2, num3); }
+            setTileSprite(x, y, z, false);
+            if (updateAdjacents) { updateAdjacentCells(x, y, z); }
 
             //if player building change the transparency
-            if (num3 != p.z) { setTileTransparency(num1, num2, num3); }
+            if (z != p.z) { setTileTransparency(x, y, z); }
             // Runs for every layer, unlike the tile transparency above, which is skipped on the
             // player's own layer.
-            setCellTransparency(new cord(num1, num2, num3));
+            setCellTransparency(new cord(x, y, z));
             //if effected circuit update circuit and add item
-            if (builderUI.conductableTile.Contains(cellID[num3, num1, num2]) || builderUI.powerProducingTile.Contains(cellID[num3, num1, num2]))
+            if (builderUI.conductableTile.Contains(cellID[z, x, y]) || builderUI.powerProducingTile.Contains(cellID[z, x, y]))
             {
                 // The cell must be in the circuit before the wire sprite is chosen, because
                 // setWireSprite reads circuitID to find connected neighbours.
-                addCellToCircuit(new cord(num1, num2, num3));
-                setWireSprite(num1, num2, num3);
+                addCellToCircuit(new cord(x, y, z));
+                setWireSprite(x, y, z);
             }
             //if effected by a power hub create power unit
-            if (!creatingPower[num3, num1, num2] && builderUI.powerProducingTile.Contains(cellID[num3, num1, num2]))
+            if (!creatingPower[z, x, y] && builderUI.powerProducingTile.Contains(cellID[z, x, y]))
             {
                 // The flag is raised before the coroutine starts so a later refresh of the same
                 // cell does not start a second powerUnit for it.
-                creatingPower[num3, num1, num2] = true;
-                StartCoroutine(powerUnit(new cord(num1, num2, num3)));
+                creatingPower[z, x, y] = true;
+                StartCoroutine(powerUnit(new cord(x, y, z)));
             }
         }
         // This runs for air cells as well as built ones, so an air cell that was just hidden still
         // has its sprite set and its adjacents refreshed a second time. An air cell that was never
         // instantiated has no renderers to set.
-        if(tiles[num3, num1, num2] != null && !breachedTile[num3, num1, num2])
+        if(tiles[z, x, y] != null && !breachedTile[z, x, y])
         {
             // For air this calls setSprite with cellID 0, so row 0 of the tile and roof sheets is
             // used.
-            setTileSprite(num1, num2, num3, false);
-            if (updateAdjacents) { updateAdjacentCells(num1, num2, num3); }
+            setTileSprite(x, y, z, false);
+            if (updateAdjacents) { updateAdjacentCells(x, y, z); }
         }
     }
 
@@ -137,88 +137,88 @@ public partial class playerBuilder : MonoBehaviour {
     }
 
     //Attach animators to all the items
-    private void setItemAnimator(int num1, int num2, int num3)
+    private void setItemAnimator(int x, int y, int z)
     {
 		// Wires (21), large wires (29) and fuel lines (35) get no controller so their
 		// neighbour-picked sprites are not overwritten by an animation.
-		if (itemID[num3,num1,num2] != 21 && itemID[num3, num1, num2] != 29 && itemID[num3, num1, num2] != 35) {
-            if (itemID[num3,num1,num2] == 1)
+		if (itemID[z,x,y] != 21 && itemID[z, x, y] != 29 && itemID[z, x, y] != 35) {
+            if (itemID[z,x,y] == 1)
             {
                 // A bulkhead with a wire on its -x or -y side uses the wired controller; on the
                 // grid's zero edge that side is off the grid.
-                if ((num1 > 0 && itemID[num3, num1 - 1, num2] == 21) || (num2 > 0 && itemID[num3, num1, num2 - 1] == 21))
+                if ((x > 0 && itemID[z, x - 1, y] == 21) || (y > 0 && itemID[z, x, y - 1] == 21))
                 {
-                    itemAnims[num3,num1, num2].runtimeAnimatorController = bulkheadWired;
+                    itemAnims[z,x, y].runtimeAnimatorController = bulkheadWired;
                 }
                 else
                 {
-                    itemAnims[num3,num1, num2].runtimeAnimatorController = anims[itemID[num3,num1, num2]];
+                    itemAnims[z,x, y].runtimeAnimatorController = anims[itemID[z,x, y]];
                 }
             }
             else
             {
-                itemAnims[num3, num1, num2].runtimeAnimatorController = anims[itemID[num3, num1, num2]];
+                itemAnims[z, x, y].runtimeAnimatorController = anims[itemID[z, x, y]];
             }
 
 			// Rotation 0 to 3 maps to SE, NE, NW, SW; any other value leaves the controller's
 			// default state playing.
-			if (itemRotation [num3,num1, num2] == 0) {
-				itemAnims [num3,num1, num2].Play ("SEidle");
-			} else if (itemRotation [num3,num1, num2] == 1) {
-				itemAnims [num3,num1, num2].Play ("NEidle");
-			} else if (itemRotation [num3,num1, num2] == 2) {
-				itemAnims [num3,num1, num2].Play ("NWidle");
-			} else if (itemRotation [num3,num1, num2] == 3) {
-				itemAnims [num3,num1, num2].Play ("SWidle");
+			if (itemRotation [z,x, y] == 0) {
+				itemAnims [z,x, y].Play ("SEidle");
+			} else if (itemRotation [z,x, y] == 1) {
+				itemAnims [z,x, y].Play ("NEidle");
+			} else if (itemRotation [z,x, y] == 2) {
+				itemAnims [z,x, y].Play ("NWidle");
+			} else if (itemRotation [z,x, y] == 3) {
+				itemAnims [z,x, y].Play ("SWidle");
 			}
 		} else {
-			itemAnims[num3, num1, num2].runtimeAnimatorController = null;
+			itemAnims[z, x, y].runtimeAnimatorController = null;
 		}
     }
 
 	/// <summary>
 	/// Static, so it may be called from other classes; it relies only on the static item arrays.
 	/// </summary>
-	public static void animateItem(int num1, int num2, int num3)
+	public static void animateItem(int x, int y, int z)
 	{
-		int direction = itemRotation [num3,num1, num2];
+		int direction = itemRotation [z,x, y];
         //openable items animation
-		if (builderUI.openableItems.Contains(itemID[num3, num1, num2])) {
+		if (builderUI.openableItems.Contains(itemID[z, x, y])) {
 			if (direction == 0) {
-				itemAnims [num3,num1, num2].Play ("SEopen");
+				itemAnims [z,x, y].Play ("SEopen");
 			} else if (direction == 1) {
-				itemAnims [num3,num1, num2].Play ("NEopen");
+				itemAnims [z,x, y].Play ("NEopen");
 			} else if (direction == 2) {
-				itemAnims [num3,num1, num2].Play ("NWopen");
+				itemAnims [z,x, y].Play ("NWopen");
 			} else if (direction == 3) {
-				itemAnims [num3,num1, num2].Play ("SWopen");
+				itemAnims [z,x, y].Play ("SWopen");
 			}
 		}
 		// if its a bulkhead trigger osmosis to test the room atmosphere
-        if (itemID[num3, num1, num2] == 1) {
+        if (itemID[z, x, y] == 1) {
 			SoundLibrary.self.DoorOpen();
             // Rotations 0 and 2 face along x, so the two rooms lie at x+1 and x-1; rotations 1 and
             // 3 check along y instead.
             if (direction == 0 || direction == 2) 									// check direction
             {
-            	if(cellInRange(new cord(num1 + 1, num2,num3)) && cellInRange(new cord(num1 - 1,num2,num3))) // check they are in bounds
+            	if(cellInRange(new cord(x + 1, y,z)) && cellInRange(new cord(x - 1,y,z))) // check they are in bounds
             	{
-            		int rNum1 = roomID[num3, num1 + 1, num2];								//Let rNum be the local room id
-            		int rNum2 = roomID[num3, num1 - 1, num2];
+            		int room1 = roomID[z, x + 1, y];								//room1 and room2 are the room ids on either side
+            		int room2 = roomID[z, x - 1, y];
             		// Room 0 counts as no room, and osmosis only runs between two distinct rooms,
             		// so a door inside one room or onto empty space does nothing.
-            		if (rNum1 != 0 && rNum2 != 0 && rNum1 != rNum2) {							// if they do not equal zero
-                    	osmosisRooms(rNum1,rNum2);									//pass it to osmosis
+            		if (room1 != 0 && room2 != 0 && room1 != room2) {							// if they do not equal zero
+                    	osmosisRooms(room1,room2);									//pass it to osmosis
             		}
 				}
             }
             else if (direction == 1 || direction == 3) {
-				if(cellInRange(new cord(num1, num2 + 1,num3)) && cellInRange(new cord(num1,num2 - 1,num3)))
+				if(cellInRange(new cord(x, y + 1,z)) && cellInRange(new cord(x,y - 1,z)))
             	{
-		            int rNum1 = roomID[num3, num1, num2 + 1];
-		            int rNum2 = roomID[num3, num1, num2 - 1];
-		            if (rNum1 != 0 && rNum2 != 0 && rNum1 != rNum2) {
-		                    osmosisRooms(rNum1,rNum2);
+		            int room1 = roomID[z, x, y + 1];
+		            int room2 = roomID[z, x, y - 1];
+		            if (room1 != 0 && room2 != 0 && room1 != room2) {
+		                    osmosisRooms(room1,room2);
 		            }
 				}
             }
@@ -226,7 +226,7 @@ public partial class playerBuilder : MonoBehaviour {
 	}
 		
     //change sprite
-    private void setTileSprite(int num1, int num2, int num3, bool isSelector)
+    private void setTileSprite(int x, int y, int z, bool isSelector)
     {
 
 		bool[] sides;
@@ -234,12 +234,12 @@ public partial class playerBuilder : MonoBehaviour {
         // preview shows how it would join the tiles around it.
         if (!isSelector)
         {
-	        sides = GetAdjacentCells(num1, num2, num3, true); }
+	        sides = GetAdjacentCells(x, y, z, true); }
 	    else
 	    {
 	        List<int> extra = new List<int>();
 	        extra.Add(placingNumber);
-	 		sides = GetAdjacentCells(num1,num2,num3,extra);
+	 		sides = GetAdjacentCells(x,y,z,extra);
 	    }
 		// The index layout is fixed by GetAdjacentCells: 0 right, 1 up, 2 down, 3 SE, 4 left, 5
 		// SW, 6 NW, 7 NE, 8 the layer above, 9 the layer below.
@@ -498,7 +498,7 @@ public partial class playerBuilder : MonoBehaviour {
 		//Change sprite
         if (!isSelector)
         {
-            setSprite(num1, num2, num3, tileSpriteID);
+            setSprite(x, y, z, tileSpriteID);
         }
         else
         {
@@ -515,49 +515,49 @@ public partial class playerBuilder : MonoBehaviour {
     }
     
     //internal helper methods
-    private void setSprite(int num1, int num2, int num3, int spriteID)
+    private void setSprite(int x, int y, int z, int spriteID)
     {
         // Tile and roof sheets share the same column layout, so one spriteID picks both images,
         // and the row is the cell's block type.
-        tileRens[num3, num1, num2].sprite = null;
-        roofRens[num3, num1, num2].sprite = null;
-        tileRens[num3, num1, num2].sprite = sprites.tilesheet[cellID[num3, num1, num2], spriteID];
-        roofRens[num3, num1, num2].sprite = sprites.roofsheet[cellID[num3, num1, num2], spriteID];
+        tileRens[z, x, y].sprite = null;
+        roofRens[z, x, y].sprite = null;
+        tileRens[z, x, y].sprite = sprites.tilesheet[cellID[z, x, y], spriteID];
+        roofRens[z, x, y].sprite = sprites.roofsheet[cellID[z, x, y], spriteID];
     }
 
 	//wire sprites
-	private void setWireSprite(int num1, int num2, int num3)
+	private void setWireSprite(int x, int y, int z)
 	{
 		//neighbours:
-        bool[] hL = new bool[6];
-        // The order left, up, right, down, above, below sets the indices of hL, which the loop and
+        bool[] linked = new bool[6];
+        // The order left, up, right, down, above, below sets the indices of linked, which the loop and
         // the names below rely on.
-        cord[] hC = { new cord(num1 - 1, num2, num3), new cord(num1, num2 + 1, num3), new cord(num1 + 1, num2, num3), new cord(num1, num2 - 1, num3), new cord(num1, num2, num3+1), new cord(num1, num2, num3 - 1) };
+        cord[] neighbours = { new cord(x - 1, y, z), new cord(x, y + 1, z), new cord(x + 1, y, z), new cord(x, y - 1, z), new cord(x, y, z+1), new cord(x, y, z - 1) };
 
-        for(int i = 0; i < hC.Length; i++)
+        for(int i = 0; i < neighbours.Length; i++)
         {
-            if(cellInRange(hC[i]) && circuitID[hC[i].z, hC[i].x,hC[i].y] > 0)
+            if(cellInRange(neighbours[i]) && circuitID[neighbours[i].z, neighbours[i].x,neighbours[i].y] > 0)
             {
-                hL[i] = true;
+                linked[i] = true;
             }
         }
-        bool left = hL[0];
-        bool up = hL[1];
-        bool right = hL[2];
-        bool down = hL[3];
-        bool oZ = hL[4];
-        bool uZ = hL[5];
+        bool left = linked[0];
+        bool up = linked[1];
+        bool right = linked[2];
+        bool down = linked[3];
+        bool above = linked[4];
+        bool below = linked[5];
 
         // A circuit above only counts as a link when pathfinding says the cell can be climbed
         // into, so wires do not join through a solid floor.
-        if (oZ)
+        if (above)
         {
-            oZ = pathfinding.checkCellClimable(new cord(num1, num2, num3), new cord(num1, num2, num3 + 1));
+            above = pathfinding.checkCellClimable(new cord(x, y, z), new cord(x, y, z + 1));
         }
 		// Only cells holding a wire (21) get a new sprite; any other conductor just makes
 		// neighbouring wires recheck themselves.
-		if (itemID [num3, num1,num2] == 21) {
-			Sprite tempSprite = itemRens [num3, num1, num2].sprite;
+		if (itemID [z, x,y] == 21) {
+			Sprite oldSprite = itemRens [z, x, y].sprite;
 			int id = 0;
 			// Four links and no links both use sprite 0; every other pattern picks one of 1 to 14.
 			if (right && up && left && down) {
@@ -593,55 +593,55 @@ public partial class playerBuilder : MonoBehaviour {
 			} else if (!right && up && !left && down) {
 				id = 14;
 			}
-            if (oZ)
+            if (above)
             {
                 // A link to the layer above moves to the second set, e.g. a straight up/down wire
                 // 14 becomes 29, so sprites.wires needs 30 entries.
                 id += 15;
             }
-			itemRens [num3, num1,num2].sprite = null;
-			itemRens [num3, num1,num2].sprite = sprites.wires [id];
+			itemRens [z, x,y].sprite = null;
+			itemRens [z, x,y].sprite = sprites.wires [id];
 			//If updating then update adjacents if 
-			if (tempSprite != itemRens [num3, num1,num2].sprite) {
+			if (oldSprite != itemRens [z, x,y].sprite) {
 				// Neighbours above and below are included too, so recursion can cross layers.
-				for (int i = 0; i < hC.Length; i++) {
-					if (hL [i] && itemID [hC[i].z, hC[i].x, hC[i].y] == 21) {
-						setWireSprite (hC[i].x, hC[i].y, hC[i].z);
+				for (int i = 0; i < neighbours.Length; i++) {
+					if (linked [i] && itemID [neighbours[i].z, neighbours[i].x, neighbours[i].y] == 21) {
+						setWireSprite (neighbours[i].x, neighbours[i].y, neighbours[i].z);
 					}
 				}
 			}
 		} else {
-			for (int i = 0; i < hC.Length; i++) {
-				if (hL [i] && itemID [hC[i].z, hC[i].x, hC[i].y] == 21) {
-					setWireSprite (hC[i].x, hC[i].y, hC[i].z);
+			for (int i = 0; i < neighbours.Length; i++) {
+				if (linked [i] && itemID [neighbours[i].z, neighbours[i].x, neighbours[i].y] == 21) {
+					setWireSprite (neighbours[i].x, neighbours[i].y, neighbours[i].z);
 				}
 			}
 		}
 	}
 
 	//large wires
-	private void setLargeWireSprite(int num1, int num2, int num3)
+	private void setLargeWireSprite(int x, int y, int z)
 	{
 		//neighbours:
-		bool[] hL = new bool[4];
-        cord[] hC = { new cord(num1 - 1, num2, num3), new cord(num1, num2 + 1, num3), new cord(num1 + 1, num2, num3), new cord(num1, num2 - 1, num3) };
+		bool[] linked = new bool[4];
+        cord[] neighbours = { new cord(x - 1, y, z), new cord(x, y + 1, z), new cord(x + 1, y, z), new cord(x, y - 1, z) };
 
-        for(int i = 0; i < hC.Length; i++)
+        for(int i = 0; i < neighbours.Length; i++)
         {
-            if(cellInRange(hC[i]) && highCircuitID[hC[i].z, hC[i].x,hC[i].y] > 0)
+            if(cellInRange(neighbours[i]) && highCircuitID[neighbours[i].z, neighbours[i].x,neighbours[i].y] > 0)
             {
-                hL[i] = true;
+                linked[i] = true;
             }
         }
-        bool left = hL[0];
-        bool up = hL[1];
-        bool right = hL[2];
-        bool down = hL[3];
+        bool left = linked[0];
+        bool up = linked[1];
+        bool right = linked[2];
+        bool down = linked[3];
 
 		// Large wires link only within one layer, and a dead end or a single straight falls back
 		// to sprites 0 or 1.
-		if (itemID [num3, num1,num2] == 29) {
-			Sprite tempSprite = itemRens [num3, num1, num2].sprite;
+		if (itemID [z, x,y] == 29) {
+			Sprite oldSprite = itemRens [z, x, y].sprite;
 			int id = 0;
 			if (right && up && left && down) {
 				id = 10;
@@ -677,48 +677,48 @@ public partial class playerBuilder : MonoBehaviour {
 				id = 1;
 			}
 
-			itemRens [num3, num1,num2].sprite = null;
-			itemRens [num3, num1,num2].sprite = sprites.largewires [id];
+			itemRens [z, x,y].sprite = null;
+			itemRens [z, x,y].sprite = sprites.largewires [id];
 			//If updating then update adjacents if 
-			if (tempSprite != itemRens [num3, num1,num2].sprite) {
-				for (int i = 0; i < hC.Length; i++) {
-					if (hL [i] && itemID [hC[i].z, hC[i].x, hC[i].y] == 29) {
-						setLargeWireSprite (hC[i].x, hC[i].y, hC[i].z);
+			if (oldSprite != itemRens [z, x,y].sprite) {
+				for (int i = 0; i < neighbours.Length; i++) {
+					if (linked [i] && itemID [neighbours[i].z, neighbours[i].x, neighbours[i].y] == 29) {
+						setLargeWireSprite (neighbours[i].x, neighbours[i].y, neighbours[i].z);
 					}
 				}
 			}
 		} else {
-			for (int i = 0; i < hC.Length; i++) {
-				if (hL [i] && itemID [hC[i].z, hC[i].x, hC[i].y] == 29) {
-					setLargeWireSprite (hC[i].x, hC[i].y, hC[i].z);
+			for (int i = 0; i < neighbours.Length; i++) {
+				if (linked [i] && itemID [neighbours[i].z, neighbours[i].x, neighbours[i].y] == 29) {
+					setLargeWireSprite (neighbours[i].x, neighbours[i].y, neighbours[i].z);
 				}
 			}
 		}
 	}
 
 	//Fuel Lines
-	private void setFuelLineSprite(int num1, int num2, int num3)
+	private void setFuelLineSprite(int x, int y, int z)
 	{
 		//neighbours:
-		bool[] hL = new bool[4];
-        cord[] hC = { new cord(num1 - 1, num2, num3), new cord(num1, num2 + 1, num3), new cord(num1 + 1, num2, num3), new cord(num1, num2 - 1, num3) };
+		bool[] linked = new bool[4];
+        cord[] neighbours = { new cord(x - 1, y, z), new cord(x, y + 1, z), new cord(x + 1, y, z), new cord(x, y - 1, z) };
 
-        for(int i = 0; i < hC.Length; i++)
+        for(int i = 0; i < neighbours.Length; i++)
         {
-            if(cellInRange(hC[i]) && fuellineID[hC[i].z, hC[i].x,hC[i].y] > 0)
+            if(cellInRange(neighbours[i]) && fuellineID[neighbours[i].z, neighbours[i].x,neighbours[i].y] > 0)
             {
-                hL[i] = true;
+                linked[i] = true;
             }
         }
-        bool left = hL[0];
-        bool up = hL[1];
-        bool right = hL[2];
-        bool down = hL[3];
+        bool left = linked[0];
+        bool up = linked[1];
+        bool right = linked[2];
+        bool down = linked[3];
 
 		// Fuel lines use the same rules as large wires but a different sprite order in
 		// sprites.pipes.
-		if (itemID [num3, num1,num2] == 35) {
-			Sprite tempSprite = itemRens [num3, num1, num2].sprite;
+		if (itemID [z, x,y] == 35) {
+			Sprite oldSprite = itemRens [z, x, y].sprite;
 			int id = 0;
 			if (right && up && left && down) {
 				id = 2;
@@ -753,136 +753,136 @@ public partial class playerBuilder : MonoBehaviour {
 			} else if (!right && up && !left && down) {
 				id = 1;
 			}
-			itemRens [num3, num1,num2].sprite = null;
-			itemRens [num3, num1,num2].sprite = sprites.pipes [id];
+			itemRens [z, x,y].sprite = null;
+			itemRens [z, x,y].sprite = sprites.pipes [id];
 			//If updating then update adjacents if 
-			if (tempSprite != itemRens [num3, num1,num2].sprite) {
-				for (int i = 0; i < hC.Length; i++) {
-					if (hL [i] && itemID [hC[i].z, hC[i].x, hC[i].y] == 35) {
-						setFuelLineSprite (hC[i].x, hC[i].y, hC[i].z);
+			if (oldSprite != itemRens [z, x,y].sprite) {
+				for (int i = 0; i < neighbours.Length; i++) {
+					if (linked [i] && itemID [neighbours[i].z, neighbours[i].x, neighbours[i].y] == 35) {
+						setFuelLineSprite (neighbours[i].x, neighbours[i].y, neighbours[i].z);
 					}
 				}
 			}
 		} else {
-			for (int i = 0; i < hC.Length; i++) {
-				if (hL [i] && itemID [hC[i].z, hC[i].x, hC[i].y] == 35) {
-					setFuelLineSprite (hC[i].x, hC[i].y, hC[i].z);
+			for (int i = 0; i < neighbours.Length; i++) {
+				if (linked [i] && itemID [neighbours[i].z, neighbours[i].x, neighbours[i].y] == 35) {
+					setFuelLineSprite (neighbours[i].x, neighbours[i].y, neighbours[i].z);
 				}
 			}
 		}
 	}
     //update cells next to this cell + the item
-    private void updateAdjacentCells(int num1, int num2,int num3)
+    private void updateAdjacentCells(int x, int y,int z)
     {
         // The argument false changes which block types count as neighbours. Neighbour coordinates
         // are read with no range check, so this relies on GetAdjacentCells reporting false at the
         // grid edges.
-        bool[] hL = GetAdjacentCells(num1, num2,num3,false);
-        Sprite temp;
-        Sprite temp2;
+        bool[] sides = GetAdjacentCells(x, y,z,false);
+        Sprite oldTile;
+        Sprite oldRoof;
         // Each neighbour is redrawn without spreading further, and only one whose tile or roof
         // sprite actually changed passes the update on; this keeps the flood finite and limited to
         // cells that really changed.
-        if (hL[0] == true && cellID[num3, num1 + 1, num2 - 1] != 0)
+        if (sides[0] == true && cellID[z, x + 1, y - 1] != 0)
         {
-            temp = tileRens[num3, num1 + 1, num2 - 1].sprite;
-            temp2 = roofRens[num3, num1 + 1, num2 - 1].sprite;
-            updateCell(num1 + 1, num2 - 1,num3, false);
-            if (tileRens[num3, num1 + 1, num2 - 1].sprite != temp || roofRens[num3, num1 + 1, num2 - 1].sprite != temp2 )
+            oldTile = tileRens[z, x + 1, y - 1].sprite;
+            oldRoof = roofRens[z, x + 1, y - 1].sprite;
+            updateCell(x + 1, y - 1,z, false);
+            if (tileRens[z, x + 1, y - 1].sprite != oldTile || roofRens[z, x + 1, y - 1].sprite != oldRoof )
             {
-                updateAdjacentCells(num1 + 1, num2 - 1,num3);
+                updateAdjacentCells(x + 1, y - 1,z);
             }
         }
-        if (hL[1] == true && cellID[num3, num1 + 1, num2] != 0)
+        if (sides[1] == true && cellID[z, x + 1, y] != 0)
         {
-            temp = tileRens[num3, num1 + 1, num2].sprite;
-            temp2 = roofRens[num3, num1 + 1, num2].sprite;
-            updateCell(num1 + 1, num2,num3, false);
-            if (tileRens[num3, num1 + 1, num2].sprite != temp || roofRens[num3, num1 + 1, num2].sprite != temp2)
+            oldTile = tileRens[z, x + 1, y].sprite;
+            oldRoof = roofRens[z, x + 1, y].sprite;
+            updateCell(x + 1, y,z, false);
+            if (tileRens[z, x + 1, y].sprite != oldTile || roofRens[z, x + 1, y].sprite != oldRoof)
             {
-                updateAdjacentCells(num1 + 1, num2,num3);
+                updateAdjacentCells(x + 1, y,z);
             }
         }
-        if (hL[2] == true && cellID[num3, num1 + 1, num2 + 1] != 0)
+        if (sides[2] == true && cellID[z, x + 1, y + 1] != 0)
         {
-            temp = tileRens[num3, num1 + 1, num2 + 1].sprite;
-            temp2 = roofRens[num3, num1 + 1, num2 + 1].sprite;
-            updateCell(num1 + 1, num2 + 1,num3, false);
-            if (tileRens[num3, num1 + 1, num2 + 1].sprite != temp || roofRens[num3, num1 + 1, num2 + 1].sprite != temp2)
+            oldTile = tileRens[z, x + 1, y + 1].sprite;
+            oldRoof = roofRens[z, x + 1, y + 1].sprite;
+            updateCell(x + 1, y + 1,z, false);
+            if (tileRens[z, x + 1, y + 1].sprite != oldTile || roofRens[z, x + 1, y + 1].sprite != oldRoof)
             {
-                updateAdjacentCells(num1 + 1, num2 + 1,num3);
+                updateAdjacentCells(x + 1, y + 1,z);
             }
         }
-        if (hL[3] == true && cellID[num3, num1, num2 - 1] != 0)
+        if (sides[3] == true && cellID[z, x, y - 1] != 0)
         {
-            temp = tileRens[num3, num1, num2 - 1].sprite;
-            temp2 = roofRens[num3, num1, num2 - 1].sprite;
-            updateCell(num1, num2 - 1,num3, false);
-            if (tileRens[num3, num1, num2 - 1].sprite != temp || roofRens[num3, num1, num2 - 1].sprite != temp2)
+            oldTile = tileRens[z, x, y - 1].sprite;
+            oldRoof = roofRens[z, x, y - 1].sprite;
+            updateCell(x, y - 1,z, false);
+            if (tileRens[z, x, y - 1].sprite != oldTile || roofRens[z, x, y - 1].sprite != oldRoof)
             {
-                updateAdjacentCells(num1, num2 - 1,num3);
+                updateAdjacentCells(x, y - 1,z);
             }
         }
-        if (hL[4] == true && cellID[num3, num1, num2 + 1] != 0)
+        if (sides[4] == true && cellID[z, x, y + 1] != 0)
         {
-            temp = tileRens[num3, num1, num2 + 1].sprite;
-            temp2 = roofRens[num3, num1, num2 + 1].sprite;
-            updateCell(num1, num2 + 1,num3, false);
-            if (tileRens[num3, num1, num2 + 1].sprite != temp || roofRens[num3, num1, num2 + 1].sprite != temp2)
+            oldTile = tileRens[z, x, y + 1].sprite;
+            oldRoof = roofRens[z, x, y + 1].sprite;
+            updateCell(x, y + 1,z, false);
+            if (tileRens[z, x, y + 1].sprite != oldTile || roofRens[z, x, y + 1].sprite != oldRoof)
             {
-                updateAdjacentCells(num1, num2 + 1,num3);
+                updateAdjacentCells(x, y + 1,z);
             }
         }
-        if (hL[5] == true && cellID[num3, num1 - 1, num2 - 1] != 0)
+        if (sides[5] == true && cellID[z, x - 1, y - 1] != 0)
         {
-            temp = tileRens[num3, num1 - 1, num2 - 1].sprite;
-            temp2 = roofRens[num3, num1 - 1, num2 - 1].sprite;
-            updateCell(num1 - 1, num2 - 1,num3, false);
-            if (tileRens[num3, num1 - 1, num2 - 1].sprite != temp || roofRens[num3, num1 - 1, num2 - 1].sprite != temp2)
+            oldTile = tileRens[z, x - 1, y - 1].sprite;
+            oldRoof = roofRens[z, x - 1, y - 1].sprite;
+            updateCell(x - 1, y - 1,z, false);
+            if (tileRens[z, x - 1, y - 1].sprite != oldTile || roofRens[z, x - 1, y - 1].sprite != oldRoof)
             {
-                updateAdjacentCells(num1 - 1, num2 - 1,num3);
+                updateAdjacentCells(x - 1, y - 1,z);
             }
         }
-        if (hL[6] == true && cellID[num3, num1 - 1, num2] != 0)
+        if (sides[6] == true && cellID[z, x - 1, y] != 0)
         {
-            temp = tileRens[num3, num1 - 1, num2].sprite;
-            temp2 = roofRens[num3, num1 - 1, num2].sprite;
-            updateCell(num1 - 1, num2,num3, false);
-            if (tileRens[num3, num1 - 1, num2].sprite != temp || roofRens[num3, num1 - 1, num2].sprite != temp2)
+            oldTile = tileRens[z, x - 1, y].sprite;
+            oldRoof = roofRens[z, x - 1, y].sprite;
+            updateCell(x - 1, y,z, false);
+            if (tileRens[z, x - 1, y].sprite != oldTile || roofRens[z, x - 1, y].sprite != oldRoof)
             {
-                updateAdjacentCells(num1 - 1, num2,num3);
+                updateAdjacentCells(x - 1, y,z);
             }
         }
-        if (hL[7] == true && cellID[num3, num1 - 1, num2 + 1] != 0)
+        if (sides[7] == true && cellID[z, x - 1, y + 1] != 0)
         {
-            temp = tileRens[num3, num1 - 1, num2 + 1].sprite;
-            temp2 = roofRens[num3, num1 - 1, num2 + 1].sprite;
-            updateCell(num1 - 1, num2 + 1,num3, false);
-            if (tileRens[num3, num1 - 1, num2 + 1].sprite != temp || roofRens[num3, num1 - 1, num2 + 1].sprite != temp2)
+            oldTile = tileRens[z, x - 1, y + 1].sprite;
+            oldRoof = roofRens[z, x - 1, y + 1].sprite;
+            updateCell(x - 1, y + 1,z, false);
+            if (tileRens[z, x - 1, y + 1].sprite != oldTile || roofRens[z, x - 1, y + 1].sprite != oldRoof)
             {
-                updateAdjacentCells(num1 - 1, num2 + 1,num3);
+                updateAdjacentCells(x - 1, y + 1,z);
             }
         }
         // Slots 8 and 9 are the cells straight above and below, since a tile's sprite depends on
         // the layers next to it.
-        if (hL[8] == true && cellID[num3+1, num1, num2] != 0)
+        if (sides[8] == true && cellID[z+1, x, y] != 0)
         {
-            temp = tileRens[num3+1, num1, num2].sprite;
-            temp2 = roofRens[num3+1, num1, num2].sprite;
-            updateCell(num1, num2, num3 + 1, false);
-            if (tileRens[num3+1, num1, num2].sprite != temp || roofRens[num3+1, num1, num2].sprite != temp2)
+            oldTile = tileRens[z+1, x, y].sprite;
+            oldRoof = roofRens[z+1, x, y].sprite;
+            updateCell(x, y, z + 1, false);
+            if (tileRens[z+1, x, y].sprite != oldTile || roofRens[z+1, x, y].sprite != oldRoof)
             {
-                updateAdjacentCells(num1, num2, num3 + 1);
+                updateAdjacentCells(x, y, z + 1);
             }
         }
-        if (hL[9] == true && cellID[num3-1, num1, num2] != 0)
+        if (sides[9] == true && cellID[z-1, x, y] != 0)
         {
-            temp = tileRens[num3-1, num1, num2].sprite;
-            temp2 = roofRens[num3-1, num1, num2].sprite;
-            updateCell(num1, num2, num3 - 1, false);
-            if (tileRens[num3-1, num1, num2].sprite != temp || roofRens[num3-1, num1, num2].sprite != temp2)
+            oldTile = tileRens[z-1, x, y].sprite;
+            oldRoof = roofRens[z-1, x, y].sprite;
+            updateCell(x, y, z - 1, false);
+            if (tileRens[z-1, x, y].sprite != oldTile || roofRens[z-1, x, y].sprite != oldRoof)
             {
-                updateAdjacentCells(num1, num2, num3 - 1);
+                updateAdjacentCells(x, y, z - 1);
             }
         }
     }

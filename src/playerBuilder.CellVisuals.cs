@@ -530,8 +530,8 @@ public partial class playerBuilder : MonoBehaviour {
 	{
 		//neighbours:
         bool[] linked = new bool[6];
-        // The order left, up, right, down, above, below sets the indices of linked, which the loop and
-        // the names below rely on.
+        // The order left, up, right, down, above, below sets the indices of linked, which the loop
+        // and the names below rely on.
         cord[] neighbours = { new cord(x - 1, y, z), new cord(x, y + 1, z), new cord(x + 1, y, z), new cord(x, y - 1, z), new cord(x, y, z+1), new cord(x, y, z - 1) };
 
         for(int i = 0; i < neighbours.Length; i++)

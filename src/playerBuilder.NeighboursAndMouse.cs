@@ -10,10 +10,10 @@ public partial class playerBuilder : MonoBehaviour {
     /// (-x,-y), 6 (-x), 7 (-x,+y), 8 (layer above), 9 (layer below). An out-of-grid position
     /// returns all false.
     /// </summary>
-    bool[] GetAdjacentCells (int num1, int num2, int num3, bool ofSameType = true) {
+    bool[] GetAdjacentCells (int x, int y, int z, bool ofSameType = true) {
         bool[] n = new bool[10];
         // checks for edge of array:
-        if (num1 >= 0 && num1 < cellID.GetLength(1) && num2 >= 0 && num2 < cellID.GetLength(2) && num3 >= 0 && num3 < cellID.GetLength(0)) {
+        if (x >= 0 && x < cellID.GetLength(1) && y >= 0 && y < cellID.GetLength(2) && z >= 0 && z < cellID.GetLength(0)) {
             //start all as trues
             for (int a = 0; a < n.Length; a++) {
                 n[a] = true;
@@ -23,14 +23,14 @@ public partial class playerBuilder : MonoBehaviour {
             // Interior tiles match any interior tile, and exterior tiles match any exterior tile.
             // Any other ID matches only itself.
             if (ofSameType) {
-                if (builderUI.interiorTiles.Contains(cellID[num3, num1, num2])) {
+                if (builderUI.interiorTiles.Contains(cellID[z, x, y])) {
                     types = new List<int>(builderUI.interiorTiles);
                 }
-                else if (builderUI.exteriorTiles.Contains(cellID[num3, num1, num2])) {
+                else if (builderUI.exteriorTiles.Contains(cellID[z, x, y])) {
                     types = new List<int>(builderUI.exteriorTiles);
                 }
                 else {
-                    types.Add(cellID[num3, num1, num2]);
+                    types.Add(cellID[z, x, y]);
                 }
             }
             else {
@@ -38,87 +38,87 @@ public partial class playerBuilder : MonoBehaviour {
                 // ID.
                 types.AddRange(builderUI.exteriorTiles);
                 types.AddRange(builderUI.interiorTiles);
-                types.Add(cellID[num3, num1, num2]);
+                types.Add(cellID[z, x, y]);
             }
 
             // checks for tiles at the edge:
-            if (num1 <= 0) {
+            if (x <= 0) {
                 n[5] = false;
                 n[6] = false;
                 n[7] = false;
             }
-            if (num2 <= 0) {
+            if (y <= 0) {
                 n[0] = false;
                 n[3] = false;
                 n[5] = false;
             }
-            if (num1 + 1 >= cellID.GetLength(1)) {
+            if (x + 1 >= cellID.GetLength(1)) {
                 n[0] = false;
                 n[1] = false;
                 n[2] = false;
             }
-            if (num2 + 1 >= cellID.GetLength(1)) {
+            if (y + 1 >= cellID.GetLength(1)) {
                 n[2] = false;
                 n[4] = false;
                 n[7] = false;
             }
-            if (num3 + 1 >= cellID.GetLength(0)) {
+            if (z + 1 >= cellID.GetLength(0)) {
                 n[8] = false;
             }
-            if (num3 <= 0) {
+            if (z <= 0) {
                 n[9] = false;
             }
 
             // checks if the tile of the same type as given tile position:
-            if (n[0] && !types.Contains(cellID[num3, num1 + 1, num2 - 1])) {
+            if (n[0] && !types.Contains(cellID[z, x + 1, y - 1])) {
                 n[0] = false;
             }
-            if (n[1] && !types.Contains(cellID[num3, num1 + 1, num2])) {
+            if (n[1] && !types.Contains(cellID[z, x + 1, y])) {
                 n[1] = false;
             }
-            if (n[2] && !types.Contains(cellID[num3, num1 + 1, num2 + 1])) {
+            if (n[2] && !types.Contains(cellID[z, x + 1, y + 1])) {
                 n[2] = false;
             }
-            if (n[3] && !types.Contains(cellID[num3, num1, num2 - 1])) {
+            if (n[3] && !types.Contains(cellID[z, x, y - 1])) {
                 n[3] = false;
             }
-            if (n[4] && !types.Contains(cellID[num3, num1, num2 + 1])) {
+            if (n[4] && !types.Contains(cellID[z, x, y + 1])) {
                 n[4] = false;
             }
-            if (n[5] && !types.Contains(cellID[num3, num1 - 1, num2 - 1])) {
+            if (n[5] && !types.Contains(cellID[z, x - 1, y - 1])) {
                 n[5] = false;
             }
-            if (n[6] && !types.Contains(cellID[num3, num1 - 1, num2])) {
+            if (n[6] && !types.Contains(cellID[z, x - 1, y])) {
                 n[6] = false;
             }
-            if (n[7] && !types.Contains(cellID[num3, num1 - 1, num2 + 1])) {
+            if (n[7] && !types.Contains(cellID[z, x - 1, y + 1])) {
                 n[7] = false;
             }
-            if (n[8] && !types.Contains(cellID[num3 + 1, num1, num2])) {
+            if (n[8] && !types.Contains(cellID[z + 1, x, y])) {
                 n[8] = false;
             }
-            if (n[9] && !types.Contains(cellID[num3 - 1, num1, num2])) {
+            if (n[9] && !types.Contains(cellID[z - 1, x, y])) {
                 n[9] = false;
             }
 
             //doors:
-            if (itemID[num3, num1, num2] == 2) {
-                if (itemRotation[num3, num1, num2] == 0) {
+            if (itemID[z, x, y] == 2) {
+                if (itemRotation[z, x, y] == 0) {
                     n[5] = false;
                     n[6] = true;
                     n[7] = false;
                 }
-                else if (itemRotation[num3, num1, num2] == 1) {
+                else if (itemRotation[z, x, y] == 1) {
                     n[2] = false;
                     n[4] = true;
                     n[7] = false;
                 }
-                else if (itemRotation[num3, num1, num2] == 2) {
+                else if (itemRotation[z, x, y] == 2) {
                     n[0] = false;
                     n[1] = true;
                     n[2] = false;
                 }
-                else if (itemRotation[num3, num1, num2] == 3) {
+                else if (itemRotation[z, x, y] == 3) {
                     n[0] = false;
                     n[3] = true;
                     n[5] = false;
@@ -131,71 +131,71 @@ public partial class playerBuilder : MonoBehaviour {
     /// Same index layout as the overload above, but a neighbour counts only if its cell ID is in
     /// checkForTheseTiles. There are no door rules here.
     /// </summary>
-    bool[] GetAdjacentCells (int num1, int num2, int num3, List<int> checkForTheseTiles) {
+    bool[] GetAdjacentCells (int x, int y, int z, List<int> checkForTheseTiles) {
         bool[] n = new bool[10];
         // checks for edge of array:
-        if (num1 >= 0 && num1 < cellID.GetLength(1) && num2 >= 0 && num2 < cellID.GetLength(2) && num3 >= 0 && num3 < cellID.GetLength(0)) {
+        if (x >= 0 && x < cellID.GetLength(1) && y >= 0 && y < cellID.GetLength(2) && z >= 0 && z < cellID.GetLength(0)) {
             //start all as trues
             for (int a = 0; a < n.Length; a++) {
                 n[a] = true;
             }
             // checks for tiles at the edge:
-            if (num1 <= 0) {
+            if (x <= 0) {
                 n[5] = false;
                 n[6] = false;
                 n[7] = false;
             }
-            if (num2 <= 0) {
+            if (y <= 0) {
                 n[0] = false;
                 n[3] = false;
                 n[5] = false;
             }
-            if (num1 + 1 >= cellID.GetLength(1)) {
+            if (x + 1 >= cellID.GetLength(1)) {
                 n[0] = false;
                 n[1] = false;
                 n[2] = false;
             }
-            if (num2 + 1 >= cellID.GetLength(2)) {
+            if (y + 1 >= cellID.GetLength(2)) {
                 n[2] = false;
                 n[4] = false;
                 n[7] = false;
             }
-            if (num3 + 1 >= cellID.GetLength(0)) {
+            if (z + 1 >= cellID.GetLength(0)) {
                 n[8] = false;
             }
-            if (num3 <= 0) {
+            if (z <= 0) {
                 n[9] = false;
             }
 
             // checks if the tile of the same type as given tile position:
-            if (n[0] && !checkForTheseTiles.Contains(cellID[num3, num1 + 1, num2 - 1])) {
+            if (n[0] && !checkForTheseTiles.Contains(cellID[z, x + 1, y - 1])) {
                 n[0] = false;
             }
-            if (n[1] && !checkForTheseTiles.Contains(cellID[num3, num1 + 1, num2])) {
+            if (n[1] && !checkForTheseTiles.Contains(cellID[z, x + 1, y])) {
                 n[1] = false;
             }
-            if (n[2] && !checkForTheseTiles.Contains(cellID[num3, num1 + 1, num2 + 1])) {
+            if (n[2] && !checkForTheseTiles.Contains(cellID[z, x + 1, y + 1])) {
                 n[2] = false;
             }
-            if (n[3] && !checkForTheseTiles.Contains(cellID[num3, num1, num2 - 1])) {
+            if (n[3] && !checkForTheseTiles.Contains(cellID[z, x, y - 1])) {
                 n[3] = false;
             }
-            if (n[4] && !checkForTheseTiles.Contains(cellID[num3, num1, num2 + 1])) {
+            if (n[4] && !checkForTheseTiles.Contains(cellID[z, x, y + 1])) {
                 n[4] = false;
             }
-            if (n[5] && !checkForTheseTiles.Contains(cellID[num3, num1 - 1, num2 - 1])) {
+            if (n[5] && !checkForTheseTiles.Contains(cellID[z, x - 1, y - 1])) {
                 n[5] = false;
             }
-            if (n[6] && !checkForTheseTiles.Contains(cellID[num3, num1 - 1, num2])) {
+            if (n[6] && !checkForTheseTiles.Contains(cellID[z, x - 1, y])) {
                 n[6] = false;
             }
-            if (n[7] && !checkForTheseTiles.Contains(cellID[num3, num1 - 1, num2 + 1])) {
+            if (n[7] && !checkForTheseTiles.Contains(cellID[z, x - 1, y + 1])) {
                 n[7] = false;
             }
-            if (n[8] && !checkForTheseTiles.Contains(cellID[num3 + 1, num1, num2])) {
+            if (n[8] && !checkForTheseTiles.Contains(cellID[z + 1, x, y])) {
                 n[8] = false;
             }
-            if (n[9] && !checkForTheseTiles.Contains(cellID[num3 - 1, num1, num2])) {
+            if (n[9] && !checkForTheseTiles.Contains(cellID[z - 1, x, y])) {
                 n[9] = false;
             }
         }
@@ -205,38 +205,38 @@ public partial class playerBuilder : MonoBehaviour {
     /// Neighbour IDs in the same 0 to 9 layout. Slots that fall off the grid stay 0, so they read
     /// the same as empty cells.
     /// </summary>
-    public int[] GetAdjacentCellIDs (int num1, int num2, int num3) {
+    public int[] GetAdjacentCellIDs (int x, int y, int z) {
         int[] n = new int[10];
-        if (num1 >= 0 && num1 < cellID.GetLength(1) && num2 >= 0 && num2 < cellID.GetLength(2) && num3 >= 0 && num3 < cellID.GetLength(0)) {
-            if (num1 > 0) {
-                n[6] = cellID[num3, num1 - 1, num2];
-                if (num2 + 1 < cellID.GetLength(1)) {
-                    n[7] = cellID[num3, num1 - 1, num2 + 1];
+        if (x >= 0 && x < cellID.GetLength(1) && y >= 0 && y < cellID.GetLength(2) && z >= 0 && z < cellID.GetLength(0)) {
+            if (x > 0) {
+                n[6] = cellID[z, x - 1, y];
+                if (y + 1 < cellID.GetLength(1)) {
+                    n[7] = cellID[z, x - 1, y + 1];
                 }
             }
-            if (num2 > 0) {
-                n[3] = cellID[num3, num1, num2 - 1];
-                if (num1 + 1 < cellID.GetLength(1)) {
-                    n[0] = cellID[num3, num1 + 1, num2 - 1];
+            if (y > 0) {
+                n[3] = cellID[z, x, y - 1];
+                if (x + 1 < cellID.GetLength(1)) {
+                    n[0] = cellID[z, x + 1, y - 1];
                 }
-                if (num1 > 0) {
-                    n[5] = cellID[num3, num1 - 1, num2 - 1];
-                }
-            }
-            if (num1 + 1 < cellID.GetLength(1)) {
-                n[1] = cellID[num3, num1 + 1, num2];
-                if (num2 + 1 < cellID.GetLength(1)) {
-                    n[2] = cellID[num3, num1 + 1, num2 + 1];
+                if (x > 0) {
+                    n[5] = cellID[z, x - 1, y - 1];
                 }
             }
-            if (num2 + 1 < cellID.GetLength(1)) {
-                n[4] = cellID[num3, num1, num2 + 1];
+            if (x + 1 < cellID.GetLength(1)) {
+                n[1] = cellID[z, x + 1, y];
+                if (y + 1 < cellID.GetLength(1)) {
+                    n[2] = cellID[z, x + 1, y + 1];
+                }
             }
-            if (num3 + 1 < cellID.GetLength(0)) {
-                n[8] = cellID[num3 + 1, num1, num2];
+            if (y + 1 < cellID.GetLength(1)) {
+                n[4] = cellID[z, x, y + 1];
             }
-            if (num3 > 0) {
-                n[9] = cellID[num3 - 1, num1, num2];
+            if (z + 1 < cellID.GetLength(0)) {
+                n[8] = cellID[z + 1, x, y];
+            }
+            if (z > 0) {
+                n[9] = cellID[z - 1, x, y];
             }
         }
         return n;
@@ -244,73 +244,73 @@ public partial class playerBuilder : MonoBehaviour {
     /// <summary>
     /// Item IDs in the same 0 to 9 layout. Off-grid slots stay 0, the same as "no item".
     /// </summary>
-    public int[] GetAdjacentItemIDs (int num1, int num2, int num3) {
+    public int[] GetAdjacentItemIDs (int x, int y, int z) {
         int[] n = new int[10];
-        if (num1 >= 0 && num1 < itemID.GetLength(1) && num2 >= 0 && num2 < itemID.GetLength(2) && num3 >= 0 && num3 < itemID.GetLength(0)) {
-            if (num1 > 0) {
-                n[6] = itemID[num3, num1 - 1, num2];
-                if (num2 + 1 < itemID.GetLength(1)) {
-                    n[7] = itemID[num3, num1 - 1, num2 + 1];
+        if (x >= 0 && x < itemID.GetLength(1) && y >= 0 && y < itemID.GetLength(2) && z >= 0 && z < itemID.GetLength(0)) {
+            if (x > 0) {
+                n[6] = itemID[z, x - 1, y];
+                if (y + 1 < itemID.GetLength(1)) {
+                    n[7] = itemID[z, x - 1, y + 1];
                 }
             }
-            if (num2 > 0) {
-                n[3] = itemID[num3, num1, num2 - 1];
-                if (num1 + 1 < itemID.GetLength(1)) {
-                    n[0] = itemID[num3, num1 + 1, num2 - 1];
+            if (y > 0) {
+                n[3] = itemID[z, x, y - 1];
+                if (x + 1 < itemID.GetLength(1)) {
+                    n[0] = itemID[z, x + 1, y - 1];
                 }
-                if (num1 > 0) {
-                    n[5] = itemID[num3, num1 - 1, num2 - 1];
-                }
-            }
-            if (num1 + 1 < itemID.GetLength(1)) {
-                n[1] = itemID[num3, num1 + 1, num2];
-                if (num2 + 1 < itemID.GetLength(1)) {
-                    n[2] = itemID[num3, num1 + 1, num2 + 1];
+                if (x > 0) {
+                    n[5] = itemID[z, x - 1, y - 1];
                 }
             }
-            if (num2 + 1 < itemID.GetLength(1)) {
-                n[4] = itemID[num3, num1, num2 + 1];
+            if (x + 1 < itemID.GetLength(1)) {
+                n[1] = itemID[z, x + 1, y];
+                if (y + 1 < itemID.GetLength(1)) {
+                    n[2] = itemID[z, x + 1, y + 1];
+                }
             }
-            if (num3 + 1 < itemID.GetLength(0)) {
-                n[8] = itemID[num3 + 1, num1, num2];
+            if (y + 1 < itemID.GetLength(1)) {
+                n[4] = itemID[z, x, y + 1];
             }
-            if (num3 > 0) {
-                n[9] = itemID[num3 - 1, num1, num2];
+            if (z + 1 < itemID.GetLength(0)) {
+                n[8] = itemID[z + 1, x, y];
+            }
+            if (z > 0) {
+                n[9] = itemID[z - 1, x, y];
             }
         }
         return n;
     }
 
     public static bool cellInRange (cord pos) {
-        bool a = true;
+        bool inRange = true;
         if (pos.z >= cellID.GetLength(0) || pos.z < 0 || pos.x >= cellID.GetLength(1) || pos.x < 0 || pos.y >= cellID.GetLength(2) || pos.y < 0) {
-            a = false;
+            inRange = false;
         }
-        return a;
+        return inRange;
     }
     /// <summary>
     /// The buildable main area is x and y in 16 to 47 on every layer. It is the same bound that
     /// turns the highlighter red.
     /// </summary>
     public static bool cellInMainRange (cord pos) {
-        bool a = true;
+        bool inRange = true;
         if (pos.z >= cellID.GetLength(0) || pos.z < 0 || pos.x >= 48 || pos.x < 16 || pos.y >= 48 || pos.y < 16) {
-            a = false;
+            inRange = false;
         }
-        return a;
+        return inRange;
     }
 
-    public void changePlacingNumber (int num) {
-        placingNumber = num;
+    public void changePlacingNumber (int number) {
+        placingNumber = number;
     }
-    public void changePlacingType (int num) {
+    public void changePlacingType (int type) {
         // setLayer runs both when entering salvage mode (2) and when leaving it.
-        if (placingType == 2 && num != 2) {
-            placingType = num;
+        if (placingType == 2 && type != 2) {
+            placingType = type;
             setLayer(p.z);
         }
-        placingType = num;
-        if (num == 2) {
+        placingType = type;
+        if (type == 2) {
             setLayer(p.z);
         }
     }
@@ -335,8 +335,8 @@ public partial class playerBuilder : MonoBehaviour {
         int x = Mathf.RoundToInt(a / xdiff);
         int y = Mathf.RoundToInt(b / ydiff);
 
-        // getCellPosition puts a cell at screen x = xdiff*(num2-num1) and y = ydiff*(num1+num2),
-        // so after rounding x is num2-num1 and y is num1+num2. When both have the same parity they
+        // getCellPosition puts a cell at screen x = xdiff*(p.y-p.x) and y = ydiff*(p.x+p.y),
+        // so after rounding x is p.y-p.x and y is p.x+p.y. When both have the same parity they
         // meet at an exact cell centre. Example: x=1, y=3 gives xgroup=1, p.x=1, p.y=2, and 2-1=1,
         // 1+2=3.
         if (x % 2 != 0 && y % 2 != 0) {
@@ -357,9 +357,9 @@ public partial class playerBuilder : MonoBehaviour {
                 n1y = y / 2 + (x + 1) / 2;
             }
             else if (x % 2 == 0) {
-                int dingus = (x + 2) / 2;
-                n1x = (y + 1) / 2 - dingus;
-                n1y = (y - 1) / 2 + dingus;
+                int xgroup = (x + 2) / 2;
+                n1x = (y + 1) / 2 - xgroup;
+                n1y = (y - 1) / 2 + xgroup;
             }
 
             // locations of the cells possibly closest to the mouse.
@@ -462,32 +462,32 @@ public partial class playerBuilder : MonoBehaviour {
 
                 // checking food:
                 if (itemID[p.z, p.x, p.y] == 16 || itemID[p.z, p.x, p.y] == 17 || itemID[p.z, p.x, p.y] == 25) {
-                    int dingx = 0;
-                    int dingy = 0;
+                    int dx = 0;
+                    int dy = 0;
                     // Item 17 stores its food in the neighbouring cell it faces, so the lookup is
                     // shifted by rotation. Items 16 and 25 use their own cell.
                     if (itemID[p.z, p.x, p.y] == 17) {
                         int r = itemRotation[p.z, p.x, p.y];
                         if (r == 0) {
-                            dingx++;
+                            dx++;
                         }
                         else if (r == 1) {
-                            dingy--;
+                            dy--;
                         }
                         else if (r == 2) {
-                            dingx--;
+                            dx--;
                         }
                         else if (r == 3) {
-                            dingy++;
+                            dy++;
                         }
                     }
                     builderUI.self.foodInfo.transform.parent.transform.position = Input.mousePosition;
                     // Item 25 holds up to 500 food; the others hold up to 100.
                     if (itemID[p.z, p.x, p.y] == 25) {
-                        builderUI.self.foodInfo.text = storedFood[p.z, p.x + dingx, p.y + dingy] + " / 500";
+                        builderUI.self.foodInfo.text = storedFood[p.z, p.x + dx, p.y + dy] + " / 500";
                     }
                     else {
-                        builderUI.self.foodInfo.text = storedFood[p.z, p.x + dingx, p.y + dingy] + " / 100";
+                        builderUI.self.foodInfo.text = storedFood[p.z, p.x + dx, p.y + dy] + " / 100";
                     }
                     builderUI.self.foodInfo.transform.parent.gameObject.SetActive(true);
                 }
@@ -607,9 +607,9 @@ public partial class playerBuilder : MonoBehaviour {
                         else {
                             // Only reached when the cell is empty and its tile can hold this item.
                             // The furniture rules then decide using the neighbour layouts.
-                            int[] n = GetAdjacentCellIDs(p.x, p.y, p.z);
-                            int[] n1 = GetAdjacentItemIDs(p.x, p.y, p.z);
-                            buildOk = furniture.canBuild(n1, n, placingNumber, rotation);
+                            int[] adjacentCells = GetAdjacentCellIDs(p.x, p.y, p.z);
+                            int[] adjacentItems = GetAdjacentItemIDs(p.x, p.y, p.z);
+                            buildOk = furniture.canBuild(adjacentItems, adjacentCells, placingNumber, rotation);
                         }
                     }
                     else {
@@ -740,12 +740,12 @@ public partial class playerBuilder : MonoBehaviour {
             if (!builderUI.onUI) {
                 for (int i = 0; i < poss.Count; i++) {
                     if (cellInRange(poss[i])) {
-                        int name = cellID[poss[i].z, poss[i].x, poss[i].y];
+                        int id = cellID[poss[i].z, poss[i].x, poss[i].y];
                         // IDs 5 to 8 are the mineable asteroid cells. changeCell maps these same
                         // IDs to inventory items.
-                        if (name > 4 && name < 9) { // within the mineable range
+                        if (id > 4 && id < 9) { // within the mineable range
                             showingAsteroid = true;
-                            asteroidType = name;
+                            asteroidType = id;
                             hitAsteroid = true;
                             showAsteroid(poss[i]);
                             // The first hit in poss wins, and poss begins with p itself, so the
@@ -779,7 +779,7 @@ public partial class playerBuilder : MonoBehaviour {
             // finding all connected asteroid cells:
             asteroid = new List<cord>();
             asteroid.Add(pos);
-            int something = cellID[pos.z, pos.x, pos.y];
+            int asteroidID = cellID[pos.z, pos.x, pos.y];
             bool going = true;
             int n = 0;
             // Breadth-first fill over the six face neighbours that have the same cell ID. asteroid
@@ -800,7 +800,7 @@ public partial class playerBuilder : MonoBehaviour {
                     possibles[5] = new cord(asteroid[n], 0, 0, -1);
                     for (int i = 0; i < possibles.Length; i++) {
                         if (cellInRange(possibles[i])) {
-                            if (cellID[possibles[i].z, possibles[i].x, possibles[i].y] == something) {
+                            if (cellID[possibles[i].z, possibles[i].x, possibles[i].y] == asteroidID) {
                                 //already contained?
                                 if (!asteroid.Contains(possibles[i])) {
                                     asteroid.Add(possibles[i]);
@@ -897,16 +897,16 @@ public partial class playerBuilder : MonoBehaviour {
     }
 
     /// <summary>
-    /// Isometric mapping. Each step in num1 or num2 moves half a diamond up, and the two axes lean
+    /// Isometric mapping. Each step in x or y moves half a diamond up, and the two axes lean
     /// left and right. Each layer shifts by zdiff in y and by -1 in z. The 0.01 per step in
-    /// num1+num2 lets further cells sort behind nearer ones. Example: (1,0,0) gives origin +
+    /// x+y lets further cells sort behind nearer ones. Example: (1,0,0) gives origin +
     /// (-xdiff, ydiff, 0.01).
     /// </summary>
-    public static Vector3 getCellPosition (int num1, int num2, int num3) {
+    public static Vector3 getCellPosition (int x, int y, int z) {
         Vector3 d = firstCellOrigin.position;
-        d.y += ydiff * (num1 + num2) + num3 * zdiff;
-        d.x += xdiff * (num2 - num1);
-        d.z += 0.01f * (num1 + num2) - 1f * num3;
+        d.y += ydiff * (x + y) + z * zdiff;
+        d.x += xdiff * (y - x);
+        d.z += 0.01f * (x + y) - 1f * z;
         return d;
     }
 

@@ -203,22 +203,22 @@ public partial class playerBuilder : MonoBehaviour {
             {
             	if(cellInRange(new cord(x + 1, y,z)) && cellInRange(new cord(x - 1,y,z))) // check they are in bounds
             	{
-            		int room1 = roomID[z, x + 1, y];								//room1 and room2 are the room ids on either side
-            		int room2 = roomID[z, x - 1, y];
+            		int rNum1 = roomID[z, x + 1, y];								//Let rNum be the local room id
+            		int rNum2 = roomID[z, x - 1, y];
             		// Room 0 counts as no room, and osmosis only runs between two distinct rooms,
             		// so a door inside one room or onto empty space does nothing.
-            		if (room1 != 0 && room2 != 0 && room1 != room2) {							// if they do not equal zero
-                    	osmosisRooms(room1,room2);									//pass it to osmosis
+            		if (rNum1 != 0 && rNum2 != 0 && rNum1 != rNum2) {							// if they do not equal zero
+                    	osmosisRooms(rNum1,rNum2);									//pass it to osmosis
             		}
 				}
             }
             else if (direction == 1 || direction == 3) {
 				if(cellInRange(new cord(x, y + 1,z)) && cellInRange(new cord(x,y - 1,z)))
             	{
-		            int room1 = roomID[z, x, y + 1];
-		            int room2 = roomID[z, x, y - 1];
-		            if (room1 != 0 && room2 != 0 && room1 != room2) {
-		                    osmosisRooms(room1,room2);
+		            int rNum1 = roomID[z, x, y + 1];
+		            int rNum2 = roomID[z, x, y - 1];
+		            if (rNum1 != 0 && rNum2 != 0 && rNum1 != rNum2) {
+		                    osmosisRooms(rNum1,rNum2);
 		            }
 				}
             }
@@ -529,35 +529,35 @@ public partial class playerBuilder : MonoBehaviour {
 	private void setWireSprite(int x, int y, int z)
 	{
 		//neighbours:
-        bool[] linked = new bool[6];
-        // The order left, up, right, down, above, below sets the indices of linked, which the loop
-        // and the names below rely on.
-        cord[] neighbours = { new cord(x - 1, y, z), new cord(x, y + 1, z), new cord(x + 1, y, z), new cord(x, y - 1, z), new cord(x, y, z+1), new cord(x, y, z - 1) };
+        bool[] hL = new bool[6];
+        // The order left, up, right, down, above, below sets the indices of hL, which the loop and
+        // the names below rely on.
+        cord[] hC = { new cord(x - 1, y, z), new cord(x, y + 1, z), new cord(x + 1, y, z), new cord(x, y - 1, z), new cord(x, y, z+1), new cord(x, y, z - 1) };
 
-        for(int i = 0; i < neighbours.Length; i++)
+        for(int i = 0; i < hC.Length; i++)
         {
-            if(cellInRange(neighbours[i]) && circuitID[neighbours[i].z, neighbours[i].x,neighbours[i].y] > 0)
+            if(cellInRange(hC[i]) && circuitID[hC[i].z, hC[i].x,hC[i].y] > 0)
             {
-                linked[i] = true;
+                hL[i] = true;
             }
         }
-        bool left = linked[0];
-        bool up = linked[1];
-        bool right = linked[2];
-        bool down = linked[3];
-        bool above = linked[4];
-        bool below = linked[5];
+        bool left = hL[0];
+        bool up = hL[1];
+        bool right = hL[2];
+        bool down = hL[3];
+        bool oZ = hL[4];
+        bool uZ = hL[5];
 
         // A circuit above only counts as a link when pathfinding says the cell can be climbed
         // into, so wires do not join through a solid floor.
-        if (above)
+        if (oZ)
         {
-            above = pathfinding.checkCellClimable(new cord(x, y, z), new cord(x, y, z + 1));
+            oZ = pathfinding.checkCellClimable(new cord(x, y, z), new cord(x, y, z + 1));
         }
 		// Only cells holding a wire (21) get a new sprite; any other conductor just makes
 		// neighbouring wires recheck themselves.
 		if (itemID [z, x,y] == 21) {
-			Sprite oldSprite = itemRens [z, x, y].sprite;
+			Sprite tempSprite = itemRens [z, x, y].sprite;
 			int id = 0;
 			// Four links and no links both use sprite 0; every other pattern picks one of 1 to 14.
 			if (right && up && left && down) {
@@ -593,7 +593,7 @@ public partial class playerBuilder : MonoBehaviour {
 			} else if (!right && up && !left && down) {
 				id = 14;
 			}
-            if (above)
+            if (oZ)
             {
                 // A link to the layer above moves to the second set, e.g. a straight up/down wire
                 // 14 becomes 29, so sprites.wires needs 30 entries.
@@ -602,18 +602,18 @@ public partial class playerBuilder : MonoBehaviour {
 			itemRens [z, x,y].sprite = null;
 			itemRens [z, x,y].sprite = sprites.wires [id];
 			//If updating then update adjacents if 
-			if (oldSprite != itemRens [z, x,y].sprite) {
+			if (tempSprite != itemRens [z, x,y].sprite) {
 				// Neighbours above and below are included too, so recursion can cross layers.
-				for (int i = 0; i < neighbours.Length; i++) {
-					if (linked [i] && itemID [neighbours[i].z, neighbours[i].x, neighbours[i].y] == 21) {
-						setWireSprite (neighbours[i].x, neighbours[i].y, neighbours[i].z);
+				for (int i = 0; i < hC.Length; i++) {
+					if (hL [i] && itemID [hC[i].z, hC[i].x, hC[i].y] == 21) {
+						setWireSprite (hC[i].x, hC[i].y, hC[i].z);
 					}
 				}
 			}
 		} else {
-			for (int i = 0; i < neighbours.Length; i++) {
-				if (linked [i] && itemID [neighbours[i].z, neighbours[i].x, neighbours[i].y] == 21) {
-					setWireSprite (neighbours[i].x, neighbours[i].y, neighbours[i].z);
+			for (int i = 0; i < hC.Length; i++) {
+				if (hL [i] && itemID [hC[i].z, hC[i].x, hC[i].y] == 21) {
+					setWireSprite (hC[i].x, hC[i].y, hC[i].z);
 				}
 			}
 		}
@@ -623,25 +623,25 @@ public partial class playerBuilder : MonoBehaviour {
 	private void setLargeWireSprite(int x, int y, int z)
 	{
 		//neighbours:
-		bool[] linked = new bool[4];
-        cord[] neighbours = { new cord(x - 1, y, z), new cord(x, y + 1, z), new cord(x + 1, y, z), new cord(x, y - 1, z) };
+		bool[] hL = new bool[4];
+        cord[] hC = { new cord(x - 1, y, z), new cord(x, y + 1, z), new cord(x + 1, y, z), new cord(x, y - 1, z) };
 
-        for(int i = 0; i < neighbours.Length; i++)
+        for(int i = 0; i < hC.Length; i++)
         {
-            if(cellInRange(neighbours[i]) && highCircuitID[neighbours[i].z, neighbours[i].x,neighbours[i].y] > 0)
+            if(cellInRange(hC[i]) && highCircuitID[hC[i].z, hC[i].x,hC[i].y] > 0)
             {
-                linked[i] = true;
+                hL[i] = true;
             }
         }
-        bool left = linked[0];
-        bool up = linked[1];
-        bool right = linked[2];
-        bool down = linked[3];
+        bool left = hL[0];
+        bool up = hL[1];
+        bool right = hL[2];
+        bool down = hL[3];
 
 		// Large wires link only within one layer, and a dead end or a single straight falls back
 		// to sprites 0 or 1.
 		if (itemID [z, x,y] == 29) {
-			Sprite oldSprite = itemRens [z, x, y].sprite;
+			Sprite tempSprite = itemRens [z, x, y].sprite;
 			int id = 0;
 			if (right && up && left && down) {
 				id = 10;
@@ -680,17 +680,17 @@ public partial class playerBuilder : MonoBehaviour {
 			itemRens [z, x,y].sprite = null;
 			itemRens [z, x,y].sprite = sprites.largewires [id];
 			//If updating then update adjacents if 
-			if (oldSprite != itemRens [z, x,y].sprite) {
-				for (int i = 0; i < neighbours.Length; i++) {
-					if (linked [i] && itemID [neighbours[i].z, neighbours[i].x, neighbours[i].y] == 29) {
-						setLargeWireSprite (neighbours[i].x, neighbours[i].y, neighbours[i].z);
+			if (tempSprite != itemRens [z, x,y].sprite) {
+				for (int i = 0; i < hC.Length; i++) {
+					if (hL [i] && itemID [hC[i].z, hC[i].x, hC[i].y] == 29) {
+						setLargeWireSprite (hC[i].x, hC[i].y, hC[i].z);
 					}
 				}
 			}
 		} else {
-			for (int i = 0; i < neighbours.Length; i++) {
-				if (linked [i] && itemID [neighbours[i].z, neighbours[i].x, neighbours[i].y] == 29) {
-					setLargeWireSprite (neighbours[i].x, neighbours[i].y, neighbours[i].z);
+			for (int i = 0; i < hC.Length; i++) {
+				if (hL [i] && itemID [hC[i].z, hC[i].x, hC[i].y] == 29) {
+					setLargeWireSprite (hC[i].x, hC[i].y, hC[i].z);
 				}
 			}
 		}
@@ -700,25 +700,25 @@ public partial class playerBuilder : MonoBehaviour {
 	private void setFuelLineSprite(int x, int y, int z)
 	{
 		//neighbours:
-		bool[] linked = new bool[4];
-        cord[] neighbours = { new cord(x - 1, y, z), new cord(x, y + 1, z), new cord(x + 1, y, z), new cord(x, y - 1, z) };
+		bool[] hL = new bool[4];
+        cord[] hC = { new cord(x - 1, y, z), new cord(x, y + 1, z), new cord(x + 1, y, z), new cord(x, y - 1, z) };
 
-        for(int i = 0; i < neighbours.Length; i++)
+        for(int i = 0; i < hC.Length; i++)
         {
-            if(cellInRange(neighbours[i]) && fuellineID[neighbours[i].z, neighbours[i].x,neighbours[i].y] > 0)
+            if(cellInRange(hC[i]) && fuellineID[hC[i].z, hC[i].x,hC[i].y] > 0)
             {
-                linked[i] = true;
+                hL[i] = true;
             }
         }
-        bool left = linked[0];
-        bool up = linked[1];
-        bool right = linked[2];
-        bool down = linked[3];
+        bool left = hL[0];
+        bool up = hL[1];
+        bool right = hL[2];
+        bool down = hL[3];
 
 		// Fuel lines use the same rules as large wires but a different sprite order in
 		// sprites.pipes.
 		if (itemID [z, x,y] == 35) {
-			Sprite oldSprite = itemRens [z, x, y].sprite;
+			Sprite tempSprite = itemRens [z, x, y].sprite;
 			int id = 0;
 			if (right && up && left && down) {
 				id = 2;
@@ -756,17 +756,17 @@ public partial class playerBuilder : MonoBehaviour {
 			itemRens [z, x,y].sprite = null;
 			itemRens [z, x,y].sprite = sprites.pipes [id];
 			//If updating then update adjacents if 
-			if (oldSprite != itemRens [z, x,y].sprite) {
-				for (int i = 0; i < neighbours.Length; i++) {
-					if (linked [i] && itemID [neighbours[i].z, neighbours[i].x, neighbours[i].y] == 35) {
-						setFuelLineSprite (neighbours[i].x, neighbours[i].y, neighbours[i].z);
+			if (tempSprite != itemRens [z, x,y].sprite) {
+				for (int i = 0; i < hC.Length; i++) {
+					if (hL [i] && itemID [hC[i].z, hC[i].x, hC[i].y] == 35) {
+						setFuelLineSprite (hC[i].x, hC[i].y, hC[i].z);
 					}
 				}
 			}
 		} else {
-			for (int i = 0; i < neighbours.Length; i++) {
-				if (linked [i] && itemID [neighbours[i].z, neighbours[i].x, neighbours[i].y] == 35) {
-					setFuelLineSprite (neighbours[i].x, neighbours[i].y, neighbours[i].z);
+			for (int i = 0; i < hC.Length; i++) {
+				if (hL [i] && itemID [hC[i].z, hC[i].x, hC[i].y] == 35) {
+					setFuelLineSprite (hC[i].x, hC[i].y, hC[i].z);
 				}
 			}
 		}

@@ -41,15 +41,15 @@ public partial class playerBuilder : MonoBehaviour
                 }
             }
 
-            for (int z = 0; z < itemID.GetLength(0); z++)
+            for (int a = 0; a < itemID.GetLength(0); a++)
             {
-                for (int x = 0;x < itemID.GetLength(1); x++)
+                for (int b = 0;b < itemID.GetLength(1); b++)
                 {
-                    for (int y = 0; y < itemID.GetLength(2); y++)
+                    for (int c = 0; c < itemID.GetLength(2); c++)
                     {
-                        if (builderUI.outdoorFurniture.Contains(itemID[z, x, y]) && items[z, x,y] != null)
+                        if (builderUI.outdoorFurniture.Contains(itemID[a, b, c]) && items[a, b,c] != null)
                         {
-                            Vector3 pos = items[z, x, y].transform.position;
+                            Vector3 pos = items[a, b, c].transform.position;
                             if (showRoof)
                             {
                                 pos.z -= 0.05f;
@@ -59,11 +59,11 @@ public partial class playerBuilder : MonoBehaviour
                                 pos.z += 0.05f;
                             }
 
-                            items[z, x, y].transform.position = pos;
+                            items[a, b, c].transform.position = pos;
                         }
-                        if (scaffold[z,x,y] != null)
+                        if (scaffold[a,b,c] != null)
                         {
-                            Vector3 pos = scaffold[z, x, y].transform.position;
+                            Vector3 pos = scaffold[a, b, c].transform.position;
                             if (showRoof)
                             {
                                 pos.z -= 0.05f;
@@ -73,11 +73,11 @@ public partial class playerBuilder : MonoBehaviour
                                 pos.z += 0.05f;
                             }
 
-                            scaffold[z, x, y].transform.position = pos;
+                            scaffold[a, b, c].transform.position = pos;
                         }
-                        if (jobTiles[z, x, y] != null)
+                        if (jobTiles[a, b, c] != null)
                         {
-                            Vector3 pos = jobTiles[z, x, y].transform.position;
+                            Vector3 pos = jobTiles[a, b, c].transform.position;
                             if (showRoof)
                             {
                                 pos.z -= 0.05f;
@@ -87,7 +87,7 @@ public partial class playerBuilder : MonoBehaviour
                                 pos.z += 0.05f;
                             }
 
-                            jobTiles[z, x, y].transform.position = pos;
+                            jobTiles[a, b, c].transform.position = pos;
                         }
                     }
                 }
@@ -146,53 +146,53 @@ public partial class playerBuilder : MonoBehaviour
             // floor.
             pos.z = 0.99f + -1*p.z;
             highlighter.transform.position = pos;
-            for (int x = 0; x < tileRens.GetLength(1); x++)
+            for (int i = 0; i < tileRens.GetLength(1); i++)
             {
-                for (int y = 0; y < tileRens.GetLength(2); y++)
+                for (int i2 = 0; i2 < tileRens.GetLength(2); i2++)
                 {
                     // Everything on the current floor is reset to fully opaque before the floors
                     // above and below are faded.
                     Color col = new Color(1, 1, 1, 1);
-                    if (tiles[p.z,x,y] != null)
+                    if (tiles[p.z,i,i2] != null)
                     {
-                        if (cellID[p.z, x, y] != 0)
+                        if (cellID[p.z, i, i2] != 0)
                         {
-                            tileRens[p.z, x, y].color = col;
-                            roofRens[p.z, x, y].color = col;
+                            tileRens[p.z, i, i2].color = col;
+                            roofRens[p.z, i, i2].color = col;
                         }
                     }
-                    if (items[p.z,x,y]!=null)
+                    if (items[p.z,i,i2]!=null)
                     {
-                        if (itemRens[p.z,x,y]!=null)
+                        if (itemRens[p.z,i,i2]!=null)
                         { 
-                            itemRens[p.z, x, y].color = col;
+                            itemRens[p.z, i, i2].color = col;
                         }
                     }
-                    if (jobTiles[p.z,x,y]!=null)
+                    if (jobTiles[p.z,i,i2]!=null)
                     {
-                        Color jobColor = jobRens[p.z, x, y].color;
+                        Color jobColor = jobRens[p.z, i, i2].color;
                         jobColor.a = 1f;
-                        jobRens[p.z, x, y].color = jobColor;
+                        jobRens[p.z, i, i2].color = jobColor;
                     }
-                    if (scaffoldRens[p.z,x,y] != null)
+                    if (scaffoldRens[p.z,i,i2] != null)
                     {
-                        Color sColor = scaffoldRens[p.z, x, y].color;
+                        Color sColor = scaffoldRens[p.z, i, i2].color;
                         sColor.a = 1;
-                        scaffoldRens[p.z, x, y].color = sColor;
+                        scaffoldRens[p.z, i, i2].color = sColor;
                     }
                 }
                 // Meeple transparency is refreshed once for every row of the floor, because this
                 // loop sits inside the row loop.
-                for (int i=0;i<meeple.meeps.Count;i++)
+                for (int i2=0;i2<meeple.meeps.Count;i2++)
                 {
-                    meeple.meeps[i].setTransparency();
+                    meeple.meeps[i2].setTransparency();
                 }
             }
             // Floors below fade by 0.1 per floor, for example three floors down gives an alpha of
             // 1 - 0.3 = 0.7. In placing mode 2 they fade by 0.4 per floor but stop at 0.2, so two
             // floors down gives 0.2 instead of 0.2 and five floors down gives 0.2 instead of -1.0.
             // The alpha never drops below 0.05.
-            for (int z = p.z - 1; z > -1; z--)
+            for (int i = p.z - 1; i > -1; i--)
             {
 
                 float m = 0.1f;
@@ -200,7 +200,7 @@ public partial class playerBuilder : MonoBehaviour
                 {
                     m = 0.4f;
                 }
-                float c = 1-((p.z-z) * m);
+                float c = 1-((p.z-i) * m);
                 if (placingType==2 && c<0.2f && c>-3)
                 {
                     c = 0.2f;
@@ -209,9 +209,9 @@ public partial class playerBuilder : MonoBehaviour
                 {
                     c = 0.05f;
                 }
-                for (int x = 0; x < tileRens.GetLength(1); x++)
+                for (int i2 = 0; i2 < tileRens.GetLength(1); i2++)
                 {
-                    for (int y = 0; y < tileRens.GetLength(2); y++)
+                    for (int i3 = 0; i3 < tileRens.GetLength(2); i3++)
                     {
                         Color col = new Color(1, 1, 1, c);
                         // A view setting of 1 shows the lower floors fully and 2 hides them,
@@ -226,57 +226,57 @@ public partial class playerBuilder : MonoBehaviour
                         }
                         // A cell with neither a tile nor an item keeps its old colour, and a tile
                         // renderer with no roof renderer would throw on the next line.
-                        if (cellID[z, x, y] != 0 || itemID[z, x, y] != 0)
+                        if (cellID[i, i2, i3] != 0 || itemID[i, i2, i3] != 0)
                         {
-                            if (tileRens[z, x, y] != null)
+                            if (tileRens[i, i2, i3] != null)
                             {
-                                tileRens[z, x, y].color = col;
-                                roofRens[z, x, y].color = col;
+                                tileRens[i, i2, i3].color = col;
+                                roofRens[i, i2, i3].color = col;
                             }
-                            if (itemRens[z, x, y] != null)
+                            if (itemRens[i, i2, i3] != null)
                             {
-                                itemRens[z, x, y].color = col;
+                                itemRens[i, i2, i3].color = col;
                             }
                         }
-                        if (jobTiles[z,x,y]!=null)
+                        if (jobTiles[i,i2,i3]!=null)
                         {
-                                Color jobColor = jobRens[z, x, y].color;
+                                Color jobColor = jobRens[i, i2, i3].color;
                                 // Job markers below start at 0.4 and fade 0.05 per floor, so one
                                 // floor down gives 0.35. The value is not clamped, so from nine
                                 // floors down it goes to zero or below.
-                                jobColor.a = 0.4f-((p.z - z) * 0.05f);
+                                jobColor.a = 0.4f-((p.z - i) * 0.05f);
                             if (viewSettingBot == 1)
                             {
-                                jobColor = jobRens[z, x, y].color;
+                                jobColor = jobRens[i, i2, i3].color;
                                 jobColor.a = 1;
                             }
                             else if (viewSettingBot == 2)
                             {
-                                jobColor = jobRens[z, x, y].color;
+                                jobColor = jobRens[i, i2, i3].color;
                                 jobColor.a = 0;
                             }
-                            jobRens[z, x, y].color = jobColor;
+                            jobRens[i, i2, i3].color = jobColor;
 
                         }
                         //This updates the transparency of the scaffolding.
-                        if (scaffoldRens[z,x,y]!=null)
+                        if (scaffoldRens[i,i2,i3]!=null)
                         {
-                            Color scaffoldCol = scaffoldRens[z, x, y].color;
+                            Color scaffoldCol = scaffoldRens[i, i2, i3].color;
                             // Scaffolding below fades 0.05 per floor from full opacity, so it
                             // stays more visible than tiles do. For example four floors down gives
                             // 0.8.
-                            scaffoldCol.a = 1-((p.z - z) * 0.05f);
+                            scaffoldCol.a = 1-((p.z - i) * 0.05f);
                             if (viewSettingBot == 1)
                             {
-                                scaffoldCol = scaffoldRens[z, x, y].color;
+                                scaffoldCol = scaffoldRens[i, i2, i3].color;
                                 scaffoldCol.a = 1;
                             }
                             else if (viewSettingBot == 2)
                             {
-                                scaffoldCol = scaffoldRens[z, x, y].color;
+                                scaffoldCol = scaffoldRens[i, i2, i3].color;
                                 scaffoldCol.a = 0;
                             }
-                            scaffoldRens[z, x, y].color = scaffoldCol;
+                            scaffoldRens[i, i2, i3].color = scaffoldCol;
                         }
                     }
                 }
@@ -284,7 +284,7 @@ public partial class playerBuilder : MonoBehaviour
             // Floors above start from 0.25 and lose 0.1 per floor, so one floor up gives 0.15 and
             // three floors up gives 0.025, the minimum. In placing mode 2 every floor above is
             // raised to 0.2, because the result is always below 0.2.
-            for (int z = p.z+1; z < tileRens.GetLength(0); z++)
+            for (int i = p.z+1; i < tileRens.GetLength(0); i++)
             {
 
                 float m = 0.1f;
@@ -292,7 +292,7 @@ public partial class playerBuilder : MonoBehaviour
                 {
                     m = 0.4f;
                 }
-                float c = 0.25f - ((z-p.z) * m);
+                float c = 0.25f - ((i-p.z) * m);
                 if (placingType == 2 && c < 0.2f && c > -3)
                 {
                     c = 0.2f;
@@ -301,9 +301,9 @@ public partial class playerBuilder : MonoBehaviour
                 {
                     c = 0.025f;
                 }
-                for (int x = 0; x < tileRens.GetLength(1); x++)
+                for (int i2 = 0; i2 < tileRens.GetLength(1); i2++)
                 {
-                    for (int y = 0; y < tileRens.GetLength(2); y++)
+                    for (int i3 = 0; i3 < tileRens.GetLength(2); i3++)
                     {
                         Color col = new Color(1, 1, 1, c);
                         if (viewSettingTop == 1)
@@ -314,53 +314,53 @@ public partial class playerBuilder : MonoBehaviour
                         {
                             col = new Color(1, 1, 1, 0);
                         }
-                        if (cellID[z, x, y] != 0 || itemID[z,x,y]!=0)
+                        if (cellID[i, i2, i3] != 0 || itemID[i,i2,i3]!=0)
                         {
-                            if (tileRens[z, x, y] != null)
+                            if (tileRens[i, i2, i3] != null)
                             {
-                                tileRens[z, x, y].color = col;
-                                roofRens[z, x, y].color = col;
+                                tileRens[i, i2, i3].color = col;
+                                roofRens[i, i2, i3].color = col;
                             }
-                            if (itemRens[z, x, y] != null)
+                            if (itemRens[i, i2, i3] != null)
                             {
-                                itemRens[z, x, y].color = col;
+                                itemRens[i, i2, i3].color = col;
                             }
                         }
-                        if (jobTiles[z,x,y]!=null)
+                        if (jobTiles[i,i2,i3]!=null)
                         {
-                            Color jobColor = jobRens[z, x, y].color;
+                            Color jobColor = jobRens[i, i2, i3].color;
                             // Job markers above use the same 0.4 start as below, so a marker one
                             // floor up (0.35) is more opaque than the tiles there (0.15).
-                            jobColor.a = 0.4f - ((z - p.z) * 0.05f);
+                            jobColor.a = 0.4f - ((i - p.z) * 0.05f);
                             if (viewSettingTop == 1)
                             {
-                                jobColor = jobRens[z, x, y].color;
+                                jobColor = jobRens[i, i2, i3].color;
                                 jobColor.a = 1;
                             }
                             else if (viewSettingTop == 2)
                             {
-                                jobColor = jobRens[z, x, y].color;
+                                jobColor = jobRens[i, i2, i3].color;
                                 jobColor.a = 0;
                             }
-                            jobRens[z, x, y].color = jobColor;
+                            jobRens[i, i2, i3].color = jobColor;
                         }
-                        if (scaffoldRens[z, x, y] != null)
+                        if (scaffoldRens[i, i2, i3] != null)
                         {
-                            Color scaffoldCol = scaffoldRens[z, x, y].color;
+                            Color scaffoldCol = scaffoldRens[i, i2, i3].color;
                             // Scaffolding above starts at 0.3 and loses 0.05 per floor, with no
                             // lower limit.
-                            scaffoldCol.a = 0.3f-((z - p.z) * 0.05f);
+                            scaffoldCol.a = 0.3f-((i - p.z) * 0.05f);
                             if (viewSettingTop == 1)
                             {
-                                scaffoldCol = scaffoldRens[z, x, y].color;
+                                scaffoldCol = scaffoldRens[i, i2, i3].color;
                                 scaffoldCol.a = 1f;
                             }
                             else if (viewSettingTop == 2)
                             {
-                                scaffoldCol = scaffoldRens[z, x, y].color;
+                                scaffoldCol = scaffoldRens[i, i2, i3].color;
                                 scaffoldCol.a = 0;
                             }
-                            scaffoldRens[z, x, y].color = scaffoldCol;
+                            scaffoldRens[i, i2, i3].color = scaffoldCol;
                         }
                     }
                 }
@@ -536,17 +536,17 @@ public partial class playerBuilder : MonoBehaviour
     /// </summary>
     void CommissionCellChange(int x, int y, int z, int newCell)
     {
-        bool isBuilding = false;
+        bool isBuiliding = false;
         if (newCell==-1)
         {
             newCell = 0;
-            isBuilding = true;
+            isBuiliding = true;
         }
         int oldCellID = cellID[z, x, y];
         cellID[z, x, y] = newCell;
         // Only cell IDs 1 to 4 refund their recipe, and a cell cleared for building never does, so
         // tileRecipes only needs rows for those IDs.
-        if (newCell == 0 && oldCellID != 0 && oldCellID < 5 && !isBuilding)
+        if (newCell == 0 && oldCellID != 0 && oldCellID < 5 && !isBuiliding)
         {
             for (int i = 0; i < inventory.inv.Length; i++)
             {
@@ -625,7 +625,7 @@ public partial class playerBuilder : MonoBehaviour
                             numbersToCheck.Add(roomID[relevantCords[i].z, relevantCords[i].x, relevantCords[i].y]);
                         }
                     }
-                    if (!isBuilding)
+                    if (!isBuiliding)
                     {
                         breachedTile[relevantCords[i].z, relevantCords[i].x, relevantCords[i].y] = false;
                     }
@@ -667,7 +667,7 @@ public partial class playerBuilder : MonoBehaviour
             }
             // roomIndex stays 0 when a new room was created, so the breach check below then scans
             // the placeholder list instead of the new room.
-            if (!isBuilding)
+            if (!isBuiliding)
             {
                 breachedTile[z, x, y] = false;
                 bool breacheable = true;
@@ -688,7 +688,7 @@ public partial class playerBuilder : MonoBehaviour
             }
         }
         // updateCell is always called last, after the room and circuit data are updated.
-        if (!isBuilding)
+        if (!isBuiliding)
         {
             updateCell(x, y, z, true);
         }
@@ -874,9 +874,9 @@ public partial class playerBuilder : MonoBehaviour
             // lists must stay the same length.
             if (itemID[z,x,y]==3)
             {
-                int airlock = airlocks.IndexOf(new cord(x, y, z));
-                airlocks.RemoveAt(airlock);
-                tradeDock.RemoveAt(airlock);
+                int a = airlocks.IndexOf(new cord(x, y, z));
+                airlocks.RemoveAt(a);
+                tradeDock.RemoveAt(a);
             }
             // The old ID is cleared before its neighbours are checked, and any two different rooms
             // touching the cell are merged.
@@ -890,18 +890,18 @@ public partial class playerBuilder : MonoBehaviour
                 c[2] = new cord(c1, -1, 0, 0);
                 c[3] = new cord(c1, 0, 1, 0);
                 c[4] = new cord(c1, 0, -1, 0);
-                int motherRoom = 0;
+                int motheroom = 0;
                 for (int i = 0; i < c.Length; i++)
                 {
                     if (cellInRange(c[i]) && roomID[c[i].z, c[i].x, c[i].y] != 0)
                     {
-                        if (motherRoom == 0)
+                        if (motheroom == 0)
                         {
-                            motherRoom = roomID[c[i].z, c[i].x, c[i].y];
+                            motheroom = roomID[c[i].z, c[i].x, c[i].y];
                         }
-                        else if (roomID[c[i].z, c[i].x, c[i].y] != motherRoom)
+                        else if (roomID[c[i].z, c[i].x, c[i].y] != motheroom)
                         {
-                            mergeRooms(motherRoom, roomID[c[i].z, c[i].x, c[i].y]);
+                            mergeRooms(motheroom, roomID[c[i].z, c[i].x, c[i].y]);
                         }
                     }
                 }
@@ -1073,16 +1073,16 @@ public partial class playerBuilder : MonoBehaviour
         }
         if(newItem==23)
         {
-            bool hasJob = false;
+            bool a = false;
             for (int i=0;i<meeple.jobs.Count;i++)
             {
                 if (meeple.jobs[i].role==6 && cord.same(meeple.jobs[i].pos,new cord(x,y,z)))
                 {
-                    hasJob = true;
+                    a = true;
                 }
             }
             // Only one role-6 job exists per tile. It is not created while loading.
-            if (!hasJob && newItem==23 && !loading)
+            if (!a && newItem==23 && !loading)
             {
                 meeple.jobs.Add(new job(new cord(x, y, z), 6, 2, 24, 1, 0));
             }

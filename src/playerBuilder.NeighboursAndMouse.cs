@@ -282,22 +282,22 @@ public partial class playerBuilder : MonoBehaviour {
     }
 
     public static bool cellInRange (cord pos) {
-        bool inRange = true;
+        bool a = true;
         if (pos.z >= cellID.GetLength(0) || pos.z < 0 || pos.x >= cellID.GetLength(1) || pos.x < 0 || pos.y >= cellID.GetLength(2) || pos.y < 0) {
-            inRange = false;
+            a = false;
         }
-        return inRange;
+        return a;
     }
     /// <summary>
     /// The buildable main area is x and y in 16 to 47 on every layer. It is the same bound that
     /// turns the highlighter red.
     /// </summary>
     public static bool cellInMainRange (cord pos) {
-        bool inRange = true;
+        bool a = true;
         if (pos.z >= cellID.GetLength(0) || pos.z < 0 || pos.x >= 48 || pos.x < 16 || pos.y >= 48 || pos.y < 16) {
-            inRange = false;
+            a = false;
         }
-        return inRange;
+        return a;
     }
 
     public void changePlacingNumber (int number) {
@@ -740,12 +740,12 @@ public partial class playerBuilder : MonoBehaviour {
             if (!builderUI.onUI) {
                 for (int i = 0; i < poss.Count; i++) {
                     if (cellInRange(poss[i])) {
-                        int id = cellID[poss[i].z, poss[i].x, poss[i].y];
+                        int name = cellID[poss[i].z, poss[i].x, poss[i].y];
                         // IDs 5 to 8 are the mineable asteroid cells. changeCell maps these same
                         // IDs to inventory items.
-                        if (id > 4 && id < 9) { // within the mineable range
+                        if (name > 4 && name < 9) { // within the mineable range
                             showingAsteroid = true;
-                            asteroidType = id;
+                            asteroidType = name;
                             hitAsteroid = true;
                             showAsteroid(poss[i]);
                             // The first hit in poss wins, and poss begins with p itself, so the
@@ -779,7 +779,7 @@ public partial class playerBuilder : MonoBehaviour {
             // finding all connected asteroid cells:
             asteroid = new List<cord>();
             asteroid.Add(pos);
-            int asteroidID = cellID[pos.z, pos.x, pos.y];
+            int something = cellID[pos.z, pos.x, pos.y];
             bool going = true;
             int n = 0;
             // Breadth-first fill over the six face neighbours that have the same cell ID. asteroid
@@ -800,7 +800,7 @@ public partial class playerBuilder : MonoBehaviour {
                     possibles[5] = new cord(asteroid[n], 0, 0, -1);
                     for (int i = 0; i < possibles.Length; i++) {
                         if (cellInRange(possibles[i])) {
-                            if (cellID[possibles[i].z, possibles[i].x, possibles[i].y] == asteroidID) {
+                            if (cellID[possibles[i].z, possibles[i].x, possibles[i].y] == something) {
                                 //already contained?
                                 if (!asteroid.Contains(possibles[i])) {
                                     asteroid.Add(possibles[i]);

@@ -25,18 +25,18 @@ public static class furniture
         {
             ids[i] = -1;
         }
-        int a = rotation & 3;
-        int b = (a + 1) & 3;
+        int face = rotation & 3;
+        int nextFace = (face + 1) & 3;
         if (item == 14 || item == 16 || item == 18 || item == 26)
         {
-            ids[getSlot(faceX[a], faceY[a])] = item + 1;
+            ids[getSlot(faceX[face], faceY[face])] = item + 1;
         }
         else if (item == 12 || item == 30)
         {
             int first = (item == 12) ? 9 : 31;
-            ids[getSlot(faceX[a], faceY[a])] = first;
-            ids[getSlot(faceX[b], faceY[b])] = first + 1;
-            ids[getSlot(faceX[a] + faceX[b], faceY[a] + faceY[b])] = first + 2;
+            ids[getSlot(faceX[face], faceY[face])] = first;
+            ids[getSlot(faceX[nextFace], faceY[nextFace])] = first + 1;
+            ids[getSlot(faceX[face] + faceX[nextFace], faceY[face] + faceY[nextFace])] = first + 2;
         }
         return ids;
     }

@@ -10,15 +10,15 @@ public partial class playerBuilder : MonoBehaviour
         {
             showRoof = !showRoof;
         }
-        for (int x = 0; x < roofRens.GetLength(0); x++)
+        for (int z = 0; z < roofRens.GetLength(0); z++)
         {
-            for (int y = 0; y < roofRens.GetLength(1); y++)
+            for (int x = 0; x < roofRens.GetLength(1); x++)
             {
-                for (int z = 0; z < roofRens.GetLength(2); z++)
+                for (int y = 0; y < roofRens.GetLength(2); y++)
                 {
-                    if (roofRens[x, y, z] != null)
+                    if (roofRens[z, x, y] != null)
                     {
-                        roofRens[x, y, z].enabled = showRoof;
+                        roofRens[z, x, y].enabled = showRoof;
                     }
                 }
             }
@@ -107,30 +107,30 @@ public partial class playerBuilder : MonoBehaviour
             highlighterRen.sprite = normalSelector;
         }
     }
-    public void  setLayer(int num)
+    public void  setLayer(int layer)
     {
-        if (num < cellID.GetLength(0) && num >= 0)
+        if (layer < cellID.GetLength(0) && layer >= 0)
         {
-            p.z = num;
+            p.z = layer;
             changeLayer(0);
         }
     }
-    public void changeLayer(int num)
+    public void changeLayer(int layerChange)
     {
         // Only a move off the bottom floor goes up, only a move off the top floor goes down,
-        // middle floors move either way, and num 0 always passes so setLayer can refresh the
-        // current floor. A call that would leave the floor range does nothing at all, not even the
-        // fade refresh.
-        if (p.z==0 && num==1 || p.z==cellID.GetLength(0)-1 && num==-1||p.z<cellID.GetLength(0)-1 && p.z>0 || num==0)
+        // middle floors move either way, and layerChange 0 always passes so setLayer can refresh
+        // the current floor. A call that would leave the floor range does nothing at all, not even
+        // the fade refresh.
+        if (p.z==0 && layerChange==1 || p.z==cellID.GetLength(0)-1 && layerChange==-1||p.z<cellID.GetLength(0)-1 && p.z>0 || layerChange==0)
         {
-            p.z += num;
+            p.z += layerChange;
             Vector3 pos = Camera.main.transform.position;
             if (!camFollow)
             {
                 // With camFollow off the camera shifts by zdiff per floor moved, and its depth is
                 // set to -11 minus the floor, so each floor up pulls it one unit closer to the
                 // viewer.
-                pos.y += zdiff * num;
+                pos.y += zdiff * layerChange;
                 pos.z =-11+-1*p.z;
                 Camera.main.transform.position = pos;
             }
@@ -448,20 +448,20 @@ public partial class playerBuilder : MonoBehaviour
             }
         }
     }
-    public void setTraderTransparency(int num)
+    public void setTraderTransparency(int ship)
     {
         // An out-of-range, destroyed or inactive ship is skipped, so it is safe to loop over every
         // index.
-        if (num < trader.ships.Count && trader.ships[num]!=null && trader.ships[num].gameObject.activeSelf)
+        if (ship < trader.ships.Count && trader.ships[ship]!=null && trader.ships[ship].gameObject.activeSelf)
         { 
             Color col = Color.white;
-            if (p.z!=trader.ships[num].zlevel)
+            if (p.z!=trader.ships[ship].zlevel)
             {
                 // A ship loses 0.2 alpha per floor of distance. A ship above the current floor
                 // loses a further 0.2, so one floor up gives 0.6 and one floor down gives 0.8.
-                col.a -= (Mathf.Abs((p.z-trader.ships[num].zlevel))*0.2f);
+                col.a -= (Mathf.Abs((p.z-trader.ships[ship].zlevel))*0.2f);
             }
-            if (p.z<trader.ships[num].zlevel)
+            if (p.z<trader.ships[ship].zlevel)
             {
                 col.a-=0.2f;
                 if (viewSettingTop==1)
@@ -473,7 +473,7 @@ public partial class playerBuilder : MonoBehaviour
                     col.a = 0;
                 }
             }
-            else if (p.z>trader.ships[num].zlevel)
+            else if (p.z>trader.ships[ship].zlevel)
             {
                 if (viewSettingBot == 1)
                 {
@@ -484,21 +484,21 @@ public partial class playerBuilder : MonoBehaviour
                     col.a = 0;
                 }
             }
-            trader.ships[num].ren.color = col;
-            trader.ships[num].animren.color = col;
+            trader.ships[ship].ren.color = col;
+            trader.ships[ship].animren.color = col;
         }
     }
     /// <summary>
-    /// Here num3 is the floor and num1, num2 are the x and y indices, which is why the array is
-    /// indexed as [num3, num1, num2]. Both the tile and roof renderers must exist at that cell.
+    /// Here z is the floor and x, y the cell on it, which is why the array is indexed as
+    /// [z, x, y]. Both the tile and roof renderers must exist at that cell.
     /// </summary>
-    void setTileTransparency(int num1,int num2,int num3)
+    void setTileTransparency(int x,int y,int z)
     {
-        if (num3 > p.z)
+        if (z > p.z)
         {
             // This uses changeLayer's fade without the placing-mode and minimum-alpha rules, so
             // four floors up gives an alpha of -0.15.
-            Color col = new Color(1f, 1f, 1f, 0.25f - ((num3 - p.z) * 0.1f));
+            Color col = new Color(1f, 1f, 1f, 0.25f - ((z - p.z) * 0.1f));
             if (viewSettingTop == 1)
             {
                 col = new Color(1, 1, 1, 1);
@@ -507,12 +507,12 @@ public partial class playerBuilder : MonoBehaviour
             {
                 col = new Color(1, 1, 1, 0);
             }
-            tileRens[num3, num1, num2].color = col;
-            roofRens[num3, num1, num2].color = col;
+            tileRens[z, x, y].color = col;
+            roofRens[z, x, y].color = col;
         }
-        else if (num3 < p.z)
+        else if (z < p.z)
         {
-            Color col = new Color(1f, 1f, 1f, 1f - ((p.z - num3) * 0.1f));
+            Color col = new Color(1f, 1f, 1f, 1f - ((p.z - z) * 0.1f));
             if (viewSettingBot == 1)
             {
                 col = new Color(1, 1, 1, 1);
@@ -521,20 +521,20 @@ public partial class playerBuilder : MonoBehaviour
             {
                 col = new Color(1, 1, 1, 0);
             }
-            tileRens[num3, num1, num2].color = col;
-            roofRens[num3, num1, num2].color = col;
+            tileRens[z, x, y].color = col;
+            roofRens[z, x, y].color = col;
         }
-        else if (num3 == p.z)
+        else if (z == p.z)
         {
-            tileRens[num3, num1, num2].color = Color.white;
-            roofRens[num3, num1, num2].color = Color.white;
+            tileRens[z, x, y].color = Color.white;
+            roofRens[z, x, y].color = Color.white;
         }
     }
     /// <summary>
     /// A newCell of -1 means the cell is being cleared for building. It becomes 0 with no refund
     /// and no breach reset, and updateCell is passed false.
     /// </summary>
-    void CommissionCellChange(int num1, int num2, int num3, int newCell)
+    void CommissionCellChange(int x, int y, int z, int newCell)
     {
         bool isBuiliding = false;
         if (newCell==-1)
@@ -542,8 +542,8 @@ public partial class playerBuilder : MonoBehaviour
             newCell = 0;
             isBuiliding = true;
         }
-        int oldCellID = cellID[num3, num1, num2];
-        cellID[num3, num1, num2] = newCell;
+        int oldCellID = cellID[z, x, y];
+        cellID[z, x, y] = newCell;
         // Only cell IDs 1 to 4 refund their recipe, and a cell cleared for building never does, so
         // tileRecipes only needs rows for those IDs.
         if (newCell == 0 && oldCellID != 0 && oldCellID < 5 && !isBuiliding)
@@ -556,15 +556,15 @@ public partial class playerBuilder : MonoBehaviour
         //These two lines make sure that when you kill or replace a conductive or powered tile, the entire network is recalculated.
         if (builderUI.powerProducingTile.Contains(oldCellID) || builderUI.conductableTile.Contains(oldCellID))
         {
-            removeCellFromCircuit(new cord(num1,num2,num3));
+            removeCellFromCircuit(new cord(x,y,z));
         }
         // splitRoom takes each part's share of the air while the cell still counts in its room,
         // then checks the cell itself and its six neighbours, including up and down, to see
         // whether the room has come apart.
-        if (newCell==0 && roomID[num3,num1,num2]!=0)
+        if (newCell==0 && roomID[z,x,y]!=0)
         {
             cord[] c1 = new cord[7];
-            cord c = new cord(num1, num2, num3);
+            cord c = new cord(x, y, z);
             c1[0] = new cord(c, 0, 0, 0);
             c1[1] = new cord(c, 1, 0, 0);
             c1[2] = new cord(c, -1, 0, 0);
@@ -574,7 +574,7 @@ public partial class playerBuilder : MonoBehaviour
             c1[6] = new cord(c, 0, 0, -1);
             splitRoom(c1);
         }
-        else if (!loading && builderUI.interiorTiles.Contains(cellID[num3, num1, num2]))
+        else if (!loading && builderUI.interiorTiles.Contains(cellID[z, x, y]))
         {
             #region Tutorial Tasking
             if (tutorial.doingTutorial)
@@ -592,7 +592,7 @@ public partial class playerBuilder : MonoBehaviour
                 }
             }
             #endregion
-            cord c = new cord(num1, num2, num3);
+            cord c = new cord(x, y, z);
             List<cord> relevantCords = new List<cord>();
             List<int> numbersToCheck = new List<int>();
             relevantCords.Add(new cord(c, 1, 0, 0));
@@ -669,7 +669,7 @@ public partial class playerBuilder : MonoBehaviour
             // the placeholder list instead of the new room.
             if (!isBuiliding)
             {
-                breachedTile[num3, num1, num2] = false;
+                breachedTile[z, x, y] = false;
                 bool breacheable = true;
                 // The room is marked as no longer breached only if none of its cells is still
                 // breached.
@@ -690,23 +690,23 @@ public partial class playerBuilder : MonoBehaviour
         // updateCell is always called last, after the room and circuit data are updated.
         if (!isBuiliding)
         {
-            updateCell(num1, num2, num3, true);
+            updateCell(x, y, z, true);
         }
         else
         {
-            updateCell(num1, num2, num3, false);
+            updateCell(x, y, z, false);
         }
     }
     /// <summary>
     /// A newItem of -1 means clearing for building. firstCall is false on recursive calls for the
     /// extra tiles a large piece of furniture covers, so those calls don't spread further.
     /// </summary>
-    void CommissionItemChange(int num1, int num2, int num3, int newItem, int rot, bool firstCall = true)
+    void CommissionItemChange(int x, int y, int z, int newItem, int rot, bool firstCall = true)
     {
        
         bool recTileAffected = false;
         bool isBuilding = false;
-        int oldItemID = itemID[num3, num1, num2];
+        int oldItemID = itemID[z, x, y];
         if (newItem==-1)
         {
             newItem = 0;
@@ -779,7 +779,7 @@ public partial class playerBuilder : MonoBehaviour
                 rot -= 4;
             }
         }
-        if (newItem == 0 && itemID[num3, num1, num2] > 0)
+        if (newItem == 0 && itemID[z, x, y] > 0)
         {
             //Add resources to player inventory, decreased by 20%
             if (!isBuilding)
@@ -787,29 +787,29 @@ public partial class playerBuilder : MonoBehaviour
                 for (int i = 0; i < inventory.inv.Length; i++)
                 {
                     // Removal refunds 80% of the recipe, cast to int, so a cost of 3 returns 2.
-                    inventory.editItem(i, (int)(builderUI.itemRecipes[itemID[num3, num1, num2], i] * 0.80f));
+                    inventory.editItem(i, (int)(builderUI.itemRecipes[itemID[z, x, y], i] * 0.80f));
                 }
             }
-            if (itemID[num3, num1, num2] == 23 || itemID[num3, num1, num2] == 24 || itemID[num3, num1, num2] == 25)
+            if (itemID[z, x, y] == 23 || itemID[z, x, y] == 24 || itemID[z, x, y] == 25)
             {
                 for (int i = 0; i < meeple.jobs.Count; i++)
                 {
-                    if (meeple.jobs[i].role == 6 && cord.same(meeple.jobs[i].pos, new cord(num1, num2, num3)))
+                    if (meeple.jobs[i].role == 6 && cord.same(meeple.jobs[i].pos, new cord(x, y, z)))
                     {
                         meeple.cancelTask(i);
                         break;
                     }
                 }
             }
-            if (builderUI.shieldGenerator.Contains(itemID[num3,num1,num2]))
+            if (builderUI.shieldGenerator.Contains(itemID[z,x,y]))
             {
-                shieldGenerators.Remove(new cord(num1, num2, num3));
+                shieldGenerators.Remove(new cord(x, y, z));
                 shieldPowerMax = shieldGenerators.Count * 100;
             }
-            playerBuilder.stationValue -= builderUI.itemStatusValue[itemID[num3, num1, num2]];
-            if (itemID[num3,num1,num2]==14 || itemID[num3,num1,num2]==15)
+            playerBuilder.stationValue -= builderUI.itemStatusValue[itemID[z, x, y]];
+            if (itemID[z,x,y]==14 || itemID[z,x,y]==15)
             {
-                cord c = new cord(num1, num2, num3);
+                cord c = new cord(x, y, z);
                 for (int i=0;i<builderUI.refineries.Count;i++)
                 {
                     if (cord.same(c, builderUI.refineries[i]))
@@ -819,9 +819,9 @@ public partial class playerBuilder : MonoBehaviour
                     }
                 }
             }
-            if (builderUI.sleepableFurniture.Contains(itemID[num3, num1, num2]))
+            if (builderUI.sleepableFurniture.Contains(itemID[z, x, y]))
             {
-                cord c = new cord(num1, num2, num3);
+                cord c = new cord(x, y, z);
                 if (beds.Contains(c))
                 {
                     int i = beds.IndexOf(c);
@@ -829,33 +829,33 @@ public partial class playerBuilder : MonoBehaviour
                     privateBed.RemoveAt(i);
                 }
             }
-            if (builderUI.seatFurniture.Contains(itemID[num3, num1, num2]))
+            if (builderUI.seatFurniture.Contains(itemID[z, x, y]))
             {
-                cord c = new cord(num1, num2, num3);
+                cord c = new cord(x, y, z);
                 if (seating.Contains(c))
                 {
                     seating.Remove(c);
                 }
             }
-            if (builderUI.suitableFurniture.Contains(itemID[num3, num1, num2]))
+            if (builderUI.suitableFurniture.Contains(itemID[z, x, y]))
             {
-                cord c = new cord(num1, num2, num3);
+                cord c = new cord(x, y, z);
                 if (suits.Contains(c))
                 {
                     suits.Remove(c);
                 }
             }
-            if (builderUI.deskFurniture.Contains(itemID[num3, num1, num2]))
+            if (builderUI.deskFurniture.Contains(itemID[z, x, y]))
             {
-                cord c = new cord(num1, num2, num3);
+                cord c = new cord(x, y, z);
                 if (desks.Contains(c))
                 {
                     desks.Remove(c);
                 }
             }
-            if (itemID[num3,num1,num2]==26 || itemID[num3,num1,num2]==27)
+            if (itemID[z,x,y]==26 || itemID[z,x,y]==27)
             {
-                cord c = new cord(num1, num2, num3);
+                cord c = new cord(x, y, z);
                 for (int i=0;i<builderUI.researchers.Count;i++)
                 {
                     if (cord.same(c,builderUI.researchers[i]))
@@ -865,26 +865,26 @@ public partial class playerBuilder : MonoBehaviour
                     }
                 }
             }
-            if (itemID[num3,num1,num2]==2 && !isBuilding)
+            if (itemID[z,x,y]==2 && !isBuilding)
             {
                 recTileAffected = true;
             }
             // IndexOf returns -1 when the cord is missing, and RemoveAt(-1) throws, so every
             // airlock item must have an entry in airlocks. tradeDock shares its index, so the two
             // lists must stay the same length.
-            if (itemID[num3,num1,num2]==3)
+            if (itemID[z,x,y]==3)
             {
-                int a = airlocks.IndexOf(new cord(num1, num2, num3));
+                int a = airlocks.IndexOf(new cord(x, y, z));
                 airlocks.RemoveAt(a);
                 tradeDock.RemoveAt(a);
             }
             // The old ID is cleared before its neighbours are checked, and any two different rooms
             // touching the cell are merged.
-            if (itemID[num3,num1,num2]==1)
+            if (itemID[z,x,y]==1)
             {
-                itemID[num3, num1, num2] = newItem;
+                itemID[z, x, y] = newItem;
                 cord[] c = new cord[5];
-                cord c1 = new cord(num1, num2, num3);
+                cord c1 = new cord(x, y, z);
                 c[0] = new cord(c1, 0, 0, 0);
                 c[1] = new cord(c1, 1, 0, 0);
                 c[2] = new cord(c1, -1, 0, 0);
@@ -909,44 +909,44 @@ public partial class playerBuilder : MonoBehaviour
             // The extra tiles covered by the old furniture are found from its stored rotation and
             // cleared. Index 0 to 7 stand for offsets (+1,-1), (+1,0), (+1,+1), (0,-1), (0,+1),
             // (-1,-1), (-1,0), (-1,+1) in x and y.
-            if (firstCall == true && itemID[num3, num1, num2] > 0)
+            if (firstCall == true && itemID[z, x, y] > 0)
             {
-                int[] ids = furniture.getBlockedIDs(itemID[num3, num1, num2], itemRotation[num3, num1, num2]);
+                int[] ids = furniture.getBlockedIDs(itemID[z, x, y], itemRotation[z, x, y]);
                 for (int i = 0; i < ids.Length; i++)
                 {
                     if (ids[i] != -1)
                     {
                         if (i == 0)
                         {
-                            CommissionItemChange(num1 + 1, num2 - 1, num3, 0, rot, false);
+                            CommissionItemChange(x + 1, y - 1, z, 0, rot, false);
                         }
                         else if (i == 1)
                         {
-                            CommissionItemChange(num1 + 1, num2 + 0, num3, 0, rot, false);
+                            CommissionItemChange(x + 1, y + 0, z, 0, rot, false);
                         }
                         else if (i == 2)
                         {
-                            CommissionItemChange(num1 + 1, num2 + 1, num3, 0, rot, false);
+                            CommissionItemChange(x + 1, y + 1, z, 0, rot, false);
                         }
                         else if (i == 3)
                         {
-                            CommissionItemChange(num1 + 0, num2 - 1, num3, 0, rot, false);
+                            CommissionItemChange(x + 0, y - 1, z, 0, rot, false);
                         }
                         else if (i == 4)
                         {
-                            CommissionItemChange(num1 + 0, num2 + 1, num3, 0, rot, false);
+                            CommissionItemChange(x + 0, y + 1, z, 0, rot, false);
                         }
                         else if (i == 5)
                         {
-                            CommissionItemChange(num1 - 1, num2 - 1, num3, 0, rot, false);
+                            CommissionItemChange(x - 1, y - 1, z, 0, rot, false);
                         }
                         else if (i == 6)
                         {
-                            CommissionItemChange(num1 - 1, num2 + 0, num3, 0, rot, false);
+                            CommissionItemChange(x - 1, y + 0, z, 0, rot, false);
                         }
                         else if (i == 7)
                         {
-                            CommissionItemChange(num1 - 1, num2 + 1, num3, 0, rot, false);
+                            CommissionItemChange(x - 1, y + 1, z, 0, rot, false);
                         }
                     }
                 }
@@ -955,7 +955,7 @@ public partial class playerBuilder : MonoBehaviour
         bool storageAffected = false;
         // Placement bookkeeping runs only when the cell is empty at this point, which is also true
         // right after a removal above.
-        if (itemID[num3, num1, num2] == 0)
+        if (itemID[z, x, y] == 0)
         {
             if (newItem == 8 || newItem == 12)
             {
@@ -963,15 +963,15 @@ public partial class playerBuilder : MonoBehaviour
             }
             if (newItem == 14 || newItem == 15)
             {
-                builderUI.refineries.Add(new cord(num1, num2, num3));
+                builderUI.refineries.Add(new cord(x, y, z));
             }
             if (newItem==26 || newItem==27)
             {
-                builderUI.researchers.Add(new cord(num1, num2, num3));
+                builderUI.researchers.Add(new cord(x, y, z));
             }
             if (builderUI.shieldGenerator.Contains(newItem))
             {
-                cord c = new cord(num1, num2, num3);
+                cord c = new cord(x, y, z);
                 shieldGenerators.Add(c);
                 // Each shield generator adds 100 to the maximum, so three of them give 300.
                 shieldPowerMax = shieldGenerators.Count * 100;
@@ -990,47 +990,47 @@ public partial class playerBuilder : MonoBehaviour
                 {
                     if (i == 0)
                     {
-                        CommissionItemChange(num1 + 1, num2 - 1, num3, ids[i], rot, false);
+                        CommissionItemChange(x + 1, y - 1, z, ids[i], rot, false);
                     }
                     else if (i == 1)
                     {
-                        CommissionItemChange(num1 + 1, num2 + 0, num3, ids[i], rot, false);
+                        CommissionItemChange(x + 1, y + 0, z, ids[i], rot, false);
                     }
                     else if (i == 2)
                     {
-                        CommissionItemChange(num1 + 1, num2 + 1, num3, ids[i], rot, false);
+                        CommissionItemChange(x + 1, y + 1, z, ids[i], rot, false);
                     }
                     else if (i == 3)
                     {
-                        CommissionItemChange(num1 + 0, num2 - 1, num3, ids[i], rot, false);
+                        CommissionItemChange(x + 0, y - 1, z, ids[i], rot, false);
                     }
                     else if (i == 4)
                     {
-                        CommissionItemChange(num1 + 0, num2 + 1, num3, ids[i], rot, false);
+                        CommissionItemChange(x + 0, y + 1, z, ids[i], rot, false);
                     }
                     else if (i == 5)
                     {
-                        CommissionItemChange(num1 - 1, num2 - 1, num3, ids[i], rot, false);
+                        CommissionItemChange(x - 1, y - 1, z, ids[i], rot, false);
                     }
                     else if (i == 6)
                     {
-                        CommissionItemChange(num1 - 1, num2 + 0, num3, ids[i], rot, false);
+                        CommissionItemChange(x - 1, y + 0, z, ids[i], rot, false);
                     }
                     else if (i == 7)
                     {
-                        CommissionItemChange(num1 - 1, num2 + 1, num3, ids[i], rot, false);
+                        CommissionItemChange(x - 1, y + 1, z, ids[i], rot, false);
                     }
                 }
             }
         }
         // The new ID and rotation are written only after all removal work, because that work reads
         // the old itemID.
-        itemID[num3, num1, num2] = newItem;
-        itemRotation[num3, num1, num2] = rot;
-        updateItem(num1, num2, num3);
+        itemID[z, x, y] = newItem;
+        itemRotation[z, x, y] = rot;
+        updateItem(x, y, z);
         if (recTileAffected)
         {
-            updateCell(num1, num2, num3, true);
+            updateCell(x, y, z, true);
         }
         // Circuit, fuel and storage changes are handled after the item is gone, so recalculation
         // does not see it.
@@ -1042,15 +1042,15 @@ public partial class playerBuilder : MonoBehaviour
             }
             if (builderUI.powerFurniture.Contains(oldItemID) || builderUI.conductableFurniture.Contains(oldItemID))
             {
-                removeCellFromCircuit(new cord(num1, num2, num3));
+                removeCellFromCircuit(new cord(x, y, z));
             }
             if (builderUI.highEnergyFurniture.Contains(oldItemID))
             {
-                removeCellFromHighCircuit(new cord(num1, num2, num3));
+                removeCellFromHighCircuit(new cord(x, y, z));
             }
             if (builderUI.fuelfurniture.Contains(oldItemID))
             {
-                removeCellFromFuelLine(new cord(num1, num2, num3));
+                removeCellFromFuelLine(new cord(x, y, z));
             }
         }
         if (storageAffected)
@@ -1060,12 +1060,12 @@ public partial class playerBuilder : MonoBehaviour
         // Placing item 21 refreshes any item of ID 1 at +x or +y.
         if (newItem==21)
         {
-            cord c = new cord(num1+1, num2, num3);
+            cord c = new cord(x+1, y, z);
             if (cellInRange(c) && itemID[c.z,c.x,c.y]==1)
             {
                 updateItem(c.x, c.y, c.z);
             }
-            c = new cord(num1, num2 + 1, num3);
+            c = new cord(x, y + 1, z);
             if (cellInRange(c) && itemID[c.z, c.x, c.y] == 1)
             {
                 updateItem(c.x, c.y, c.z);
@@ -1076,7 +1076,7 @@ public partial class playerBuilder : MonoBehaviour
             bool a = false;
             for (int i=0;i<meeple.jobs.Count;i++)
             {
-                if (meeple.jobs[i].role==6 && cord.same(meeple.jobs[i].pos,new cord(num1,num2,num3)))
+                if (meeple.jobs[i].role==6 && cord.same(meeple.jobs[i].pos,new cord(x,y,z)))
                 {
                     a = true;
                 }
@@ -1084,13 +1084,12 @@ public partial class playerBuilder : MonoBehaviour
             // Only one role-6 job exists per tile. It is not created while loading.
             if (!a && newItem==23 && !loading)
             {
-                job j = new job(new cord(num1, num2, num3), 6, 2, 24, 1, 0);
-                meeple.jobs.Add(j);
+                meeple.jobs.Add(new job(new cord(x, y, z), 6, 2, 24, 1, 0));
             }
         }
         if (builderUI.seatFurniture.Contains(newItem) || builderUI.tableFurniture.Contains(newItem) || newItem==22)
         {
-            cord c = new cord(num1, num2, num3);
+            cord c = new cord(x, y, z);
             for (int i=0;i<rooms.Count;i++)
             {
                 if (rooms[i].Contains(c))
@@ -1102,32 +1101,31 @@ public partial class playerBuilder : MonoBehaviour
         }
         if (builderUI.seatFurniture.Contains(newItem))
         {
-            seating.Add(new cord(num1, num2, num3));
+            seating.Add(new cord(x, y, z));
         }
         if (builderUI.suitableFurniture.Contains(newItem))
         {
-            suits.Add(new cord(num1, num2, num3));
+            suits.Add(new cord(x, y, z));
         }
         if (builderUI.sleepableFurniture.Contains(newItem))
         {
-            beds.Add(new cord(num1, num2, num3));
+            beds.Add(new cord(x, y, z));
             privateBed.Add(false);
         }
         if (builderUI.deskFurniture.Contains(newItem))
         {
-            desks.Add(new cord(num1, num2, num3));
+            desks.Add(new cord(x, y, z));
         }
         if (newItem==25 && !loading)
         {
-            job j = new job(new cord(num1, num2, num3), 6, 2, 25, 1, 0);
-            meeple.jobs.Add(j);
+            meeple.jobs.Add(new job(new cord(x, y, z), 6, 2, 25, 1, 0));
         }
         // Placing item 1 in a room may split it, so the cell and its six neighbours are checked
         // again.
-        if (newItem==1 && !loading && roomID[num3, num1, num2] != 0)
+        if (newItem==1 && !loading && roomID[z, x, y] != 0)
         {
             cord[] c1 = new cord[7];
-            cord c = new cord(num1, num2, num3);
+            cord c = new cord(x, y, z);
             c1[0] = new cord(c, 0, 0, 0);
             c1[1] = new cord(c, 1, 0, 0);
             c1[2] = new cord(c, -1, 0, 0);
